@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using PI.Core;
 
 public class BigLevel : MonoBehaviour {
     private const float FLAG_POS_Z = -2.5f;

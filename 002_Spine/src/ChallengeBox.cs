@@ -34,7 +34,7 @@ public class ChallengeBox : MonoBehaviour {
 	/// Base text id for locked messages, chosen by challenge kind; the challenge index is added to
 	/// it.
 	/// </summary>
-	int wordInfoId { get { return ChallengeNet.challengeKind == ChallengeNet.ChallengeKind.WAVE_CHALLENGE ? 300 : 340; }}
+	int wordInfoId { get { return ChallengeNet.challengeKind == ChallengeKind.NORMAL ? 300 : 340; }}
 
 	public void SetChallengeBoxInfo (int index) {
 		challengeIndex = index;
@@ -119,7 +119,7 @@ public class ChallengeBox : MonoBehaviour {
 			sweepWaveNt.SetNum(startWave - 1);
 			startWaveNt.SetNum(startWave);
 			
-			int sweepBgIndex = ChallengeNet.challengeKind == ChallengeNet.ChallengeKind.WAVE_CHALLENGE ? 0 : 1;
+			int sweepBgIndex = ChallengeNet.challengeKind == ChallengeKind.NORMAL ? 0 : 1;
 			foreach(PackedSprite ps in sweepBgPsArr) {
 				ps.PlayAnim(sweepBgIndex);
 			}
@@ -145,10 +145,10 @@ public class ChallengeBox : MonoBehaviour {
 	}
 	
 	void SetNameBar() {
-		float xScale = ChallengeNet.challengeKind == ChallengeNet.ChallengeKind.WAVE_CHALLENGE ? 1f : 0.53f;
+		float xScale = ChallengeNet.challengeKind == ChallengeKind.NORMAL ? 1f : 0.53f;
 		nameBgPs.transform.localScale = new Vector3(xScale, 1f, 1f);
 
-		nameBgPs.PlayAnim(ChallengeNet.challengeKind == ChallengeNet.ChallengeKind.WAVE_CHALLENGE ? 0 : 1);
+		nameBgPs.PlayAnim(ChallengeNet.challengeKind == ChallengeKind.NORMAL ? 0 : 1);
 	}
 	
 	public void UpdateBarInfo()

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using Off;
 using MiniJSON2;
 
 
@@ -445,7 +444,7 @@ public class FunctionOpen : MonoBehaviour
     {
         Debug.Log("SetUnlockState_CallBack:" + ret);
 
-        JSON jsonData = ret.GetJsonInfo();
+        JSON jsonData = StaticFunctions.GetJsonInfo(ret);
 
         ResultInfo res = (ResultInfo)jsonData.ToInt("Result");
 

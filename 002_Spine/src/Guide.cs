@@ -110,7 +110,7 @@ public class Guide : MonoBehaviour {
         foreach (Transform ch in objTextMessage.transform) {
             switch (ch.name) {
                 case "Board":
-                    animationBoard = ch.GetComponent<Animation>();
+                    animationBoard = ch.GetComponent<UnityEngine.Animation>();
                     ch.renderer.sharedMaterial.mainTexture = bundle.mainAsset as Texture;
                     break;
                 case "Text":
@@ -194,7 +194,7 @@ public class Guide : MonoBehaviour {
         isArrowing = true;
     }
 
-    protected IEnumerator FingerTap(Vector3 v, float dua, Transform trCamera = null) {
+    protected IEnumerator FingerTap(Vector3 v, float dua = 0f, Transform trCamera = null) {
         while (!AssetBundleManager.IsLoaded("Guide/Arrow")) {
             yield return new WaitForSeconds(0.1f);
         }
@@ -286,7 +286,7 @@ public class Guide : MonoBehaviour {
     #region MsgBoard
     private SkeletonAnimation saGoblin = null;
     private SkeletonAnimation saEmo = null;
-    private Animation animationBoard = null;
+    private UnityEngine.Animation animationBoard = null;
     private TextMesh textMesh = null;
     private Transform trMask = null;
     public bool hasMessageBoard = false;

@@ -971,7 +971,7 @@ public class Hero : MonoBehaviour {
 		return effect;
 	}
 	
-	protected GameObject CreateEffect(string effectName,Vector3 vec,Vector3 rot) {
+	protected GameObject CreateEffect(string effectName,Vector3 vec,Vector3 rot = default(Vector3)) {
 		GameObject effect = BaseAsset.Instantiate_mainAsset(effectName) as GameObject;
 		if (effect != null) {
 			effect.transform.position = vec;

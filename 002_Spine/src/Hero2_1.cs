@@ -36,7 +36,7 @@ public class Hero2_1 : Hero2
 		firePoint = _transform.position;
 
 		// If no target is confirmed the hero does not enter the attack state.
-		if(!ProbeAndConfirm())
+		if(!ProbeAndConfirm(true))
 			return;
 
 		// 관혤객넋榴檄

@@ -34,7 +34,7 @@ public class Hero2_3 : Hero2
 		// 듐劤뙈넋
 		firePoint = _transform.position;
 
-		if(!ProbeAndConfirm())
+		if(!ProbeAndConfirm(true))
 			return;
 
 		// 관혤객넋榴檄

@@ -30,7 +30,7 @@ public class Hero2_5 : Hero2
 		// 듐劤뙈넋
 		firePoint = _transform.position;
 
-		if(!ProbeAndConfirm())
+		if(!ProbeAndConfirm(true))
 			return;
 
 		// 관혤객넋榴檄

@@ -128,7 +128,7 @@ public class Hero4_5 : Hero4
 		StartCoroutine( RangeDamage( dp ) );
 	}
 
-	public override void Event( AnimationState state, int trackIndex, Spine.Event e )
+	public override void Event( Spine.AnimationState state, int trackIndex, Spine.Event e )
 	{
 		base.Event( state, trackIndex, e );
 

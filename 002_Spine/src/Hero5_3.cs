@@ -72,7 +72,7 @@ public class Hero5_3 : Hero5
 		}
 	}
 	
-	public override void Event( AnimationState state, int trackIndex, Spine.Event e )
+	public override void Event( Spine.AnimationState state, int trackIndex, Spine.Event e )
 	{
 		base.Event( state, trackIndex, e );
 		

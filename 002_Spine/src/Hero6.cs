@@ -102,7 +102,7 @@ public class Hero6 : Hero
 		StartCoroutine( RangeDamage( dp ) );
 	}
 
-	public override void Event( AnimationState state, int trackIndex, Spine.Event e )
+	public override void Event( Spine.AnimationState state, int trackIndex, Spine.Event e )
 	{
 		// Base Event is not called here, so only these skill events are handled.
 		switch( state.GetCurrent( trackIndex ).ToString() )

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssemblyCSharp;
 
 //魔陌好友的UI需要继承这个
 public class MomoListItem : InfiniteItemBehavior

@@ -1,4 +1,3 @@
-using Hero;
 using System.Collections.Generic;
 using UnityEngine;
 

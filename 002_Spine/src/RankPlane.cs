@@ -145,7 +145,7 @@ public class RankPlane : MainPlaneManager
             // is pending.
             PlaneManager.SetTouch(self, false);
             MomoMsgManager.RankType rankType =
-                showRank == ShowRank.WORLD ? MomoMsgManager.RankType.world : MomoMsgManager.RankType.local;
+                showRank == ShowRank.WORLD ? MomoMsgManager.RankType.WORLD_RANK : MomoMsgManager.RankType.LOCAL_RANK;
             MomoMsgManager.MomoGetRank(rankType, showRankListNum, GetRankScuuess, null);
         }
         else

@@ -70,4 +70,15 @@ public enum ResultInfo{
 
     PPMSG_NOT_EXIST = 134,
     RESP_SYS_MSG_NOT_EXIST = 135,
+
+    // Names the callers use for codes above; the last two are message ids, not server codes.
+    Success = SUCCEED,
+    SUCCESS = SUCCEED,
+    SYS_SUCCESS = SUCCEED,
+    OK = SUCCEED,
+    pass = SUCCEED,
+    ERR_BATTLE_COUNT = CHALLENGE_NOT_ENOUGH,
+    ERR_PHYSICAL_POWER_NOT_ENOUGH = PHYSICALPOWER_NOT_ENOUGH,
+    MONTH_CARD_EXPIRED = 40,
+    CAN_NOT_PAY = 41,
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// start is 1, so the default 0 names no scene; loading is 5.
+/// start is 1; nothing is the default 0, no scene; loading is 5.
 /// </summary>
 public enum SCENE
 {
@@ -7,5 +7,6 @@ public enum SCENE
 	main,
 	selectlevel,
 	battle,
-	loading
+	loading,
+	nothing = 0
 }

@@ -9,4 +9,5 @@ public enum ShopStatus
 	HALF = 4003,
 	FOUR = 4004,//四折
 	X2 = 4005,//双倍
+	NORMAL = NIL,
 }

@@ -905,5 +905,6 @@ public class StrengPlane : MainPlaneManager
         TOWER1_PLANE = 1,
         TOWER2_PLANE = 2,
         TOWER3_PLANE = 3,
+        GUNNER_PLANE = 4,
     }
 }

@@ -273,7 +273,7 @@ public class TouchManager : MonoBehaviour
 		ArrowTower at2=Global.activeObject.GetComponent<ArrowTower>();
 		Global.activeObject.tag=TowerSkillButton.activeButton.ti.name;
 		Global.activeObject.layer = 20;
-		at2.SetName(TowerSkillButton.activeButton.ti);
+		at2.SetName(TowerSkillButton.activeButton.ti, null, false);
 		
     	at2.SetButton(TowerSkillButton.activeButton);
 		at2.SetClickMode(true);

@@ -1,0 +1,9 @@
+/// <summary>
+/// Claim state of a mission.
+/// </summary>
+public enum MissionDoneType
+{
+	NotSatisfied,
+	GetRewardNotDone,
+	GetRewardDone
+}

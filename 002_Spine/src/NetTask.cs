@@ -1,0 +1,7 @@
+/// <summary>
+/// Sub protocol id (the aid byte) under NetType.SendJson.
+/// </summary>
+public enum NetTask
+{
+	buyGold = 21
+}
