@@ -9,32 +9,32 @@ public class ChallengeInfo
 {
     [XmlArrayItemAttribute("Prop1PropertyValue")]
     [XmlArrayAttribute("Prop1Property")]
-    public readonly ChallengePropProperty[] prop1;
+    public ChallengePropProperty[] prop1;
     [XmlArrayItemAttribute("Prop2PropertyValue")]
     [XmlArrayAttribute("Prop2Property")]
-    public readonly ChallengePropProperty[] prop2;
+    public ChallengePropProperty[] prop2;
     [XmlArrayItemAttribute("Prop3PropertyValue")]
     [XmlArrayAttribute("Prop3Property")]
-    public readonly ChallengePropProperty[] prop3;
+    public ChallengePropProperty[] prop3;
     [XmlArrayItemAttribute("Prop4PropertyValue")]
     [XmlArrayAttribute("Prop4Property")]
-    public readonly ChallengePropProperty[] prop4;
+    public ChallengePropProperty[] prop4;
     [XmlArrayItemAttribute("Prop5PropertyValue")]
     [XmlArrayAttribute("Prop5Property")]
-    public readonly ChallengePropProperty[] prop5;
+    public ChallengePropProperty[] prop5;
     [XmlArrayItemAttribute("Prop6PropertyValue")]
     [XmlArrayAttribute("Prop6Property")]
-    public readonly ChallengePropProperty[] prop6;
+    public ChallengePropProperty[] prop6;
     [XmlArrayItemAttribute("Prop7PropertyValue")]
     [XmlArrayAttribute("Prop7Property")]
-    public readonly ChallengePropProperty[] prop7;
+    public ChallengePropProperty[] prop7;
     [XmlArrayItemAttribute("Prop8PropertyValue")]
     [XmlArrayAttribute("Prop8Property")]
-    public readonly ChallengePropProperty[] prop8;
+    public ChallengePropProperty[] prop8;
 
     [XmlArrayItemAttribute("LevelInfo")]
     [XmlArrayAttribute("Level")]
-    public readonly ChallengeLevelInfo[] levelInfo;
+    public ChallengeLevelInfo[] levelInfo;
 
     static ChallengeInfo challengeInfo;
 
@@ -96,12 +96,12 @@ public class BuyChallenge
 public class ChallengePropProperty
 {
     [XmlAttributeAttribute("value")]
-    public readonly float propertyValue;
+    public float propertyValue;
 }
 
 
 public class ChallengeLevelInfo
 {
     [XmlAttributeAttribute("unlockStarNum")]
-    public readonly int unlockStarNum;
+    public int unlockStarNum;
 }

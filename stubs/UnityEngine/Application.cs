@@ -95,6 +95,7 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void Forget() { prefs = null; }
 		static void Set(string key, object value) { Prefs[key] = value; Save(); }
 		static T Get<T>(string key, T fallback) { object v; return Prefs.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
 

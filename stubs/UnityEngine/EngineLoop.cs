@@ -95,6 +95,7 @@ namespace UnityEngine
 			pendingOp = null;
 			Input.Clear();
 			Resources.cache.Clear();
+			PlayerPrefs.Forget();
 		}
 
 		internal static void Report(Exception e)
@@ -232,6 +233,7 @@ namespace UnityEngine
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				foreach (Component c in go.components.ToArray()) DestroyNow(c);
 				go.transform.Detach();
+				go.transform.destroyed = true;
 				objects.Remove(go);
 			}
 			else if (obj is Transform)
@@ -294,7 +296,7 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.children.ToArray())
 				if (child.gameObject.keepOnLoad) child.parent = null;
 				else Unload(child.gameObject);
-			if (go.transform.parent == null || !go.keepOnLoad) DestroyNow(go);
+			DestroyNow(go);
 		}
 
 		internal static void Quit()

@@ -132,6 +132,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
+			if (!activeInHierarchy) return;
 			foreach (Component c in components.ToArray())
 			{
 				var b = c as MonoBehaviour;

@@ -93,7 +93,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (go == null || !go.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + (go == null ? "" : go.name) + "' is inactive!");
 				return null;
 			}
 			var co = new Coroutine { owner = this, methodName = name };

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the base Object (identity, destroyed-equals-null, Destroy, Instantiate by cloning) and attributes.
+#pragma warning disable SYSLIB0050
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,7 +52,9 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
 			}
-			return found.ToArray();
+			var typed = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 
 		public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
@@ -151,7 +154,7 @@ namespace UnityEngine
 				}
 				return list;
 			}
-			if (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace == null || !t.Namespace.StartsWith("System")))
+			if ((t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace == null || !t.Namespace.StartsWith("System")))
 			{
 				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 				map[v] = copy;

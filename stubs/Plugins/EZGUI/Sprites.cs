@@ -219,7 +219,7 @@ public abstract class SpriteBase : SpriteRoot
 		Begin(animations.IndexOf(FindAnim(name)), frame);
 	}
 
-	// Reversed play shows the frames backwards and lasts as long.
+	// Frames are not drawn here, so reversed play differs only in order: it lasts as long.
 	public void PlayAnimInReverse(string name)
 	{
 		PlayAnim(name, 0);

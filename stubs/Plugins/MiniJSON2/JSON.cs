@@ -27,21 +27,18 @@ namespace MiniJSON2
 			set
 			{
 				fields = new Dictionary<string, object>();
-				if (string.IsNullOrEmpty(value))
-					return;
+				JSON parsed;
 				try
 				{
 					using (JsonDocument doc = JsonDocument.Parse(value))
-					{
-						JSON parsed = Read(doc.RootElement) as JSON;
-						if (parsed != null)
-							fields = parsed.fields;
-					}
+						parsed = Read(doc.RootElement) as JSON;
 				}
-				catch (JsonException)
+				catch (Exception e) when (e is JsonException || e is ArgumentNullException)
 				{
-					fields.Clear();
+					return;
 				}
+				if (parsed != null)
+					fields = parsed.fields;
 			}
 		}
 
