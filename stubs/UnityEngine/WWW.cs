@@ -31,9 +31,10 @@ namespace UnityEngine
 		{
 			this.url = url;
 			fileName = Path.GetFileNameWithoutExtension(url.Split('?')[0]);
-			if (url.StartsWith("file://"))
+			if (url.StartsWith("file://") || url.StartsWith("jar:file://"))
 			{
-				string path = Path.GetFullPath(Uri.UnescapeDataString(url.Substring(7)));
+				// jar:file://<apk>!/<entry>: the package is an unpacked folder here.
+				string path = Path.GetFullPath(Uri.UnescapeDataString(url.Substring(url.IndexOf("file://") + 7).Replace("!/", "/")));
 				task = Task.FromResult(File.Exists(path)
 					? new KeyValuePair<byte[], string>(File.ReadAllBytes(path), null)
 					: new KeyValuePair<byte[], string>(new byte[0], "Couldn't open file " + path));

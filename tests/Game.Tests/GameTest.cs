@@ -1,0 +1,60 @@
+// Shared set-up of the tests: the engine stand-in's loop, a fresh game server stand-in on loopback
+// that the gate's host name points at, a fresh persistent-data folder, and the ways in.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	protected readonly GameServer server;
+	readonly string dataDir;
+
+	protected GameTest()
+	{
+		EngineLoop.Reset();
+		dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataDir);
+		server = new GameServer(0, 0, Path.Combine(AppContext.BaseDirectory, "player.json"));
+		server.Start();
+		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "gate.game.example:9090=127.0.0.1:" + server.HttpPort);
+	}
+
+	/// <summary>The start as the program runs it: the boot scene, the player's tap on the title screen, the log-in, "Main".</summary>
+	protected void StartGame()
+	{
+		BootScene.Create();
+		Run(() => Application.loadedLevelName == "Cartoon");
+		Data.isUseGuest = false;
+		Startup.StartLoginMomo(true);
+		Run(() => Application.loadedLevelName == "Main");
+	}
+
+	/// <summary>Logged in without the scenes: NetTransport on an object and NetworkRoutine's log-in against the server.</summary>
+	protected void LogIn()
+	{
+		StaticFunctions.InitPhotoUrl();
+		StaticFunctions.InitCacheUrl();
+		new GameObject("NetTransport").AddComponent<NetTransport>();
+		NetworkRoutine.NetInfoInit();
+		NetworkRoutine.info.User_id = "G:00000001";
+		NetworkRoutine.info.Server_address = "127.0.0.1";
+		NetworkRoutine.info.Server_port = server.TcpPort;
+		NetworkRoutine.ConnectToServer();
+		Run(NetworkRoutine.HasCompleteConnect);
+	}
+
+	protected static void Run(Func<bool> condition, float seconds = 30f)
+	{
+		Assert.True(EngineLoop.RunUntil(condition, seconds));
+	}
+
+	public virtual void Dispose()
+	{
+		EngineLoop.Reset();
+		server.Stop();
+		try { Directory.Delete(dataDir, true); } catch (IOException) { }
+	}
+}
