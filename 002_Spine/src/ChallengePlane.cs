@@ -250,9 +250,7 @@ public class ChallengePlane : MainPlaneManager
 
         if (ChallengeNet.challengeKind == ChallengeKind.NORMAL)
         {
-            // The normal-mode level ID is nowSelectLevel * 1000 + 11. This is one level lower than
-            // GetLevelId, which uses (index + 1) * 1000 + 11.
-            SelectLevel.li = SelectLevel.GetLevelInfoByID(nowSelectLevel * 1000 + 11, false);
+            SelectLevel.li = SelectLevel.GetLevelInfoByID((nowSelectLevel + 1) * 1000 + 11, false);
             PlaneHandle.InstantiatePlane(levelDetailPlanePrefabObj, false, null);
         }
         else

@@ -244,7 +244,10 @@ public class Global : MonoBehaviour
 		go.transform.position = pos;
 		new GameObject("Shadow").transform.parent = go.transform;
 		go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.1f);
-		go.AddComponent<SkeletonAnimation>();
+		// as the hero prefabs: the skeleton starts idle, looping
+		SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
+		skeletonAnimation.loop = true;
+		skeletonAnimation.AnimationName = "idle";
 		Hero hero = go.AddComponent(className) as Hero;
 		hero.isFriendHero = isFriend;
 		hero.SetIDAndStar(index + 1, starLevel);

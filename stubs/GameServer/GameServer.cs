@@ -1,5 +1,6 @@
 // Stands in for the game's server (not the real one), on loopback only:
-// - HTTP gate: POST /api/get_server -> {"Result":0,"ServerHost":"127.0.0.1","ServerPort":<tcp port>}.
+// - HTTP gate: POST /api/get_server -> {"Result":0,"ServerHost":"127.0.0.1","ServerPort":<tcp port>}
+//   (or the notice / must-update answer when GateResult is 1 / 2).
 // - TCP game endpoint with NetTransport's frame: [len hi][len lo][mid][aid][JSON, every byte XOR 84],
 //   len = JSON bytes + 2; one reply frame with the same mid/aid per request, the connection stays open
 //   until the client closes it.
@@ -20,7 +21,7 @@ public class GameServer
 {
 	// Result codes (ResultInfo.cs)
 	const int BAD_PARAM = 1, GEM_NOT_ENOUGH = 2, GOLD_NOT_ENOUGH = 3, PHYSICALPOWER_NOT_ENOUGH = 4, LOTTERY_NOT_ENOUGH = 12,
-		STRENG_QUEUE_COLDING = 10, FRIEND_NOT_EXIST = 29, HAS_SIGN = 46, POINT_NOT_ENOUTH = 53, ALREADY_FRIEND = 64,
+		STRENG_QUEUE_COLDING = 10, FRIEND_NOT_EXIST = 29, FRIEND_FULL = 45, HAS_SIGN = 46, POINT_NOT_ENOUTH = 53, ALREADY_FRIEND = 64,
 		MECH_NOT_EXIST = 67, TASK_CANNOT_CHECK = 125, NO_RANK_REWARD = 68, CODE_INVALID = 69, GIFT_RECEIVED = 70, EQUIPFRAG_NOT_ENOUGH = 73,
 		PPMSG_NOT_EXIST = 134, RESP_SYS_MSG_NOT_EXIST = 135;
 
@@ -28,6 +29,8 @@ public class GameServer
 	public int TcpPort { get; private set; }
 	public JsonObject State { get; private set; }
 	public Action<string> Log = s => { };
+	/// <summary>The gate's Result (ServerStatus.cs): 0 gives the game endpoint, 1 a notice with an update URL, 2 must update.</summary>
+	public int GateResult { get; set; }
 
 	readonly string stateFile;
 	readonly object gate = new object();
@@ -110,7 +113,8 @@ public class GameServer
 		ReadFull(stream, form);
 		Log("gate " + lines[0] + " " + Encoding.UTF8.GetString(form));
 		bool isGate = first[0] == "POST" && first.Length > 1 && first[1].Split('?')[0] == "/api/get_server";
-		string body = isGate ? "{\"Result\":0,\"ServerHost\":\"127.0.0.1\",\"ServerPort\":" + TcpPort + "}" : "404 Not Found";
+		string body = !isGate ? "404 Not Found" : GateResult == 0 ? "{\"Result\":0,\"ServerHost\":\"127.0.0.1\",\"ServerPort\":" + TcpPort + "}"
+			: "{\"Result\":" + GateResult + ",\"Notice\":\"New version\",\"UpdateURL\":\"http://update.game.example/\"}";
 		byte[] bytes = Encoding.UTF8.GetBytes(body);
 		string status = isGate ? "200 OK" : "404 Not Found";
 		byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: application/json\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n");
@@ -134,6 +138,8 @@ public class GameServer
 			send[2] = (byte)mid;
 			send[3] = (byte)aid;
 			for (int i = 0; i < reply.Length; i++) send[i + 4] = (byte)(reply[i] ^ 84);
+			// a real server answers after a network round trip, never before the client's send has completed
+			Thread.Sleep(2);
 			stream.Write(send, 0, send.Length);
 		}
 	}
@@ -276,6 +282,15 @@ public class GameServer
 						stars[(map * 1000 + level).ToString()] = N(Obj(key)[(map * 1000 + level).ToString()]);
 				r[key] = stars;
 			}
+			// the daily count left for every level, -1 (no limit) where the state names none
+			JsonObject limits = new JsonObject();
+			for (int map = 1; map <= 8; map++)
+				for (int level = 1; level <= 10; level++)
+				{
+					string id = (map * 1000 + level).ToString();
+					limits[id] = Obj("Level_limit").ContainsKey(id) ? N(Obj("Level_limit")[id]) : -1;
+				}
+			r["Level_limit"] = limits;
 			return 0;
 		});
 
@@ -288,7 +303,8 @@ public class GameServer
 		{
 			int[] list = Arr(State["Lucky_list"]);
 			if (list.Length < 2) return LOTTERY_NOT_ENOUGH;
-			int err = Spend("Crystal", 10, GEM_NOT_ENOUGH);
+			// the price the shop shows (GetPlane.LUCK_DRAW_NUM)
+			int err = Spend("Crystal", 30, GEM_NOT_ENOUGH);
 			if (err != 0) return err;
 			int at = random.Next(list.Length / 2) * 2;
 			Give(new[] { list[at], list[at + 1] });
@@ -466,7 +482,8 @@ public class GameServer
 		On(3, 1, (q, r) =>
 		{
 			int[] queue = Arr(State["Streng_time"]);
-			int at = N(q["Queue_id"]);
+			// the client numbers workers from 1 (GnomeBox.AccelerateStart)
+			int at = N(q["Queue_id"]) - 1;
 			if (at < 0 || at >= queue.Length) return BAD_PARAM;
 			int err = Spend("Crystal", 10, GEM_NOT_ENOUGH);
 			if (err != 0) return err;
@@ -558,10 +575,11 @@ public class GameServer
 			int slot = N(q["Type"]) - 1;
 			List<int> crew = Arr(State["Gunner"]).ToList();
 			int[] wear = Arr(q["Id"]);
-			if (slot < 0 || (slot + 1) * 10 > crew.Count || wear.Length != 10) return BAD_PARAM;
-			AddPairs("GunnerEquip", crew.GetRange(slot * 10, 10).Chunk(2).Where(p => p[0] != -1).SelectMany(p => p));
+			// Id holds the 3 equipment slots (GunnerInfo.GetEquipIntArr); the gunner's 2 skill slots stay
+			if (slot < 0 || (slot + 1) * 10 > crew.Count || wear.Length != 6) return BAD_PARAM;
+			AddPairs("GunnerEquip", crew.GetRange(slot * 10, 6).Chunk(2).Where(p => p[0] != -1).SelectMany(p => p));
 			RemovePairs("GunnerEquip", wear.Chunk(2).Where(p => p[0] != -1).SelectMany(p => p).ToArray());
-			for (int i = 0; i < 10; i++) crew[slot * 10 + i] = wear[i];
+			for (int i = 0; i < 6; i++) crew[slot * 10 + i] = wear[i];
 			State["Gunner"] = J(crew);
 			Copy(r, "Fight", "Task");
 			return 0;
@@ -611,6 +629,8 @@ public class GameServer
 		On(6, 13, (q, r) =>
 		{
 			string id = S(q["Friend_id"]);
+			// Friend_max (when set) caps the friend list
+			if (State["Friend_max"] != null && Obj("Friends").Count >= Get("Friend_max")) return FRIEND_FULL;
 			if (!Obj("Friend_requests").Remove(id)) return FRIEND_NOT_EXIST;
 			JsonNode player = Obj("Players")[id]?.DeepClone() ?? new JsonObject();
 			Obj("Friends")[id] = player;

@@ -29,6 +29,26 @@ namespace UnityEngine
 		/// <summary>Called with the level name when a level loads, after the old objects are gone and before OnLevelWasLoaded: the place to build that scene's objects.</summary>
 		public static Action<string> OnSceneLoad;
 
+		/// <summary>
+		/// The editor's part: makes an object the host built (inactive, so nothing of it has run) into the prefab
+		/// asset that Resources.Load(path) hands out, out of the scene and active, as a prefab is.
+		/// </summary>
+		public static void AddAsset(string path, GameObject prefab)
+		{
+			var all = new List<GameObject>();
+			Gather(prefab, all);
+			foreach (GameObject go in all)
+			{
+				go.inScene = false;
+				objects.Remove(go);
+				foreach (Component c in go.components)
+					if (c is MonoBehaviour) behaviours.Remove((MonoBehaviour)c);
+			}
+			prefab.activeSelfFlag = true;
+			Resources.cache[path + "|" + typeof(GameObject).FullName] = prefab;
+			Resources.cache[path + "|" + typeof(Object).FullName] = prefab;
+		}
+
 		/// <summary>Runs one frame.</summary>
 		public static void Step(float deltaTime = 1f / 30f)
 		{

@@ -71,7 +71,8 @@ namespace UnityEngine
 		{
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				Type t = a.GetType(className);
+				// the engine's own components are named without their namespace
+				Type t = a.GetType(className) ?? a.GetType("UnityEngine." + className);
 				if (t != null && typeof(Component).IsAssignableFrom(t)) return AddComponent(t);
 			}
 			Debug.LogError("AddComponent: class '" + className + "' not found");

@@ -103,6 +103,8 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				var copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				copy.go = go;
+				// a disabled component stays disabled in the clone, as the engine copies it
+				if (c is Behaviour) ((Behaviour)copy).enabledFlag = ((Behaviour)c).enabledFlag;
 				go.components.Add(copy);
 				map[c] = copy;
 			}

@@ -15,6 +15,11 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		EngineLoop.Reset();
+		EngineLoop.OnSceneLoad = null;
+		// The game keeps these across a process; each test starts as a fresh program would.
+		NetworkRoutine.isInited = false;
+		NetworkRoutine.hasCompleteConnect = false;
+		Data.whichStep = default(SCENE);
 		dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataDir);
 		server = new GameServer(0, 0, Path.Combine(AppContext.BaseDirectory, "player.json"));
@@ -53,6 +58,11 @@ public abstract class GameTest : IDisposable
 
 	public virtual void Dispose()
 	{
+		// Let the replies still on their way arrive here, not in the next test.
+		for (int i = 0; i < 5; i++) {
+			EngineLoop.RunUntil(() => !NetTransport.IsTiming(), 15f);
+			EngineLoop.Step();
+		}
 		EngineLoop.Reset();
 		server.Stop();
 		try { Directory.Delete(dataDir, true); } catch (IOException) { }

@@ -1,13 +1,339 @@
+// The start: boot housekeeping and the CG (J01), the editor log-in (J02), gate, config step, connect and
+// log-in to "Main" (J03), the title screen (J04) and the main hub's top bar (J07). Scenes are engine
+// assets: the title screen and the hub are built here with the project's own components, holding what
+// the tested path reads.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 public class StartTests : GameTest
 {
-	[Fact]
-	public void J03_LogInFillsThePlayersState()
+	readonly List<string> scenes = new List<string>();
+	volatile bool gateAsked;
+
+	public StartTests()
 	{
-		LogIn();
+		// A fresh process: nothing logged in yet.
+		NetworkRoutine.isInited = false;
+		Startup.hasMomoLogin = false;
+		EngineLoop.OnSceneLoad = name => { scenes.Add(name); if (name == "Main") MainCamera(new GameObject("Main Camera")); };
+		server.Log = line => { if (line.StartsWith("gate ")) gateAsked = true; };
+	}
+
+	public override void Dispose()
+	{
+		EngineLoop.OnSceneLoad = null;
+		base.Dispose();
+	}
+
+	static T Part<T>(string name, Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return go.AddComponent<T>();
+	}
+
+	static Material Mat(string name)
+	{
+		return new Material((Shader)null) { name = name };
+	}
+
+	/// <summary>The scene's main camera (on the given object), looking down +z from z = -10.</summary>
+	static Camera MainCamera(GameObject go)
+	{
+		go.tag = "MainCamera";
+		go.transform.position = new Vector3(0, 0, -10);
+		return go.AddComponent<Camera>();
+	}
+
+	/// <summary>The title screen of "Cartoon": CartoonText on the camera, the button row, the fading background.</summary>
+	CartoonText TitleScreen(out Transform loginButton)
+	{
+		GameObject go = new GameObject("CartoonCamera");
+		MainCamera(go);
+		AudioSource music = go.AddComponent<AudioSource>();
+		music.clip = new AudioClip();
+		music.loop = true;
+		Transform buttons = new GameObject("Buttons").transform;
+		loginButton = Part<PackedSprite>("btn_MomoLogin", buttons).transform;
+		loginButton.gameObject.AddComponent<BoxCollider>();
+		Transform bgRoot = new GameObject("BgRoot").transform;
+		bgRoot.gameObject.AddComponent<Animation>();
+		CartoonText title = go.AddComponent<CartoonText>();
+		title.spriteRootArr = new SpriteRoot[] { loginButton.GetComponent<PackedSprite>() };
+		title.bgTra = Part<MeshRenderer>("Bg", bgRoot).transform;
+		title.logoTra = new GameObject("Logo").transform;
+		title.mat = Mat("Cartoon");
+		title.musicAs = music;
+		return title;
+	}
+
+	static TextMesh Text(string name, Transform parent)
+	{
+		TextMesh text = Part<TextMesh>(name, parent);
+		text.gameObject.AddComponent<MeshRenderer>();
+		return text;
+	}
+
+	/// <summary>The hub of "Main": the camera, the announcement (closed), the map's LevelPlane (idle),
+	/// StepPlane's ring and RolePlane's top and bottom bars.</summary>
+	RolePlane MainHub()
+	{
+		MainCamera(new GameObject("Main Camera"));
+		GameObject announcement = new GameObject("Announcement");
+		announcement.AddComponent<BoxCollider>();
+		announcement.AddComponent<Announcement>();
+		announcement.SetActive(false);
+		new GameObject("LevelPlane").AddComponent<LevelPlane>().enabled = false;
+
+		GameObject ring = new GameObject("StepPlane");
+		ring.SetActive(false);
+		ring.AddComponent<AudioSource>();
+		StepPlane step = ring.AddComponent<StepPlane>();
+		step.mat = Mat("StepPlane");
+		step.stepPlaneBgMat = Mat("StepPlaneBg");
+		step.planeMainMat = Mat("PlaneMain");
+		step.moveStepAnim = ring.AddComponent<Animation>();
+		step.goblinPsArr = step.stepPsArr = step.pvpEffectPsArr = new PackedSprite[0];
+		ring.SetActive(true);
+
+		GameObject bars = new GameObject("RolePlane");
+		bars.SetActive(false);
+		RolePlane role = bars.AddComponent<RolePlane>();
+		role.unloadArrMat = new Material[0];
+		role.announcement = announcement.GetComponent<Announcement>();
+		role.topPlaneTra = new GameObject("TopPlane").transform;
+		role.bottomPlaneTra = new GameObject("BottomPlane").transform;
+		role.planeColliderMaskObj = new GameObject("ColliderMask");
+		role.machineRedPointObj = new GameObject("MachineRedPoint");
+		role.energyTm = Text("Energy", role.topPlaneTra);
+		role.gemTm = Text("Gem", role.topPlaneTra);
+		role.goldTm = Text("Gold", role.topPlaneTra);
+		role.lvTm = Text("Lv", role.topPlaneTra);
+		role.nameTm = Text("Name", role.topPlaneTra);
+		role.tipsTm = Text("Tips", role.topPlaneTra);
+		role.missionNumTm = Text("MissionNum", role.bottomPlaneTra);
+		role.sysMsgNumTm = Text("SysMsgNum", role.bottomPlaneTra);
+		role.drawNumTm = Text("DrawNum", Part<PackedSprite>("DrawNumBg", role.bottomPlaneTra).transform);
+		role.missionRedPointPs = Part<PackedSprite>("MissionRedPoint", role.bottomPlaneTra);
+		role.sysMsgRedPointPs = Part<PackedSprite>("SysMsgRedPoint", role.bottomPlaneTra);
+		role.backIconPs = Part<PackedSprite>("BackIcon", role.bottomPlaneTra);
+		role.backIconBgPs = Part<PackedSprite>("BackIconBg", role.bottomPlaneTra);
+		role.tipsBoxPs = Part<PackedSprite>("TipsBox", role.topPlaneTra);
+		role.tipsBoxPs.gameObject.AddComponent<Animation>();
+		role.iconBgPsArr = new PackedSprite[0];
+		role.playerIconMat = Mat("PlayerIcon");
+		role.guestIconTex = new Texture2D(8, 8);
+		bars.SetActive(true);
+		return role;
+	}
+
+	/// <summary>A press and release over the object as the player's finger gives it.</summary>
+	static void Tap(Transform target)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(target.position);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
+	int RequestCount(int mid, int aid)
+	{
+		return server.Requests.Count(r => r.mid == mid && r.aid == aid);
+	}
+
+	/// <summary>The User_id the server saw in the last log-in request.</summary>
+	string LoggedInUser()
+	{
+		return (string)JsonNode.Parse(server.Requests.Last(r => r.mid == 0 && r.aid == 0).json)["User_id"];
+	}
+
+	[Fact]
+	public void J01_BootClearsOldFilesAndReachesTheTitleScreen()
+	{
+		string fileDir = Path.Combine(Application.persistentDataPath, "FILE");
+		Directory.CreateDirectory(fileDir);
+		File.WriteAllText(Path.Combine(fileDir, "wave_1_1.txt"), "old");
+		PlayerPrefs.SetString("curVersion", "1.1.0");
+		Data.whichStep = SCENE.main;
+
+		BootScene.Create();
+		Run(() => Application.loadedLevelName == "Cartoon");
+
+		Assert.Equal("1.1.1", PlayerPrefs.GetString("curVersion"));
+		Assert.False(Directory.Exists(fileDir));
+		Assert.Equal(SCENE.start, Data.whichStep);
+		Assert.Equal("1.1.1", NetworkRoutine.info.Client_version);
+		Assert.Equal(new[] { "Cartoon" }, scenes);
+		Assert.Empty(server.Requests);
+	}
+
+	[Fact]
+	public void J01_SameVersionKeepsDownloadedFiles()
+	{
+		string fileDir = Path.Combine(Application.persistentDataPath, "FILE");
+		Directory.CreateDirectory(fileDir);
+		PlayerPrefs.SetString("curVersion", "1.1.1");
+
+		BootScene.Create();
+		Run(() => Application.loadedLevelName == "Cartoon");
+
+		Assert.True(Directory.Exists(fileDir));
+	}
+
+	[Fact]
+	public void J02_EditorLogInSetsTheUserAndRemembersIt()
+	{
+		BootScene.Create();
+		Run(() => Application.loadedLevelName == "Cartoon");
+		NetworkRoutine.info.deviceUniqueIdentifier = "AB12";
+		Data.isMomoUser = true;
+		NetworkRoutine.hasCompleteConnect = true;
+
+		Startup.StartLoginMomo(true);
+		Run(() => Application.loadedLevelName == "Loading");
+
+		Assert.Equal("G:00000004", NetworkRoutine.info.User_id);
+		Assert.False(Data.isMomoUser);
+		Assert.Equal("0", PlayerPrefs.GetString("IsMomoUserLogin"));
+		Assert.False(NetworkRoutine.hasCompleteConnect);
+	}
+
+	[Fact]
+	public void J02_RememberedLogInSkipsTheTitleScreen()
+	{
+		PlayerPrefs.SetString("IsMomoUserLogin", "1");
+
+		BootScene.Create();
+		Run(() => Application.loadedLevelName == "Main");
+
+		Assert.True(Startup.hasMomoLogin);
+		Assert.Equal(new[] { "Loading", "Main" }, scenes);
+		Assert.Equal(1, RequestCount(0, 0));
+	}
+
+	[Fact]
+	public void J03_StartReachesMainWithThePlayersState()
+	{
+		server.State["Guide_state"] = 1;
+		server.State["Gold"] = 12345;
+
+		StartGame();
+
+		Assert.Equal(new[] { "Cartoon", "Loading", "Main" }, scenes);
+		Assert.Equal(NetworkRoutine.info.User_id, LoggedInUser());
+		Assert.Equal(server.TcpPort, NetworkRoutine.info.Server_port);
 		Assert.True(NetworkRoutine.isInited);
-		Assert.Equal(20000, Data.gold);
+		Assert.Equal(12345, Data.gold);
+		Assert.Equal(500, Data.gem);
+		Assert.Equal("Player1", Data.playerNameStr);
+		Assert.Equal(60, PhysicalPowerNet.PhysicalPower);
+		Assert.True(GuideManager.dicGuideState["level0"]);
+	}
+
+	[Fact]
+	public void J03_LogInAgainWhenInitedReconnectsWithoutLeavingTheScene()
+	{
+		server.State["Guide_state"] = 1;
+		StartGame();
+		scenes.Clear();
+		server.State["Gold"] = 777;
+
+		Startup.StartLoginMomo(true);
+		Run(NetworkRoutine.HasCompleteConnect);
+
+		Assert.Equal(2, RequestCount(0, 0));
+		Assert.Equal(777, Data.gold);
+		Assert.Empty(scenes);
+		Assert.Equal("Main", Application.loadedLevelName);
+	}
+
+	/// <summary>Boots and logs in from the title screen, runs until the gate was asked and then a few seconds more.</summary>
+	void StartUntilAfterTheGate()
+	{
+		BootScene.Create();
+		Run(() => Application.loadedLevelName == "Cartoon");
+		Startup.StartLoginMomo(true);
+		Run(() => gateAsked);
+		EngineLoop.RunUntil(() => false, 3f);
+	}
+
+	[Fact]
+	public void J03_GateNoticeStopsTheStartAndKeepsTheUpdateUrl()
+	{
+		server.GateResult = 1;
+		Startup.updateURL = null;
+
+		StartUntilAfterTheGate();
+
+		Assert.Equal("http://update.game.example/", Startup.updateURL);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Assert.Empty(server.Requests);
+	}
+
+	[Fact]
+	public void J03_GateMustUpdateStopsTheStart()
+	{
+		server.GateResult = 2;
+
+		StartUntilAfterTheGate();
+
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Assert.Empty(server.Requests);
+	}
+
+	[Fact]
+	public void J04_TitleScreenShowsItsButtonsAndATapLogsIn()
+	{
+		CartoonText title = null;
+		Transform loginButton = null;
+		EngineLoop.OnSceneLoad = name => { scenes.Add(name); if (name == "Cartoon") title = TitleScreen(out loginButton); };
+		PlayerPrefs.SetInt("isMusicOff", 0);
+		Data.isUseGuest = true;
+		BootScene.Create();
+		Run(() => title != null && title.mat.mainTexture != null);
+
+		Assert.Same(title, CartoonText.self);
+		Assert.Equal("Cartoon", title.mat.mainTexture.name);
+		Assert.True(loginButton.gameObject.activeInHierarchy);
+		Assert.True(title.bgTra.parent.gameObject.activeSelf);
+		Assert.False(title.musicAs.isPlaying);
+		Run(() => title.musicAs.isPlaying, 3f);
+
+		Tap(loginButton);
+		Run(() => Application.loadedLevelName == "Loading");
+
+		Assert.False(Data.isUseGuest);
+		Assert.Equal("G:", NetworkRoutine.info.User_id.Substring(0, 2));
+		Run(() => Application.loadedLevelName == "Main");
+		Assert.Equal(1, RequestCount(0, 0));
+	}
+
+	[Fact]
+	public void J07_MainHubLoadsItsRingAndShowsThePlayersCurrencies()
+	{
+		server.State["Guide_state"] = 1;
+		server.State["Crystal"] = 321;
+		RolePlane role = null;
+		EngineLoop.OnSceneLoad = name => { if (name == "Main") role = MainHub(); };
+		Data.slStep = 0;
+
+		StartGame();
+		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0 && role.gemTm.text != "");
+
+		Assert.Equal(SCENE.main, Data.whichStep);
+		Assert.Equal("StepPlane", StepPlane.self.mat.mainTexture.name);
+		Assert.Equal("StepPlaneBg", StepPlane.self.stepPlaneBgMat.mainTexture.name);
+		Assert.Equal("PlaneMain", StepPlane.self.planeMainMat.mainTexture.name);
+		Assert.Same(role, RolePlane.self);
+		Assert.Equal("321", role.gemTm.text);
+		Assert.Equal("20000", role.goldTm.text);
+		Assert.Equal("1", role.lvTm.text);
+		Assert.True(role.topPlaneTra.gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }

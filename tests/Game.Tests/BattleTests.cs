@@ -1,0 +1,303 @@
+// The battle ("Level") jobs J11-J16 and J18. The Level scene and the pool prefabs are engine assets that
+// are not written: LevelScene builds the objects they hold, with the project's own components and the
+// inspector fields the code reads.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests : GameTest
+{
+	/// <summary>Logged in, the persistent objects of the boot scene the battle uses, then level 1001 entered as LevelPlane.Battle does.</summary>
+	protected void EnterLevel(int levelId = 1001)
+	{
+		// a player past the guides and the unlock tips
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Unlock_state"] = int.MaxValue;
+		LogIn();
+		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
+		new GameObject("MySoundManager").AddComponent<MySoundManager>();
+		GameObject guide = new GameObject("GuideManager");
+		guide.AddComponent<GuideManager>();
+		guide.AddComponent<FunctionOpen>();
+		new GameObject("Global").AddComponent<Global>();
+		EngineLoop.OnSceneLoad = name => { if (name == "Level") LevelScene.Build(); };
+		LevelPlane.isHellMode = false;
+		SelectLevel.li = SelectLevel.levelList.Find(l => l.id == levelId);
+		Loading.LoadLevelAsync("Level");
+		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
+	}
+
+	public override void Dispose()
+	{
+		EngineLoop.OnSceneLoad = null;
+		// the battle's static flags outlive the test
+		Global.isPaused = false;
+		Global.isEnd = false;
+		Data.isUseGuest = false;
+		base.Dispose();
+	}
+
+	static void Input_(UIButton control, POINTER_INFO.INPUT_EVENT evt, float dragY = 0f)
+	{
+		control.OnInput(new POINTER_INFO { evt = evt, devicePos = new Vector3(0f, dragY, 0f) });
+	}
+
+	/// <summary>A touch (down, a frame, up, a frame) at a world point.</summary>
+	static void Touch(Vector3 world)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
+	[Fact]
+	public void J11_ATowerDraggedOntoAFreeCellCostsItsGoldAndSoldReturnsIt()
+	{
+		EnterLevel();
+		int gear = Data.gear;
+		TowerSkillButton arrow = GameObject.Find("ArrowTower1").GetComponent<TowerSkillButton>();
+		Input_(arrow.thisUIButton, POINTER_INFO.INPUT_EVENT.DRAG, 100f);
+		// dragged towers show above the finger: released dragOffsetY below cell 10
+		Touch(PlaneGrid.gridPos[10] - new Vector3(0f, Global.dragOffsetY, 0f));
+		Assert.True(Global.placedTower.ContainsKey(10));
+		Assert.DoesNotContain(10, PlaneGrid.freeSpace);
+		Assert.Equal(gear - 10, Data.gear);
+
+		// tap the tower, then sell and confirm
+		Touch(PlaneGrid.gridPos[10]);
+		Input_(UIButtonManager.ubm.btnTop1, POINTER_INFO.INPUT_EVENT.TAP);
+		Input_(UIButtonManager.ubm.btnTop1, POINTER_INFO.INPUT_EVENT.TAP);
+		Run(() => Data.gear == gear);
+		Assert.False(Global.placedTower.ContainsKey(10));
+		Assert.Contains(10, PlaneGrid.freeSpace);
+	}
+
+	[Fact]
+	public void J15_PauseStopsTheBattleAndSpeedUpDoublesTime()
+	{
+		EnterLevel();
+		// speed-up opens with level 1005 won
+		UIButtonManager.ubm.SpeedUp_Press();
+		Assert.Equal(1f, Time.timeScale);
+		Data.levelStarInfo[1005] = 1;
+		UIButtonManager.ubm.SpeedUp_Press();
+		Assert.Equal(2f, Time.timeScale);
+		UIButtonManager.ubm.SpeedUp_Press();
+		Assert.Equal(1f, Time.timeScale);
+
+		UIButtonManager.ubm.Pause_Press();
+		Assert.True(Global.isPaused);
+		Assert.False(TouchManager.instance.canHit);
+	}
+
+	[Fact]
+	public void J16_AllWavesClearedSendsEndPveWithThreeStars()
+	{
+		EnterLevel();
+		Global.isSpawnOver = true;
+		Run(() => server.Requests.Exists(r => r.mid == 2 && r.aid == 41));
+		string json = server.Requests.Find(r => r.mid == 2 && r.aid == 41).json;
+		Assert.Contains("1001", json);
+		Assert.Equal(3, VictoryNet.starNum);
+		Assert.True(Global.isEnd);
+	}
+
+	[Fact]
+	public void J16_TheLastLifeLostEndsInTheDefeatPath()
+	{
+		EnterLevel();
+		Data.isUseGuest = true;
+		Player.instance.SetLife(Player.instance.life);
+		Assert.Equal("0", UIButtonManager.ubm.txtLife.text);
+		Run(() => Global.isEnd);
+		Assert.Equal(EndPlane.ShowEndPlane.PVE_DEFEAT_PLANE, EndPlane.showPlane);
+	}
+
+	[Fact]
+	public void J12_AWaveOfTheWaveFileSpawnsItsMonstersOnTheirPath()
+	{
+		EnterLevel();
+		Assert.Equal(SCENE.battle, Data.whichStep);
+		Assert.Equal("0/3", UIButtonManager.ubm.txtWave.text);
+		// the early-call button of route A1 comes after 1 s; tapping it starts wave 1
+		Run(() => Director.instance.isShowPreButton);
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
+		Run(() => Global.monsterNumOnGrand == 5);
+		Assert.Equal("1/3", UIButtonManager.ubm.txtWave.text);
+		MonsterOne monster = (MonsterOne)Object.FindObjectsOfType(typeof(MonsterOne))[0];
+		Assert.Equal("TuFu", monster.name);
+		Assert.Equal("A1_", monster.pathname.Substring(0, 3));
+		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("MonsterOne")));
+	}
+}
+
+/// <summary>The objects of the "Level" scene and of the pools' prefabs, as the scene holds them.</summary>
+public static class LevelScene
+{
+	public static void Build()
+	{
+		List<GameObject> all = new List<GameObject>();
+
+		GameObject cam = New("Main Camera", all);
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0f, 0f, -10f);
+		cam.AddComponent<Camera>();
+		cam.AddComponent<ScreenFit>();
+
+		// the board: PlaneGrid and the plane the touches hit (layer "Plane")
+		GameObject grid = New("PlaneGrid", all);
+		grid.AddComponent<PlaneGrid>();
+		GameObject plane = New("Plane", all);
+		plane.layer = LayerMask.NameToLayer("Plane");
+		plane.AddComponent<BoxCollider>().size = new Vector3(6f, 8f, 0.1f);
+
+		BuildUI(all);
+
+		New("Director", all).AddComponent<Director>().preButtons = new List<GameObject>();
+		New("Player", all).AddComponent<Player>();
+		New("TouchManager", all).AddComponent<TouchManager>();
+		New("MonsterManager", all).AddComponent<MonsterManager>();
+		New("EffectManager", all).AddComponent<EffectManager>();
+		New("TipManager", all).AddComponent<TipManager>();
+
+		BuildPrefabs();
+
+		foreach (GameObject go in all)
+		{
+			go.SetActive(true);
+		}
+	}
+
+	static void BuildUI(List<GameObject> all)
+	{
+		GameObject ui = New("UIButtonManager", all);
+		ui.AddComponent<Camera>();
+		ui.AddComponent<SpriteManager>();
+		UIButtonManager ubm = ui.AddComponent<UIButtonManager>();
+		ubm.SM = ui.GetComponent<SpriteManager>();
+		ubm.pauseBackground = Child<PackedSprite>(ui, "pauseBackground");
+		ubm.spriteSpeedStatus = Child<PackedSprite>(ui, "spriteSpeedStatus");
+		ubm.txtGear = Child<TextMesh>(ui, "txtGear");
+		ubm.txtLife = Child<TextMesh>(ui, "txtLife");
+		ubm.txtWave = Child<TextMesh>(ui, "txtWave");
+		ubm.nctWave = Child<NumControlText>(ui, "nctWave");
+		ubm.monsterPointNt = Child<NumControlText>(ui, "monsterPointNt");
+		ubm.trChallengeReward = Child<Transform>(ui, "trChallengeReward");
+		ubm.trTop = Child<Transform>(ui, "trTop");
+		ubm.trBottom = Child<Transform>(ui, "trBottom");
+		ubm.trLeftBoard = Child<Transform>(ui, "trLeftBoard");
+		ubm.trLevelFeature = Child<Transform>(ui, "trLevelFeature");
+		ubm.topIcons = new Transform[4];
+		for (int i = 0; i < 4; i++)
+		{
+			ubm.topIcons[i] = Child<Transform>(ubm.trTop.gameObject, "topIcon" + i);
+		}
+		ubm.bottomButtons = new Transform[8];
+		for (int i = 0; i < 8; i++)
+		{
+			ubm.bottomButtons[i] = Child<Transform>(ubm.trBottom.gameObject, "bottom" + i);
+		}
+		ubm.powerButton = Child<UIButton>(ui, "powerButton");
+		ubm.powerLock = Child<PackedSprite>(ui, "powerLock");
+		ubm.powerLevel = Child<PackedSprite>(ui, "powerLevel");
+		ubm.progressBar_Green = Child<UIProgressBar>(ui, "progressBar_Green");
+		ubm.progressBar_Yellow = Child<UIProgressBar>(ui, "progressBar_Yellow");
+
+		// the pause plane prefab
+		GameObject pause = new GameObject("PausePlane");
+		pause.SetActive(false);
+		pause.AddComponent<Pause>();
+		ubm.pausePlaneObj = pause;
+
+		// the sell/branch button prefab: a UIButton with its sprite as last child
+		GameObject top = New("TopButton", all);
+		top.AddComponent<UIButton>();
+		Child<PackedSprite>(top, "sprite");
+		ubm.topPrefab = top;
+
+		// the bottom bar: towers "1".."3", skills "4".."6"
+		for (int i = 1; i <= 6; i++)
+		{
+			GameObject b = New(i.ToString(), all);
+			b.transform.parent = ubm.bottomButtons[i - 1];
+			TowerSkillButton tsb = b.AddComponent<TowerSkillButton>();
+			tsb.thisUIButton = b.AddComponent<UIButton>();
+			tsb.sprite = Child<PackedSprite>(b, "sprite");
+			tsb.spriteCooling = Child<PackedSprite>(b, "spriteCooling");
+			tsb.spriteLock = Child<PackedSprite>(b, "spriteLock");
+			tsb.spriteFlash = Child<PackedSprite>(b, "spriteFlash");
+			tsb.txtValue = Child<TextMesh>(b, "txtValue");
+		}
+	}
+
+	/// <summary>Each pool's prefab, registered under the pool's name.</summary>
+	static void BuildPrefabs()
+	{
+		GameObject effect = Prefab("ActionEffect");
+		effect.AddComponent<ActionEffect>().sprite = effect.AddComponent<PackedSprite>();
+
+		GameObject tip = Prefab("Tip");
+		Tip t = tip.AddComponent<Tip>();
+		t.bc = tip.AddComponent<BoxCollider>();
+		t.sprite = tip.AddComponent<PackedSprite>();
+		Prefab("SimpleSprite").AddComponent<SimpleSprite>();
+
+		GameObject tower = Prefab("Tower");
+		tower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
+		ArrowTower at = tower.AddComponent<ArrowTower>();
+		at._transform = tower.transform;
+		at.childImage = Child<Transform>(tower, "Image").gameObject;
+		at.animSprite = Child<PackedSprite>(at.childImage, "animSprite");
+		at.attackRangeSprite = Child<PackedSprite>(tower, "attackRangeSprite");
+		at.trFirePoint = Child<Transform>(tower, "trFirePoint");
+		at.trBottomCenter = Child<Transform>(tower, "trBottomCenter");
+
+		GameObject damageNum = Prefab("DamageNum");
+		damageNum.AddComponent<DamageNum>().textMesh = damageNum.AddComponent<TextMesh>();
+
+		GameObject preButton = Prefab("PreButton");
+		preButton.AddComponent<PreButton>();
+
+		foreach (string name in new[] { "TuFu", "LieHu" })
+		{
+			GameObject m = Prefab(name);
+			MonsterOne mo = m.AddComponent<MonsterOne>();
+			mo._transform = m.transform;
+			// the sprite's child holds the collider the touches and skills hit
+			mo.monsterSprite = Child<PackedSprite>(m, "curAnim");
+			mo.curAnim = mo.monsterSprite.gameObject;
+			mo.curAnim.AddComponent<BoxCollider>();
+			mo.lifeBar = Child<MyLifeBar>(m, "lifeBar");
+			mo.trBottomCenter = Child<Transform>(m, "trBottomCenter");
+			mo.actionEffects = new List<ActionEffect>();
+			mo.parasiticMonsters = new List<MonsterOne>();
+		}
+	}
+
+	static GameObject New(string name, List<GameObject> all)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		all.Add(go);
+		return go;
+	}
+
+	/// <summary>An inactive template the pool clones.</summary>
+	static GameObject Prefab(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		PI.PoolManager.AddPrefab(name, go);
+		return go;
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+}

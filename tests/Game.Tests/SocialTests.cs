@@ -1,0 +1,441 @@
+// Friends, messages and rank (J25-J29, J33) on the editor's off-device paths: the social SDK does not
+// answer here, so where a job waits for it the test answers as the SDK does, by a message to the
+// MomoMsgManager object.
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests : GameTest
+{
+	GameObject momo;
+
+	/// <summary>Logged in, with the Main scene's NGUI root and camera, the float-message prefab and the SDK bridge.</summary>
+	void OpenMain()
+	{
+		LogIn();
+		FriendNet.friendInfoDic.Clear();
+		FriendNet.friendInfoHireDic.Clear();
+		FriendNet.lstFriendRequest.Clear();
+		GameObject root = new GameObject("UI Root");
+		root.AddComponent<UIRoot>();
+		Child<Camera>(root, "Camera").gameObject.AddComponent<UICamera>();
+		// the float-message prefab holds a label
+		((GameObject)Resources.Load("Prefabs/UICommon/float_message")).AddComponent<UILabel>();
+		typeof(FloatMessage).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		momo = new GameObject("MomoMsgManager");
+		momo.AddComponent<MomoMsgManager>();
+		EngineLoop.Step();
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>A list row prefab of a MomoListItem kind: the name bar with name, distance, sex and icon.</summary>
+	static T MomoRow<T>() where T : MomoListItem
+	{
+		GameObject row = new GameObject("row");
+		T item = row.AddComponent<T>();
+		GameObject bar = new GameObject("tex_NameBar");
+		bar.transform.parent = row.transform;
+		item.label = Child<UILabel>(bar, "lb_Name");
+		item.lb_distance = Child<UILabel>(bar, "lb_distance");
+		item.tex_Sex = Child<UISprite>(bar, "tex_Sex");
+		item.tex_Icon = Child<UITexture>(bar, "tex_Icon");
+		row.SetActive(false);
+		return item;
+	}
+
+	static T List<T>(GameObject itemPrefab) where T : InfiniteListPopulator
+	{
+		T list = new GameObject(typeof(T).Name).AddComponent<T>();
+		list.itemPrefab = itemPrefab;
+		return list;
+	}
+
+	static T[] Rows<T>(InfiniteListPopulator list) where T : Component
+	{
+		return list.GetComponentsInChildren<T>().ToArray();
+	}
+
+	bool Saw(int mid, int aid)
+	{
+		return server.Requests.Any(r => r.mid == mid && r.aid == aid);
+	}
+
+	/// <summary>The friend-request list loaded from the server, its row filled from the SDK's profile.</summary>
+	FriendRequestLIstItem FriendRequestShown(out FriendRequestsListPopulator list)
+	{
+		OpenMain();
+		list = List<FriendRequestsListPopulator>(MomoRow<FriendRequestLIstItem>().gameObject);
+		EngineLoop.Step();
+		list.SetData();
+		Run(() => Data.FriendRequestMsgNum == 1);
+		// the SDK answers with the requester's profile
+		momo.SendMessage("_MomoGetUserListSuccessCallback", "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}");
+		return Rows<FriendRequestLIstItem>(list).Single();
+	}
+
+	[Fact]
+	public void J26_FriendRequestsLoadAndAccept()
+	{
+		FriendRequestsListPopulator list;
+		FriendRequestLIstItem row = FriendRequestShown(out list);
+		Assert.Equal("Three", row.label.text);
+
+		row.SendMessage("OnClickAccept");
+		Run(() => Data.FriendRequestMsgNum == 0);
+		Assert.Equal(FriendType.GameFriend, FriendNet.friendInfoDic["G:00000003"].friendType);
+		Assert.Empty(FriendNet.lstFriendRequest);
+		Assert.Contains("G:00000003", server.State["Friends"].AsObject().Select(p => p.Key));
+	}
+
+	[Fact]
+	public void J26_RejectFriendRequest()
+	{
+		FriendRequestsListPopulator list;
+		FriendRequestShown(out list).SendMessage("OnClickReject");
+		Run(() => Data.FriendRequestMsgNum == 0);
+		Assert.True(Saw(6, 14));
+		Assert.Empty(Rows<FriendRequestLIstItem>(list));
+		Assert.False(FriendNet.friendInfoDic.ContainsKey("G:00000003"));
+		Assert.Empty(server.State["Friend_requests"].AsObject());
+	}
+
+	[Fact]
+	public void J26_AcceptWhenFriendListIsFull()
+	{
+		FriendRequestsListPopulator list;
+		FriendRequestLIstItem row = FriendRequestShown(out list);
+		server.State["Friend_max"] = 1;
+		row.SendMessage("OnClickAccept");
+		Run(() => Saw(6, 13) && PlaneManager.isCanTouch);
+		Run(() => GameObject.Find("float_message(Clone)") != null);
+		Assert.Equal(Localization.instance.Get("FRIEND_FULL"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+		Assert.Equal(1, Data.FriendRequestMsgNum);
+		Assert.False(FriendNet.friendInfoDic.ContainsKey("G:00000003"));
+		Assert.Single(Rows<FriendRequestLIstItem>(list));
+	}
+
+	[Fact]
+	public void J27_InviteMomoFriend()
+	{
+		OpenMain();
+		server.State["Invited"] = new System.Text.Json.Nodes.JsonObject { ["M2"] = 1 };
+		InviteMomoFriendListItem rowPrefab = MomoRow<InviteMomoFriendListItem>();
+		rowPrefab.btn_Invite = Child<UIImageButton>(rowPrefab.gameObject, "btn_Invite").gameObject.AddComponent<UIImageButtonEnable>();
+		rowPrefab.btn_Invite.target = rowPrefab.btn_Invite.GetComponent<UIImageButton>();
+		InviteMomoFriendInfiniteListPopulator list = List<InviteMomoFriendInfiniteListPopulator>(rowPrefab.gameObject);
+		list.topTip = Child<UILabel>(list.gameObject, "topTip");
+		Run(() => Saw(7, 1) && PlaneManager.isCanTouch == false && list.topTip.text != "");
+		Assert.Contains("3", list.topTip.text);
+		// the SDK answers with the friends who do not play yet
+		momo.SendMessage("MomoSuccessFunction", "{\"Id\":\"M2\",\"Name\":\"Two\"};{\"Id\":\"M1\",\"Name\":\"One\"}");
+		InviteMomoFriendListItem[] rows = Rows<InviteMomoFriendListItem>(list);
+		Assert.Equal(new[] { "One", "Two" }, rows.Select(r => r.label.text));
+		Assert.False(rows[1].btn_Invite.target.isEnabled);
+
+		rows[0].SendMessage("OnClickInvite");
+		momo.SendMessage("MomoSuccessFunction", "");
+		Run(() => Data.friendPoint == 210);
+		Assert.Contains(server.Requests, r => r.mid == 7 && r.aid == 0 && r.json.Contains("\"Momo_id\":\"M1\""));
+		Assert.False(rows[0].btn_Invite.target.isEnabled);
+	}
+
+	[Fact]
+	public void J27_InviteRefusedBySdk()
+	{
+		OpenMain();
+		InviteMomoFriendListItem row = MomoRow<InviteMomoFriendListItem>();
+		row.btn_Invite = Child<UIImageButton>(row.gameObject, "btn_Invite").gameObject.AddComponent<UIImageButtonEnable>();
+		row.gameObject.SetActive(true);
+		row.Init(new MomoUserInfo("M1", "One", false, "1"));
+		row.SendMessage("OnClickInvite");
+		momo.SendMessage("MomoFailFunction", "-1");
+		EngineLoop.Step();
+		Assert.True(PlaneManager.isCanTouch);
+		Assert.Equal(Localization.instance.Get("InviteFail"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+		Assert.False(Saw(7, 0));
+	}
+
+	/// <summary>A game friend known from the SDK, with the game's card of him.</summary>
+	static void GameFriend(string id)
+	{
+		Data.AddMomoInfo("{\"Id\":\"" + id + "\",\"Name\":\"Two\"}", FriendType.GameFriend);
+		FriendNet.friendInfoDic[id].gameUserInfo = new GameUserInfo(null, null, 0, 0, 0, 0, 0, 0);
+	}
+
+	[Fact]
+	public void J28_SendEnergyToFriend()
+	{
+		OpenMain();
+		GameFriend("G:00000002");
+		GameObject rowObj = new GameObject("row");
+		FriendListItem row = MomoRowParts(rowObj, rowObj.AddComponent<FriendListItem>());
+		row.lb_Name = row.label;
+		row.lb_sumChallengeScore = Child<UILabel>(rowObj, "lb_sumChallengeScore");
+		row.tex_Hero = Child<UISprite>(rowObj, "tex_Hero");
+		row.btn_sendEnergy = Child<UIImageButton>(rowObj, "btn_sendEnergy");
+		row.btn_sendEnergy.gameObject.AddComponent<BoxCollider>();
+		row.Init("G:00000002");
+		Assert.Equal("Two", row.lb_Name.text);
+
+		row.SendMessage("OnClickPhysicalPower");
+		Run(() => row.btn_sendEnergy.isEnabled == false);
+		Assert.Contains(server.Requests, r => r.mid == 9 && r.aid == 0 && r.json.Contains("\"ReceiverId\":\"G:00000002\""));
+		Assert.True(FriendNet.friendInfoDic["G:00000002"].gameUserInfo.isSendPhy);
+		Assert.Equal(Localization.instance.Get("SendSuccessFully"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+	}
+
+	static T MomoRowParts<T>(GameObject row, T item) where T : InfiniteItemBehavior
+	{
+		GameObject bar = new GameObject("tex_NameBar");
+		bar.transform.parent = row.transform;
+		item.label = Child<UILabel>(bar, "lb_Name");
+		Child<UILabel>(bar, "lb_distance");
+		Child<UISprite>(bar, "tex_Sex");
+		Child<UITexture>(bar, "tex_Icon");
+		return item;
+	}
+
+	/// <summary>The energy-gift list loaded from the server, one gift from a friend.</summary>
+	PhysicalPowerInfiniteListPopulator EnergyGiftsShown()
+	{
+		OpenMain();
+		GameFriend("G:00000002");
+		PhysicalPowerNet.PhysicalPower = 60;
+		PhysicalPowerListItem rowPrefab = MomoRow<PhysicalPowerListItem>();
+		rowPrefab.lb_time = Child<UILabel>(rowPrefab.gameObject, "lb_time");
+		rowPrefab.tex_FriendType = Child<UISprite>(rowPrefab.gameObject, "tex_FriendType");
+		PhysicalPowerInfiniteListPopulator list = List<PhysicalPowerInfiniteListPopulator>(rowPrefab.gameObject);
+		list.TopTips = Child<UILabel>(list.gameObject, "TopTips");
+		Run(() => Data.PpMsgNum == 1 && Saw(6, 11) && PlaneManager.isCanTouch);
+		return list;
+	}
+
+	[Fact]
+	public void J28_ClaimOneEnergyGift()
+	{
+		PhysicalPowerInfiniteListPopulator list = EnergyGiftsShown();
+		PhysicalPowerListItem row = Rows<PhysicalPowerListItem>(list).Single();
+		Assert.Equal("Two", row.label.text);
+		Assert.Equal("GameFriend", row.tex_FriendType.spriteName);
+
+		row.SendMessage("OnClickBtn_PhysicalPower");
+		Run(() => Data.PpMsgNum == 0);
+		Assert.Contains(server.Requests, r => r.mid == 9 && r.aid == 2 && r.json.Contains("\"TargetUserid\":\"G:00000002\"") && r.json.Contains("\"Timestamp\":1700000000"));
+		Assert.Equal(65, PhysicalPowerNet.PhysicalPower);
+		Assert.Empty(Rows<PhysicalPowerListItem>(list));
+	}
+
+	[Fact]
+	public void J28_ClaimAllEnergyGifts()
+	{
+		PhysicalPowerInfiniteListPopulator list = EnergyGiftsShown();
+		list.SendMessage("OnClickBtn_TakeAll");
+		Run(() => Data.PpMsgNum == 0);
+		Assert.True(Saw(9, 3));
+		Assert.Equal(65, PhysicalPowerNet.PhysicalPower);
+		Assert.Empty(server.State["Pp_messages"].AsObject());
+	}
+
+	[Fact]
+	public void J28_EnergyFullClaimsNothing()
+	{
+		PhysicalPowerInfiniteListPopulator list = EnergyGiftsShown();
+		PhysicalPowerNet.PhysicalPower = 100;
+		Rows<PhysicalPowerListItem>(list).Single().SendMessage("OnClickBtn_PhysicalPower");
+		list.SendMessage("OnClickBtn_TakeAll");
+		EngineLoop.Step();
+		Assert.False(Saw(9, 2) || Saw(9, 3));
+		Assert.Equal(Localization.instance.Get("ENERGY_FULL"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void J28_ClaimGiftThatIsGone()
+	{
+		PhysicalPowerInfiniteListPopulator list = EnergyGiftsShown();
+		server.State["Pp_messages"].AsObject().Clear();
+		Rows<PhysicalPowerListItem>(list).Single().SendMessage("OnClickBtn_PhysicalPower");
+		Run(() => Data.PpMsgNum == 0);
+		Assert.Equal(Localization.instance.Get("PPMSG_NOT_EXIST"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+		Assert.Equal(60, PhysicalPowerNet.PhysicalPower);
+		Assert.Empty(Rows<PhysicalPowerListItem>(list));
+	}
+
+	/// <summary>The system-message list loaded from the server: one message with a gift.</summary>
+	SystemInfiniteListPopulator SystemMessagesShown()
+	{
+		OpenMain();
+		Data.monthlyCard = 0;
+		GameObject rowObj = new GameObject("row");
+		SystemInfoListItem row = rowObj.AddComponent<SystemInfoListItem>();
+		row.sysMsgTitleLabel = Child<UILabel>(rowObj, "title");
+		row.sysMsgTextLabel = Child<UILabel>(rowObj, "text");
+		row.texIconArr = new Texture2D[3];
+		row.sysIcon = Child<UITexture>(rowObj, "sysIcon");
+		row.lbTakeSp = Child<UISprite>(rowObj, "lbTake");
+		row.maskSp = Child<UISprite>(rowObj, "mask");
+		row.btnTake = Child<UIImageButton>(rowObj, "btnTake");
+		rowObj.SetActive(false);
+		SystemInfiniteListPopulator list = List<SystemInfiniteListPopulator>(rowObj);
+		Run(() => Rows<SystemInfoListItem>(list).Length == 1 && PlaneManager.isCanTouch);
+		return list;
+	}
+
+	[Fact]
+	public void J29_ClaimOneSystemMessage()
+	{
+		SystemInfiniteListPopulator list = SystemMessagesShown();
+		SystemInfoListItem row = Rows<SystemInfoListItem>(list).Single();
+		Assert.Equal("Welcome", row.sysMsgTitleLabel.text);
+		Assert.Equal("tex_GetReward", row.lbTakeSp.spriteName);
+		Assert.Equal(1, Data.SysMsgNum);
+
+		row.SendMessage("OnClickGetReward");
+		Run(() => Data.SysMsgNum == 0);
+		Assert.Contains(server.Requests, r => r.mid == 9 && r.aid == 5 && r.json.Contains("\"Id\":1"));
+		Assert.Equal(20500, Data.gold);
+		Assert.Equal(510, Data.gem);
+		Assert.Equal("tex_GetRewardDone", Rows<SystemInfoListItem>(list).Single().lbTakeSp.spriteName);
+	}
+
+	[Fact]
+	public void J29_ClaimAllSystemMessages()
+	{
+		SystemInfiniteListPopulator list = SystemMessagesShown();
+		list.SendMessage("OnClickBtn_TakeAll");
+		Run(() => Data.SysMsgNum == 0);
+		Assert.True(Saw(9, 6));
+		Assert.Equal(20500, Data.gold);
+		Assert.Equal(510, Data.gem);
+		Assert.Empty(server.State["Sys_messages"].AsObject());
+	}
+
+	[Fact]
+	public void J29_ClaimMessageThatIsGone()
+	{
+		SystemInfiniteListPopulator list = SystemMessagesShown();
+		server.State["Sys_messages"].AsObject().Clear();
+		Rows<SystemInfoListItem>(list).Single().SendMessage("OnClickGetReward");
+		Run(() => Saw(9, 5) && PlaneManager.isCanTouch);
+		Run(() => GameObject.Find("float_message(Clone)") != null);
+		Assert.Equal(Localization.instance.Get("RESP_SYS_MSG_NOT_EXIST"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+		Assert.Equal(20000, Data.gold);
+		Assert.Equal(1, Data.SysMsgNum);
+	}
+
+	/// <summary>The persistent RolePlane as far as the tip it shows reads it: the tip box, its text and the box plane's camera.</summary>
+	static void RolePlaneForTips()
+	{
+		GameObject roleObj = new GameObject("RolePlane");
+		roleObj.SetActive(false);
+		RolePlane role = roleObj.AddComponent<RolePlane>();
+		role.unloadArrMat = new Material[0];
+		role.tipsBoxPs = Child<PackedSprite>(Child<Transform>(roleObj, "tips").gameObject, "tipsBox");
+		role.tipsBoxPs.gameObject.AddComponent<Animation>();
+		role.tipsTm = Child<TextMesh>(roleObj, "tipsText");
+		role.boxPlaneScript = Child<BoxPlane>(roleObj, "BoxPlane");
+		RolePlane.self = role;
+		// the tap effect's camera places the tips (the effect itself is not shown)
+		GameObject tapObj = new GameObject("TapEffect");
+		tapObj.SetActive(false);
+		TapEffect.self = tapObj.AddComponent<TapEffect>();
+		TapEffect.self.cam = Child<Camera>(tapObj, "cam");
+		GameObject mainCamera = new GameObject("Main Camera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.AddComponent<Camera>();
+		role.isShowFriendCardPlane = false;
+	}
+
+	/// <summary>The player-card prefab: its texts, sprites, buttons and its own camera at z -10 looking at the buttons.</summary>
+	static GameObject PlayerCardPrefab()
+	{
+		// a blank prefab asset (not in the scene) to build the card on
+		GameObject card = (GameObject)Resources.Load("Emoji", typeof(GameObject));
+		card.name = "PlayerCardPlane";
+		PlayerCardPlane plane = card.AddComponent<PlayerCardPlane>();
+		plane.unloadArrMat = new Material[0];
+		plane.playerSexPs = Child<PackedSprite>(card, "sex");
+		plane.friendTypePs = Child<PackedSprite>(card, "friendType");
+		plane.playerNameTm = Child<TextMesh>(card, "name");
+		plane.playerNameTm.gameObject.AddComponent<MeshRenderer>();
+		plane.playerDisTm = Child<TextMesh>(card, "distance");
+		plane.playerIdTm = Child<TextMesh>(card, "id");
+		plane.headPhotoObj = Child<MeshRenderer>(card, "headPhoto").gameObject;
+		plane.showBoxAnim = card.AddComponent<Animation>();
+		plane.camPlayerCardPlane = Child<Camera>(card, "cam");
+		plane.camPlayerCardPlane.transform.position = new Vector3(0, 0, -10);
+		plane.btnAddFriend = Child<UIButton>(card, "btn_AddFriend");
+		plane.btnAddMomoFriend = Child<UIButton>(card, "btn_AddMoMoFriend");
+		plane.btnDeleteFriend = Child<UIButton>(card, "btn_DeleteFriend");
+		plane.btnApplication = new GameObject("btnApplication");
+		plane.btnApplication.transform.parent = card.transform;
+		// the buttons side by side, 3 units apart, off the camera's centre
+		float x = 3f;
+		foreach (UIButton button in new[] { plane.btnAddFriend, plane.btnAddMomoFriend, plane.btnDeleteFriend })
+		{
+			button.gameObject.AddComponent<BoxCollider>();
+			button.transform.localPosition = new Vector3(x, 0, 0);
+			x += 3f;
+		}
+		return card;
+	}
+
+	/// <summary>Taps the button through the input at the screen's centre, where it is moved: pressed in one frame, released in the next.</summary>
+	static void Tap(GameObject button)
+	{
+		button.transform.position = Vector3.zero;
+		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
+	[Fact]
+	public void J25_DeleteFriendOnPlayerCard()
+	{
+		OpenMain();
+		Data.AddMomoInfo("{\"Id\":\"G:00000002\",\"Name\":\"Two\"}", FriendType.GameFriend);
+		RolePlaneForTips();
+		RolePlane.self.playerCardPlanePrefabObj = PlayerCardPrefab();
+		PlayerCardPlane.self = null;
+		RolePlane.self.ShowFriendCardPlane(FriendNet.friendInfoDic["G:00000002"]);
+		Run(() => PlayerCardPlane.self != null);
+		Assert.True(PlayerCardPlane.self.btnDeleteFriend.gameObject.activeSelf);
+		Assert.False(PlayerCardPlane.self.btnAddFriend.gameObject.activeSelf);
+
+		Tap(PlayerCardPlane.self.btnDeleteFriend.gameObject);
+		Run(() => FriendNet.friendInfoDic["G:00000002"].friendType == FriendType.NearBy);
+		Assert.Contains(server.Requests, r => r.mid == 6 && r.aid == 15 && r.json.Contains("\"Friend_id\":\"G:00000002\""));
+		Assert.False(server.State["Friends"].AsObject().ContainsKey("G:00000002"));
+		Assert.Equal(GlobalTextInfo.GetGlobalText(6), RolePlane.self.tipsTm.text);
+	}
+
+	[Fact]
+	public void J25_AddFriendFromPlayerCard()
+	{
+		OpenMain();
+		Data.AddMomoInfo("{\"Id\":\"G:00000003\",\"Name\":\"Three\"}", FriendType.NearBy);
+		RolePlaneForTips();
+		RolePlane.self.playerCardPlanePrefabObj = PlayerCardPrefab();
+		PlayerCardPlane.self = null;
+		SelectLevel.employInfo = null;
+		ChallengeNet.employFriendInfo = null;
+		RolePlane.self.ShowFriendCardPlane(FriendNet.friendInfoDic["G:00000003"]);
+		Run(() => PlayerCardPlane.self != null);
+		Assert.True(PlayerCardPlane.self.btnAddFriend.gameObject.activeSelf);
+
+		Tap(PlayerCardPlane.self.btnAddFriend.gameObject);
+		Run(() => FriendNet.friendInfoDic["G:00000003"].isApplication);
+		Assert.Contains(server.Requests, r => r.mid == 6 && r.aid == 12 && r.json.Contains("\"Friend_id\":\"G:00000003\"") && !r.json.Contains("Employ"));
+		Assert.True(server.State["Sent_requests"].AsObject().ContainsKey("G:00000003"));
+		Assert.True(PlayerCardPlane.self.btnApplication.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(2), RolePlane.self.tipsTm.text);
+	}
+}

@@ -1,0 +1,540 @@
+// Main-menu jobs that talk to the server: J22 skills and the worker queue, J23 gunners and their
+// equipment, J24 the mech workshop, J38 the gift code, J41 feature unlocks and tips.
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+public class WorkshopTests : GameTest
+{
+	RolePlane rolePlane;
+	BoxPlane boxPlane;
+
+	/// <summary>The parts of the persistent RolePlane prefab the jobs' replies reach: the tip and the message box.</summary>
+	void BuildRolePlane()
+	{
+		GameObject role = new GameObject("RolePlane");
+		role.SetActive(false);
+		rolePlane = role.AddComponent<RolePlane>();
+		rolePlane.unloadArrMat = new Material[0];
+		rolePlane.tipsTm = new GameObject("tipsTm").AddComponent<TextMesh>();
+		GameObject tips = new GameObject("Tips");
+		GameObject tipsBox = new GameObject("tipsBoxPs");
+		tipsBox.transform.parent = tips.transform;
+		tipsBox.AddComponent<Animation>();
+		rolePlane.tipsBoxPs = tipsBox.AddComponent<PackedSprite>();
+
+		GameObject box = new GameObject("BoxPlane");
+		box.SetActive(false);
+		boxPlane = box.AddComponent<BoxPlane>();
+		boxPlane.unloadArrMat = new Material[0];
+		boxPlane.selectPlaneObj = new GameObject("SelectPlane");
+		boxPlane.infoPlaneObj = new GameObject("InfoPlane");
+		boxPlane.addFriendPlaneObj = new GameObject("AddFriendPlane");
+		boxPlane.employInfoPlaneObj = new GameObject("EmployInfoPlane");
+		boxPlane.bagFullPlaneObj = new GameObject("BagFullPlane");
+		boxPlane.firstPayPlaneObj = new GameObject("FirstPayPlane");
+		boxPlane.selectWordTm = new GameObject("selectWordTm").AddComponent<TextMesh>();
+		boxPlane.infoWordTm = new GameObject("infoWordTm").AddComponent<TextMesh>();
+		boxPlane.showBoxAnim = box.AddComponent<Animation>();
+		rolePlane.boxPlaneScript = boxPlane;
+		// the top bar
+		rolePlane.energyTm = Part<TextMesh>("energyTm");
+		rolePlane.gemTm = Part<TextMesh>("gemTm");
+		rolePlane.goldTm = Part<TextMesh>("goldTm");
+		rolePlane.lvTm = Part<TextMesh>("lvTm");
+		rolePlane.nameTm = Part<TextMesh>("nameTm");
+		rolePlane.playerIconMat = new Material((Shader)null);
+		rolePlane.missionNumTm = Part<TextMesh>("missionNumTm");
+		rolePlane.missionRedPointPs = Part<PackedSprite>("missionRedPoint");
+		rolePlane.sysMsgNumTm = Part<TextMesh>("sysMsgNumTm");
+		rolePlane.sysMsgRedPointPs = Part<PackedSprite>("sysMsgRedPoint");
+		RolePlane.self = rolePlane;
+
+		GameObject tap = new GameObject("TapEffect");
+		tap.tag = "MainCamera";
+		tap.transform.position = new Vector3(0f, 0f, -10f);
+		TapEffect tapEffect = tap.AddComponent<TapEffect>();
+		tapEffect.cam = tap.AddComponent<Camera>();
+		tapEffect.trParticleSystem = new GameObject("ParticleSystem").transform;
+		tapEffect.ps = tapEffect.trParticleSystem.gameObject.AddComponent<ParticleSystem>();
+	}
+
+	/// <summary>A tap on the button of that name, in the middle of the screen in front of the camera.</summary>
+	void Tap(string name)
+	{
+		GameObject button = new GameObject(name);
+		button.AddComponent<BoxCollider>();
+		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+		Object.Destroy(button);
+		EngineLoop.Step();
+	}
+
+	int Sent(int mid, int aid)
+	{
+		return server.Requests.Count(r => r.mid == mid && r.aid == aid);
+	}
+
+	JsonObject LastSent(int mid, int aid)
+	{
+		return JsonNode.Parse(server.Requests.Last(r => r.mid == mid && r.aid == aid).json).AsObject();
+	}
+
+	// ---- J22 skills, loadout, worker queue ----
+
+	[Fact]
+	public void J22_StrengthenSkill()
+	{
+		LogIn();
+		BuildRolePlane();
+		StrengPlane.showPlane = StrengPlane.ShowPlane.SKILL_PLANE;
+
+		StrengNet.StrengSkill(0);
+
+		Run(() => Data.strengLevelInfo[0][0] == 2);
+		JsonObject sent = LastSent(3, 0);
+		Assert.Equal(4, (int)sent["Type"]);
+		Assert.Equal(new[] { 4000, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(20000 - 200, Data.gold);
+		Assert.Equal(120, StrengNet.gnomeTimeArr[0]);
+		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	[Fact]
+	public void J22_StrengthenSkillWithoutGoldOffersGold()
+	{
+		server.State["Gold"] = 0;
+		LogIn();
+		BuildRolePlane();
+		StrengPlane.showPlane = StrengPlane.ShowPlane.SKILL_PLANE;
+
+		StrengNet.StrengSkill(0);
+
+		Run(() => boxPlane.gameObject.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(100), boxPlane.selectWordTm.text);
+		Assert.Equal(1, Data.strengLevelInfo[0][0]);
+		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	[Fact]
+	public void J22_StrengthenWithEveryWorkerBusyTellsToWait()
+	{
+		server.State["Streng_time"] = new JsonArray(30, 40);
+		LogIn();
+		BuildRolePlane();
+		StrengPlane.showPlane = StrengPlane.ShowPlane.SKILL_PLANE;
+
+		StrengNet.StrengSkill(1);
+
+		Run(() => boxPlane.gameObject.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(119), boxPlane.infoWordTm.text);
+		Assert.Equal(1, Data.strengLevelInfo[0][1]);
+	}
+
+	[Fact]
+	public void J22_ChangedSkillLoadoutIsSaved()
+	{
+		LogIn();
+		Data.skillEquipInfo[0] = 2;
+		Data.skillEquipInfo[1] = 1;
+
+		StrengNet.SetSkillInfo();
+
+		Run(() => Sent(2, 5) == 1);
+		Assert.Equal("213", (string)LastSent(2, 5)["Skill_info"]);
+		Run(() => (string)server.State["Skill_equiped"] == "213");
+	}
+
+	[Fact]
+	public void J22_UnchangedSkillLoadoutIsNotSent()
+	{
+		LogIn();
+
+		StrengNet.SetSkillInfo();
+		EngineLoop.RunUntil(() => false, 0.5f);
+
+		Assert.Equal(0, Sent(2, 5));
+	}
+
+	[Fact]
+	public void J22_AccelerateBusyWorkerWithGems()
+	{
+		server.State["Streng_time"] = new JsonArray(90, 0);
+		LogIn();
+		BuildRolePlane();
+		GnomeBox gnome = new GameObject("btn_Gnome0").AddComponent<GnomeBox>();
+
+		gnome.ClickBox(0);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(111, "45"), boxPlane.selectWordTm.text);
+		Tap("btn_SelectOk");
+
+		Run(() => StrengNet.gnomeTimeArr[0] == 0);
+		Assert.Equal(1, (int)LastSent(3, 1)["Queue_id"]);
+		Assert.Equal(500 - 10, Data.gem);
+		Assert.False(boxPlane.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void J22_BuyWorker()
+	{
+		LogIn();
+		BuildRolePlane();
+		StrengNet.buyGnomeNum = 0;
+		GnomeBox gnome = new GameObject("btn_Gnome2").AddComponent<GnomeBox>();
+
+		gnome.ClickBox(2);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(118, "200"), boxPlane.selectWordTm.text);
+		Tap("btn_SelectOk");
+
+		Run(() => StrengNet.gnomeTimeArr.Length == 3);
+		Assert.Equal(1, Sent(3, 2));
+		Assert.Equal(1, StrengNet.buyGnomeNum);
+		Assert.Equal(500 - 50, Data.gem);
+	}
+
+	[Fact]
+	public void J22_BuyWorkerWithoutGemsOffersGems()
+	{
+		server.State["Crystal"] = 0;
+		LogIn();
+		BuildRolePlane();
+		StrengNet.buyGnomeNum = 0;
+		GnomeBox gnome = new GameObject("btn_Gnome2").AddComponent<GnomeBox>();
+
+		gnome.ClickBox(2);
+		Tap("btn_SelectOk");
+
+		Run(() => boxPlane.gameObject.activeSelf && boxPlane.selectWordTm.text == GlobalTextInfo.GetGlobalText(128));
+		Assert.Equal(2, StrengNet.gnomeTimeArr.Length);
+		Assert.Equal(0, StrengNet.buyGnomeNum);
+	}
+
+	// ---- J23 gunners and equipment ----
+
+	GunnerEquipInfo BagEquip(int id)
+	{
+		return GunnerNet.equipInfoList.First(e => e.id == id && !GunnerNet.IsEquip(e));
+	}
+
+	[Fact]
+	public void J23_PutEquipmentOnGunner()
+	{
+		LogIn();
+		BuildRolePlane();
+		StrengPlane.showPlane = StrengPlane.ShowPlane.TOWER1_PLANE;
+		GunnerNet.gunnerInfoArr[0].SetEquip(BagEquip(6001), 0);
+
+		GunnerNet.ChangeEquip(StrengPlane.gunnerIndex);
+
+		Run(() => !GunnerNet.gunnerInfoArr[0].IsChangeEquip());
+		JsonObject sent = LastSent(5, 1);
+		Assert.Equal(1, (int)sent["Type"]);
+		Assert.Equal(new[] { 6001, 1, -1, 0, -1, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(6001, (int)server.State["Gunner"][0]);
+		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	[Fact]
+	public void J23_StrengthenEquipment()
+	{
+		LogIn();
+		BuildRolePlane();
+		StrengPlane.showPlane = StrengPlane.ShowPlane.TOWER1_PLANE;
+		GunnerEquipInfo equip = BagEquip(6001);
+
+		StrengNet.StrengGunner(0, equip);
+
+		Run(() => equip.lv == 2);
+		JsonObject sent = LastSent(3, 0);
+		Assert.Equal(0, (int)sent["Type"]);
+		Assert.Equal(new[] { 6001, 1 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(20000 - 200, Data.gold);
+		Assert.Equal(120, StrengNet.gnomeTimeArr[0]);
+	}
+
+	[Fact]
+	public void J23_ExchangeFragmentsForEquipment()
+	{
+		LogIn();
+		BuildRolePlane();
+		int count = GunnerNet.equipInfoList.Count;
+
+		GunnerNet.ExchangeEquip(new GunnerEquipInfo(6001, 1));
+
+		Run(() => GunnerNet.equipInfoList.Count == count + 1);
+		Assert.Equal(6001, (int)LastSent(5, 4)["Id"]);
+		Assert.Equal(10, GunnerNet.equipFragDic[6910].num);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(16), rolePlane.tipsTm.text);
+	}
+
+	[Fact]
+	public void J23_ExchangeWithTooFewFragmentsSaysSo()
+	{
+		server.State["GunnerFrag"] = new JsonArray(6910, 5);
+		LogIn();
+		BuildRolePlane();
+		int count = GunnerNet.equipInfoList.Count;
+
+		GunnerNet.ExchangeEquip(new GunnerEquipInfo(6001, 1));
+
+		Run(() => boxPlane.gameObject.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(131), boxPlane.infoWordTm.text);
+		Assert.Equal(count, GunnerNet.equipInfoList.Count);
+		Assert.Equal(5, GunnerNet.equipFragDic[6910].num);
+	}
+
+	[Fact]
+	public void J23_SellEquipment()
+	{
+		LogIn();
+		BuildRolePlane();
+		GunnerEquipInfo equip = BagEquip(6001);
+		GunnerNet.sellEquipList.Clear();
+		GunnerNet.sellEquipList.Add(equip);
+
+		GunnerNet.SellEquip();
+
+		Run(() => !GunnerNet.equipInfoList.Contains(equip));
+		Assert.Equal(new[] { 6001, 1 }, LastSent(5, 3)["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(20000 + 100, Data.gold);
+		Assert.Empty(GunnerNet.sellEquipList);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(7), rolePlane.tipsTm.text);
+	}
+
+	// ---- J24 mech workshop ----
+
+	ObjInfo BagMech(int id)
+	{
+		return MechNet.objInfoList.First(o => o.id == id);
+	}
+
+	[Fact]
+	public void J24_StrengthenWornMech()
+	{
+		LogIn();
+		BuildRolePlane();
+		ObjInfo material = BagMech(3001);
+		MechNet.currentStrengObjInfo = MechNet.currentMechInfo;
+		MechNet.strengInfoArr[0] = material;
+
+		MechNet.StrengObj();
+
+		Run(() => MechNet.currentMechInfo.nowExp == 100);
+		JsonObject sent = LastSent(4, 0);
+		Assert.Equal(new[] { 1010, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(new[] { 3001, 0 }, sent["Mat"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(1, (int)sent["Type"]);
+		Assert.Same(MechNet.currentMechInfo, MechNet.currentStrengObjInfo);
+		Assert.DoesNotContain(material, MechNet.objInfoList);
+		Assert.Null(MechNet.strengInfoArr[0]);
+		Assert.Equal(20000 - 100, Data.gold);
+		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	[Fact]
+	public void J24_StrengthenWithoutGoldOffersGold()
+	{
+		server.State["Gold"] = 0;
+		LogIn();
+		BuildRolePlane();
+		MechNet.currentStrengObjInfo = MechNet.currentMechInfo;
+		MechNet.strengInfoArr[0] = BagMech(3001);
+
+		MechNet.StrengObj();
+
+		Run(() => boxPlane.gameObject.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(100), boxPlane.selectWordTm.text);
+		Assert.Equal(0, MechNet.currentMechInfo.nowExp);
+		Assert.Contains(MechNet.strengInfoArr[0], MechNet.objInfoList);
+	}
+
+	[Fact]
+	public void J24_StrengthenWithAGoneMaterialReloadsTheBag()
+	{
+		LogIn();
+		BuildRolePlane();
+		MechNet.currentStrengObjInfo = MechNet.currentMechInfo;
+		MechNet.strengInfoArr[0] = BagMech(3001);
+		server.State["Mech_bag"] = new JsonArray(1020, 0);
+
+		MechNet.StrengObj();
+
+		Run(() => MechNet.objInfoList.Any(o => o.id == 1020));
+		Assert.DoesNotContain(MechNet.objInfoList, o => o.id == 3001);
+		Assert.Null(MechNet.currentStrengObjInfo);
+		Assert.Equal(20000, Data.gold);
+	}
+
+	[Fact]
+	public void J24_EvolveWornMech()
+	{
+		LogIn();
+		BuildRolePlane();
+		MechNet.currentStrengObjInfo = MechNet.currentMechInfo;
+		MechNet.evolutionInfoArr[0] = BagMech(3001);
+
+		MechNet.EvolutionObj();
+
+		Run(() => MechNet.currentMechInfo.id == 1011);
+		Assert.Equal(1, (int)LastSent(4, 1)["Type"]);
+		Assert.Same(MechNet.currentMechInfo, MechNet.evoltuionAfterObj);
+		Assert.Null(MechNet.currentStrengObjInfo);
+		Assert.DoesNotContain(MechNet.objInfoList, o => o.id == 3001);
+		Assert.Equal(20000 - 500, Data.gold);
+		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	[Fact]
+	public void J24_ChangeMechLoadout()
+	{
+		server.State["Mech_bag"] = new JsonArray(3001, 0, 1020, 0);
+		LogIn();
+		BuildRolePlane();
+		server.State["Fight"] = 150;
+		MechNet.currentMechInfo = BagMech(1020);
+
+		MechNet.ChangeObj();
+
+		Run(() => MechNet.currentLastMechInfo.id == 1020);
+		JsonObject sent = LastSent(4, 2);
+		Assert.Equal(new[] { 1020, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(1, (int)sent["Type"]);
+		Assert.Equal(1020, (int)server.State["Mech"][0]);
+		Assert.Equal(150, Data.fightPower);
+	}
+
+	[Fact]
+	public void J24_SellMech()
+	{
+		LogIn();
+		BuildRolePlane();
+		ObjInfo sold = BagMech(3001);
+		MechNet.sellInfoArr = new ObjInfo[MechNet.objInfoList.Count];
+		MechNet.sellInfoArr[0] = sold;
+
+		MechNet.SellMech();
+
+		Run(() => Data.gold == 20000 + 100);
+		Assert.Equal(new[] { 3001, 0 }, LastSent(4, 4)["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.DoesNotContain(sold, MechNet.objInfoList);
+		Assert.Null(MechNet.sellInfoArr[0]);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(7), rolePlane.tipsTm.text);
+		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	// ---- J38 gift code ----
+
+	ReceiveAwards giftPlane;
+
+	static T Part<T>(string name, Transform parent = null) where T : Component
+	{
+		GameObject obj = new GameObject(name);
+		if (parent != null)
+		{
+			obj.transform.parent = parent;
+		}
+		return obj.AddComponent<T>();
+	}
+
+	static NumControlText Number(string name)
+	{
+		NumControlText number = Part<NumControlText>(name, new GameObject(name + "Row").transform);
+		number.numPlane = new GameObject("num");
+		number.numPlane.AddComponent<PackedSprite>();
+		return number;
+	}
+
+	/// <summary>The settings screen opens the gift-code window: the parts of its prefab the gift-code path reads.</summary>
+	void OpenGiftCodeWindow()
+	{
+		// the number pool the Main hub sets up (StepPlane.Awake)
+		NumControlText.InitSceneObj();
+		SettingPlane setting = Part<SettingPlane>("SettingPlane");
+		setting.gameObject.SetActive(false);
+		SettingPlane.self = setting;
+		GameObject window = new GameObject("ReceiveAwards");
+		window.SetActive(false);
+		giftPlane = window.AddComponent<ReceiveAwards>();
+		giftPlane.btnGetReward = Part<UIButton>("btn_GetReward");
+		giftPlane.btnConfirm = Part<UIButton>("btn_Confirm");
+		giftPlane.btnClose = Part<UIButton>("btn_Close");
+		giftPlane.textField = Part<UITextField>("textField");
+		giftPlane.textField.gameObject.AddComponent<SpriteText>();
+		giftPlane.rewardPlane = new GameObject("rewardPlane");
+		giftPlane.rewardPlane.SetActive(false);
+		giftPlane.enterCodePlane = new GameObject("enterCodePlane");
+		giftPlane.frameInPs = Part<PackedSprite>("frameIn");
+		giftPlane.frameOutPs = Part<PackedSprite>("frameOut");
+		giftPlane.btnWordPs = Part<PackedSprite>("btnWord");
+		giftPlane.crystalPs = Part<PackedSprite>("crystal");
+		giftPlane.titleTm = Part<TextMesh>("title", new GameObject("titleRow").transform);
+		giftPlane.titleStrArr = new[] { "Gift code", "Gift" };
+		giftPlane.goldNt = Number("gold");
+		giftPlane.crystalNt = Number("crystal");
+		giftPlane.energyItemPs = Part<PackedSprite>("energyItem", new GameObject("energyRow").transform);
+		giftPlane.mechObjParentTra = new GameObject("mechObjs").transform;
+		giftPlane.mechObjParentTra.parent = new GameObject("mechRow").transform;
+		window.SetActive(true);
+		EngineLoop.Step();
+	}
+
+	void EnterGiftCode(string code)
+	{
+		giftPlane.textField.Text = code;
+		giftPlane.btnGetReward.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+	}
+
+	[Fact]
+	public void J38_GiftCodeGivesItsReward()
+	{
+		LogIn();
+		BuildRolePlane();
+		OpenGiftCodeWindow();
+		Assert.True(giftPlane.enterCodePlane.activeSelf);
+
+		EnterGiftCode("ABCD1234");
+
+		Run(() => giftPlane.rewardPlane.activeSelf);
+		Assert.Equal("ABCD1234", (string)LastSent(2, 50)["Code"]);
+		Assert.Equal(20000 + 1000, Data.gold);
+		Assert.Equal(500 + 20, Data.gem);
+		Assert.False(giftPlane.enterCodePlane.activeSelf);
+		Assert.Equal("Gift", giftPlane.titleTm.text);
+		Assert.True(giftPlane.goldNt.transform.parent.gameObject.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(4), rolePlane.tipsTm.text);
+		Run(() => rolePlane.goldTm.text == "21000");
+		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	[Fact]
+	public void J38_UnknownGiftCodeIsRejected()
+	{
+		LogIn();
+		BuildRolePlane();
+		OpenGiftCodeWindow();
+
+		EnterGiftCode("ZZZZ9999");
+
+		Run(() => rolePlane.tipsTm.text == GlobalTextInfo.GetGlobalText(12));
+		Assert.Equal(20000, Data.gold);
+		Assert.False(giftPlane.rewardPlane.activeSelf);
+	}
+
+	[Fact]
+	public void J38_GiftCodeOfWrongLengthIsNotSent()
+	{
+		LogIn();
+		BuildRolePlane();
+		OpenGiftCodeWindow();
+
+		EnterGiftCode("ABC");
+
+		Assert.Equal(GlobalTextInfo.GetGlobalText(14), rolePlane.tipsTm.text);
+		EngineLoop.RunUntil(() => false, 0.5f);
+		Assert.Equal(0, Sent(2, 50));
+	}
+}
