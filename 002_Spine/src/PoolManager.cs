@@ -5,24 +5,14 @@ using UnityEngine;
 namespace PI
 {
 	/// <summary>
-	/// One pool per prefab name. Spawn reuses a despawned instance or makes a new one from the
-	/// prefab the scene set up for the pool, else from Resources (a bare object of that name when
-	/// nothing is there); Despawn hides the object and keeps it for the next Spawn of its name,
-	/// whatever it has been renamed to.
+	/// One pool per prefab name. Spawn reuses a despawned instance or makes a new one from
+	/// Resources (a bare object of that name when nothing is there); Despawn hides the object and
+	/// keeps it for the next Spawn of its name, whatever it has been renamed to.
 	/// </summary>
 	public static class PoolManager
 	{
 		static Dictionary<string, Stack<GameObject>> pools = new Dictionary<string, Stack<GameObject>>();
-		static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		static int serialCount;
-
-		/// <summary>
-		/// The prefab a pool of the scene is set up with.
-		/// </summary>
-		public static void AddPrefab(string name, GameObject prefab)
-		{
-			prefabs[name] = prefab;
-		}
 
 		public static GameObject Spawn(string name, Vector3 position)
 		{
@@ -78,11 +68,7 @@ namespace PI
 
 		static GameObject Create(string name)
 		{
-			GameObject prefab;
-			if (!prefabs.TryGetValue(name, out prefab) || prefab == null)
-			{
-				prefab = Resources.Load(name, typeof(GameObject)) as GameObject;
-			}
+			GameObject prefab = Resources.Load(name, typeof(GameObject)) as GameObject;
 			GameObject obj = prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab) : new GameObject();
 			obj.name = name;
 			PoolObject po = obj.GetComponent<PoolObject>();

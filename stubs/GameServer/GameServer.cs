@@ -298,7 +298,16 @@ public class GameServer
 		On(2, 3, (q, r) => { State["Guide_state"] = N(q["Guide_state"]); return 0; });
 		On(2, 4, (q, r) => { State["Unlock_state"] = N(q["Unlock_state"]); return 0; });
 		On(2, 5, (q, r) => { State["Skill_equiped"] = S(q["Skill_info"]); return 0; });
-		On(2, 6, (q, r) => Spend("Phy_power", 6 * Math.Max(1, N(q["Sweep_num"])), PHYSICALPOWER_NOT_ENOUGH));
+		On(2, 6, (q, r) =>
+		{
+			// the costs UISweep shows: 10 power and 1 gem a sweep (SweepInfo.hpCostPerSweep, gemCostPerSweep)
+			int n = Math.Max(1, N(q["Sweep_num"]));
+			if (Get("Phy_power") < 10 * n) return PHYSICALPOWER_NOT_ENOUGH;
+			int err = Spend("Crystal", n, GEM_NOT_ENOUGH);
+			if (err != 0) return err;
+			Add("Phy_power", -10 * n);
+			return 0;
+		});
 		On(2, 9, (q, r) =>
 		{
 			int[] list = Arr(State["Lucky_list"]);
@@ -531,10 +540,16 @@ public class GameServer
 			if (type < 2)
 			{
 				bool free = type == 0 && Get("DrawInfo") == 0;
-				err = free ? 0 : Spend("Crystal", count == 1 ? 30 : 270, GEM_NOT_ENOUGH);
+				// the price GetPlane shows for one gem draw (250) for each draw
+				err = free ? 0 : Spend("Crystal", 250 * count, GEM_NOT_ENOUGH);
 				State["DrawInfo"] = 1;
 			}
-			else err = Spend("Friendpoint", count == 1 ? 20 : 180, POINT_NOT_ENOUTH);
+			else
+			{
+				// as GetPlane shows it: 200 points a draw (DRAW_FRIEND_POINT), the ten-draw takes the draws the points pay for, 1 to 10
+				if (count == 10) count = Math.Clamp(Get("Friendpoint") / 200, 1, 10);
+				err = Spend("Friendpoint", 200 * count, POINT_NOT_ENOUTH);
+			}
 			if (err != 0) return err;
 			int[] got = Enumerable.Range(0, count).SelectMany(i => new[] { PickFrom("Draw_pool"), 0 }).ToArray();
 			Give(got);

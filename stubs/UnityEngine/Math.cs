@@ -212,9 +212,10 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		// Layers 0-7 are the engine's; the rest are the names the scripts ask for.
+		// Layers 0-7 are the engine's; the rest are the names the scripts ask for, at the numbers some scripts
+		// write (8 monsters that can be hit, 9 those that cannot, 13 the board, 21 placed towers).
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-			"Monster_NoAttack", "Monster_Attack", "Hero", null, "Shield", "Plane", "Gear", null,
+			"Monster_Attack", "Monster_NoAttack", "Hero", null, "Shield", "Plane", "Gear", null,
 			null, null, null, null, null, "Placed", null, null, null, null, null, null, null, "TapEffect", "GUI", null };
 		int m;
 		public int value { get { return m; } set { m = value; } }

@@ -7,13 +7,22 @@ using Xunit;
 
 public class BattleTests : GameTest
 {
-	/// <summary>Logged in, the persistent objects of the boot scene the battle uses, then level 1001 entered as LevelPlane.Battle does.</summary>
-	protected void EnterLevel(int levelId = 1001)
+	/// <summary>Logged in, the persistent objects of the boot scene the battle uses, then level 1001 entered as LevelPlane.Battle does
+	/// (after beforeLevel, what the level entry set up).</summary>
+	protected void EnterLevel(int levelId = 1001, System.Action beforeLevel = null)
 	{
 		// a player past the guides and the unlock tips
 		server.State["Guide_state"] = 0x1fff;
 		server.State["Unlock_state"] = int.MaxValue;
+		// no guide holds the bottom buttons or the tower taps (the prologue's guide leaves them held)
+		TowerSkillButton.SetStatuss(new int[8]);
+		TouchManager.isLimitCombine = false;
+		TouchManager.isLimitSell = false;
 		LogIn();
+		if (beforeLevel != null)
+		{
+			beforeLevel();
+		}
 		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
 		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
 		new GameObject("MySoundManager").AddComponent<MySoundManager>();
@@ -35,12 +44,23 @@ public class BattleTests : GameTest
 		Global.isPaused = false;
 		Global.isEnd = false;
 		Data.isUseGuest = false;
+		MechSumProperty.SetFriendProperty(null);
 		base.Dispose();
 	}
 
 	static void Input_(UIButton control, POINTER_INFO.INPUT_EVENT evt, float dragY = 0f)
 	{
 		control.OnInput(new POINTER_INFO { evt = evt, devicePos = new Vector3(0f, dragY, 0f) });
+	}
+
+	/// <summary>An arrow tower dragged from its button onto a cell (dragged towers show above the finger: released
+	/// dragOffsetY below the cell).</summary>
+	static void Build(int cell)
+	{
+		// a sideways drag starts a new tower each time
+		UIButton arrow = GameObject.Find("ArrowTower1").GetComponent<TowerSkillButton>().thisUIButton;
+		arrow.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.DRAG, devicePos = new Vector3(100f, 0f, 0f) });
+		Touch(PlaneGrid.gridPos[cell] - new Vector3(0f, Global.dragOffsetY, 0f));
 	}
 
 	/// <summary>A touch (down, a frame, up, a frame) at a world point.</summary>
@@ -58,10 +78,7 @@ public class BattleTests : GameTest
 	{
 		EnterLevel();
 		int gear = Data.gear;
-		TowerSkillButton arrow = GameObject.Find("ArrowTower1").GetComponent<TowerSkillButton>();
-		Input_(arrow.thisUIButton, POINTER_INFO.INPUT_EVENT.DRAG, 100f);
-		// dragged towers show above the finger: released dragOffsetY below cell 10
-		Touch(PlaneGrid.gridPos[10] - new Vector3(0f, Global.dragOffsetY, 0f));
+		Build(10);
 		Assert.True(Global.placedTower.ContainsKey(10));
 		Assert.DoesNotContain(10, PlaneGrid.freeSpace);
 		Assert.Equal(gear - 10, Data.gear);
@@ -73,6 +90,94 @@ public class BattleTests : GameTest
 		Run(() => Data.gear == gear);
 		Assert.False(Global.placedTower.ContainsKey(10));
 		Assert.Contains(10, PlaneGrid.freeSpace);
+	}
+
+	[Fact]
+	public void J13_TheOwnMechWalksWhereItIsDraggedBesideTheHiredOne()
+	{
+		// the hired mech 1000 comes with the level, as LevelButton.EnterLevel sets it
+		EnterLevel(1001, () => MechSumProperty.SetFriendProperty(new int[] { 1000, 1 }));
+		Hero hero = Global.instance.myHero;
+		Assert.IsType<Hero2_1>(hero);
+		Assert.IsType<Hero1_1>(Global.instance.friendHero);
+		Assert.True(Global.instance.friendHero.isFriendHero);
+		EngineLoop.Step();
+
+		// press on the own mech, drag to the cell above, release there
+		Vector3 target = hero.transform.position + new Vector3(0f, PlaneGrid.cellHeight, 0f);
+		Input.mousePosition = Camera.main.WorldToScreenPoint(hero.transform.position);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Assert.True(hero.isSelected);
+		Input.mousePosition = Camera.main.WorldToScreenPoint(target);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+		Assert.False(hero.isSelected);
+		Assert.True(hero.IsMoving());
+		Run(() => !hero.IsMoving());
+		Assert.True(Vector2.Distance(hero.transform.position, target) < 0.05f);
+	}
+
+	[Fact]
+	public void J14_AFireBallDroppedOnTheMonstersKillsThemAndStartsTheCooldown()
+	{
+		EnterLevel();
+		Run(() => Director.instance.isShowPreButton);
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
+		Run(() => Global.monsterNumOnGrand == 5);
+		MonsterOne monster = (MonsterOne)Object.FindObjectsOfType(typeof(MonsterOne))[0];
+
+		// skill slot 1 holds the FireBall (Skill_equiped "123"); it is dragged onto the monster
+		TowerSkillButton fireBall = GameObject.Find("FireBall").GetComponent<TowerSkillButton>();
+		Input_(fireBall.thisUIButton, POINTER_INFO.INPUT_EVENT.DRAG, 100f);
+		Touch(monster.transform.position);
+		Assert.Equal(1, Global.instance.skillUserDic[201]);
+		Assert.True(fireBall.isCooling);
+		Assert.Equal((int)ConfigInfo.config.ToFloat("FireBall_CD"), fireBall.showValue);
+		// 100 magic damage against 60 life
+		Run(() => monster.isDie);
+	}
+
+	[Fact]
+	public void J11_ThreeTowersInARowCombineIntoTheNextLevelAndFillThePower()
+	{
+		EnterLevel();
+		Build(10);
+		Build(11);
+		Build(18);
+		Assert.Equal(3, Global.placedTower[10].GetComponent<TowerManager2>().willCombineNumber);
+
+		// a tap on one of them combines the three on its cell
+		Touch(PlaneGrid.gridPos[10]);
+		Run(() => Global.placedTower.ContainsKey(10) && Global.placedTower[10].name == "ArrowTower2");
+		Assert.False(Global.placedTower.ContainsKey(11));
+		Assert.False(Global.placedTower.ContainsKey(18));
+		Assert.Contains(18, PlaneGrid.freeSpace);
+		Assert.Equal(1f / 3f, UIButtonManager.ubm.progressBar_Yellow.Value, 3);
+		Assert.False(UIButtonManager.ubm.powerButton.controlIsEnabled);
+	}
+
+	[Fact]
+	public void J14_AFullPowerBarRaisesTheTowerButtonsALevel()
+	{
+		EnterLevel();
+		// three combines of three level-1 towers fill the bar (off the mechs' cells 42 and 43)
+		foreach (int cell in new[] { 10, 26, 58 })
+		{
+			Build(cell);
+			Build(cell + 1);
+			Build(cell + 8);
+			Touch(PlaneGrid.gridPos[cell]);
+			Run(() => Global.placedTower[cell].name == "ArrowTower2");
+		}
+		Assert.True(UIButtonManager.ubm.powerButton.controlIsEnabled);
+
+		UIButtonManager.ubm.ChangeTowerLevels();
+		Assert.Equal(2, Global.curLevel);
+		Assert.Equal("ArrowTower2", GameObject.Find("ArrowTower1").GetComponent<TowerSkillButton>().ti.name);
+		Assert.Equal(0f, UIButtonManager.ubm.progressBar_Yellow.Value);
+		Assert.False(UIButtonManager.ubm.powerButton.controlIsEnabled);
 	}
 
 	[Fact]
@@ -201,6 +306,8 @@ public static class LevelScene
 			ubm.bottomButtons[i] = Child<Transform>(ubm.trBottom.gameObject, "bottom" + i);
 		}
 		ubm.powerButton = Child<UIButton>(ui, "powerButton");
+		// the power button waits for a full bar (Global.AddPower)
+		ubm.powerButton.controlIsEnabled = false;
 		ubm.powerLock = Child<PackedSprite>(ui, "powerLock");
 		ubm.powerLevel = Child<PackedSprite>(ui, "powerLevel");
 		ubm.progressBar_Green = Child<UIProgressBar>(ui, "progressBar_Green");
@@ -233,19 +340,20 @@ public static class LevelScene
 		}
 	}
 
-	/// <summary>Each pool's prefab, registered under the pool's name.</summary>
+	/// <summary>Each pool's prefab, the asset Resources.Load finds under the pool's name.</summary>
 	static void BuildPrefabs()
 	{
-		GameObject effect = Prefab("ActionEffect");
+		List<GameObject> prefabs = new List<GameObject>();
+		GameObject effect = Prefab("ActionEffect", prefabs);
 		effect.AddComponent<ActionEffect>().sprite = effect.AddComponent<PackedSprite>();
 
-		GameObject tip = Prefab("Tip");
+		GameObject tip = Prefab("Tip", prefabs);
 		Tip t = tip.AddComponent<Tip>();
 		t.bc = tip.AddComponent<BoxCollider>();
 		t.sprite = tip.AddComponent<PackedSprite>();
-		Prefab("SimpleSprite").AddComponent<SimpleSprite>();
+		Prefab("SimpleSprite", prefabs).AddComponent<SimpleSprite>();
 
-		GameObject tower = Prefab("Tower");
+		GameObject tower = Prefab("Tower", prefabs);
 		tower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
 		ArrowTower at = tower.AddComponent<ArrowTower>();
 		at._transform = tower.transform;
@@ -254,16 +362,23 @@ public static class LevelScene
 		at.attackRangeSprite = Child<PackedSprite>(tower, "attackRangeSprite");
 		at.trFirePoint = Child<Transform>(tower, "trFirePoint");
 		at.trBottomCenter = Child<Transform>(tower, "trBottomCenter");
+		// no branch yet (a pooled tower is reset to 0 on despawn; the combine reads 0 as none)
+		at.branch = 0;
 
-		GameObject damageNum = Prefab("DamageNum");
+		GameObject projectile = Prefab("Projectile", prefabs);
+		projectile.AddComponent<Projectile>().sprite = projectile.AddComponent<PackedSprite>();
+
+		GameObject damageNum = Prefab("DamageNum", prefabs);
 		damageNum.AddComponent<DamageNum>().textMesh = damageNum.AddComponent<TextMesh>();
 
-		GameObject preButton = Prefab("PreButton");
+		GameObject preButton = Prefab("PreButton", prefabs);
 		preButton.AddComponent<PreButton>();
 
 		foreach (string name in new[] { "TuFu", "LieHu" })
 		{
-			GameObject m = Prefab(name);
+			GameObject m = Prefab(name, prefabs);
+			// the monster's Awake takes the pool's callbacks from the prefab's PoolObject
+			m.AddComponent<PoolObject>();
 			MonsterOne mo = m.AddComponent<MonsterOne>();
 			mo._transform = m.transform;
 			// the sprite's child holds the collider the touches and skills hit
@@ -275,6 +390,11 @@ public static class LevelScene
 			mo.actionEffects = new List<ActionEffect>();
 			mo.parasiticMonsters = new List<MonsterOne>();
 		}
+
+		foreach (GameObject go in prefabs)
+		{
+			EngineLoop.AddAsset(go.name, go);
+		}
 	}
 
 	static GameObject New(string name, List<GameObject> all)
@@ -285,12 +405,12 @@ public static class LevelScene
 		return go;
 	}
 
-	/// <summary>An inactive template the pool clones.</summary>
-	static GameObject Prefab(string name)
+	/// <summary>An inactive template the pool clones, made an asset once built.</summary>
+	static GameObject Prefab(string name, List<GameObject> prefabs)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
-		PI.PoolManager.AddPrefab(name, go);
+		prefabs.Add(go);
 		return go;
 	}
 

@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
 		NetworkRoutine.isInited = false;
 		NetworkRoutine.hasCompleteConnect = false;
 		Data.whichStep = default(SCENE);
+		PlaneManager.isCanTouch = true;
 		dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataDir);
 		server = new GameServer(0, 0, Path.Combine(AppContext.BaseDirectory, "player.json"));

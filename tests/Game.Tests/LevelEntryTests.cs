@@ -1,7 +1,8 @@
-// Level entry jobs: prologue and guide state (J05), starting a level (J10), hell mode for adventure
-// levels (J35) and challenge mode (J34). The screens come from prefabs and scenes that are engine assets
-// and are not written: the helpers build the objects those hold, with the project's own components and
-// the inspector fields the tested path reads. The tests stop once "Level" is loaded.
+// Level entry jobs: prologue and guide state (J05), level selection (J08), hiring a friend's mech (J09),
+// starting a level (J10), hell mode for adventure levels (J35) and challenge mode (J34). The screens come
+// from prefabs and scenes that are engine assets and are not written: the helpers build the objects those
+// hold, with the project's own components and the inspector fields the tested path reads. The tests stop
+// once "Level" is loaded.
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -9,12 +10,55 @@ using Xunit;
 
 public class LevelEntryTests : GameTest
 {
-	/// <summary>The scene's main camera.</summary>
+	/// <summary>The scene's main camera, looking down +z from 10 in front of the screens.</summary>
 	static void MainCamera()
 	{
 		GameObject go = new GameObject("Main Camera");
 		go.tag = "MainCamera";
+		go.transform.position = new Vector3(0, 0, -10);
 		go.AddComponent<Camera>();
+	}
+
+	static T Part<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	/// <summary>A hit target: a box collider at the local position.</summary>
+	static GameObject Button(GameObject parent, string name, float x, float y, float z)
+	{
+		GameObject go = Child(parent, name);
+		go.transform.localPosition = new Vector3(x, y, z);
+		go.AddComponent<BoxCollider>();
+		return go;
+	}
+
+	/// <summary>A press and release of the finger over the object.</summary>
+	static void Tap(GameObject target)
+	{
+		Tap(Camera.main.WorldToScreenPoint(target.transform.position));
+	}
+
+	static void Tap(Vector3 screenPoint)
+	{
+		Input.mousePosition = screenPoint;
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
+	static void TapControl(AutoSpriteControlBase control)
+	{
+		control.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+	}
+
+	static NumControlText Number(GameObject parent, string name)
+	{
+		NumControlText number = Part<NumControlText>(parent, name);
+		number.numPlane = new GameObject("num");
+		number.numPlane.AddComponent<PackedSprite>();
+		return number;
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -40,7 +84,11 @@ public class LevelEntryTests : GameTest
 		{
 			map.AddComponent<SimpleSprite>();
 			map.AddComponent<BoxCollider>();
+			map.AddComponent<MeshRenderer>();
 		}
+		plane.trHell = Child(go, "Hell").transform;
+		plane.buttonLeft = Part<UIButton>(go, "btn_Left");
+		plane.buttonRight = Part<UIButton>(go, "btn_Right");
 		go.SetActive(true);
 		EngineLoop.Step();
 		return plane;
@@ -50,7 +98,10 @@ public class LevelEntryTests : GameTest
 	static BoxPlane BuildBoxPlane()
 	{
 		GameObject tap = new GameObject("TapEffect");
-		tap.AddComponent<TapEffect>().cam = tap.AddComponent<Camera>();
+		TapEffect tapEffect = tap.AddComponent<TapEffect>();
+		tapEffect.cam = tap.AddComponent<Camera>();
+		tapEffect.ps = Part<ParticleSystem>(tap, "ParticleSystem");
+		tapEffect.trParticleSystem = tapEffect.ps.transform;
 		GameObject role = new GameObject("RolePlane");
 		role.SetActive(false);
 		RolePlane.self = role.AddComponent<RolePlane>();
@@ -67,6 +118,143 @@ public class LevelEntryTests : GameTest
 		box.showBoxAnim = go.AddComponent<Animation>();
 		RolePlane.self.boxPlaneScript = box;
 		return box;
+	}
+
+	/// <summary>StepPlane's ring with its battle goblin (returned), and what its loading reads: the loader, the bundle
+	/// manager, the sound manager and the closed announcement.</summary>
+	static GameObject BuildStepPlane()
+	{
+		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
+		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		new GameObject("MySoundManager").AddComponent<MySoundManager>();
+		GameObject announcement = new GameObject("Announcement");
+		announcement.AddComponent<BoxCollider>();
+		announcement.AddComponent<Announcement>();
+		announcement.SetActive(false);
+		GameObject go = new GameObject("StepPlane");
+		go.SetActive(false);
+		go.AddComponent<AudioSource>();
+		StepPlane step = go.AddComponent<StepPlane>();
+		step.mat = new Material((Shader)null);
+		step.stepPlaneBgMat = new Material((Shader)null);
+		step.planeMainMat = new Material((Shader)null) { name = "PlaneMain" };
+		step.moveStepAnim = go.AddComponent<Animation>();
+		step.clickBattleSou = Part<AudioSource>(go, "clickBattle");
+		Part<SimpleSprite>(go, "tex_PlaneBg");
+		GameObject goblin = Button(go, "tex_BattleGoblin", 0, -3, -5);
+		step.goblinPsArr = new[] { goblin.AddComponent<PackedSprite>() };
+		step.stepPsArr = step.pvpEffectPsArr = new PackedSprite[0];
+		go.SetActive(true);
+		return goblin;
+	}
+
+	/// <summary>The pool prefabs of the map page: the level flag (opening the given detail prefab) and the windmill.</summary>
+	static void MapPoolPrefabs(GameObject levelDetailPrefab)
+	{
+		GameObject flag = new GameObject("LevelButton");
+		flag.SetActive(false);
+		flag.AddComponent<BoxCollider>();
+		LevelButton lb = flag.AddComponent<LevelButton>();
+		lb.levelDetailPlane = levelDetailPrefab;
+		lb.control = flag.AddComponent<UIButton>();
+		lb.sprite = Part<PackedSprite>(flag, "flag");
+		lb.starObj = new[] { Child(flag, "star1"), Child(flag, "star2"), Child(flag, "star3") };
+		lb.btnfriendHead = Part<UIButton>(flag, "btn_FriendHead");
+		lb.btnfriendHead.gameObject.SetActive(false);
+		lb.otherFramePs = Part<PackedSprite>(flag, "otherFrame");
+		lb.otherHeadObj = Child(flag, "otherHead");
+		EngineLoop.AddAsset("LevelButton", flag);
+		GameObject windmill = new GameObject("Windmill");
+		windmill.SetActive(false);
+		windmill.AddComponent<PackedSprite>();
+		EngineLoop.AddAsset("Windmill", windmill);
+	}
+
+	/// <summary>
+	/// The level-detail prefab: the detail box with its go-on button, and the hire list (SlidePlane) with the battle
+	/// button. The list's rows show in the slide camera; the list's drag collider fills the main camera's view behind
+	/// the buttons.
+	/// </summary>
+	static GameObject LevelDetailPrefab()
+	{
+		NumControlText.InitSceneObj();
+		GameObject go = new GameObject("LevelDetailPlane");
+		go.SetActive(false);
+		LevelDetailPlane plane = go.AddComponent<LevelDetailPlane>();
+		plane.unloadArrMat = new Material[0];
+		plane.showBoxAnim = go.AddComponent<Animation>();
+
+		GameObject infoObj = Button(go, "LevelDetailInfo", 0, 3, 0);
+		LevelDetailInfo info = plane.levelDetailInfo = infoObj.AddComponent<LevelDetailInfo>();
+		info.levelNt = Number(infoObj, "level");
+		info.numDayTimesNt = Number(infoObj, "dayTimes");
+		info.numExpNt = Number(infoObj, "exp");
+		info.numGoldNt = Number(infoObj, "gold");
+		info.numCostPhysicalNt = Number(infoObj, "costPhysical");
+		info.textCountTm = Part<TextMesh>(infoObj, "word_Count");
+		info.limitLessTm = Part<TextMesh>(infoObj, "word_LimitLess");
+		info.limitLessTm.gameObject.SetActive(false);
+		info.dropItemObj = Child(infoObj, "dropItem");
+		info.earnThingsPs = Part<PackedSprite>(infoObj, "earnThings");
+		info.btnGoOnTra = Button(infoObj, "btn_GoOn", 2, -5, 0).transform;
+		info.comtentTra = Child(infoObj, "content").transform;
+		info.texFrameInPs = Part<PackedSprite>(infoObj, "texFrameIn");
+		info.texFrameOutPs = Part<PackedSprite>(infoObj, "texFrameOut");
+		info.texFrameOutPs.gameObject.AddComponent<BoxCollider>().enabled = false;
+
+		GameObject scroll = plane.scrollPlane = Child(go, "scrollPlane");
+		scroll.SetActive(false);
+		plane.hireLevel = Number(scroll, "hireLevel");
+		plane.wordHireMechTrn = Child(scroll, "word_HireMech").transform;
+		Button(scroll, "btn_BeginBattle", -2, -3, 0);
+		SlidePlane slide = plane.slidePlane = Part<SlidePlane>(scroll, "SlidePlane");
+		slide.unloadArrMat = new Material[0];
+		slide.slideCam = Part<Camera>(go, "SlideCamera");
+		slide.slideCam.transform.localPosition = new Vector3(1000, 0, 0);
+		slide.topLeftTra = Child(slide.gameObject, "topLeft").transform;
+		slide.topLeftTra.localPosition = new Vector3(-2, 2, 0);
+		slide.bottomRightTra = Child(slide.gameObject, "bottomRight").transform;
+		slide.bottomRightTra.localPosition = new Vector3(2, -2, 0);
+		slide.dragPointTra = Child(slide.gameObject, "dragPoint").transform;
+		plane.sliderBoxCol = slide.dragCol = Button(slide.gameObject, "dragCol", 0, 0, 1).GetComponent<BoxCollider>();
+		slide.dragCol.size = new Vector3(40, 40, 1);
+		slide.slidePrefabObj = HireRow(slide.gameObject);
+		EngineLoop.AddAsset("LevelDetailPlane", go);
+		return go;
+	}
+
+	/// <summary>A row of the hire list: the friend's card with its hire buttons (indexed by HireObjType).</summary>
+	static GameObject HireRow(GameObject parent)
+	{
+		GameObject row = Button(parent, "btn_ScrollObj", 1000, 0.43f, 14);
+		HireMechPLane hire = row.AddComponent<HireMechPLane>();
+		hire.friendTypePs = Part<PackedSprite>(row, "friendType");
+		hire.sexPs = Part<PackedSprite>(row, "sex");
+		hire.mechPs = Part<PackedSprite>(row, "mech");
+		hire.scrollBgPs = Part<PackedSprite>(row, "scrollBg");
+		hire.nameTm = Part<TextMesh>(row, "word_Name");
+		hire.distanceTm = Part<TextMesh>(row, "word_Distance");
+		hire.waitTimeTm = Part<TextMesh>(row, "word_WaitTime");
+		hire.mechLevelNt = Number(row, "mechLevel");
+		hire.headPhotoObj = Child(row, "headPhoto");
+		hire.headPhotoObj.AddComponent<MeshRenderer>();
+		hire.btnHireObjArr = new[] { Child(row, "btn_NoHire"), Child(row, "btn_HireCoolDown"), Child(row, "btn_Hired") };
+		return row;
+	}
+
+	/// <summary>The player icon on RolePlane's top bar, where the hell-mode star is put.</summary>
+	static void PlayerIcon(RolePlane role)
+	{
+		Child(Child(Child(role.gameObject, "man_TopPlane"), "man_Info"), "tex_PlayerIcon");
+	}
+
+	/// <summary>The level-detail screen opened for the level as a flag tap opens it.</summary>
+	static LevelDetailPlane OpenLevelDetail(int id)
+	{
+		SelectLevel.li = SelectLevel.GetLevelInfoByID(id, LevelPlane.isHellMode);
+		PlaneHandle.InstantiatePlane(LevelDetailPrefab(), false, null);
+		EngineLoop.Step();
+		return LevelDetailPlane.self;
 	}
 
 	public override void Dispose()
@@ -190,7 +378,6 @@ public class LevelEntryTests : GameTest
 		LogIn();
 		MainCamera();
 		LevelPlane plane = BuildLevelPlane();
-		plane.trHell = Child(plane.gameObject, "Hell").transform;
 		LevelPlane.isHellMode = false;
 		Assert.Equal(0, Data.levelStarInfo[4010]);
 
@@ -259,5 +446,94 @@ public class LevelEntryTests : GameTest
 		Assert.True(box.selectPlaneObj.activeSelf);
 		Assert.NotEqual("Level", Application.loadedLevelName);
 		Assert.Equal(5, (int)server.State["Phy_power"]);
+	}
+
+	[Fact]
+	public void J08_BattleGoblinShowsTheMapAndAFlagOpensItsLevel()
+	{
+		server.State["Guide_state"] = 1;
+		LogIn();
+		FriendNet.friendInfoDic.Clear();
+		Data.slStep = 0;
+		MainCamera();
+		LevelPlane plane = BuildLevelPlane();
+		GameObject goblin = BuildStepPlane();
+		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
+		BuildBoxPlane();
+		PlayerIcon(RolePlane.self);
+		MapPoolPrefabs(LevelDetailPrefab());
+
+		Tap(goblin);
+		Run(() => plane.isLevelPlaneShow && plane.levelButtons.Count == 10);
+		EngineLoop.Step();
+
+		Assert.Equal(1, plane.curLevel);
+		Assert.NotNull(plane.objMap1.renderer.sharedMaterial.mainTexture);
+		// the played levels (1001-1003) and the first unplayed one can be tapped, the rest are shut
+		Assert.Equal(new[] { true, true, true, true, false, false, false, false, false, false },
+			plane.levelButtons.Select(b => b.collider.enabled).ToArray());
+		Assert.True(plane.levelButtons[0].starObj[2].activeSelf);
+		Assert.False(plane.levelButtons[2].starObj[1].activeSelf);
+		Assert.Equal(3, plane.objMap1.GetComponentsInChildren<PackedSprite>().Count(ps => ps.name == "Windmill"));
+		Assert.True(PlaneManager.isCanTouch);
+
+		TapControl(plane.levelButtons[3].control);
+		Run(() => LevelDetailPlane.self != null && PlaneManager.isCanTouch);
+
+		Assert.Equal(1004, SelectLevel.li.id);
+		Assert.True(LevelDetailPlane.self.levelDetailInfo.limitLessTm.gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J08_NoRunsLeftTodayShowsInfoBox9()
+	{
+		server.State["Level_limit"] = new JsonObject { ["1004"] = 0 };
+		LogIn();
+		MainCamera();
+		BoxPlane box = BuildBoxPlane();
+		LevelPlane.isHellMode = false;
+		LevelDetailPlane detail = OpenLevelDetail(1004);
+
+		Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
+
+		Assert.True(box.infoPlaneObj.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(109), box.infoWordTm.text);
+		Assert.False(detail.scrollPlane.activeSelf);
+		Assert.DoesNotContain(server.Requests, r => r.mid == 2 && r.aid == 40);
+	}
+
+	[Fact]
+	public void J09_HireAFriendsMechSendsItWithBeginPve()
+	{
+		LogIn();
+		FriendNet.friendInfoDic.Clear();
+		// the SDK's friend list, then the game's card of that friend from the server
+		Data.AddMomoInfo("{\"Id\":\"G:00000002\",\"Name\":\"Two\"}", FriendType.MomoFriend);
+		FriendNet.GetPlayerInfo(new[] { "G:00000002" }, infos => FriendNet.friendInfoDic["G:00000002"].gameUserInfo = infos["G:00000002"]);
+		Run(() => FriendNet.friendInfoDic["G:00000002"].gameUserInfo != null);
+		MainCamera();
+		new GameObject("GuideManager").AddComponent<GuideManager>();
+		new GameObject("MySoundManager").AddComponent<MySoundManager>();
+		BuildLevelPlane();
+		LevelPlane.isHellMode = false;
+		LevelDetailPlane detail = OpenLevelDetail(1005);
+
+		Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
+		HireMechPLane row = detail.slidePlane.slideObjArr.Single().GetComponent<HireMechPLane>();
+		Assert.Equal("G:00000002", row.friendInfoSave.momoUserInfo.id);
+		Assert.Equal(HireObjType.NoHire, row.currentObjType);
+
+		Tap(detail.slidePlane.slideCam.WorldToScreenPoint(row.transform.position));
+		Assert.Equal(HireObjType.Hired, row.currentObjType);
+		Assert.Same(FriendNet.friendInfoDic["G:00000002"], SelectLevel.employInfo);
+
+		Tap(detail.scrollPlane.transform.FindChild("btn_BeginBattle").gameObject);
+		Run(() => Application.loadedLevelName == "Level");
+
+		JsonObject sent = LastRequest(server, 2, 40);
+		Assert.Equal(1005, (int)sent["Level"]);
+		Assert.Equal("G:00000002", (string)sent["EmployID"]);
+		Assert.Equal((int)FriendType.MomoFriend, (int)sent["EmployClass"]);
 	}
 }

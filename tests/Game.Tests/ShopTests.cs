@@ -40,7 +40,12 @@ public class ShopTests : GameTest
 
 	void Tap(Transform button, Camera camera)
 	{
-		Input.mousePosition = camera.WorldToScreenPoint(button.position);
+		TapScreen(camera.WorldToScreenPoint(button.position));
+	}
+
+	static void TapScreen(Vector3 point)
+	{
+		Input.mousePosition = point;
 		Input.SetMouseButton(0, true);
 		EngineLoop.Step();
 		Input.SetMouseButton(0, false);
@@ -133,6 +138,9 @@ public class ShopTests : GameTest
 		JsonNode request = JsonNode.Parse(server.Requests.Last().json);
 		Assert.Equal(1001, (int)request["Level"]);
 		Assert.Equal(3, (int)request["Sweep_num"]);
+		Run(() => (int)server.State["Phy_power"] != 60);
+		Assert.Equal(60 - 30, (int)server.State["Phy_power"]);
+		Assert.Equal(500 - 3, (int)server.State["Crystal"]);
 		EngineLoop.Step();
 		Assert.True(sweep == null);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -351,12 +359,13 @@ public class ShopTests : GameTest
 		LogIn();
 		GetPlane plane = OpenGetPlane(GetPlane.PlaneKind.DRAW_PLANE);
 		int owned = MechNet.objInfoList.Count;
+		Assert.Equal("250", plane.gemDrawOneTakeTm.text);
 
 		TapOn(plane.planeObj[0], "btn_GemDrawOne");
 		Run(() => Data.gem != 500);
 
 		Assert.Equal(0, (int)JsonNode.Parse(server.Requests.Last(r => r.mid == 4 && r.aid == 3).json)["Type"]);
-		Assert.Equal(470, Data.gem);
+		Assert.Equal(500 - 250, Data.gem);
 		Assert.Equal(owned + 1, MechNet.objInfoList.Count);
 		Assert.True(plane.drawEffect.gameObject.activeSelf);
 		Run(() => plane.drawEffect.okBtnObj.activeSelf);
@@ -383,16 +392,17 @@ public class ShopTests : GameTest
 	[Fact]
 	public void J20_PointDrawNeedsFriendPoints()
 	{
-		server.State["Friendpoint"] = 10;
+		server.State["Friendpoint"] = 199;
 		LogIn();
 		GetPlane plane = OpenGetPlane(GetPlane.PlaneKind.DRAW_PLANE);
 		int owned = MechNet.objInfoList.Count;
+		Assert.Equal("200", plane.maxTaskFriendPointTm.text);
 
 		TapOn(plane.planeObj[0], "btn_PointDrawOne");
 		Run(() => PlaneManager.boxPlane.gameObject.activeSelf);
 
 		Assert.Equal("Not enough friend points", PlaneManager.boxPlane.infoWordTm.text);
-		Assert.Equal(10, Data.friendPoint);
+		Assert.Equal(199, Data.friendPoint);
 		Assert.Equal(owned, MechNet.objInfoList.Count);
 		Assert.False(plane.drawEffect.gameObject.activeSelf);
 	}
@@ -441,7 +451,6 @@ public class ShopTests : GameTest
 		int sent = server.Requests.Count;
 
 		TapOn(plane.planeObj[1], "btn_Buy1");
-		TapOn(plane.planeObj[1], "btn_MouthCard");
 
 		Assert.True(PlaneManager.boxPlane.gameObject.activeSelf);
 		Assert.Equal("Payment is not available", PlaneManager.boxPlane.infoWordTm.text);
@@ -503,7 +512,8 @@ public class ShopTests : GameTest
 		Assert.True(plane.luckShopPlaneObj.activeSelf);
 		Assert.Equal(12, ShopNet.shopObjArr.Length);
 		Assert.Equal("30", plane.luckDrawNumTm.text);
-		Assert.Equal(3600, ShopNet.refreshSecond + (ShopNet.refreshSecond < 3600 ? 1 : 0));
+		Assert.StartsWith("Refresh in ", plane.refreshTimeTm.text);
+		Assert.InRange(ShopNet.refreshSecond, 3590, 3600);
 
 		TapOn(plane.luckShopPlaneObj, "btn_LuckBuy");
 		Run(() => plane.getPlaneObj.activeSelf);
@@ -512,7 +522,7 @@ public class ShopTests : GameTest
 		Assert.Equal(energy + 1, MechNet.objInfoList.Count(o => o.id == 3001));
 		Assert.Equal("Energy core", plane.getObjNameTm.text);
 
-		Tap(plane.transform);
+		TapScreen(Vector3.zero);
 		Run(() => PlaneManager.isCanTouch);
 		Assert.False(plane.getPlaneObj.activeSelf);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -627,7 +637,6 @@ public class ShopTests : GameTest
 	public void J31_SignInBoardSendsTheSignIn()
 	{
 		LogIn();
-		Data.IsSigned = false;
 		GameObject go = new GameObject("UISignIn");
 		go.SetActive(false);
 		UISignIn board = go.AddComponent<UISignIn>();

@@ -3,6 +3,7 @@
 // MomoMsgManager object.
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +22,11 @@ public class SocialTests : GameTest
 		root.AddComponent<UIRoot>();
 		Child<Camera>(root, "Camera").gameObject.AddComponent<UICamera>();
 		// the float-message prefab holds a label
-		((GameObject)Resources.Load("Prefabs/UICommon/float_message")).AddComponent<UILabel>();
+		GameObject message = new GameObject("float_message");
+		message.SetActive(false);
+		message.AddComponent<UILabel>();
+		EngineLoop.AddAsset("Prefabs/UICommon/float_message", message);
+		// a fresh program has not made the float message yet (it keeps the UI Root and prefab it found first)
 		typeof(FloatMessage).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		momo = new GameObject("MomoMsgManager");
 		momo.AddComponent<MomoMsgManager>();
@@ -355,9 +360,8 @@ public class SocialTests : GameTest
 	/// <summary>The player-card prefab: its texts, sprites, buttons and its own camera at z -10 looking at the buttons.</summary>
 	static GameObject PlayerCardPrefab()
 	{
-		// a blank prefab asset (not in the scene) to build the card on
-		GameObject card = (GameObject)Resources.Load("Emoji", typeof(GameObject));
-		card.name = "PlayerCardPlane";
+		GameObject card = new GameObject("PlayerCardPlane");
+		card.SetActive(false);
 		PlayerCardPlane plane = card.AddComponent<PlayerCardPlane>();
 		plane.unloadArrMat = new Material[0];
 		plane.playerSexPs = Child<PackedSprite>(card, "sex");
@@ -383,13 +387,14 @@ public class SocialTests : GameTest
 			button.transform.localPosition = new Vector3(x, 0, 0);
 			x += 3f;
 		}
+		EngineLoop.AddAsset("PlayerCardPlane", card);
 		return card;
 	}
 
-	/// <summary>Taps the button through the input at the screen's centre, where it is moved: pressed in one frame, released in the next.</summary>
+	/// <summary>Taps the button through the input at the screen's centre, where it is moved at its depth: pressed in one frame, released in the next.</summary>
 	static void Tap(GameObject button)
 	{
-		button.transform.position = Vector3.zero;
+		button.transform.position = new Vector3(0, 0, button.transform.position.z);
 		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 		Input.SetMouseButton(0, true);
 		EngineLoop.Step();
@@ -437,5 +442,200 @@ public class SocialTests : GameTest
 		Assert.True(server.State["Sent_requests"].AsObject().ContainsKey("G:00000003"));
 		Assert.True(PlayerCardPlane.self.btnApplication.activeSelf);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(2), RolePlane.self.tipsTm.text);
+	}
+
+	// ---- J33 rank ----
+
+	static NumControlText Number(GameObject parent, string name)
+	{
+		NumControlText number = Child<NumControlText>(parent, name);
+		number.numPlane = Child<PackedSprite>(number.gameObject, "num").gameObject;
+		return number;
+	}
+
+	/// <summary>The list's row: photo, name, distance, sex, medal, mech, energy mark, background, score and rank.</summary>
+	static RankBox RankRow(GameObject parent)
+	{
+		RankBox row = Child<RankBox>(parent, "RankBox");
+		GameObject go = row.gameObject;
+		row.photoObj = Child<MeshRenderer>(go, "photo").gameObject;
+		row.nameTm = Child<TextMesh>(go, "name");
+		row.distanceTm = Child<TextMesh>(go, "distance");
+		row.sexPs = Child<PackedSprite>(go, "sex");
+		row.rankMedalPs = Child<PackedSprite>(go, "rankMedal");
+		row.mechPs = Child<PackedSprite>(go, "mech");
+		row.phySendPs = Child<PackedSprite>(go, "btn_SendPhy");
+		row.boxBgPs = Child<PackedSprite>(go, "boxBg");
+		row.scoreNt = Number(go, "score");
+		row.rankNt = Number(go, "rank");
+		return row;
+	}
+
+	/// <summary>The world-rank reward window prefab: title, reward rows (gold, crystal), frame and confirm button.</summary>
+	static GameObject RankRewardPrefab()
+	{
+		GameObject window = new GameObject("ReceiveAwards");
+		window.SetActive(false);
+		ReceiveAwards awards = window.AddComponent<ReceiveAwards>();
+		awards.btnConfirm = Child<UIButton>(window, "btn_Confirm");
+		awards.titleRewardTm = Child<TextMesh>(Child<Transform>(window, "title").gameObject, "titleReward");
+		awards.rewardPlane = Child<Transform>(window, "rewardPlane").gameObject;
+		awards.rewardPlane.SetActive(false);
+		awards.btnWordPs = Child<PackedSprite>(window, "btnWord");
+		awards.goldNt = Number(Child<Transform>(window, "gold").gameObject, "goldNum");
+		awards.crystalNt = Number(Child<Transform>(window, "crystal").gameObject, "crystalNum");
+		awards.crystalPs = Child<PackedSprite>(awards.crystalNt.transform.parent.gameObject, "crystalIcon");
+		awards.frameInPs = Child<PackedSprite>(window, "frameIn");
+		awards.frameOutPs = Child<PackedSprite>(window, "frameOut");
+		EngineLoop.AddAsset("ReceiveAwards", window);
+		return window;
+	}
+
+	/// <summary>The challenge prefab the ring opens: RankPlane with its LOCAL and WORLD tabs, the challenge plane,
+	/// the reward window and the list (SlidePlane, below the tabs) with its row.</summary>
+	static GameObject RankPlanePrefab()
+	{
+		GameObject prefab = new GameObject("RankPlane");
+		prefab.SetActive(false);
+		RankPlane rank = prefab.AddComponent<RankPlane>();
+		rank.challengePlaneObj = Child<Transform>(prefab, "ChallengePlane").gameObject;
+		rank.triggerBgPsArr = new[] { Child<PackedSprite>(prefab, "btn_TriggerBar1"), Child<PackedSprite>(prefab, "btn_TriggerBar2") };
+		foreach (PackedSprite tab in rank.triggerBgPsArr)
+		{
+			tab.gameObject.AddComponent<BoxCollider>();
+			tab.transform.localPosition = new Vector3(0, 3, 0);
+		}
+		rank.receiveAwardsObj = RankRewardPrefab();
+		SlidePlane slide = rank.slidePlane = Child<SlidePlane>(prefab, "SlidePlane");
+		slide.transform.localPosition = new Vector3(0, -3, 0);
+		slide.slideCam = Child<Camera>(slide.gameObject, "slideCam");
+		slide.topLeftTra = Child<Transform>(slide.gameObject, "topLeft");
+		slide.bottomRightTra = Child<Transform>(slide.gameObject, "bottomRight");
+		slide.dragPointTra = Child<Transform>(slide.gameObject, "dragPoint");
+		slide.dragCol = slide.gameObject.AddComponent<BoxCollider>();
+		slide.slidePrefabObj = RankRow(slide.gameObject).gameObject;
+		EngineLoop.AddAsset("RankPlane", prefab);
+		return prefab;
+	}
+
+	/// <summary>
+	/// Main's hub after the log-in, past level 1-10 and the first guide: RolePlane's tips and top bar, the ring
+	/// (its textures loaded) with the challenge prefab; then the challenge goblin is tapped and RankPlane opens.
+	/// </summary>
+	void OpenRankPlane()
+	{
+		server.State["Guide_state"] = 1;
+		JsonObject stars = new JsonObject();
+		for (int level = 1001; level <= 1010; level++)
+			stars[level.ToString()] = 3;
+		server.State["Level_star"] = stars;
+		OpenMain();
+		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
+		Data.slStep = 0;
+		RolePlaneForTips();
+		RolePlane role = RolePlane.self;
+		role.energyTm = Child<TextMesh>(role.gameObject, "energy");
+		role.gemTm = Child<TextMesh>(role.gameObject, "gem");
+		role.goldTm = Child<TextMesh>(role.gameObject, "gold");
+		role.lvTm = Child<TextMesh>(role.gameObject, "lv");
+		role.nameTm = Child<TextMesh>(role.gameObject, "name");
+		role.playerIconMat = new Material((Shader)null);
+		role.missionNumTm = Child<TextMesh>(role.gameObject, "missionNum");
+		role.missionRedPointPs = Child<PackedSprite>(role.gameObject, "missionRedPoint");
+		role.sysMsgRedPointPs = Child<PackedSprite>(role.gameObject, "sysMsgRedPoint");
+		Camera.main.transform.position = new Vector3(0, 0, -10);
+		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
+		GameObject announcement = new GameObject("Announcement");
+		announcement.AddComponent<BoxCollider>();
+		announcement.AddComponent<Announcement>();
+		announcement.SetActive(false);
+
+		GameObject ring = new GameObject("StepPlane");
+		ring.SetActive(false);
+		StepPlane step = ring.AddComponent<StepPlane>();
+		step.clickChallengeSou = ring.AddComponent<AudioSource>();
+		step.mat = new Material((Shader)null);
+		step.stepPlaneBgMat = new Material((Shader)null);
+		step.planeMainMat = new Material((Shader)null) { name = "PlaneMain" };
+		step.moveStepAnim = ring.AddComponent<Animation>();
+		step.goblinPsArr = new[] { Child<PackedSprite>(ring, "tex_BattleGoblin"), Child<PackedSprite>(ring, "tex_ChallengeGoblin") };
+		step.goblinPsArr[1].gameObject.AddComponent<BoxCollider>();
+		step.stepPsArr = new PackedSprite[0];
+		step.challengePrefabObj = RankPlanePrefab();
+		ring.SetActive(true);
+		Run(() => step.planeMainMat.mainTexture != null && PlaneManager.isCanTouch);
+
+		Tap(step.goblinPsArr[1].gameObject);
+		Run(() => RankPlane.self != null);
+	}
+
+	static RankBox[] RankRows()
+	{
+		return RankPlane.self.slidePlane.slideObjArr.Select(o => o.GetComponent<RankBox>()).ToArray();
+	}
+
+	[Fact]
+	public void J33_LocalRankListsThePlayers()
+	{
+		OpenRankPlane();
+		Tap(RankPlane.self.triggerBgPsArr[0].gameObject);
+		Assert.False(PlaneManager.isCanTouch);
+		// the SDK answers with the ranked users and the player's own rank
+		momo.SendMessage("MomoSuccessFunction", "{\"Id\":\"G:00000002\",\"Name\":\"Two\"};{\"Id\":\"G:00000003\",\"Name\":\"Three\"};7;0");
+		Run(() => RankRows().Length == 2 && PlaneManager.isCanTouch);
+		Assert.Contains(server.Requests, r => r.mid == 2 && r.aid == 60 && r.json.Contains("\"Ids\":[\"G:00000002\",\"G:00000003\"]"));
+		Assert.Equal(new[] { "Two", "Three" }, RankRows().Select(r => r.nameTm.text));
+		Assert.Equal(new[] { 1, 2 }, RankRows().Select(r => r.peopleInfo.rank));
+		Assert.Equal(1020, RankRows()[1].peopleInfo.gameUserInfo.mechInfo.id);
+		Assert.True(RankRows()[0].rankMedalPs.gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J33_EmptyRankingShowsNoRows()
+	{
+		OpenRankPlane();
+		Tap(RankPlane.self.triggerBgPsArr[1].gameObject);
+		momo.SendMessage("MomoSuccessFunction", "");
+		Assert.Empty(RankRows());
+		Assert.True(PlaneManager.isCanTouch);
+		Assert.False(Saw(2, 60));
+	}
+
+	/// <summary>The world-rank reward window RankPlane opens for the player's world rank (5), tapped on its confirm button.</summary>
+	ReceiveAwards ClaimRankReward()
+	{
+		OpenRankPlane();
+		Run(() => ReceiveAwards.self != null && ReceiveAwards.self.rewardPlane.activeSelf);
+		ReceiveAwards window = ReceiveAwards.self;
+		window.btnConfirm.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		Run(() => Saw(8, 4));
+		return window;
+	}
+
+	[Fact]
+	public void J33_ClaimWorldRankReward()
+	{
+		ReceiveAwards window = ClaimRankReward();
+		Assert.Contains(GlobalTextInfo.GetGlobalText(20038, 5), window.titleRewardTm.text);
+		Assert.Equal(4, window.goldNt.Length);
+		Assert.Equal(2, window.crystalNt.Length);
+
+		Run(() => Data.WorldRank == 0);
+		Assert.Equal(21000, Data.gold);
+		Assert.Equal(550, Data.gem);
+		Assert.Equal("21000", RolePlane.self.goldTm.text);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(4), RolePlane.self.tipsTm.text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J33_RankRewardAlreadyClaimed()
+	{
+		server.State["Rank_reward_got"] = 1;
+		ClaimRankReward();
+		Run(() => RolePlane.self.tipsTm.text == GlobalTextInfo.GetGlobalText(11));
+		Assert.Equal(20000, Data.gold);
+		Assert.Equal(5, Data.WorldRank);
 	}
 }

@@ -364,10 +364,14 @@ public class SystemTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact(Skip = "NetTransport race on reconnect: the old socket's ending receive/send works on the static client of the new connection (NetTransport.cs:224,232); left to the lead")]
+	[Fact]
 	public void J43_ResumeInMenusLogsInAgainAndReloadsTheState()
 	{
 		LogIn();
+		// the log-in's reply is handled before its socket thread closes the short connection
+		// (NetTransport.cs:252, 288); a device resumes long after, once the program's own next
+		// connection could start (CallFunction: no client socket left)
+		Run(() => NetTransport._client.Client == null);
 		XCodeMsgManager manager = new GameObject("XCodeMsgManager").AddComponent<XCodeMsgManager>();
 		Data.whichStep = SCENE.main;
 		server.State["Gold"] = 12345;

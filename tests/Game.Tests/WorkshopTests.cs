@@ -1,5 +1,6 @@
 // Main-menu jobs that talk to the server: J22 skills and the worker queue, J23 gunners and their
-// equipment, J24 the mech workshop, J38 the gift code, J41 feature unlocks and tips.
+// equipment, J24 the mech workshop, J38 the gift code, J41 feature unlocks and tips (the "Level" scene from
+// BattleTests' LevelScene; the unlock notice's prefab built here).
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -536,5 +537,99 @@ public class WorkshopTests : GameTest
 		Assert.Equal(GlobalTextInfo.GetGlobalText(14), rolePlane.tipsTm.text);
 		EngineLoop.RunUntil(() => false, 0.5f);
 		Assert.Equal(0, Sent(2, 50));
+	}
+
+	// ---- J41 feature unlocks and tips (FunctionOpen on the boot scene's guide object, run when "Level" loads) ----
+
+	/// <summary>Logged in with the given unlock bits, the boot scene's guide object, then the level entered as LevelPlane.Battle does.</summary>
+	void EnterLevelWithUnlocks(int unlockState, int levelId)
+	{
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Unlock_state"] = unlockState;
+		LogIn();
+		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
+		new GameObject("MySoundManager").AddComponent<MySoundManager>();
+		GameObject guide = new GameObject("GuideManager");
+		guide.AddComponent<GuideManager>();
+		guide.AddComponent<FunctionOpen>();
+		new GameObject("Global").AddComponent<Global>();
+		EngineLoop.OnSceneLoad = name => { if (name == "Level") LevelScene.Build(); };
+		EngineLoop.AddAsset("InfoBoxPlane", InfoBoxPlanePrefab());
+		LevelPlane.isHellMode = false;
+		SelectLevel.li = SelectLevel.levelList.Find(l => l.id == levelId);
+		Loading.LoadLevelAsync("Level");
+		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null);
+	}
+
+	/// <summary>The unlock notice: its backgrounds, picture, texts and the "got it" button.</summary>
+	static GameObject InfoBoxPlanePrefab()
+	{
+		GameObject go = new GameObject("InfoBoxPlane");
+		go.SetActive(false);
+		Transform t = go.transform;
+		InfoBoxPlane box = go.AddComponent<InfoBoxPlane>();
+		box.bg1 = Part<PackedSprite>("bg1", t);
+		box.bg2 = Part<PackedSprite>("bg2", t);
+		box.bgTitle = Part<PackedSprite>("bgTitle", t);
+		box.bgBigTitle = Part<PackedSprite>("bgBigTitle", t);
+		box.bgBigTitle2 = Part<PackedSprite>("bgBigTitle2", t);
+		box.bgInfo1 = Part<PackedSprite>("bgInfo1", t);
+		box.bgInfo2 = Part<PackedSprite>("bgInfo2", t);
+		box.bgInfo3 = Part<PackedSprite>("bgInfo3", t);
+		box.bgInfo4 = Part<PackedSprite>("bgInfo4", t);
+		box.bgInfo5 = Part<PackedSprite>("bgInfo5", t);
+		box.skillIcon = Part<PackedSprite>("skillIcon", t);
+		box.weaknessIcon = Part<PackedSprite>("weaknessIcon", t);
+		box.featureImg = new PackedSprite[0];
+		box.image1 = Part<SimpleSprite>("image1", t);
+		box.trTitle = Part<Transform>("title", t);
+		box.txtTitle = Part<TextMesh>("txtTitle", box.trTitle);
+		box.txtTitle.gameObject.AddComponent<MeshRenderer>();
+		box.trInfo = Part<Transform>("info", t);
+		box.txtInfo = Part<TextMesh>("txtInfo", box.trInfo);
+		box.txtInfo.gameObject.AddComponent<MeshRenderer>();
+		UIButton know = Part<UIButton>("btnKnow", t);
+		know.scriptWithMethodToInvoke = box;
+		know.methodToInvoke = "ButtonPress";
+		box.trBtnKnow = know.transform;
+		return go;
+	}
+
+	[Fact]
+	public void J41_ATowerReachedIsUnlockedWithItsNotice()
+	{
+		EnterLevelWithUnlocks(0, 1001);
+
+		// level 1001 unlocks combine1to2 (bit 0) silently and cannonTower (bit 16) with its notice
+		Run(() => Sent(2, 4) == 1);
+		Assert.Equal(1 | 1 << 16, (int)LastSent(2, 4)["Unlock_state"]);
+		Assert.Equal(1 | 1 << 16, FunctionOpen.unlockState);
+		Assert.True(FunctionOpen.dicUnlockState["cannonTower"]);
+		Assert.False(TouchManager.instance.canHit);
+		Run(() => InfoBoxPlane.self != null && InfoBoxPlane.self.txtTitle.text == "炮塔解锁");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(1 | 1 << 16, (int)server.State["Unlock_state"]);
+
+		InfoBoxPlane.self.trBtnKnow.GetComponent<UIButton>().OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		EngineLoop.Step();
+		Assert.True(InfoBoxPlane.self == null);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(TouchManager.instance.canHit);
+		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("InfoBoxPlane") || e.StackTrace.Contains("TipManager") || e.StackTrace.Contains("FunctionOpen")));
+	}
+
+	[Fact]
+	public void J41_AFeatureAlreadyUnlockedShowsNothing()
+	{
+		// combine1to2 (bit 0) and cannonTower (bit 16), the features of level 1001
+		EnterLevelWithUnlocks(1 | 1 << 16, 1001);
+		EngineLoop.RunUntil(() => false, 3f);
+
+		Assert.Equal(1 | 1 << 16, FunctionOpen.unlockState);
+		Assert.Equal(0, Sent(2, 4));
+		Assert.True(InfoBoxPlane.self == null);
+		Assert.Empty(TipManager.instance.unlockTipList);
+		Assert.True(TouchManager.instance.canHit);
 	}
 }
