@@ -6,12 +6,12 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { OSXEditor = 0, IPhonePlayer = 8, Android = 11 }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { Chinese = 6, English = 10 }
-	public enum KeyCode { None = 0, Escape = 27 }
-	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+	public enum KeyCode { Escape = 27 }
+	public enum FullScreenMovieControlMode { CancelOnInput = 2 }
+	public enum FullScreenMovieScalingMode { AspectFit = 1 }
 
 	public sealed class Application
 	{
@@ -37,7 +37,6 @@ namespace UnityEngine
 			}
 		}
 		public static string loadedLevelName { get { return EngineLoop.levelName; } }
-		public static int loadedLevel { get { return EngineLoop.levelIndex; } }
 		public static void LoadLevel(string name) { EngineLoop.RequestLevel(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.RequestLevel(name); }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
@@ -52,7 +51,6 @@ namespace UnityEngine
 	{
 		public static float time { get { return EngineLoop.time; } }
 		public static float deltaTime { get { return EngineLoop.deltaTime; } }
-		public static float unscaledDeltaTime { get { return EngineLoop.unscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return EngineLoop.unscaledTime; } }
 		public static int frameCount { get { return EngineLoop.frameCount; } }
 		public static float timeScale { get { return EngineLoop.timeScale; } set { EngineLoop.timeScale = value; } }
@@ -100,13 +98,9 @@ namespace UnityEngine
 		static T Get<T>(string key, T fallback) { object v; return Prefs.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
 
 		public static int GetInt(string key) { return Get(key, 0); }
-		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static string GetString(string key) { return Get(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
 		public static void Save()

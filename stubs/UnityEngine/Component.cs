@@ -11,7 +11,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go == null ? null : go.transform; } }
 		public override string name { get { return go == null ? "" : go.name; } set { if (go != null) go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
@@ -30,7 +29,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { go.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component

@@ -16,7 +16,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly List<KeyValuePair<float, Object>> destroyQueue = new List<KeyValuePair<float, Object>>();
-		internal static float time, unscaledTime, deltaTime, unscaledDeltaTime, timeScale = 1f;
+		internal static float time, unscaledTime, deltaTime, timeScale = 1f;
 		internal static int frameCount;
 		internal static string levelName = "Start", pendingLevel;
 		internal static int levelIndex;
@@ -54,7 +54,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledTime += deltaTime;
-			unscaledDeltaTime = deltaTime;
 			EngineLoop.deltaTime = deltaTime * timeScale;
 			time += EngineLoop.deltaTime;
 
@@ -106,7 +105,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroyQueue.Clear();
 			Exceptions.Clear();
-			time = unscaledTime = deltaTime = unscaledDeltaTime = 0;
+			time = unscaledTime = deltaTime = 0;
 			timeScale = 1f;
 			frameCount = 0;
 			levelName = "Start";

@@ -20,7 +20,6 @@ namespace UnityEngine
 	{
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -108,11 +107,6 @@ namespace UnityEngine
 			foreach (Coroutine co in EngineLoop.coroutines)
 				if (co.owner == this && co.methodName == methodName) co.finished = true;
 		}
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in EngineLoop.coroutines)
-				if (co.owner == this && co.stack.Contains(routine)) co.finished = true;
-		}
 		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this); }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
@@ -122,6 +116,5 @@ namespace UnityEngine
 		}
 		public void CancelInvoke() { EngineLoop.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return EngineLoop.invokes.Exists(i => i.owner == this && i.method == methodName); }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		internal byte[] data = new byte[0];
 		public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
 	}
 
@@ -82,7 +81,6 @@ namespace UnityEngine
 
 	public sealed class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public sealed class Font : Object

@@ -24,7 +24,6 @@ namespace UnityEngine
 		readonly Task<KeyValuePair<byte[], string>> task;
 		readonly string fileName;
 		Texture2D tex;
-		AssetBundle bundle;
 
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
@@ -85,7 +84,6 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? task.Result.Value : null; } }
 		public byte[] bytes
 		{
@@ -99,7 +97,6 @@ namespace UnityEngine
 		}
 		public string text { get { return isDone ? Encoding.UTF8.GetString(task.Result.Key).TrimStart('\uFEFF') : ""; } }
 		public Texture2D texture { get { return !isDone ? null : tex ?? (tex = Texture2D.FromBytes(bytes, fileName)); } }
-		public AssetBundle assetBundle { get { return !isDone ? null : bundle ?? (bundle = AssetBundle.FromBytes(bytes, fileName)); } }
 		public void Dispose() { }
 	}
 }

@@ -159,6 +159,28 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void J11_ThreeLevelThreeTowersCombineIntoTheChosenBranch()
+	{
+		EnterLevel();
+		// the power bar spent twice: the buttons build level-3 towers
+		UIButtonManager.ubm.ChangeTowerLevels();
+		UIButtonManager.ubm.ChangeTowerLevels();
+		Build(10);
+		Build(11);
+		Build(18);
+		Assert.Equal("ArrowTower3", Global.placedTower[10].name);
+
+		// a tap on one shows the two branches; the second is chosen
+		Touch(PlaneGrid.gridPos[10]);
+		Assert.Same(Global.placedTower[10].GetComponent<TowerManager2>(), UIButtonManager.ubm.tmBranch);
+		Input_(UIButtonManager.ubm.btnTop2, POINTER_INFO.INPUT_EVENT.TAP);
+		Run(() => Global.placedTower.ContainsKey(10) && Global.placedTower[10].name == "ArrowTower42");
+		Assert.Equal(2, Global.placedTower[10].GetComponent<TowerManager2>().branch);
+		Assert.Equal(4, Global.placedTower[10].GetComponent<TowerManager2>().level);
+		Assert.False(Global.placedTower.ContainsKey(11));
+	}
+
+	[Fact]
 	public void J14_AFullPowerBarRaisesTheTowerButtonsALevel()
 	{
 		EnterLevel();

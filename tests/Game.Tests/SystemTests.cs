@@ -100,6 +100,7 @@ public class SystemTests : GameTest
 		for (int i = 0; i < 5; i++)
 		{
 			GameObject m = Child(monsterRow, "item" + (i + 1));
+			m.transform.localPosition = new Vector3(i - 2f, 0f, 0f);
 			m.AddComponent<BoxCollider>();
 			PreviewMonsterBox box = m.AddComponent<PreviewMonsterBox>();
 			box.monsterPs = m.AddComponent<PackedSprite>();
@@ -132,6 +133,43 @@ public class SystemTests : GameTest
 		mechs.returnButton = Child(plane, "btn_Return").AddComponent<UIButton>();
 		mechs.manMachineCam = mainCam;
 		return plane;
+	}
+
+	/// <summary>The InfoBoxPlane prefab as the monster details fill it: texts, sprites, the rows AdaptivePosition places and the close button wired to ButtonPress.</summary>
+	static InfoBoxPlane BuildInfoBoxPlane()
+	{
+		GameObject plane = new GameObject("InfoBoxPlane");
+		plane.SetActive(false);
+		InfoBoxPlane box = plane.AddComponent<InfoBoxPlane>();
+		box.image1 = Child(plane, "Image").AddComponent<SimpleSprite>();
+		box.trTitle = Child(plane, "Title").transform;
+		box.txtTitle = Child(box.trTitle.gameObject, "Text").AddComponent<TextMesh>();
+		box.txtTitle.gameObject.AddComponent<MeshRenderer>();
+		box.trInfo3 = Child(plane, "Info3").transform;
+		box.txtInfo3_1 = Child(box.trInfo3.gameObject, "Text1").AddComponent<TextMesh>();
+		box.txtInfo3_1.gameObject.AddComponent<MeshRenderer>();
+		box.txtInfo3_2 = Child(box.trInfo3.gameObject, "Text2").AddComponent<TextMesh>();
+		box.txtInfo3_3 = Child(box.trInfo3.gameObject, "Text3").AddComponent<TextMesh>();
+		box.bgBigTitle = Child(plane, "BgBigTitle").AddComponent<PackedSprite>();
+		box.bgBigTitle2 = Child(plane, "BgBigTitle2").AddComponent<PackedSprite>();
+		box.bgTitle = Child(plane, "BgTitle").AddComponent<PackedSprite>();
+		box.bgInfo1 = Child(plane, "BgInfo1").AddComponent<PackedSprite>();
+		box.bgInfo2 = Child(plane, "BgInfo2").AddComponent<PackedSprite>();
+		box.bgInfo3 = Child(plane, "BgInfo3").AddComponent<PackedSprite>();
+		box.bgInfo4 = Child(plane, "BgInfo4").AddComponent<PackedSprite>();
+		box.bgInfo5 = Child(plane, "BgInfo5").AddComponent<PackedSprite>();
+		box.skillIcon = Child(box.trInfo3.gameObject, "SkillIcon").AddComponent<PackedSprite>();
+		box.weaknessIcon = Child(box.trInfo3.gameObject, "WeaknessIcon").AddComponent<PackedSprite>();
+		box.featureImg = new PackedSprite[0];
+		box.bg1 = Child(plane, "Bg1").AddComponent<PackedSprite>();
+		box.bg2 = Child(plane, "Bg2").AddComponent<PackedSprite>();
+		box.bg3 = Child(plane, "Bg3").AddComponent<PackedSprite>();
+		box.trBtnKnow = Child(plane, "btn_Know").transform;
+		UIButton know = box.trBtnKnow.gameObject.AddComponent<UIButton>();
+		know.scriptWithMethodToInvoke = box;
+		know.methodToInvoke = "ButtonPress";
+		EngineLoop.AddAsset("InfoBoxPlane", plane);
+		return box;
 	}
 
 	/// <summary>A tap on the list row of the given setting: press on the drag box, release on the row's button.</summary>
@@ -248,6 +286,38 @@ public class SystemTests : GameTest
 		EngineLoop.Step();
 		Assert.True(handbook == null);
 		Assert.True(setting.manSliderTra.gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J37_TappingAMonsterOpensItsDetailBox()
+	{
+		ResetSettings();
+		Data.isMomoUser = false;
+		new GameObject("MySoundManager").AddComponent<MySoundManager>();
+		BuildInfoBoxPlane();
+		SettingPlane setting = BuildSettingPlane();
+		TapSetting(setting, SettingItemType.MonsterPreview);
+		EngineLoop.Step();
+		MonsterPreviewPlane handbook = setting.GetComponentInChildren<MonsterPreviewPlane>();
+		PreViewPlane page = handbook.slidePlane.slideObjArr[0].GetComponent<PreViewPlane>();
+		TapOn(slideCam, page.previewMonsterBoxArr[0].transform);
+		// the tip bundle TuFu_Tip is read, then the box is made under the settings plane
+		Run(() => setting.GetComponentInChildren<InfoBoxPlane>() != null);
+		InfoBoxPlane box = setting.GetComponentInChildren<InfoBoxPlane>();
+		// MonsterInfo of "1_TuFu"
+		Assert.Equal("屠夫", box.txtTitle.text);
+		Assert.Equal("A slow butcher.", box.txtInfo3_1.text);
+		Assert.Equal("Magic.", box.txtInfo3_3.text);
+		Assert.False(box.bg3.IsHidden());
+		Assert.False(box.bgInfo3.IsHidden());
+		Assert.NotNull(box.image1.renderer.material.mainTexture);
+		Assert.Equal(LayerMask.NameToLayer("TapEffect"), box.gameObject.layer);
+
+		box.trBtnKnow.GetComponent<UIButton>().OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		EngineLoop.Step();
+		Assert.True(box == null);
+		Assert.True(handbook.enabled);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

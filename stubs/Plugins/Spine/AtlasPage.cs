@@ -1,7 +1,5 @@
 // Stand-in for spine-csharp's AtlasPage: one texture page of an atlas, handed to a TextureLoader.
 namespace Spine {
 	public class AtlasPage {
-		public string name;
-		public object rendererObject;
 	}
 }

@@ -13,8 +13,4 @@ public class SkeletonDataAsset : ScriptableObject {
 		}
 		return skeletonData;
 	}
-
-	public AnimationStateData GetAnimationStateData () {
-		return new AnimationStateData(GetSkeletonData(false));
-	}
 }

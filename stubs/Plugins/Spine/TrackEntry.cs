@@ -8,8 +8,6 @@ namespace Spine {
 		public float timeScale = 1;
 
 		public Animation Animation { get { return animation; } }
-		public bool Loop { get { return loop; } }
-		public float Time { get { return time; } }
 		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
 
 		override public string ToString () {

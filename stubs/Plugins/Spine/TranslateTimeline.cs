@@ -10,19 +10,10 @@ namespace Spine {
 		internal int boneIndex;
 		internal float[] frames; // time, x, y, ...
 
-		public int BoneIndex { get { return boneIndex; } set { boneIndex = value; } }
-		public float[] Frames { get { return frames; } set { frames = value; } }
 
 		public TranslateTimeline (int frameCount)
 			: base(frameCount) {
 			frames = new float[frameCount * 3];
-		}
-
-		public void SetFrame (int frameIndex, float time, float x, float y) {
-			frameIndex *= 3;
-			frames[frameIndex] = time;
-			frames[frameIndex + 1] = x;
-			frames[frameIndex + 2] = y;
 		}
 
 		override public void Apply (Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha) {
