@@ -61,6 +61,9 @@ namespace UnityEngine
 				if (Runs(b) && !b.started) { b.started = true; CallLifecycle(b, "Start"); }
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (Runs(b) && b.started) CallLifecycle(b, "Update");
+			// What the Updates instantiated starts in this frame, before the Destroys they called take effect.
+			foreach (MonoBehaviour b in behaviours.ToArray())
+				if (Runs(b) && !b.started) { b.started = true; CallLifecycle(b, "Start"); }
 			foreach (Invocation i in invokes.ToArray())
 			{
 				if (i.due > time || !invokes.Contains(i)) continue;

@@ -2,6 +2,9 @@
 // are not written: LevelScene builds the objects they hold, with the project's own components and the
 // inspector fields the code reads.
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using MiniJSON2;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +47,7 @@ public class BattleTests : GameTest
 		Global.isPaused = false;
 		Global.isEnd = false;
 		Data.isUseGuest = false;
+		StaticFunctions.isReplaying = false;
 		MechSumProperty.SetFriendProperty(null);
 		base.Dispose();
 	}
@@ -218,6 +222,42 @@ public class BattleTests : GameTest
 		UIButtonManager.ubm.Pause_Press();
 		Assert.True(Global.isPaused);
 		Assert.False(TouchManager.instance.canHit);
+	}
+
+	[Fact]
+	public void J18_AReplayedTowerPlacementAppearsOnItsCellAtItsTime()
+	{
+		// the replay where InitData reads it (ReadText "temp.txt": the cache folder, encrypted; the LZMA unpack does
+		// nothing): the header, then CreateTower (9) of ArrowTower1 (id 11) on cell 10 at 2 s under hash key 77
+		StaticFunctions.InitCacheUrl();
+		Directory.CreateDirectory(StaticFunctions.fileUrl);
+		File.WriteAllText(StaticFunctions.fileUrl + "temp.txt", StaticFunctions.Encrypt(
+			"{\"mapID\":1001,\"skillEquipInfo\":[1,2,3],\"mechInfo\":[1010,0,0,0]}\n9;2;10;11;77\n"));
+		StaticFunctions.replayStartTime = 0f;
+
+		// what the "play" button of ReplayInit does (GUI.Button is never pressed here), the level load in EnterLevel
+		LevelPlane.isHellMode = false;
+		EnterLevel(1001, () =>
+		{
+			StaticFunctions.isReplaying = true;
+			PlayReplay.InitData();
+			ReplayInit init = new GameObject("Startup").AddComponent<ReplayInit>();
+			typeof(ReplayInit).GetMethod("JoinInLevel_Replay", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(init, new object[] { new JSON { serialized = PlayReplay.lines[0] } });
+		});
+		Assert.Equal(1010, MechNet.currentMechInfo.id);
+		Assert.True(Data.isUseGuest);
+
+		// the Level scene's player of the replay
+		new GameObject("PlayReplay").AddComponent<PlayReplay>();
+		Assert.True(Time.time < 2f);
+		EngineLoop.Step();
+		Assert.False(Global.placedTower.ContainsKey(10));
+		Run(() => Global.placedTower.ContainsKey(10));
+		Assert.True(Time.time > 2f);
+		Assert.Equal("ArrowTower1", Global.placedTower[10].name);
+		Assert.Same(Global.placedTower[10].GetComponent<TowerManager2>(), StaticFunctions.table[77]);
+		Assert.DoesNotContain(10, PlaneGrid.freeSpace);
 	}
 
 	[Fact]
@@ -408,6 +448,8 @@ public static class LevelScene
 			mo.curAnim = mo.monsterSprite.gameObject;
 			mo.curAnim.AddComponent<BoxCollider>();
 			mo.lifeBar = Child<MyLifeBar>(m, "lifeBar");
+			// the bar's sprite, hidden as the monster dies (Monster.HideLifeBar)
+			mo.lifeBar.gameObject.AddComponent<PackedSprite>();
 			mo.trBottomCenter = Child<Transform>(m, "trBottomCenter");
 			mo.actionEffects = new List<ActionEffect>();
 			mo.parasiticMonsters = new List<MonsterOne>();

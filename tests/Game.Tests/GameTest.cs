@@ -64,6 +64,8 @@ public abstract class GameTest : IDisposable
 			EngineLoop.RunUntil(() => !NetTransport.IsTiming(), 15f);
 			EngineLoop.Step();
 		}
+		// and let the last short connection close before the next test opens its own
+		EngineLoop.RunUntil(() => NetTransport._client == null || NetTransport._client.Client == null, 15f);
 		EngineLoop.Reset();
 		server.Stop();
 		try { Directory.Delete(dataDir, true); } catch (IOException) { }

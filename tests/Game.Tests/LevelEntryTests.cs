@@ -1,8 +1,8 @@
 // Level entry jobs: prologue and guide state (J05), level selection (J08), hiring a friend's mech (J09),
-// starting a level (J10), hell mode for adventure levels (J35) and challenge mode (J34). The screens come
-// from prefabs and scenes that are engine assets and are not written: the helpers build the objects those
-// hold, with the project's own components and the inspector fields the tested path reads. The tests stop
-// once "Level" is loaded.
+// starting a level (J10), hell mode for adventure levels (J35), challenge mode (J34) and the legacy world map
+// (J44). The screens come from prefabs and scenes that are engine assets and are not written: the helpers build
+// the objects those hold, with the project's own components and the inspector fields the tested path reads. The
+// tests stop once "Level" (or, from the world map, "Main") is loaded.
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -171,9 +171,27 @@ public class LevelEntryTests : GameTest
 	}
 
 	/// <summary>
-	/// The level-detail prefab: the detail box with its go-on button, and the hire list (SlidePlane) with the battle
-	/// button. The list's rows show in the slide camera; the list's drag collider fills the main camera's view behind
-	/// the buttons.
+	/// A list (SlidePlane) under the parent, its camera under camParent: the rows show in the list's camera (1000 to
+	/// the side); the list's drag collider fills the main camera's view behind the buttons.
+	/// </summary>
+	static SlidePlane List(GameObject parent, GameObject camParent)
+	{
+		SlidePlane slide = Part<SlidePlane>(parent, "SlidePlane");
+		slide.unloadArrMat = new Material[0];
+		slide.slideCam = Part<Camera>(camParent, "SlideCamera");
+		slide.slideCam.transform.localPosition = new Vector3(1000, 0, 0);
+		slide.topLeftTra = Child(slide.gameObject, "topLeft").transform;
+		slide.topLeftTra.localPosition = new Vector3(-2, 2, 0);
+		slide.bottomRightTra = Child(slide.gameObject, "bottomRight").transform;
+		slide.bottomRightTra.localPosition = new Vector3(2, -2, 0);
+		slide.dragPointTra = Child(slide.gameObject, "dragPoint").transform;
+		slide.dragCol = Button(slide.gameObject, "dragCol", 0, 0, 1).GetComponent<BoxCollider>();
+		slide.dragCol.size = new Vector3(40, 40, 1);
+		return slide;
+	}
+
+	/// <summary>
+	/// The level-detail prefab: the detail box with its go-on button, and the hire list with the battle button.
 	/// </summary>
 	static GameObject LevelDetailPrefab()
 	{
@@ -207,17 +225,8 @@ public class LevelEntryTests : GameTest
 		plane.hireLevel = Number(scroll, "hireLevel");
 		plane.wordHireMechTrn = Child(scroll, "word_HireMech").transform;
 		Button(scroll, "btn_BeginBattle", -2, -3, 0);
-		SlidePlane slide = plane.slidePlane = Part<SlidePlane>(scroll, "SlidePlane");
-		slide.unloadArrMat = new Material[0];
-		slide.slideCam = Part<Camera>(go, "SlideCamera");
-		slide.slideCam.transform.localPosition = new Vector3(1000, 0, 0);
-		slide.topLeftTra = Child(slide.gameObject, "topLeft").transform;
-		slide.topLeftTra.localPosition = new Vector3(-2, 2, 0);
-		slide.bottomRightTra = Child(slide.gameObject, "bottomRight").transform;
-		slide.bottomRightTra.localPosition = new Vector3(2, -2, 0);
-		slide.dragPointTra = Child(slide.gameObject, "dragPoint").transform;
-		plane.sliderBoxCol = slide.dragCol = Button(slide.gameObject, "dragCol", 0, 0, 1).GetComponent<BoxCollider>();
-		slide.dragCol.size = new Vector3(40, 40, 1);
+		SlidePlane slide = plane.slidePlane = List(scroll, go);
+		plane.sliderBoxCol = slide.dragCol;
 		slide.slidePrefabObj = HireRow(slide.gameObject);
 		EngineLoop.AddAsset("LevelDetailPlane", go);
 		return go;
@@ -255,6 +264,62 @@ public class LevelEntryTests : GameTest
 		PlaneHandle.InstantiatePlane(LevelDetailPrefab(), false, null);
 		EngineLoop.Step();
 		return LevelDetailPlane.self;
+	}
+
+	static PackedSprite[] Sprites(GameObject parent, string name, int count)
+	{
+		PackedSprite[] sprites = new PackedSprite[count];
+		for (int i = 0; i < count; i++)
+			sprites[i] = Part<PackedSprite>(Child(parent, name + "Bg" + i), name + i);
+		return sprites;
+	}
+
+	/// <summary>
+	/// The legacy world map's object (scene "SelectLevel"): its sprite manager, region buttons, map and background
+	/// sprites with their materials, the sky, the region animations, the star digits and the unlock hints (each in its
+	/// own holder); and what it loads: the cloud pool prefab, the bundle manager, the loader and the sound manager.
+	/// </summary>
+	static BigLevel BuildBigLevel()
+	{
+		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
+		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		new GameObject("MySoundManager").AddComponent<MySoundManager>();
+		GameObject cloud = new GameObject("Cloud");
+		cloud.SetActive(false);
+		cloud.AddComponent<PackedSprite>();
+		EngineLoop.AddAsset("Cloud", cloud);
+		GameObject go = new GameObject("BigLevel");
+		go.SetActive(false);
+		BigLevel map = go.AddComponent<BigLevel>();
+		map.sm = go.AddComponent<SpriteManager>();
+		map.btnBigLevels = new UIButton[8];
+		map.skyTex = new Texture2D[8];
+		for (int i = 0; i < 8; i++)
+			map.btnBigLevels[i] = Part<UIButton>(go, "btn_BigLevel" + (i + 1));
+		map.objSM = Part<MeshRenderer>(go, "SM").gameObject;
+		map.objSM2 = Part<MeshRenderer>(go, "SM2").gameObject;
+		map.objMap = Part<MeshRenderer>(go, "Map").gameObject;
+		map.spriteAlpha = Part<PackedSprite>(go, "Alpha");
+		map.spriteBackground1 = Part<PackedSprite>(go, "Background1");
+		map.spriteBackground2 = Part<PackedSprite>(go, "Background2");
+		map.spriteBackground2.gameObject.AddComponent<MeshRenderer>();
+		map.skyMat = new Material((Shader)null);
+		map.planeMainMat = new Material((Shader)null) { name = "PlaneMain" };
+		PackedSprite[] anim = Sprites(go, "anim", 10);
+		map.spriteLv1_Anim = anim[0];
+		map.spriteLv2_Anim = anim[1];
+		map.spriteLv3_Anim = anim[2];
+		map.spriteLv4_Anim = anim[3];
+		map.spriteLv5_Anim1 = anim[4];
+		map.spriteLv5_Anim2 = anim[5];
+		map.spriteLv6_Anim = anim[6];
+		map.spriteLv7_Anim1 = anim[7];
+		map.spriteLv7_Anim2 = anim[8];
+		map.spriteLv7_Anim3 = anim[9];
+		map.spritDigit = Sprites(go, "digit", 16);
+		map.spriteUnlocks = Sprites(go, "unlock", 14);
+		go.SetActive(true);
+		return map;
 	}
 
 	public override void Dispose()
@@ -388,42 +453,117 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(0, PlayerPrefs.GetInt(NetworkRoutine.info.User_id + "mode"));
 	}
 
-	[Fact]
-	public void J34_ChallengeSendsBeginChallengeAndLoadsLevel()
+	/// <summary>A bar of the challenge list: map, stone and backgrounds, best score, stone text and level, lock mask and
+	/// the sweep panel with its numbers.</summary>
+	static GameObject ChallengeBar(GameObject parent)
 	{
+		GameObject row = Button(parent, "btn_ChallengeBar", 1000, 0.43f, 14);
+		ChallengeBox bar = row.AddComponent<ChallengeBox>();
+		bar.mapPs = Part<PackedSprite>(row, "map");
+		bar.propPs = Part<PackedSprite>(row, "prop");
+		bar.barBgPs = Part<PackedSprite>(row, "barBg");
+		bar.nameBgPs = Part<PackedSprite>(row, "nameBg");
+		bar.sweepBgPsArr = new PackedSprite[0];
+		bar.highPointTm = Part<TextMesh>(row, "highPoint");
+		bar.propExplainTm = Part<TextMesh>(row, "propExplain");
+		bar.maskObj = Child(row, "mask");
+		bar.sweepInfoObj = Child(row, "sweepInfo");
+		bar.propLvNt = Number(row, "propLv");
+		bar.sweepTakePhyNt = Number(row, "sweepTakePhy");
+		bar.sweepWaveNt = Number(row, "sweepWave");
+		bar.startWaveNt = Number(row, "startWave");
+		return row;
+	}
+
+	/// <summary>
+	/// The challenge prefab the ring opens: ChallengePlane on the root, the rank screen (RankPlane, with its normal
+	/// challenge button) and the challenge screen: start, sweep and rank buttons (shown once a bar is chosen), the
+	/// stone panel and the bar list.
+	/// </summary>
+	static GameObject ChallengePrefab()
+	{
+		GameObject go = new GameObject("ChallengePlane");
+		go.SetActive(false);
+		ChallengePlane plane = go.AddComponent<ChallengePlane>();
+		plane.unloadArrMat = new Material[0];
+		plane.levelDetailPlanePrefabObj = LevelDetailPrefab();
+		RankPlane rank = SocialTests.RankPlanePrefab().GetComponent<RankPlane>();
+		rank.transform.parent = go.transform;
+		plane.rankPlaneObj = rank.gameObject;
+		rank.parentPlaneObj = go;
+		Button(rank.gameObject, "btn_NormalChallenge", -3, 3, 0);
+		GameObject screen = plane.challengePlaneObj = rank.challengePlaneObj;
+		plane.rankBtnObj = Button(screen, "btn_Rank", 3, 3, 0);
+		plane.startChallengeBtnObj = Button(screen, "btn_StartChallenge", -2, -3, 0);
+		plane.sweepBtnObj = Button(screen, "btn_Sweep", 2, -3, 0);
+		plane.startChallengeBtnObj.SetActive(false);
+		plane.sweepBtnObj.SetActive(false);
+		plane.propPlaneObj = Child(screen, "PropPlane");
+		plane.slidePlane = List(screen, screen);
+		plane.slidePlane.slidePrefabObj = ChallengeBar(plane.slidePlane.gameObject);
+		EngineLoop.AddAsset("ChallengePlane", go);
+		return go;
+	}
+
+	[Fact]
+	public void J34_NormalChallengeFromRankPlaneSendsBeginChallengeAndLoadsLevel()
+	{
+		// unranked in the world, so no reward window opens over the rank screen
+		server.State["WorldRank"] = 0;
+		LogIn();
+		FriendNet.friendInfoDic.Clear();
+		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
+		MainCamera();
+		PlaneHandle.InstantiatePlane(ChallengePrefab(), false, null);
+		Run(() => RankPlane.self != null && ChallengePlane.self != null);
+
+		Tap(RankPlane.self.transform.FindChild("btn_NormalChallenge").gameObject);
+		ChallengePlane plane = ChallengePlane.self;
+		Run(() => plane.challengePlaneObj.activeSelf);
+		Assert.Equal(ChallengeKind.NORMAL, ChallengeNet.challengeKind);
+		Assert.False(RankPlane.self.gameObject.activeSelf);
+
+		// the first bar, then the start button it shows
+		GameObject bar = plane.slidePlane.slideObjArr[0];
+		Tap(plane.slidePlane.slideCam.WorldToScreenPoint(bar.transform.position));
+		Assert.Equal(0, ChallengePlane.nowSelectLevel);
+		Assert.True(plane.startChallengeBtnObj.activeSelf);
+		Assert.False(plane.sweepBtnObj.activeSelf);
+
+		Tap(plane.startChallengeBtnObj);
+		// the hire screen opens for the bar's level; with no friend to hire it starts the challenge at once
+		Assert.Equal(1011, SelectLevel.li.id);
+		Assert.NotNull(LevelDetailPlane.self);
+		Run(() => Application.loadedLevelName == "Level");
+
+		JsonObject sent = LastRequest(server, 8, 0);
+		Assert.Equal(1011, (int)sent["Chl_id"]);
+		Assert.False(sent.ContainsKey("Employ_id"));
+		Assert.True(Data.isChallengeMode);
+		Assert.Equal(50, PhysicalPowerNet.PhysicalPower);
+		Assert.False(ChallengeNet.isSkip);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J34_HellSweepSendsTheIdNegatedAndStartsAtTheBestWave()
+	{
+		// the hell stages' wave and point pairs follow the 8 normal ones
+		JsonArray waves = server.State["Chl_wave"].AsArray();
+		waves[16] = 25;
+		waves[17] = 900;
 		LogIn();
 		MainCamera();
 		ChallengeNet.challengeKind = ChallengeKind.HELL;
 		ChallengeNet.employFriendInfo = null;
 		ChallengePlane.nowSelectLevel = 0;
 
-		ChallengeNet.BeginChallenge(ChallengePlane.nowSelectLevel);
-		Run(() => Application.loadedLevelName == "Level");
-
-		Assert.Equal(-1011, (int)LastRequest(server, 8, 0)["Chl_id"]);
-		Assert.Equal(1011, SelectLevel.li.id);
-		Assert.NotNull(SelectLevel.li.hellInfo);
-		Assert.Equal(50, PhysicalPowerNet.PhysicalPower);
-		Assert.False(ChallengeNet.isSkip);
-	}
-
-	[Fact]
-	public void J34_SweepSendsSkipChallengeAndStartsAtTheBestWave()
-	{
-		JsonArray waves = server.State["Chl_wave"].AsArray();
-		waves[0] = 25;
-		waves[1] = 900;
-		LogIn();
-		MainCamera();
-		ChallengeNet.challengeKind = ChallengeKind.NORMAL;
-		ChallengeNet.employFriendInfo = null;
-		ChallengePlane.nowSelectLevel = 0;
-
 		ChallengeNet.SkipChallenge(ChallengePlane.nowSelectLevel);
 		Run(() => Application.loadedLevelName == "Level");
 
-		Assert.Equal(1011, (int)LastRequest(server, 8, 2)["Chl_id"]);
+		Assert.Equal(-1011, (int)LastRequest(server, 8, 2)["Chl_id"]);
 		Assert.Equal(1011, SelectLevel.li.id);
+		Assert.NotNull(SelectLevel.li.hellInfo);
 		Assert.True(ChallengeNet.isSkip);
 		Assert.Equal(25, Director.curWaveNum);
 		Assert.Equal(900, ChallengeNet.monsterPoint);
@@ -535,5 +675,42 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(1005, (int)sent["Level"]);
 		Assert.Equal("G:00000002", (string)sent["EmployID"]);
 		Assert.Equal((int)FriendType.MomoFriend, (int)sent["EmployClass"]);
+	}
+
+	[Fact]
+	public void J44_WorldMapShowsRegionStarsAndLocksAndGoesBackToMain()
+	{
+		LogIn();
+		MainCamera();
+		// the camera's mask as Main's ring kept it
+		StaticFunctions.mainCameraLayer = Camera.main.cullingMask;
+		LevelPlane.isHellMode = false;
+		Data.slStep = 0;
+		RolePlane.planeId = RolePlane.PlaneId.NIL;
+		// RolePlane's bars, idle: the map asks them to open the current plane, none
+		GameObject role = new GameObject("RolePlane");
+		role.SetActive(false);
+		RolePlane.self = role.AddComponent<RolePlane>();
+		BigLevel map = BuildBigLevel();
+		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
+
+		Assert.Equal(SCENE.selectlevel, Data.whichStep);
+		// region 1 has 3 + 2 + 1 stars; level 1010 has none, so regions 2-8 show their unlock hint, not their stars
+		Assert.True(map.spritDigit[0].IsHidden());
+		Assert.Equal("6", map.spritDigit[1].GetCurAnim().name);
+		for (int i = 1; i < 8; i++)
+		{
+			Assert.Equal(Vector3.zero, map.spritDigit[i * 2].transform.parent.localScale);
+			Assert.Equal(Vector3.one, map.spriteUnlocks[(i - 1) * 2].transform.parent.localScale);
+		}
+		// a locked region does not open
+		TapControl(map.btnBigLevels[1]);
+		Assert.False(map.isLeveling);
+		Assert.Empty(EngineLoop.Exceptions);
+
+		// RolePlane's back button on the map (Data.whichStep selectlevel, no plane open)
+		map.BackUI();
+		Run(() => Application.loadedLevelName == "Main");
+		Assert.True(map == null);
 	}
 }

@@ -493,7 +493,7 @@ public class SocialTests : GameTest
 
 	/// <summary>The challenge prefab the ring opens: RankPlane with its LOCAL and WORLD tabs, the challenge plane,
 	/// the reward window and the list (SlidePlane, below the tabs) with its row.</summary>
-	static GameObject RankPlanePrefab()
+	internal static GameObject RankPlanePrefab()
 	{
 		GameObject prefab = new GameObject("RankPlane");
 		prefab.SetActive(false);
