@@ -26,17 +26,7 @@ public class BattleTests : GameTest
 		{
 			beforeLevel();
 		}
-		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
-		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
-		new GameObject("MySoundManager").AddComponent<MySoundManager>();
-		GameObject guide = new GameObject("GuideManager");
-		guide.AddComponent<GuideManager>();
-		guide.AddComponent<FunctionOpen>();
-		new GameObject("Global").AddComponent<Global>();
-		EngineLoop.OnSceneLoad = name => { if (name == "Level") LevelScene.Build(); };
-		LevelPlane.isHellMode = false;
-		SelectLevel.li = SelectLevel.levelList.Find(l => l.id == levelId);
-		Loading.LoadLevelAsync("Level");
+		Scenes.LoadLevel(levelId);
 		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
 	}
 
@@ -52,9 +42,9 @@ public class BattleTests : GameTest
 		base.Dispose();
 	}
 
-	static void Input_(UIButton control, POINTER_INFO.INPUT_EVENT evt, float dragY = 0f)
+	static void Drag(UIButton control, Vector3 devicePos)
 	{
-		control.OnInput(new POINTER_INFO { evt = evt, devicePos = new Vector3(0f, dragY, 0f) });
+		control.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.DRAG, devicePos = devicePos });
 	}
 
 	/// <summary>An arrow tower dragged from its button onto a cell (dragged towers show above the finger: released
@@ -63,18 +53,14 @@ public class BattleTests : GameTest
 	{
 		// a sideways drag starts a new tower each time
 		UIButton arrow = GameObject.Find("ArrowTower1").GetComponent<TowerSkillButton>().thisUIButton;
-		arrow.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.DRAG, devicePos = new Vector3(100f, 0f, 0f) });
+		Drag(arrow, new Vector3(100f, 0f, 0f));
 		Touch(PlaneGrid.gridPos[cell] - new Vector3(0f, Global.dragOffsetY, 0f));
 	}
 
 	/// <summary>A touch (down, a frame, up, a frame) at a world point.</summary>
 	static void Touch(Vector3 world)
 	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
+		Scenes.TapScreen(Camera.main.WorldToScreenPoint(world));
 	}
 
 	[Fact]
@@ -89,8 +75,8 @@ public class BattleTests : GameTest
 
 		// tap the tower, then sell and confirm
 		Touch(PlaneGrid.gridPos[10]);
-		Input_(UIButtonManager.ubm.btnTop1, POINTER_INFO.INPUT_EVENT.TAP);
-		Input_(UIButtonManager.ubm.btnTop1, POINTER_INFO.INPUT_EVENT.TAP);
+		Scenes.TapControl(UIButtonManager.ubm.btnTop1);
+		Scenes.TapControl(UIButtonManager.ubm.btnTop1);
 		Run(() => Data.gear == gear);
 		Assert.False(Global.placedTower.ContainsKey(10));
 		Assert.Contains(10, PlaneGrid.freeSpace);
@@ -134,7 +120,7 @@ public class BattleTests : GameTest
 
 		// skill slot 1 holds the FireBall (Skill_equiped "123"); it is dragged onto the monster
 		TowerSkillButton fireBall = GameObject.Find("FireBall").GetComponent<TowerSkillButton>();
-		Input_(fireBall.thisUIButton, POINTER_INFO.INPUT_EVENT.DRAG, 100f);
+		Drag(fireBall.thisUIButton, new Vector3(0f, 100f, 0f));
 		Touch(monster.transform.position);
 		Assert.Equal(1, Global.instance.skillUserDic[201]);
 		Assert.True(fireBall.isCooling);
@@ -177,7 +163,7 @@ public class BattleTests : GameTest
 		// a tap on one shows the two branches; the second is chosen
 		Touch(PlaneGrid.gridPos[10]);
 		Assert.Same(Global.placedTower[10].GetComponent<TowerManager2>(), UIButtonManager.ubm.tmBranch);
-		Input_(UIButtonManager.ubm.btnTop2, POINTER_INFO.INPUT_EVENT.TAP);
+		Scenes.TapControl(UIButtonManager.ubm.btnTop2);
 		Run(() => Global.placedTower.ContainsKey(10) && Global.placedTower[10].name == "ArrowTower42");
 		Assert.Equal(2, Global.placedTower[10].GetComponent<TowerManager2>().branch);
 		Assert.Equal(4, Global.placedTower[10].GetComponent<TowerManager2>().level);
@@ -345,35 +331,35 @@ public static class LevelScene
 		ui.AddComponent<SpriteManager>();
 		UIButtonManager ubm = ui.AddComponent<UIButtonManager>();
 		ubm.SM = ui.GetComponent<SpriteManager>();
-		ubm.pauseBackground = Child<PackedSprite>(ui, "pauseBackground");
-		ubm.spriteSpeedStatus = Child<PackedSprite>(ui, "spriteSpeedStatus");
-		ubm.txtGear = Child<TextMesh>(ui, "txtGear");
-		ubm.txtLife = Child<TextMesh>(ui, "txtLife");
-		ubm.txtWave = Child<TextMesh>(ui, "txtWave");
-		ubm.nctWave = Child<NumControlText>(ui, "nctWave");
-		ubm.monsterPointNt = Child<NumControlText>(ui, "monsterPointNt");
-		ubm.trChallengeReward = Child<Transform>(ui, "trChallengeReward");
-		ubm.trTop = Child<Transform>(ui, "trTop");
-		ubm.trBottom = Child<Transform>(ui, "trBottom");
-		ubm.trLeftBoard = Child<Transform>(ui, "trLeftBoard");
-		ubm.trLevelFeature = Child<Transform>(ui, "trLevelFeature");
+		ubm.pauseBackground = Scenes.Child<PackedSprite>(ui, "pauseBackground");
+		ubm.spriteSpeedStatus = Scenes.Child<PackedSprite>(ui, "spriteSpeedStatus");
+		ubm.txtGear = Scenes.Child<TextMesh>(ui, "txtGear");
+		ubm.txtLife = Scenes.Child<TextMesh>(ui, "txtLife");
+		ubm.txtWave = Scenes.Child<TextMesh>(ui, "txtWave");
+		ubm.nctWave = Scenes.Child<NumControlText>(ui, "nctWave");
+		ubm.monsterPointNt = Scenes.Child<NumControlText>(ui, "monsterPointNt");
+		ubm.trChallengeReward = Scenes.Child<Transform>(ui, "trChallengeReward");
+		ubm.trTop = Scenes.Child<Transform>(ui, "trTop");
+		ubm.trBottom = Scenes.Child<Transform>(ui, "trBottom");
+		ubm.trLeftBoard = Scenes.Child<Transform>(ui, "trLeftBoard");
+		ubm.trLevelFeature = Scenes.Child<Transform>(ui, "trLevelFeature");
 		ubm.topIcons = new Transform[4];
 		for (int i = 0; i < 4; i++)
 		{
-			ubm.topIcons[i] = Child<Transform>(ubm.trTop.gameObject, "topIcon" + i);
+			ubm.topIcons[i] = Scenes.Child<Transform>(ubm.trTop.gameObject, "topIcon" + i);
 		}
 		ubm.bottomButtons = new Transform[8];
 		for (int i = 0; i < 8; i++)
 		{
-			ubm.bottomButtons[i] = Child<Transform>(ubm.trBottom.gameObject, "bottom" + i);
+			ubm.bottomButtons[i] = Scenes.Child<Transform>(ubm.trBottom.gameObject, "bottom" + i);
 		}
-		ubm.powerButton = Child<UIButton>(ui, "powerButton");
+		ubm.powerButton = Scenes.Child<UIButton>(ui, "powerButton");
 		// the power button waits for a full bar (Global.AddPower)
 		ubm.powerButton.controlIsEnabled = false;
-		ubm.powerLock = Child<PackedSprite>(ui, "powerLock");
-		ubm.powerLevel = Child<PackedSprite>(ui, "powerLevel");
-		ubm.progressBar_Green = Child<UIProgressBar>(ui, "progressBar_Green");
-		ubm.progressBar_Yellow = Child<UIProgressBar>(ui, "progressBar_Yellow");
+		ubm.powerLock = Scenes.Child<PackedSprite>(ui, "powerLock");
+		ubm.powerLevel = Scenes.Child<PackedSprite>(ui, "powerLevel");
+		ubm.progressBar_Green = Scenes.Child<UIProgressBar>(ui, "progressBar_Green");
+		ubm.progressBar_Yellow = Scenes.Child<UIProgressBar>(ui, "progressBar_Yellow");
 
 		// the pause plane prefab
 		GameObject pause = new GameObject("PausePlane");
@@ -384,7 +370,7 @@ public static class LevelScene
 		// the sell/branch button prefab: a UIButton with its sprite as last child
 		GameObject top = New("TopButton", all);
 		top.AddComponent<UIButton>();
-		Child<PackedSprite>(top, "sprite");
+		Scenes.Child<PackedSprite>(top, "sprite");
 		ubm.topPrefab = top;
 
 		// the bottom bar: towers "1".."3", skills "4".."6"
@@ -394,11 +380,11 @@ public static class LevelScene
 			b.transform.parent = ubm.bottomButtons[i - 1];
 			TowerSkillButton tsb = b.AddComponent<TowerSkillButton>();
 			tsb.thisUIButton = b.AddComponent<UIButton>();
-			tsb.sprite = Child<PackedSprite>(b, "sprite");
-			tsb.spriteCooling = Child<PackedSprite>(b, "spriteCooling");
-			tsb.spriteLock = Child<PackedSprite>(b, "spriteLock");
-			tsb.spriteFlash = Child<PackedSprite>(b, "spriteFlash");
-			tsb.txtValue = Child<TextMesh>(b, "txtValue");
+			tsb.sprite = Scenes.Child<PackedSprite>(b, "sprite");
+			tsb.spriteCooling = Scenes.Child<PackedSprite>(b, "spriteCooling");
+			tsb.spriteLock = Scenes.Child<PackedSprite>(b, "spriteLock");
+			tsb.spriteFlash = Scenes.Child<PackedSprite>(b, "spriteFlash");
+			tsb.txtValue = Scenes.Child<TextMesh>(b, "txtValue");
 		}
 	}
 
@@ -406,51 +392,51 @@ public static class LevelScene
 	static void BuildPrefabs()
 	{
 		List<GameObject> prefabs = new List<GameObject>();
-		GameObject effect = Prefab("ActionEffect", prefabs);
+		GameObject effect = New("ActionEffect", prefabs);
 		effect.AddComponent<ActionEffect>().sprite = effect.AddComponent<PackedSprite>();
 
-		GameObject tip = Prefab("Tip", prefabs);
+		GameObject tip = New("Tip", prefabs);
 		Tip t = tip.AddComponent<Tip>();
 		t.bc = tip.AddComponent<BoxCollider>();
 		t.sprite = tip.AddComponent<PackedSprite>();
-		Prefab("SimpleSprite", prefabs).AddComponent<SimpleSprite>();
+		New("SimpleSprite", prefabs).AddComponent<SimpleSprite>();
 
-		GameObject tower = Prefab("Tower", prefabs);
+		GameObject tower = New("Tower", prefabs);
 		tower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
 		ArrowTower at = tower.AddComponent<ArrowTower>();
 		at._transform = tower.transform;
-		at.childImage = Child<Transform>(tower, "Image").gameObject;
-		at.animSprite = Child<PackedSprite>(at.childImage, "animSprite");
-		at.attackRangeSprite = Child<PackedSprite>(tower, "attackRangeSprite");
-		at.trFirePoint = Child<Transform>(tower, "trFirePoint");
-		at.trBottomCenter = Child<Transform>(tower, "trBottomCenter");
+		at.childImage = Scenes.Child<Transform>(tower, "Image").gameObject;
+		at.animSprite = Scenes.Child<PackedSprite>(at.childImage, "animSprite");
+		at.attackRangeSprite = Scenes.Child<PackedSprite>(tower, "attackRangeSprite");
+		at.trFirePoint = Scenes.Child<Transform>(tower, "trFirePoint");
+		at.trBottomCenter = Scenes.Child<Transform>(tower, "trBottomCenter");
 		// no branch yet (a pooled tower is reset to 0 on despawn; the combine reads 0 as none)
 		at.branch = 0;
 
-		GameObject projectile = Prefab("Projectile", prefabs);
+		GameObject projectile = New("Projectile", prefabs);
 		projectile.AddComponent<Projectile>().sprite = projectile.AddComponent<PackedSprite>();
 
-		GameObject damageNum = Prefab("DamageNum", prefabs);
+		GameObject damageNum = New("DamageNum", prefabs);
 		damageNum.AddComponent<DamageNum>().textMesh = damageNum.AddComponent<TextMesh>();
 
-		GameObject preButton = Prefab("PreButton", prefabs);
+		GameObject preButton = New("PreButton", prefabs);
 		preButton.AddComponent<PreButton>();
 
 		foreach (string name in new[] { "TuFu", "LieHu" })
 		{
-			GameObject m = Prefab(name, prefabs);
+			GameObject m = New(name, prefabs);
 			// the monster's Awake takes the pool's callbacks from the prefab's PoolObject
 			m.AddComponent<PoolObject>();
 			MonsterOne mo = m.AddComponent<MonsterOne>();
 			mo._transform = m.transform;
 			// the sprite's child holds the collider the touches and skills hit
-			mo.monsterSprite = Child<PackedSprite>(m, "curAnim");
+			mo.monsterSprite = Scenes.Child<PackedSprite>(m, "curAnim");
 			mo.curAnim = mo.monsterSprite.gameObject;
 			mo.curAnim.AddComponent<BoxCollider>();
-			mo.lifeBar = Child<MyLifeBar>(m, "lifeBar");
+			mo.lifeBar = Scenes.Child<MyLifeBar>(m, "lifeBar");
 			// the bar's sprite, hidden as the monster dies (Monster.HideLifeBar)
 			mo.lifeBar.gameObject.AddComponent<PackedSprite>();
-			mo.trBottomCenter = Child<Transform>(m, "trBottomCenter");
+			mo.trBottomCenter = Scenes.Child<Transform>(m, "trBottomCenter");
 			mo.actionEffects = new List<ActionEffect>();
 			mo.parasiticMonsters = new List<MonsterOne>();
 		}
@@ -461,27 +447,12 @@ public static class LevelScene
 		}
 	}
 
+	/// <summary>An inactive object kept in the list (activated with the scene, or made a pool's asset).</summary>
 	static GameObject New(string name, List<GameObject> all)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
 		all.Add(go);
 		return go;
-	}
-
-	/// <summary>An inactive template the pool clones, made an asset once built.</summary>
-	static GameObject Prefab(string name, List<GameObject> prefabs)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		prefabs.Add(go);
-		return go;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 }

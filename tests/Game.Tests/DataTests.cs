@@ -38,11 +38,6 @@ public class DataTests : GameTest
 		Assert.Equal(1234, Data.GetRealInt(hidden));
 		Assert.Equal(-5, Data.GetRealInt(Data.GetStringWithInt(-5)));
 		Assert.Equal(0, Data.GetRealInt(null));
-
-		// as the game keeps an equipment level and the challenge points
-		Assert.Equal(3, new GunnerEquipInfo(6001, 3).lv);
-		ChallengeNet.monsterPoint = 340;
-		Assert.Equal(340, ChallengeNet.monsterPoint);
 	}
 
 	[Fact]

@@ -10,85 +10,27 @@ using Xunit;
 
 public class LevelEntryTests : GameTest
 {
-	/// <summary>The scene's main camera, looking down +z from 10 in front of the screens.</summary>
-	static void MainCamera()
-	{
-		GameObject go = new GameObject("Main Camera");
-		go.tag = "MainCamera";
-		go.transform.position = new Vector3(0, 0, -10);
-		go.AddComponent<Camera>();
-	}
-
-	static T Part<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
-	}
-
-	/// <summary>A hit target: a box collider at the local position.</summary>
-	static GameObject Button(GameObject parent, string name, float x, float y, float z)
-	{
-		GameObject go = Child(parent, name);
-		go.transform.localPosition = new Vector3(x, y, z);
-		go.AddComponent<BoxCollider>();
-		return go;
-	}
-
-	/// <summary>A press and release of the finger over the object.</summary>
-	static void Tap(GameObject target)
-	{
-		Tap(Camera.main.WorldToScreenPoint(target.transform.position));
-	}
-
-	static void Tap(Vector3 screenPoint)
-	{
-		Input.mousePosition = screenPoint;
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
-	}
-
-	static void TapControl(AutoSpriteControlBase control)
-	{
-		control.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
-	}
-
-	static NumControlText Number(GameObject parent, string name)
-	{
-		NumControlText number = Part<NumControlText>(parent, name);
-		number.numPlane = new GameObject("num");
-		number.numPlane.AddComponent<PackedSprite>();
-		return number;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
 	/// <summary>The level-select screen of the "Main" scene, with what Awake, Start and Battle read.</summary>
 	static LevelPlane BuildLevelPlane()
 	{
 		GameObject go = new GameObject("LevelPlane");
 		go.SetActive(false);
 		LevelPlane plane = go.AddComponent<LevelPlane>();
-		plane.modeButton = Child(go, "btn_Mode").AddComponent<UIButton>();
-		plane.modeSprite = Child(go, "ModeSprite").AddComponent<PackedSprite>();
-		plane.objSM = Child(go, "SM");
+		plane.modeButton = Scenes.Child(go, "btn_Mode").AddComponent<UIButton>();
+		plane.modeSprite = Scenes.Child(go, "ModeSprite").AddComponent<PackedSprite>();
+		plane.objSM = Scenes.Child(go, "SM");
 		plane.objSM.AddComponent<MeshRenderer>();
-		plane.objMap1 = Child(go, "Map1");
-		plane.objMap2 = Child(go, "Map2");
+		plane.objMap1 = Scenes.Child(go, "Map1");
+		plane.objMap2 = Scenes.Child(go, "Map2");
 		foreach (GameObject map in new[] { plane.objMap1, plane.objMap2 })
 		{
 			map.AddComponent<SimpleSprite>();
 			map.AddComponent<BoxCollider>();
 			map.AddComponent<MeshRenderer>();
 		}
-		plane.trHell = Child(go, "Hell").transform;
-		plane.buttonLeft = Part<UIButton>(go, "btn_Left");
-		plane.buttonRight = Part<UIButton>(go, "btn_Right");
+		plane.trHell = Scenes.Child(go, "Hell").transform;
+		plane.buttonLeft = Scenes.Child<UIButton>(go, "btn_Left");
+		plane.buttonRight = Scenes.Child<UIButton>(go, "btn_Right");
 		go.SetActive(true);
 		EngineLoop.Step();
 		return plane;
@@ -97,53 +39,21 @@ public class LevelEntryTests : GameTest
 	/// <summary>RolePlane's message box (PlaneManager.boxPlane) with its info and select panels.</summary>
 	static BoxPlane BuildBoxPlane()
 	{
-		GameObject tap = new GameObject("TapEffect");
-		TapEffect tapEffect = tap.AddComponent<TapEffect>();
-		tapEffect.cam = tap.AddComponent<Camera>();
-		tapEffect.ps = Part<ParticleSystem>(tap, "ParticleSystem");
-		tapEffect.trParticleSystem = tapEffect.ps.transform;
-		GameObject role = new GameObject("RolePlane");
-		role.SetActive(false);
-		RolePlane.self = role.AddComponent<RolePlane>();
-		RolePlane.self.unloadArrMat = new Material[0];
-		GameObject go = Child(role, "BoxPlane");
-		go.transform.parent = null;
-		go.SetActive(false);
-		BoxPlane box = go.AddComponent<BoxPlane>();
-		box.unloadArrMat = new Material[0];
-		box.selectPlaneObj = Child(go, "SelectPlane");
-		box.infoPlaneObj = Child(go, "InfoPlane");
-		box.selectWordTm = Child(go, "SelectWord").AddComponent<TextMesh>();
-		box.infoWordTm = Child(go, "InfoWord").AddComponent<TextMesh>();
-		box.showBoxAnim = go.AddComponent<Animation>();
-		RolePlane.self.boxPlaneScript = box;
-		return box;
+		return Scenes.Hub(Vector3.zero).boxPlaneScript;
 	}
 
 	/// <summary>StepPlane's ring with its battle goblin (returned), and what its loading reads: the loader, the bundle
 	/// manager, the sound manager and the closed announcement.</summary>
 	static GameObject BuildStepPlane()
 	{
-		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
-		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
-		new GameObject("MySoundManager").AddComponent<MySoundManager>();
-		GameObject announcement = new GameObject("Announcement");
-		announcement.AddComponent<BoxCollider>();
-		announcement.AddComponent<Announcement>();
-		announcement.SetActive(false);
-		GameObject go = new GameObject("StepPlane");
-		go.SetActive(false);
-		go.AddComponent<AudioSource>();
-		StepPlane step = go.AddComponent<StepPlane>();
-		step.mat = new Material((Shader)null);
-		step.stepPlaneBgMat = new Material((Shader)null);
-		step.planeMainMat = new Material((Shader)null) { name = "PlaneMain" };
-		step.moveStepAnim = go.AddComponent<Animation>();
-		step.clickBattleSou = Part<AudioSource>(go, "clickBattle");
-		Part<SimpleSprite>(go, "tex_PlaneBg");
-		GameObject goblin = Button(go, "tex_BattleGoblin", 0, -3, -5);
+		Scenes.Managers();
+		Scenes.ClosedAnnouncement();
+		StepPlane step = Scenes.Ring();
+		GameObject go = step.gameObject;
+		step.clickBattleSou = Scenes.Child<AudioSource>(go, "clickBattle");
+		Scenes.Child<SimpleSprite>(go, "tex_PlaneBg");
+		GameObject goblin = Scenes.Button(go, "tex_BattleGoblin", 0, -3, -5);
 		step.goblinPsArr = new[] { goblin.AddComponent<PackedSprite>() };
-		step.stepPsArr = step.pvpEffectPsArr = new PackedSprite[0];
 		go.SetActive(true);
 		return goblin;
 	}
@@ -157,12 +67,12 @@ public class LevelEntryTests : GameTest
 		LevelButton lb = flag.AddComponent<LevelButton>();
 		lb.levelDetailPlane = levelDetailPrefab;
 		lb.control = flag.AddComponent<UIButton>();
-		lb.sprite = Part<PackedSprite>(flag, "flag");
-		lb.starObj = new[] { Child(flag, "star1"), Child(flag, "star2"), Child(flag, "star3") };
-		lb.btnfriendHead = Part<UIButton>(flag, "btn_FriendHead");
+		lb.sprite = Scenes.Child<PackedSprite>(flag, "flag");
+		lb.starObj = new[] { Scenes.Child(flag, "star1"), Scenes.Child(flag, "star2"), Scenes.Child(flag, "star3") };
+		lb.btnfriendHead = Scenes.Child<UIButton>(flag, "btn_FriendHead");
 		lb.btnfriendHead.gameObject.SetActive(false);
-		lb.otherFramePs = Part<PackedSprite>(flag, "otherFrame");
-		lb.otherHeadObj = Child(flag, "otherHead");
+		lb.otherFramePs = Scenes.Child<PackedSprite>(flag, "otherFrame");
+		lb.otherHeadObj = Scenes.Child(flag, "otherHead");
 		EngineLoop.AddAsset("LevelButton", flag);
 		GameObject windmill = new GameObject("Windmill");
 		windmill.SetActive(false);
@@ -176,16 +86,13 @@ public class LevelEntryTests : GameTest
 	/// </summary>
 	static SlidePlane List(GameObject parent, GameObject camParent)
 	{
-		SlidePlane slide = Part<SlidePlane>(parent, "SlidePlane");
+		SlidePlane slide = Scenes.Slide(parent);
 		slide.unloadArrMat = new Material[0];
-		slide.slideCam = Part<Camera>(camParent, "SlideCamera");
+		slide.slideCam = Scenes.Child<Camera>(camParent, "SlideCamera");
 		slide.slideCam.transform.localPosition = new Vector3(1000, 0, 0);
-		slide.topLeftTra = Child(slide.gameObject, "topLeft").transform;
 		slide.topLeftTra.localPosition = new Vector3(-2, 2, 0);
-		slide.bottomRightTra = Child(slide.gameObject, "bottomRight").transform;
 		slide.bottomRightTra.localPosition = new Vector3(2, -2, 0);
-		slide.dragPointTra = Child(slide.gameObject, "dragPoint").transform;
-		slide.dragCol = Button(slide.gameObject, "dragCol", 0, 0, 1).GetComponent<BoxCollider>();
+		slide.dragCol = Scenes.Button(slide.gameObject, "dragCol", 0, 0, 1).GetComponent<BoxCollider>();
 		slide.dragCol.size = new Vector3(40, 40, 1);
 		return slide;
 	}
@@ -202,29 +109,29 @@ public class LevelEntryTests : GameTest
 		plane.unloadArrMat = new Material[0];
 		plane.showBoxAnim = go.AddComponent<Animation>();
 
-		GameObject infoObj = Button(go, "LevelDetailInfo", 0, 3, 0);
+		GameObject infoObj = Scenes.Button(go, "LevelDetailInfo", 0, 3, 0);
 		LevelDetailInfo info = plane.levelDetailInfo = infoObj.AddComponent<LevelDetailInfo>();
-		info.levelNt = Number(infoObj, "level");
-		info.numDayTimesNt = Number(infoObj, "dayTimes");
-		info.numExpNt = Number(infoObj, "exp");
-		info.numGoldNt = Number(infoObj, "gold");
-		info.numCostPhysicalNt = Number(infoObj, "costPhysical");
-		info.textCountTm = Part<TextMesh>(infoObj, "word_Count");
-		info.limitLessTm = Part<TextMesh>(infoObj, "word_LimitLess");
+		info.levelNt = Scenes.Number(infoObj, "level");
+		info.numDayTimesNt = Scenes.Number(infoObj, "dayTimes");
+		info.numExpNt = Scenes.Number(infoObj, "exp");
+		info.numGoldNt = Scenes.Number(infoObj, "gold");
+		info.numCostPhysicalNt = Scenes.Number(infoObj, "costPhysical");
+		info.textCountTm = Scenes.Child<TextMesh>(infoObj, "word_Count");
+		info.limitLessTm = Scenes.Child<TextMesh>(infoObj, "word_LimitLess");
 		info.limitLessTm.gameObject.SetActive(false);
-		info.dropItemObj = Child(infoObj, "dropItem");
-		info.earnThingsPs = Part<PackedSprite>(infoObj, "earnThings");
-		info.btnGoOnTra = Button(infoObj, "btn_GoOn", 2, -5, 0).transform;
-		info.comtentTra = Child(infoObj, "content").transform;
-		info.texFrameInPs = Part<PackedSprite>(infoObj, "texFrameIn");
-		info.texFrameOutPs = Part<PackedSprite>(infoObj, "texFrameOut");
+		info.dropItemObj = Scenes.Child(infoObj, "dropItem");
+		info.earnThingsPs = Scenes.Child<PackedSprite>(infoObj, "earnThings");
+		info.btnGoOnTra = Scenes.Button(infoObj, "btn_GoOn", 2, -5, 0).transform;
+		info.comtentTra = Scenes.Child(infoObj, "content").transform;
+		info.texFrameInPs = Scenes.Child<PackedSprite>(infoObj, "texFrameIn");
+		info.texFrameOutPs = Scenes.Child<PackedSprite>(infoObj, "texFrameOut");
 		info.texFrameOutPs.gameObject.AddComponent<BoxCollider>().enabled = false;
 
-		GameObject scroll = plane.scrollPlane = Child(go, "scrollPlane");
+		GameObject scroll = plane.scrollPlane = Scenes.Child(go, "scrollPlane");
 		scroll.SetActive(false);
-		plane.hireLevel = Number(scroll, "hireLevel");
-		plane.wordHireMechTrn = Child(scroll, "word_HireMech").transform;
-		Button(scroll, "btn_BeginBattle", -2, -3, 0);
+		plane.hireLevel = Scenes.Number(scroll, "hireLevel");
+		plane.wordHireMechTrn = Scenes.Child(scroll, "word_HireMech").transform;
+		Scenes.Button(scroll, "btn_BeginBattle", -2, -3, 0);
 		SlidePlane slide = plane.slidePlane = List(scroll, go);
 		plane.sliderBoxCol = slide.dragCol;
 		slide.slidePrefabObj = HireRow(slide.gameObject);
@@ -235,26 +142,26 @@ public class LevelEntryTests : GameTest
 	/// <summary>A row of the hire list: the friend's card with its hire buttons (indexed by HireObjType).</summary>
 	static GameObject HireRow(GameObject parent)
 	{
-		GameObject row = Button(parent, "btn_ScrollObj", 1000, 0.43f, 14);
+		GameObject row = Scenes.Button(parent, "btn_ScrollObj", 1000, 0.43f, 14);
 		HireMechPLane hire = row.AddComponent<HireMechPLane>();
-		hire.friendTypePs = Part<PackedSprite>(row, "friendType");
-		hire.sexPs = Part<PackedSprite>(row, "sex");
-		hire.mechPs = Part<PackedSprite>(row, "mech");
-		hire.scrollBgPs = Part<PackedSprite>(row, "scrollBg");
-		hire.nameTm = Part<TextMesh>(row, "word_Name");
-		hire.distanceTm = Part<TextMesh>(row, "word_Distance");
-		hire.waitTimeTm = Part<TextMesh>(row, "word_WaitTime");
-		hire.mechLevelNt = Number(row, "mechLevel");
-		hire.headPhotoObj = Child(row, "headPhoto");
+		hire.friendTypePs = Scenes.Child<PackedSprite>(row, "friendType");
+		hire.sexPs = Scenes.Child<PackedSprite>(row, "sex");
+		hire.mechPs = Scenes.Child<PackedSprite>(row, "mech");
+		hire.scrollBgPs = Scenes.Child<PackedSprite>(row, "scrollBg");
+		hire.nameTm = Scenes.Child<TextMesh>(row, "word_Name");
+		hire.distanceTm = Scenes.Child<TextMesh>(row, "word_Distance");
+		hire.waitTimeTm = Scenes.Child<TextMesh>(row, "word_WaitTime");
+		hire.mechLevelNt = Scenes.Number(row, "mechLevel");
+		hire.headPhotoObj = Scenes.Child(row, "headPhoto");
 		hire.headPhotoObj.AddComponent<MeshRenderer>();
-		hire.btnHireObjArr = new[] { Child(row, "btn_NoHire"), Child(row, "btn_HireCoolDown"), Child(row, "btn_Hired") };
+		hire.btnHireObjArr = new[] { Scenes.Child(row, "btn_NoHire"), Scenes.Child(row, "btn_HireCoolDown"), Scenes.Child(row, "btn_Hired") };
 		return row;
 	}
 
 	/// <summary>The player icon on RolePlane's top bar, where the hell-mode star is put.</summary>
 	static void PlayerIcon(RolePlane role)
 	{
-		Child(Child(Child(role.gameObject, "man_TopPlane"), "man_Info"), "tex_PlayerIcon");
+		Scenes.Child(Scenes.Child(Scenes.Child(role.gameObject, "man_TopPlane"), "man_Info"), "tex_PlayerIcon");
 	}
 
 	/// <summary>The level-detail screen opened for the level as a flag tap opens it.</summary>
@@ -270,7 +177,7 @@ public class LevelEntryTests : GameTest
 	{
 		PackedSprite[] sprites = new PackedSprite[count];
 		for (int i = 0; i < count; i++)
-			sprites[i] = Part<PackedSprite>(Child(parent, name + "Bg" + i), name + i);
+			sprites[i] = Scenes.Child<PackedSprite>(Scenes.Child(parent, name + "Bg" + i), name + i);
 		return sprites;
 	}
 
@@ -281,9 +188,7 @@ public class LevelEntryTests : GameTest
 	/// </summary>
 	static BigLevel BuildBigLevel()
 	{
-		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
-		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
-		new GameObject("MySoundManager").AddComponent<MySoundManager>();
+		Scenes.Managers();
 		GameObject cloud = new GameObject("Cloud");
 		cloud.SetActive(false);
 		cloud.AddComponent<PackedSprite>();
@@ -295,16 +200,16 @@ public class LevelEntryTests : GameTest
 		map.btnBigLevels = new UIButton[8];
 		map.skyTex = new Texture2D[8];
 		for (int i = 0; i < 8; i++)
-			map.btnBigLevels[i] = Part<UIButton>(go, "btn_BigLevel" + (i + 1));
-		map.objSM = Part<MeshRenderer>(go, "SM").gameObject;
-		map.objSM2 = Part<MeshRenderer>(go, "SM2").gameObject;
-		map.objMap = Part<MeshRenderer>(go, "Map").gameObject;
-		map.spriteAlpha = Part<PackedSprite>(go, "Alpha");
-		map.spriteBackground1 = Part<PackedSprite>(go, "Background1");
-		map.spriteBackground2 = Part<PackedSprite>(go, "Background2");
+			map.btnBigLevels[i] = Scenes.Child<UIButton>(go, "btn_BigLevel" + (i + 1));
+		map.objSM = Scenes.Child<MeshRenderer>(go, "SM").gameObject;
+		map.objSM2 = Scenes.Child<MeshRenderer>(go, "SM2").gameObject;
+		map.objMap = Scenes.Child<MeshRenderer>(go, "Map").gameObject;
+		map.spriteAlpha = Scenes.Child<PackedSprite>(go, "Alpha");
+		map.spriteBackground1 = Scenes.Child<PackedSprite>(go, "Background1");
+		map.spriteBackground2 = Scenes.Child<PackedSprite>(go, "Background2");
 		map.spriteBackground2.gameObject.AddComponent<MeshRenderer>();
-		map.skyMat = new Material((Shader)null);
-		map.planeMainMat = new Material((Shader)null) { name = "PlaneMain" };
+		map.skyMat = Scenes.Mat();
+		map.planeMainMat = Scenes.Mat("PlaneMain");
 		PackedSprite[] anim = Sprites(go, "anim", 10);
 		map.spriteLv1_Anim = anim[0];
 		map.spriteLv2_Anim = anim[1];
@@ -326,11 +231,6 @@ public class LevelEntryTests : GameTest
 	{
 		EngineLoop.OnSceneLoad = null;
 		base.Dispose();
-	}
-
-	static JsonObject LastRequest(GameServer server, int mid, int aid)
-	{
-		return JsonNode.Parse(server.Requests.Last(r => r.mid == mid && r.aid == aid).json).AsObject();
 	}
 
 	/// <summary>A normal-mode adventure level chosen with no hired friend.</summary>
@@ -362,7 +262,7 @@ public class LevelEntryTests : GameTest
 		server.State["Guide_state"] = 0;
 		LogIn();
 		new GameObject("GuideManager").AddComponent<GuideManager>();
-		EngineLoop.OnSceneLoad = name => { if (name == "Main") MainCamera(); };
+		EngineLoop.OnSceneLoad = name => { if (name == "Main") Scenes.MainCamera(); };
 		Data.isUseGuest = false;
 
 		// the prologue's last step (GuideLevel0.Victory3)
@@ -370,7 +270,7 @@ public class LevelEntryTests : GameTest
 		GuideManager.self.SaveGuideState("level0");
 		Run(() => Application.loadedLevelName == "Main");
 
-		Assert.Equal(1, (int)LastRequest(server, 2, 3)["Guide_state"]);
+		Assert.Equal(1, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
 		Assert.Equal(1, (int)server.State["Guide_state"]);
 		Assert.Equal(1, GuideManager.guideState);
 		Assert.True(GuideManager.dicGuideState["level0"]);
@@ -381,7 +281,7 @@ public class LevelEntryTests : GameTest
 	public void J10_StartLevelSendsBeginPveAndLoadsLevel()
 	{
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		BuildLevelPlane();
 		LevelPlane.isHellMode = false;
 		ChooseLevel(1001);
@@ -389,7 +289,7 @@ public class LevelEntryTests : GameTest
 		LevelButton.EnterLevel();
 		Run(() => Application.loadedLevelName == "Level");
 
-		JsonObject sent = LastRequest(server, 2, 40);
+		JsonObject sent = Scenes.LastSent(server, 2, 40);
 		Assert.Equal(1001, (int)sent["Level"]);
 		Assert.False(sent.ContainsKey("EmployID"));
 		Assert.Equal(54, PhysicalPowerNet.PhysicalPower);
@@ -401,7 +301,7 @@ public class LevelEntryTests : GameTest
 	public void J10_NotEnoughPowerOffersToBuyAndStaysInMain()
 	{
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		BuildLevelPlane();
 		BoxPlane box = BuildBoxPlane();
 		LevelPlane.isHellMode = false;
@@ -422,7 +322,7 @@ public class LevelEntryTests : GameTest
 	public void J35_HellModeSendsTheLevelIdNegated()
 	{
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		// the mode the player chose last time, kept per user
 		PlayerPrefs.SetInt(NetworkRoutine.info.User_id + "mode", 1);
 		BuildLevelPlane();
@@ -433,7 +333,7 @@ public class LevelEntryTests : GameTest
 		LevelButton.EnterLevel();
 		Run(() => Application.loadedLevelName == "Level");
 
-		Assert.Equal(-1001, (int)LastRequest(server, 2, 40)["Level"]);
+		Assert.Equal(-1001, (int)Scenes.LastSent(server, 2, 40)["Level"]);
 		Assert.NotNull(SelectLevel.li.hellInfo);
 	}
 
@@ -441,12 +341,12 @@ public class LevelEntryTests : GameTest
 	public void J35_HellModeStaysLockedUntilLevel4010HasStars()
 	{
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		LevelPlane plane = BuildLevelPlane();
 		LevelPlane.isHellMode = false;
 		Assert.Equal(0, Data.levelStarInfo[4010]);
 
-		plane.modeButton.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		Scenes.TapControl(plane.modeButton);
 		EngineLoop.Step();
 
 		Assert.False(LevelPlane.isHellMode);
@@ -457,21 +357,21 @@ public class LevelEntryTests : GameTest
 	/// the sweep panel with its numbers.</summary>
 	static GameObject ChallengeBar(GameObject parent)
 	{
-		GameObject row = Button(parent, "btn_ChallengeBar", 1000, 0.43f, 14);
+		GameObject row = Scenes.Button(parent, "btn_ChallengeBar", 1000, 0.43f, 14);
 		ChallengeBox bar = row.AddComponent<ChallengeBox>();
-		bar.mapPs = Part<PackedSprite>(row, "map");
-		bar.propPs = Part<PackedSprite>(row, "prop");
-		bar.barBgPs = Part<PackedSprite>(row, "barBg");
-		bar.nameBgPs = Part<PackedSprite>(row, "nameBg");
+		bar.mapPs = Scenes.Child<PackedSprite>(row, "map");
+		bar.propPs = Scenes.Child<PackedSprite>(row, "prop");
+		bar.barBgPs = Scenes.Child<PackedSprite>(row, "barBg");
+		bar.nameBgPs = Scenes.Child<PackedSprite>(row, "nameBg");
 		bar.sweepBgPsArr = new PackedSprite[0];
-		bar.highPointTm = Part<TextMesh>(row, "highPoint");
-		bar.propExplainTm = Part<TextMesh>(row, "propExplain");
-		bar.maskObj = Child(row, "mask");
-		bar.sweepInfoObj = Child(row, "sweepInfo");
-		bar.propLvNt = Number(row, "propLv");
-		bar.sweepTakePhyNt = Number(row, "sweepTakePhy");
-		bar.sweepWaveNt = Number(row, "sweepWave");
-		bar.startWaveNt = Number(row, "startWave");
+		bar.highPointTm = Scenes.Child<TextMesh>(row, "highPoint");
+		bar.propExplainTm = Scenes.Child<TextMesh>(row, "propExplain");
+		bar.maskObj = Scenes.Child(row, "mask");
+		bar.sweepInfoObj = Scenes.Child(row, "sweepInfo");
+		bar.propLvNt = Scenes.Number(row, "propLv");
+		bar.sweepTakePhyNt = Scenes.Number(row, "sweepTakePhy");
+		bar.sweepWaveNt = Scenes.Number(row, "sweepWave");
+		bar.startWaveNt = Scenes.Number(row, "startWave");
 		return row;
 	}
 
@@ -491,14 +391,14 @@ public class LevelEntryTests : GameTest
 		rank.transform.parent = go.transform;
 		plane.rankPlaneObj = rank.gameObject;
 		rank.parentPlaneObj = go;
-		Button(rank.gameObject, "btn_NormalChallenge", -3, 3, 0);
+		Scenes.Button(rank.gameObject, "btn_NormalChallenge", -3, 3, 0);
 		GameObject screen = plane.challengePlaneObj = rank.challengePlaneObj;
-		plane.rankBtnObj = Button(screen, "btn_Rank", 3, 3, 0);
-		plane.startChallengeBtnObj = Button(screen, "btn_StartChallenge", -2, -3, 0);
-		plane.sweepBtnObj = Button(screen, "btn_Sweep", 2, -3, 0);
+		plane.rankBtnObj = Scenes.Button(screen, "btn_Rank", 3, 3, 0);
+		plane.startChallengeBtnObj = Scenes.Button(screen, "btn_StartChallenge", -2, -3, 0);
+		plane.sweepBtnObj = Scenes.Button(screen, "btn_Sweep", 2, -3, 0);
 		plane.startChallengeBtnObj.SetActive(false);
 		plane.sweepBtnObj.SetActive(false);
-		plane.propPlaneObj = Child(screen, "PropPlane");
+		plane.propPlaneObj = Scenes.Child(screen, "PropPlane");
 		plane.slidePlane = List(screen, screen);
 		plane.slidePlane.slidePrefabObj = ChallengeBar(plane.slidePlane.gameObject);
 		EngineLoop.AddAsset("ChallengePlane", go);
@@ -513,11 +413,11 @@ public class LevelEntryTests : GameTest
 		LogIn();
 		FriendNet.friendInfoDic.Clear();
 		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
-		MainCamera();
+		Scenes.MainCamera();
 		PlaneHandle.InstantiatePlane(ChallengePrefab(), false, null);
 		Run(() => RankPlane.self != null && ChallengePlane.self != null);
 
-		Tap(RankPlane.self.transform.FindChild("btn_NormalChallenge").gameObject);
+		Scenes.Tap(RankPlane.self.transform.FindChild("btn_NormalChallenge").gameObject);
 		ChallengePlane plane = ChallengePlane.self;
 		Run(() => plane.challengePlaneObj.activeSelf);
 		Assert.Equal(ChallengeKind.NORMAL, ChallengeNet.challengeKind);
@@ -525,18 +425,18 @@ public class LevelEntryTests : GameTest
 
 		// the first bar, then the start button it shows
 		GameObject bar = plane.slidePlane.slideObjArr[0];
-		Tap(plane.slidePlane.slideCam.WorldToScreenPoint(bar.transform.position));
+		Scenes.Tap(bar, plane.slidePlane.slideCam);
 		Assert.Equal(0, ChallengePlane.nowSelectLevel);
 		Assert.True(plane.startChallengeBtnObj.activeSelf);
 		Assert.False(plane.sweepBtnObj.activeSelf);
 
-		Tap(plane.startChallengeBtnObj);
+		Scenes.Tap(plane.startChallengeBtnObj);
 		// the hire screen opens for the bar's level; with no friend to hire it starts the challenge at once
 		Assert.Equal(1011, SelectLevel.li.id);
 		Assert.NotNull(LevelDetailPlane.self);
 		Run(() => Application.loadedLevelName == "Level");
 
-		JsonObject sent = LastRequest(server, 8, 0);
+		JsonObject sent = Scenes.LastSent(server, 8, 0);
 		Assert.Equal(1011, (int)sent["Chl_id"]);
 		Assert.False(sent.ContainsKey("Employ_id"));
 		Assert.True(Data.isChallengeMode);
@@ -553,7 +453,7 @@ public class LevelEntryTests : GameTest
 		waves[16] = 25;
 		waves[17] = 900;
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		ChallengeNet.challengeKind = ChallengeKind.HELL;
 		ChallengeNet.employFriendInfo = null;
 		ChallengePlane.nowSelectLevel = 0;
@@ -561,7 +461,7 @@ public class LevelEntryTests : GameTest
 		ChallengeNet.SkipChallenge(ChallengePlane.nowSelectLevel);
 		Run(() => Application.loadedLevelName == "Level");
 
-		Assert.Equal(-1011, (int)LastRequest(server, 8, 2)["Chl_id"]);
+		Assert.Equal(-1011, (int)Scenes.LastSent(server, 8, 2)["Chl_id"]);
 		Assert.Equal(1011, SelectLevel.li.id);
 		Assert.NotNull(SelectLevel.li.hellInfo);
 		Assert.True(ChallengeNet.isSkip);
@@ -573,7 +473,7 @@ public class LevelEntryTests : GameTest
 	public void J34_ChallengeWithoutPowerOffersToBuy()
 	{
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		BoxPlane box = BuildBoxPlane();
 		ChallengeNet.challengeKind = ChallengeKind.NORMAL;
 		ChallengeNet.employFriendInfo = null;
@@ -595,7 +495,7 @@ public class LevelEntryTests : GameTest
 		LogIn();
 		FriendNet.friendInfoDic.Clear();
 		Data.slStep = 0;
-		MainCamera();
+		Scenes.MainCamera();
 		LevelPlane plane = BuildLevelPlane();
 		GameObject goblin = BuildStepPlane();
 		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
@@ -603,7 +503,7 @@ public class LevelEntryTests : GameTest
 		PlayerIcon(RolePlane.self);
 		MapPoolPrefabs(LevelDetailPrefab());
 
-		Tap(goblin);
+		Scenes.Tap(goblin);
 		Run(() => plane.isLevelPlaneShow && plane.levelButtons.Count == 10);
 		EngineLoop.Step();
 
@@ -617,7 +517,7 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(3, plane.objMap1.GetComponentsInChildren<PackedSprite>().Count(ps => ps.name == "Windmill"));
 		Assert.True(PlaneManager.isCanTouch);
 
-		TapControl(plane.levelButtons[3].control);
+		Scenes.TapControl(plane.levelButtons[3].control);
 		Run(() => LevelDetailPlane.self != null && PlaneManager.isCanTouch);
 
 		Assert.Equal(1004, SelectLevel.li.id);
@@ -630,12 +530,12 @@ public class LevelEntryTests : GameTest
 	{
 		server.State["Level_limit"] = new JsonObject { ["1004"] = 0 };
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		BoxPlane box = BuildBoxPlane();
 		LevelPlane.isHellMode = false;
 		LevelDetailPlane detail = OpenLevelDetail(1004);
 
-		Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
+		Scenes.Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
 
 		Assert.True(box.infoPlaneObj.activeSelf);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(109), box.infoWordTm.text);
@@ -652,26 +552,26 @@ public class LevelEntryTests : GameTest
 		Data.AddMomoInfo("{\"Id\":\"G:00000002\",\"Name\":\"Two\"}", FriendType.MomoFriend);
 		FriendNet.GetPlayerInfo(new[] { "G:00000002" }, infos => FriendNet.friendInfoDic["G:00000002"].gameUserInfo = infos["G:00000002"]);
 		Run(() => FriendNet.friendInfoDic["G:00000002"].gameUserInfo != null);
-		MainCamera();
+		Scenes.MainCamera();
 		new GameObject("GuideManager").AddComponent<GuideManager>();
 		new GameObject("MySoundManager").AddComponent<MySoundManager>();
 		BuildLevelPlane();
 		LevelPlane.isHellMode = false;
 		LevelDetailPlane detail = OpenLevelDetail(1005);
 
-		Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
+		Scenes.Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
 		HireMechPLane row = detail.slidePlane.slideObjArr.Single().GetComponent<HireMechPLane>();
 		Assert.Equal("G:00000002", row.friendInfoSave.momoUserInfo.id);
 		Assert.Equal(HireObjType.NoHire, row.currentObjType);
 
-		Tap(detail.slidePlane.slideCam.WorldToScreenPoint(row.transform.position));
+		Scenes.Tap(row.transform, detail.slidePlane.slideCam);
 		Assert.Equal(HireObjType.Hired, row.currentObjType);
 		Assert.Same(FriendNet.friendInfoDic["G:00000002"], SelectLevel.employInfo);
 
-		Tap(detail.scrollPlane.transform.FindChild("btn_BeginBattle").gameObject);
+		Scenes.Tap(detail.scrollPlane.transform.FindChild("btn_BeginBattle").gameObject);
 		Run(() => Application.loadedLevelName == "Level");
 
-		JsonObject sent = LastRequest(server, 2, 40);
+		JsonObject sent = Scenes.LastSent(server, 2, 40);
 		Assert.Equal(1005, (int)sent["Level"]);
 		Assert.Equal("G:00000002", (string)sent["EmployID"]);
 		Assert.Equal((int)FriendType.MomoFriend, (int)sent["EmployClass"]);
@@ -681,7 +581,7 @@ public class LevelEntryTests : GameTest
 	public void J44_WorldMapShowsRegionStarsAndLocksAndGoesBackToMain()
 	{
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera();
 		// the camera's mask as Main's ring kept it
 		StaticFunctions.mainCameraLayer = Camera.main.cullingMask;
 		LevelPlane.isHellMode = false;
@@ -704,7 +604,7 @@ public class LevelEntryTests : GameTest
 			Assert.Equal(Vector3.one, map.spriteUnlocks[(i - 1) * 2].transform.parent.localScale);
 		}
 		// a locked region does not open
-		TapControl(map.btnBigLevels[1]);
+		Scenes.TapControl(map.btnBigLevels[1]);
 		Assert.False(map.isLeveling);
 		Assert.Empty(EngineLoop.Exceptions);
 

@@ -1,8 +1,6 @@
 // J30 missions (MissionPlane -> MissionNet) and J32 physical power (the message box's purchase ->
 // PhysicalPowerNet), against the server stand-in; the counter and countdown rules they rest on.
 using System.Collections.Generic;
-using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -11,54 +9,38 @@ public class MissionPowerTests : GameTest
 	RolePlane rolePlane;
 	BoxPlane boxPlane;
 
-	JsonObject LastSent(int mid, int aid)
-	{
-		return JsonNode.Parse(server.Requests.Last(r => r.mid == mid && r.aid == aid).json).AsObject();
-	}
-
-	static T New<T>(string name, Transform parent = null) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
 	/// <summary>The mission plane of RolePlane's btn_TaskIcon: its tabs and the slide list of MissionBox rows.</summary>
 	MissionPlane BuildMissionPlane()
 	{
 		GameObject go = new GameObject("MissionPlane");
 		go.SetActive(false);
 		MissionPlane plane = go.AddComponent<MissionPlane>();
-		plane.dailyTm = New<TextMesh>("dailyTm");
-		plane.mainTm = New<TextMesh>("mainTm");
-		plane.achievementTm = New<TextMesh>("achievementTm");
-		plane.dailyRedPointPs = New<PackedSprite>("dailyRedPoint");
-		plane.mainRedPointPs = New<PackedSprite>("mainRedPoint");
-		plane.achievementPs = New<PackedSprite>("achievementRedPoint");
-		plane.missionBtnBgArr = new[] { New<PackedSprite>("btn_DailyMission"), New<PackedSprite>("btn_MainMission"), New<PackedSprite>("btn_AchievementMission") };
+		plane.dailyTm = Scenes.New<TextMesh>("dailyTm");
+		plane.mainTm = Scenes.New<TextMesh>("mainTm");
+		plane.achievementTm = Scenes.New<TextMesh>("achievementTm");
+		plane.dailyRedPointPs = Scenes.New<PackedSprite>("dailyRedPoint");
+		plane.mainRedPointPs = Scenes.New<PackedSprite>("mainRedPoint");
+		plane.achievementPs = Scenes.New<PackedSprite>("achievementRedPoint");
+		plane.missionBtnBgArr = new[] { Scenes.New<PackedSprite>("btn_DailyMission"), Scenes.New<PackedSprite>("btn_MainMission"), Scenes.New<PackedSprite>("btn_AchievementMission") };
 		plane.exchangeClip = new AudioClip();
 
-		MissionBox box = New<MissionBox>("MissionBox");
-		box.nameTm = New<TextMesh>("name", box.transform);
-		box.contentTm = New<TextMesh>("content", box.transform);
-		box.rewardTm = New<TextMesh>("reward", box.transform);
-		box.progressTm = New<TextMesh>("progress", box.transform);
-		box.objMaskPs = New<PackedSprite>("mask", box.transform);
-		box.wordGetRewardPs = New<PackedSprite>("word", box.transform);
-		box.btnGetReward = New<UIButton>("btn_GetReward", box.transform);
+		MissionBox box = Scenes.New<MissionBox>("MissionBox");
+		box.nameTm = Scenes.Child<TextMesh>(box.transform, "name");
+		box.contentTm = Scenes.Child<TextMesh>(box.transform, "content");
+		box.rewardTm = Scenes.Child<TextMesh>(box.transform, "reward");
+		box.progressTm = Scenes.Child<TextMesh>(box.transform, "progress");
+		box.objMaskPs = Scenes.Child<PackedSprite>(box.transform, "mask");
+		box.wordGetRewardPs = Scenes.Child<PackedSprite>(box.transform, "word");
+		box.btnGetReward = Scenes.Child<UIButton>(box.transform, "btn_GetReward");
 		box.btnGetReward.gameObject.AddComponent<BoxCollider>();
-		box.btnInProgress = new GameObject("btn_InProgress");
-		box.btnInProgress.transform.parent = box.transform;
-		box.missionPhoto = New<MeshRenderer>("photo", box.transform).gameObject;
+		box.btnInProgress = Scenes.Child(box.transform, "btn_InProgress");
+		box.missionPhoto = Scenes.Child<MeshRenderer>(box.transform, "photo").gameObject;
 		box.rewardIconArr = new[] { new Texture2D(1, 1), new Texture2D(1, 1) };
 
-		SlidePlane slide = New<SlidePlane>("SlidePlane", go.transform);
-		slide.planeCam = New<Camera>("PlaneCamera");
-		slide.slideCam = New<Camera>("SlideCamera");
-		slide.topLeftTra = new GameObject("TopLeft").transform;
-		slide.bottomRightTra = new GameObject("BottomRight").transform;
-		slide.dragPointTra = new GameObject("DragPoint").transform;
-		slide.dragCol = New<BoxCollider>("DragCollider");
+		SlidePlane slide = Scenes.Slide(go);
+		slide.planeCam = Scenes.New<Camera>("PlaneCamera");
+		slide.slideCam = Scenes.New<Camera>("SlideCamera");
+		slide.dragCol = Scenes.New<BoxCollider>("DragCollider");
 		slide.slidePrefabObj = box.gameObject;
 		plane.slidePlane = slide;
 		go.SetActive(true);
@@ -70,55 +52,8 @@ public class MissionPowerTests : GameTest
 	{
 		// the menus (StepPlane.Awake sets it in Main)
 		Data.whichStep = SCENE.main;
-		GameObject role = new GameObject("RolePlane");
-		role.SetActive(false);
-		rolePlane = role.AddComponent<RolePlane>();
-		rolePlane.unloadArrMat = new Material[0];
-		rolePlane.energyTm = New<TextMesh>("energyTm");
-		rolePlane.gemTm = New<TextMesh>("gemTm");
-		rolePlane.goldTm = New<TextMesh>("goldTm");
-		rolePlane.lvTm = New<TextMesh>("lvTm");
-		rolePlane.nameTm = New<TextMesh>("nameTm");
-		rolePlane.nameTm.gameObject.AddComponent<MeshRenderer>();
-		rolePlane.missionNumTm = New<TextMesh>("missionNumTm");
-		rolePlane.missionRedPointPs = New<PackedSprite>("missionRedPoint");
-		rolePlane.sysMsgRedPointPs = New<PackedSprite>("sysMsgRedPoint");
-		rolePlane.playerIconMat = new Material((Shader)null);
-
-		GameObject box = new GameObject("BoxPlane");
-		box.SetActive(false);
-		boxPlane = box.AddComponent<BoxPlane>();
-		boxPlane.unloadArrMat = new Material[0];
-		boxPlane.selectPlaneObj = new GameObject("SelectPlane");
-		boxPlane.selectPlaneObj.transform.parent = box.transform;
-		New<BoxCollider>("btn_SelectOk", boxPlane.selectPlaneObj.transform);
-		boxPlane.infoPlaneObj = new GameObject("InfoPlane");
-		boxPlane.addFriendPlaneObj = new GameObject("AddFriendPlane");
-		boxPlane.employInfoPlaneObj = new GameObject("EmployInfoPlane");
-		boxPlane.bagFullPlaneObj = new GameObject("BagFullPlane");
-		boxPlane.firstPayPlaneObj = new GameObject("FirstPayPlane");
-		boxPlane.selectWordTm = New<TextMesh>("selectWordTm");
-		boxPlane.infoWordTm = New<TextMesh>("infoWordTm");
-		boxPlane.showBoxAnim = box.AddComponent<Animation>();
-		rolePlane.boxPlaneScript = boxPlane;
-		RolePlane.self = rolePlane;
-
-		GameObject tap = new GameObject("TapEffect");
-		tap.transform.position = new Vector3(0f, 0f, -10f);
-		TapEffect tapEffect = tap.AddComponent<TapEffect>();
-		tapEffect.cam = tap.AddComponent<Camera>();
-		tapEffect.trParticleSystem = new GameObject("ParticleSystem").transform;
-		tapEffect.ps = tapEffect.trParticleSystem.gameObject.AddComponent<ParticleSystem>();
-	}
-
-	/// <summary>A tap in the middle of the screen, where the open message box's button sits.</summary>
-	static void TapScreenCentre()
-	{
-		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
+		rolePlane = Scenes.Hub(new Vector3(0f, 0f, -10f));
+		boxPlane = rolePlane.boxPlaneScript;
 	}
 
 	// ---- J30 missions ----
@@ -138,7 +73,7 @@ public class MissionPowerTests : GameTest
 		plane.slidePlane.slideActionDic["btn_GetReward"](box.btnGetReward.gameObject);
 
 		Run(() => Data.gold == 20500);
-		Assert.Equal(11001, (int)LastSent(2, 30)["Id"]);
+		Assert.Equal(11001, (int)Scenes.LastSent(server, 2, 30)["Id"]);
 		Assert.Equal(MissionDoneType.GetRewardDone, MissionNet.missionInfoDic[11001].type);
 		Assert.Equal(string.Empty, plane.dailyTm.text);
 		Assert.False(plane.dailyRedPointPs.gameObject.activeSelf);
@@ -202,10 +137,10 @@ public class MissionPowerTests : GameTest
 		Run(() => boxPlane.gameObject.activeSelf);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(110, 0), boxPlane.selectWordTm.text);
 
-		TapScreenCentre();
+		Scenes.TapCentre();
 
 		Run(() => PhysicalPowerNet.PhysicalPower == 60);
-		Assert.Equal(1, server.Requests.Count(r => r.mid == 2 && r.aid == 31));
+		Assert.Equal(1, Scenes.Sent(server, 2, 31));
 		Assert.Equal(450, Data.gem);
 		Assert.Equal(1, Data.PhyBuyNum);
 		Assert.Equal("60/100", rolePlane.energyTm.text);

@@ -1,19 +1,13 @@
-// NetworkRoutine and the game server stand-in: the log-in's state in the parsers' classes, one
-// request of each family back to its handler through NetTransport, an unknown reply and an error
-// Result.
+// NetworkRoutine and the game server stand-in: the log-in's state in the parsers' classes, a challenge's
+// result and an energy gift (its mission counter) back to their handlers through NetTransport, an
+// unknown reply and an error Result.
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
-using UnityEngine;
 using Xunit;
 
 public class NetworkTests : GameTest
 {
-	JsonObject LastSent(int mid, int aid)
-	{
-		return JsonNode.Parse(server.Requests.Last(r => r.mid == mid && r.aid == aid).json).AsObject();
-	}
-
 	static JsonArray Ints(params int[] values)
 	{
 		return new JsonArray(values.Select(v => (JsonNode)v).ToArray());
@@ -62,91 +56,6 @@ public class NetworkTests : GameTest
 	}
 
 	[Fact]
-	public void GameInfoReplyReachesItsHandler()
-	{
-		LogIn();
-		// the prologue's end: the guide state is saved, then Main loads
-		GuideManager.SetGuideState("level0", true);
-		GuideManager.isSetLevel0 = true;
-
-		GuideManager.SetGuideState_Net();
-
-		Run(() => Application.loadedLevelName == "Main");
-		Assert.Equal(1, (int)LastSent(2, 3)["Guide_state"]);
-		Assert.Equal(1, (int)server.State["Guide_state"]);
-		Assert.False(GuideManager.isSetLevel0);
-	}
-
-	[Fact]
-	public void StrengthenReplyReachesItsHandler()
-	{
-		LogIn();
-
-		StrengNet.BuyGnome();
-
-		Run(() => StrengNet.buyGnomeNum == 1);
-		Assert.Equal(new[] { 0, 0, 0 }, StrengNet.gnomeTimeArr);
-		Assert.Equal(450, Data.gem);
-		Assert.True(PlaneManager.isCanTouch);
-	}
-
-	[Fact]
-	public void MechReplyReachesItsHandler()
-	{
-		LogIn();
-		ObjInfo energy = MechNet.objInfoList.First(o => o.id == 3001);
-		MechNet.sellInfoArr = new ObjInfo[] { energy };
-
-		MechNet.SellMech();
-
-		Run(() => Data.gold == 20100);
-		Assert.Equal(new[] { 3001, 0 }, LastSent(4, 4)["Id"].AsArray().Select(n => (int)n).ToArray());
-		Assert.DoesNotContain(energy, MechNet.objInfoList);
-		Assert.True(PlaneManager.isCanTouch);
-	}
-
-	[Fact]
-	public void GunnerReplyReachesItsHandler()
-	{
-		LogIn();
-		GunnerEquipInfo equip = GunnerNet.equipInfoList.First(e => e.id == 6001);
-		GunnerNet.sellEquipList.Add(equip);
-
-		GunnerNet.SellEquip();
-
-		Run(() => Data.gold == 20100);
-		Assert.DoesNotContain(equip, GunnerNet.equipInfoList);
-		Assert.Empty(GunnerNet.sellEquipList);
-	}
-
-	[Fact]
-	public void FriendReplyReachesItsHandler()
-	{
-		LogIn();
-		Data.FriendRequestMsgNum = 0;
-
-		FriendNet.cs_load_friend_request_list();
-
-		Run(() => Data.FriendRequestMsgNum == 1);
-		Assert.True(PlaneManager.isCanTouch);
-	}
-
-	[Fact]
-	public void SocialReplyReachesItsHandler()
-	{
-		LogIn();
-		bool invited = false;
-		FriendNet.invite_play_game_callback = () => invited = true;
-
-		FriendNet.cs_invite_play_game("M:00000009");
-
-		Run(() => invited);
-		Assert.Equal(210, Data.friendPoint);
-		Assert.Equal("M:00000009", (string)LastSent(7, 0)["Momo_id"]);
-		FriendNet.invite_play_game_callback = null;
-	}
-
-	[Fact]
 	public void ChallengeReplyReachesItsHandler()
 	{
 		LogIn();
@@ -157,7 +66,7 @@ public class NetworkTests : GameTest
 		ChallengeNet.SetChallenge(0, 12, 340, () => saved = true);
 
 		Run(() => saved);
-		Assert.Equal(new[] { 1011, 12, 340 }, LastSent(8, 1)["Info"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(new[] { 1011, 12, 340 }, Scenes.Ints(Scenes.LastSent(server, 8, 1)["Info"]));
 		Assert.Equal(20000 + 120, Data.gold);
 		Assert.Equal(12, ChallengeNet.highWave[0]);
 		Assert.Equal(340, ChallengeNet.highPoint[0]);

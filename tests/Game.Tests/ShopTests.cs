@@ -8,86 +8,32 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-	Camera mainCamera;
-
-	/// <summary>The scene's main camera, looking down +z from the origin.</summary>
-	Camera MainCamera()
-	{
-		if (mainCamera == null)
-		{
-			GameObject go = new GameObject("Main Camera");
-			go.tag = "MainCamera";
-			mainCamera = go.AddComponent<Camera>();
-		}
-		return mainCamera;
-	}
-
-	/// <summary>A button: an object with a box collider under the parent, 10 in front of the camera.</summary>
-	static Transform Button(string name, Transform parent, float x, float y)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.transform.position = new Vector3(x, y, 10);
-		go.AddComponent<BoxCollider>();
-		return go.transform;
-	}
-
-	/// <summary>A press and release over the button as the player's finger gives it.</summary>
-	void Tap(Transform button)
-	{
-		Tap(button, MainCamera());
-	}
-
-	void Tap(Transform button, Camera camera)
-	{
-		TapScreen(camera.WorldToScreenPoint(button.position));
-	}
-
-	static void TapScreen(Vector3 point)
-	{
-		Input.mousePosition = point;
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
-	}
-
-	int RequestCount(int mid, int aid)
-	{
-		return server.Requests.Count(r => r.mid == mid && r.aid == aid);
-	}
-
-	static int[] Ints(JsonNode node)
-	{
-		return node.AsArray().Select(n => (int)n).ToArray();
-	}
-
 	[Fact]
 	public void J06_PickStarterMech()
 	{
 		LogIn();
-		MainCamera();
+		Scenes.MainCamera(z: 0f);
 		GameObject plane = new GameObject("GuideSelectHero");
 		plane.SetActive(false);
 		GuideSelectHero picker = plane.AddComponent<GuideSelectHero>();
 		picker.planeBg1 = new GameObject("planeBg1").AddComponent<PackedSprite>();
 		picker.planeBg2 = new GameObject("planeBg2").AddComponent<PackedSprite>();
 		picker.planeBg3 = new GameObject("planeBg3").AddComponent<PackedSprite>();
-		Transform hero1 = Button("btn_Hero1", plane.transform, -2, 0);
-		Transform ok = Button("btn_OK", plane.transform, 0, -3);
+		GameObject hero1 = Scenes.Button(plane, "btn_Hero1", -2, 0, 10);
+		GameObject ok = Scenes.Button(plane, "btn_OK", 0, -3, 10);
 		bool done = false;
 		picker.SetOKAction(() => done = true);
 		plane.SetActive(true);
 
-		Tap(ok);
-		Tap(hero1);
-		Tap(ok);
+		Scenes.Tap(ok);
+		Scenes.Tap(hero1);
+		Scenes.Tap(ok);
 		Run(() => done);
 
-		Assert.Equal(1, RequestCount(4, 5));
+		Assert.Equal(1, Scenes.Sent(server, 4, 5));
 		Assert.Equal(1000, MechNet.currentMechInfo.id);
 		Assert.Contains(MechNet.currentMechInfo, MechNet.objInfoList);
-		Assert.Equal(new[] { 1000, 0 }, Ints(server.State["Mech"]));
+		Assert.Equal(new[] { 1000, 0 }, Scenes.Ints(server.State["Mech"]));
 		EngineLoop.Step();
 		Assert.True(plane == null);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -110,17 +56,10 @@ public class ShopTests : GameTest
 		sweep.btnClose = new GameObject("btnClose").AddComponent<UIButton>();
 		sweep.btnStart = new GameObject("btnStart").AddComponent<UIButton>();
 		sweep.btnSweep = new GameObject("btnSweep").AddComponent<UIButton>();
-		sweep.numctl = new GameObject("numctl").AddComponent<NumControlText>();
-		sweep.numctl.numPlane = new GameObject("num");
-		sweep.numctl.numPlane.AddComponent<PackedSprite>();
+		sweep.numctl = Scenes.Number(go, "numctl");
 		go.SetActive(true);
 		EngineLoop.Step();
 		return sweep;
-	}
-
-	static void TapControl(AutoSpriteControlBase control)
-	{
-		control.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
 	}
 
 	[Fact]
@@ -132,8 +71,8 @@ public class ShopTests : GameTest
 		Assert.Equal("Costs 30 power and 3 gems", sweep.txtSweepCost.Text);
 		Assert.Equal("300", sweep.txtSweepRewardGold.Text);
 
-		TapControl(sweep.btnSweep);
-		Run(() => RequestCount(2, 6) == 1);
+		Scenes.TapControl(sweep.btnSweep);
+		Run(() => Scenes.Sent(server, 2, 6) == 1);
 
 		JsonNode request = JsonNode.Parse(server.Requests.Last().json);
 		Assert.Equal(1001, (int)request["Level"]);
@@ -154,41 +93,18 @@ public class ShopTests : GameTest
 		UISweep sweep = SweepDialog();
 
 		Assert.False(sweep.btnSweep.controlIsEnabled);
-		TapControl(sweep.btnSweep);
+		Scenes.TapControl(sweep.btnSweep);
 		EngineLoop.Step();
-		Assert.Equal(0, RequestCount(2, 6));
+		Assert.Equal(0, Scenes.Sent(server, 2, 6));
 		Assert.True(sweep != null);
-	}
-
-	static GameObject Child(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	static T Child<T>(string name, Transform parent) where T : Component
-	{
-		return Child(name, parent).AddComponent<T>();
 	}
 
 	static TextMesh[] TextsWithSprites(string name, Transform parent)
 	{
-		return Enumerable.Range(1, 5).Select(i => Child<TextMesh>("word_Active", Child<PackedSprite>(name + i, parent).transform)).ToArray();
+		return Enumerable.Range(1, 5).Select(i => Scenes.Child<TextMesh>(Scenes.Child<PackedSprite>(parent, name + i).transform, "word_Active")).ToArray();
 	}
 
 	Camera tapCamera;
-
-	/// <summary>The boot scene's tap effect with its camera (the message boxes' camera), away from the main camera.</summary>
-	void TapEffectCamera()
-	{
-		GameObject tap = new GameObject("TapEffect");
-		tap.transform.position = new Vector3(-1000, 0, 0);
-		TapEffect tapEffect = tap.AddComponent<TapEffect>();
-		tapCamera = tapEffect.cam = tap.AddComponent<Camera>();
-		tapEffect.ps = Child<ParticleSystem>("ParticleSystem", tap.transform);
-		tapEffect.trParticleSystem = tapEffect.ps.transform;
-	}
 
 	/// <summary>
 	/// The hub in "Main" as the screens reach it: the step StepPlane sets, RolePlane.self (set by its Start) with
@@ -197,45 +113,11 @@ public class ShopTests : GameTest
 	RolePlane RolePlaneWithBox()
 	{
 		Data.whichStep = SCENE.main;
-		TapEffectCamera();
-		GameObject go = new GameObject("RolePlane");
-		go.SetActive(false);
-		RolePlane role = go.AddComponent<RolePlane>();
-		role.unloadArrMat = new Material[0];
-		role.tipsBoxPs = Child<PackedSprite>("tipsBox", Child("tips", go.transform).transform);
-		role.tipsBoxPs.gameObject.AddComponent<Animation>();
-		role.tipsTm = Child<TextMesh>("tipsWord", role.tipsBoxPs.transform);
-		Transform top = Child("topPlane", go.transform).transform;
-		role.energyTm = Child<TextMesh>("word_Energy", top);
-		role.gemTm = Child<TextMesh>("word_Gem", top);
-		role.goldTm = Child<TextMesh>("word_Gold", top);
-		role.lvTm = Child<TextMesh>("word_Lv", top);
-		role.nameTm = Child<TextMesh>("word_Name", top);
-		role.playerIconMat = new Material((Shader)null);
-		role.missionNumTm = Child<TextMesh>("word_MissionNum", top);
-		role.missionRedPointPs = Child<PackedSprite>("missionRedPoint", top);
-		role.sysMsgRedPointPs = Child<PackedSprite>("sysMsgRedPoint", top);
-
-		GameObject boxObj = new GameObject("BoxPlane");
-		boxObj.SetActive(false);
-		BoxPlane box = boxObj.AddComponent<BoxPlane>();
-		box.unloadArrMat = new Material[0];
-		box.infoPlaneObj = Child("infoPlane", boxObj.transform);
-		box.selectPlaneObj = Child("selectPlane", boxObj.transform);
-		box.infoWordTm = Child<TextMesh>("word_Info", box.infoPlaneObj.transform);
-		box.selectWordTm = Child<TextMesh>("word_Select", box.selectPlaneObj.transform);
-		box.showBoxAnim = boxObj.AddComponent<Animation>();
-		foreach (string name in new[] { "addFriendPlane", "employInfoPlane", "bagFullPlane", "firstPayPlane" })
-		{
-			Child(name, boxObj.transform).SetActive(false);
-		}
-		box.addFriendPlaneObj = boxObj.transform.FindChild("addFriendPlane").gameObject;
-		box.employInfoPlaneObj = boxObj.transform.FindChild("employInfoPlane").gameObject;
-		box.bagFullPlaneObj = boxObj.transform.FindChild("bagFullPlane").gameObject;
-		box.firstPayPlaneObj = boxObj.transform.FindChild("firstPayPlane").gameObject;
-		Button("btn_SelectOk", box.selectPlaneObj.transform, 5, 3);
-		role.boxPlaneScript = box;
-		RolePlane.self = role;
+		// the boot scene's tap effect with its camera (the message boxes' camera), away from the main camera
+		RolePlane role = Scenes.Hub(new Vector3(-1000, 0, 0));
+		tapCamera = TapEffect.self.cam;
+		// its ok button off the screen's centre, where the shop's buttons are
+		role.boxPlaneScript.selectPlaneObj.transform.FindChild("btn_SelectOk").localPosition = new Vector3(5, 3, 10);
 		return role;
 	}
 
@@ -246,98 +128,88 @@ public class ShopTests : GameTest
 	GetPlane OpenGetPlane(GetPlane.PlaneKind kind)
 	{
 		NumControlText.InitSceneObj();
-		MainCamera();
+		Scenes.MainCamera(z: 0f);
 		RolePlaneWithBox();
 		GameObject go = new GameObject("GetPlane");
 		go.SetActive(false);
 		Transform t = go.transform;
 		GetPlane plane = go.AddComponent<GetPlane>();
 		plane.unloadArrMat = new Material[0];
-		plane.planeObj = new[] { Child("DrawPlane", t), Child("GemPlane", t), Child("GoldPlane", t) };
-		plane.planeBtnPsArr = new[] { Child<PackedSprite>("btn_TriggerBg1", t), Child<PackedSprite>("btn_TriggerBg2", t), Child<PackedSprite>("btn_TriggerBg3", t) };
+		plane.planeObj = new[] { Scenes.Child(t, "DrawPlane"), Scenes.Child(t, "GemPlane"), Scenes.Child(t, "GoldPlane") };
+		plane.planeBtnPsArr = new[] { Scenes.Child<PackedSprite>(t, "btn_TriggerBg1"), Scenes.Child<PackedSprite>(t, "btn_TriggerBg2"), Scenes.Child<PackedSprite>(t, "btn_TriggerBg3") };
 
-		GameObject slideCamera = Child("SlideCamera", t);
-		slideCamera.transform.position = new Vector3(1000, 0, 0);
-		SlidePlane slide = plane.slidePlane = Child<SlidePlane>("SlidePlane", t);
-		slide.slideCam = slideCamera.AddComponent<Camera>();
-		slide.topLeftTra = Child("topLeft", slide.transform).transform;
-		slide.bottomRightTra = Child("bottomRight", slide.transform).transform;
-		slide.dragPointTra = Child("dragPoint", slide.transform).transform;
-		slide.dragCol = Child<BoxCollider>("dragCol", slideCamera.transform);
-		plane.planeLocateTra = Child("planeLocate", t).transform;
-		plane.explainTm = Child<TextMesh>("word_Explain", Child("explain", t).transform);
-		plane.mechPreViewPlaneObj = Child("mechPreViewPlane", t);
-		plane.luckShopPlaneObj = Child("luckShopPlane", t);
-		plane.luckDrawEnterObj = Child("luckDrawEnter", plane.planeObj[0].transform);
-		plane.rotateBgTra = Child("rotateBg", t).transform;
-		plane.luckDrawRotateTra = Child("luckDrawRotate", t).transform;
+		SlidePlane slide = plane.slidePlane = Scenes.Slide(go);
+		slide.slideCam = Scenes.Child<Camera>(t, "SlideCamera");
+		slide.slideCam.transform.position = new Vector3(1000, 0, 0);
+		slide.dragCol = Scenes.Child<BoxCollider>(slide.slideCam.transform, "dragCol");
+		plane.planeLocateTra = Scenes.Child(t, "planeLocate").transform;
+		plane.explainTm = Scenes.Child<TextMesh>(Scenes.Child(t, "explain").transform, "word_Explain");
+		plane.mechPreViewPlaneObj = Scenes.Child(t, "mechPreViewPlane");
+		plane.luckShopPlaneObj = Scenes.Child(t, "luckShopPlane");
+		plane.luckDrawEnterObj = Scenes.Child(plane.planeObj[0], "luckDrawEnter");
+		plane.rotateBgTra = Scenes.Child(t, "rotateBg").transform;
+		plane.luckDrawRotateTra = Scenes.Child(t, "luckDrawRotate").transform;
 
-		plane.drawPlaneObj = Child("drawPlane", plane.planeObj[0].transform);
-		plane.gemDrawRedPointObj = Child("gemDrawRedPoint", t);
-		plane.friendPointRedPointObj = Child("friendPointRedPoint", t);
-		plane.gemDrawOnePs = Child<PackedSprite>("gemDrawOne", t);
-		plane.gemDrawOneTakeTm = Child<TextMesh>("word_GemDrawOneTake", t);
-		plane.nowPointNumTm = Child<TextMesh>("word_NowPoint", t);
-		plane.maxTaskFriendPointTm = Child<TextMesh>("word_MaxTaskFriendPoint", t);
-		foreach (string name in new[] { "pointDraw", "gemDraw", "energyDraw" })
-		{
-			NumControlText number = Child<NumControlText>(name, t);
-			number.numPlane = new GameObject("num");
-			number.numPlane.AddComponent<PackedSprite>();
-		}
-		plane.pointDrawNt = t.FindChild("pointDraw").GetComponent<NumControlText>();
-		plane.gemDrawNt = t.FindChild("gemDraw").GetComponent<NumControlText>();
-		plane.energyDrawNt = t.FindChild("energyDraw").GetComponent<NumControlText>();
-		plane.takeGemBarPs = Child<PackedSprite>("takeGemBar", t);
-		plane.takeGemNumTm = Child<TextMesh>("word_TakeGemNum", t);
+		plane.drawPlaneObj = Scenes.Child(plane.planeObj[0], "drawPlane");
+		plane.gemDrawRedPointObj = Scenes.Child(t, "gemDrawRedPoint");
+		plane.friendPointRedPointObj = Scenes.Child(t, "friendPointRedPoint");
+		plane.gemDrawOnePs = Scenes.Child<PackedSprite>(t, "gemDrawOne");
+		plane.gemDrawOneTakeTm = Scenes.Child<TextMesh>(t, "word_GemDrawOneTake");
+		plane.nowPointNumTm = Scenes.Child<TextMesh>(t, "word_NowPoint");
+		plane.maxTaskFriendPointTm = Scenes.Child<TextMesh>(t, "word_MaxTaskFriendPoint");
+		plane.pointDrawNt = Scenes.Number(go, "pointDraw");
+		plane.gemDrawNt = Scenes.Number(go, "gemDraw");
+		plane.energyDrawNt = Scenes.Number(go, "energyDraw");
+		plane.takeGemBarPs = Scenes.Child<PackedSprite>(t, "takeGemBar");
+		plane.takeGemNumTm = Scenes.Child<TextMesh>(t, "word_TakeGemNum");
 
 		plane.gemActiveTmArr = TextsWithSprites("gemActive", plane.planeObj[1].transform);
 		plane.goldActiveTmArr = TextsWithSprites("goldActive", plane.planeObj[2].transform);
-		plane.monthTitleTm = Child<TextMesh>("word_MonthTitle", plane.planeObj[1].transform);
-		plane.monthContentTm = Child<TextMesh>("word_MonthContent", plane.planeObj[1].transform);
+		plane.monthTitleTm = Scenes.Child<TextMesh>(plane.planeObj[1], "word_MonthTitle");
+		plane.monthContentTm = Scenes.Child<TextMesh>(plane.planeObj[1], "word_MonthContent");
 
-		DrawEffect effect = plane.drawEffect = Child<DrawEffect>("DrawEffect", t);
-		effect.okBtnObj = Child("btn_Ok", effect.transform);
-		effect.drawBoxPs = Child<PackedSprite>("drawBox", effect.transform);
+		DrawEffect effect = plane.drawEffect = Scenes.Child<DrawEffect>(t, "DrawEffect");
+		effect.okBtnObj = Scenes.Child(effect.transform, "btn_Ok");
+		effect.drawBoxPs = Scenes.Child<PackedSprite>(effect.transform, "drawBox");
 		effect.drawBoxPs.gameObject.AddComponent<Animation>();
-		effect.getObjInfoPs = Child<PackedSprite>("getObjInfo", effect.transform);
+		effect.getObjInfoPs = Scenes.Child<PackedSprite>(effect.transform, "getObjInfo");
 		effect.getObjInfoPs.gameObject.AddComponent<Animation>();
-		Child<ParticleSystem>("par_GetObjEffect", effect.getObjInfoPs.transform);
-		effect.openBoomPar = Child<ParticleSystem>("openBoom", effect.transform);
-		effect.openBoxFrontPar = Child<ParticleSystem>("openBoxFront", effect.transform);
-		effect.openBoxBehindPar = Child<ParticleSystem>("openBoxBehind", effect.transform);
+		Scenes.Child<ParticleSystem>(effect.getObjInfoPs.transform, "par_GetObjEffect");
+		effect.openBoomPar = Scenes.Child<ParticleSystem>(effect.transform, "openBoom");
+		effect.openBoxFrontPar = Scenes.Child<ParticleSystem>(effect.transform, "openBoxFront");
+		effect.openBoxBehindPar = Scenes.Child<ParticleSystem>(effect.transform, "openBoxBehind");
 		effect.openBoxSou = effect.gameObject.AddComponent<AudioSource>();
 		effect.gameObject.SetActive(false);
 
-		plane.maskObj = Child("mask", plane.luckShopPlaneObj.transform);
-		plane.getPlaneObj = Child("getPlane", plane.luckShopPlaneObj.transform);
+		plane.maskObj = Scenes.Child(plane.luckShopPlaneObj, "mask");
+		plane.getPlaneObj = Scenes.Child(plane.luckShopPlaneObj, "getPlane");
 		plane.getPlaneObj.AddComponent<Animation>();
-		plane.getObjNameTm = Child<TextMesh>("word_GetObjName", plane.getPlaneObj.transform);
-		plane.objExplainTm = Child<TextMesh>("word_ObjExplain", plane.luckShopPlaneObj.transform);
-		plane.getPrefabObj = Child("getObj", plane.luckShopPlaneObj.transform);
+		plane.getObjNameTm = Scenes.Child<TextMesh>(plane.getPlaneObj, "word_GetObjName");
+		plane.objExplainTm = Scenes.Child<TextMesh>(plane.luckShopPlaneObj, "word_ObjExplain");
+		plane.getPrefabObj = Scenes.Child(plane.luckShopPlaneObj, "getObj");
 		plane.getPrefabObj.AddComponent<PackedSprite>();
-		Child<TextMesh>("word_Num", plane.getPrefabObj.transform);
-		Child("btn_GetObjBox", plane.getPrefabObj.transform);
-		plane.luckDrawNumTm = Child<TextMesh>("word_LuckDrawNum", plane.luckShopPlaneObj.transform);
-		plane.drawStatusTm = Child<TextMesh>("word_DrawStatus", plane.luckShopPlaneObj.transform);
-		plane.refreshTimeTm = Child<TextMesh>("word_RefreshTime", plane.luckShopPlaneObj.transform);
+		Scenes.Child<TextMesh>(plane.getPrefabObj, "word_Num");
+		Scenes.Child(plane.getPrefabObj, "btn_GetObjBox");
+		plane.luckDrawNumTm = Scenes.Child<TextMesh>(plane.luckShopPlaneObj, "word_LuckDrawNum");
+		plane.drawStatusTm = Scenes.Child<TextMesh>(plane.luckShopPlaneObj, "word_DrawStatus");
+		plane.refreshTimeTm = Scenes.Child<TextMesh>(plane.luckShopPlaneObj, "word_RefreshTime");
 		plane.luckDrawCurve = new AnimationCurve();
-		plane.luckDrawPar = Child<ParticleSystem>("luckDrawPar", plane.luckShopPlaneObj.transform);
-		Button("btn_GoLuckShop", plane.luckDrawEnterObj.transform, 0, 3);
-		Button("btn_LuckBuy", plane.luckShopPlaneObj.transform, -2, -3);
-		Button("btn_Refresh", plane.luckShopPlaneObj.transform, 2, -3);
+		plane.luckDrawPar = Scenes.Child<ParticleSystem>(plane.luckShopPlaneObj, "luckDrawPar");
+		Scenes.Button(plane.luckDrawEnterObj, "btn_GoLuckShop", 0, 3, 10);
+		Scenes.Button(plane.luckShopPlaneObj, "btn_LuckBuy", -2, -3, 10);
+		Scenes.Button(plane.luckShopPlaneObj, "btn_Refresh", 2, -3, 10);
 
 		string[] drawButtons = { "btn_GemDrawOne", "btn_GemDrawTen", "btn_PointDrawOne", "btn_PointDrawTen", "btn_EnergyDrawTen" };
 		for (int i = 0; i < drawButtons.Length; i++)
 		{
-			Button(drawButtons[i], plane.planeObj[0].transform, 2 * i - 4, 0);
+			Scenes.Button(plane.planeObj[0], drawButtons[i], 2 * i - 4, 0, 10);
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			Button("btn_Buy" + (i + 1), plane.planeObj[1].transform, 2 * i - 4, 0);
-			Button("btn_Buy" + (i + 1), plane.planeObj[2].transform, 2 * i - 4, 0);
+			Scenes.Button(plane.planeObj[1], "btn_Buy" + (i + 1), 2 * i - 4, 0, 10);
+			Scenes.Button(plane.planeObj[2], "btn_Buy" + (i + 1), 2 * i - 4, 0, 10);
 		}
-		Button("btn_MouthCard", plane.planeObj[1].transform, 0, -3);
+		Scenes.Button(plane.planeObj[1], "btn_MouthCard", 0, -3, 10);
 
 		GetPlane.currentPlaneKind = kind;
 		PlaneManager.isCanTouch = true;
@@ -349,7 +221,7 @@ public class ShopTests : GameTest
 	/// <summary>Taps the named button on the screen's shown page.</summary>
 	void TapOn(GameObject page, string name)
 	{
-		Tap(page.GetComponentsInChildren<Transform>().First(c => c.name == name));
+		Scenes.Tap(page.GetComponentsInChildren<Transform>().First(c => c.name == name));
 	}
 
 	[Fact]
@@ -382,7 +254,7 @@ public class ShopTests : GameTest
 		TapOn(plane.planeObj[0], "btn_EnergyDrawTen");
 		Run(() => Data.gem != 500);
 
-		Assert.Equal(1, RequestCount(4, 6));
+		Assert.Equal(1, Scenes.Sent(server, 4, 6));
 		Assert.Equal(480, Data.gem);
 		Assert.Equal(energy + 1, MechNet.objInfoList.Count(o => o.id == 3001));
 		Assert.Equal("Purchase complete", RolePlane.self.tipsTm.text);
@@ -437,7 +309,7 @@ public class ShopTests : GameTest
 		Assert.Equal(20000, Data.gold);
 
 		EngineLoop.Step();
-		Tap(PlaneManager.boxPlane.transform.FindChild("selectPlane").FindChild("btn_SelectOk"), tapCamera);
+		Scenes.Tap(PlaneManager.boxPlane.transform.FindChild("selectPlane").FindChild("btn_SelectOk"), tapCamera);
 		Assert.Equal(GetPlane.PlaneKind.GEM_PLANE, GetPlane.currentPlaneKind);
 		Assert.True(plane.planeObj[1].activeSelf);
 		Assert.False(PlaneManager.boxPlane.gameObject.activeSelf);
@@ -486,7 +358,7 @@ public class ShopTests : GameTest
 		ShopNet.EndPay(() => paid = true);
 		Run(() => paid);
 
-		Assert.Equal(1, RequestCount(2, 19));
+		Assert.Equal(1, Scenes.Sent(server, 2, 19));
 		Assert.Equal(800, Data.gem);
 		Assert.Equal("800", RolePlane.self.gemTm.text);
 		Assert.Equal(30, Data.monthlyCard);
@@ -517,12 +389,12 @@ public class ShopTests : GameTest
 
 		TapOn(plane.luckShopPlaneObj, "btn_LuckBuy");
 		Run(() => plane.getPlaneObj.activeSelf);
-		Assert.Equal(1, RequestCount(2, 9));
+		Assert.Equal(1, Scenes.Sent(server, 2, 9));
 		Assert.Equal(470, Data.gem);
 		Assert.Equal(energy + 1, MechNet.objInfoList.Count(o => o.id == 3001));
 		Assert.Equal("Energy core", plane.getObjNameTm.text);
 
-		TapScreen(Vector3.zero);
+		Scenes.TapScreen(Vector3.zero);
 		Run(() => PlaneManager.isCanTouch);
 		Assert.False(plane.getPlaneObj.activeSelf);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -569,7 +441,7 @@ public class ShopTests : GameTest
 	/// <summary>The daily sign-in screen (a prefab in the game) as the hub opens it: seven reward slots and its button.</summary>
 	SignInPlane OpenSignInPlane()
 	{
-		MainCamera();
+		Scenes.MainCamera(z: 0f);
 		RolePlaneWithBox();
 		GameObject go = new GameObject("SignInPlane");
 		go.SetActive(false);
@@ -580,13 +452,13 @@ public class ShopTests : GameTest
 		plane.getTmArr = new TextMesh[7];
 		for (int i = 0; i < 7; i++)
 		{
-			Transform day = Child("day" + (i + 1), go.transform).transform;
-			plane.getObjArr[i] = Child("got", day);
-			plane.getPsArr[i] = Child<PackedSprite>("reward", day);
-			plane.getTmArr[i] = Child<TextMesh>("word_Reward", day);
+			Transform day = Scenes.Child(go, "day" + (i + 1)).transform;
+			plane.getObjArr[i] = Scenes.Child(day, "got");
+			plane.getPsArr[i] = Scenes.Child<PackedSprite>(day, "reward");
+			plane.getTmArr[i] = Scenes.Child<TextMesh>(day, "word_Reward");
 		}
-		plane.rotateBg = Child("rotateBg", go.transform).transform;
-		Button("btn_GetReward", go.transform, 0, -3);
+		plane.rotateBg = Scenes.Child(go, "rotateBg").transform;
+		Scenes.Button(go, "btn_GetReward", 0, -3, 10);
 		PlaneManager.isCanTouch = true;
 		go.SetActive(true);
 		EngineLoop.Step();
@@ -603,10 +475,10 @@ public class ShopTests : GameTest
 		Assert.Equal("Energy core", plane.getTmArr[3].text);
 		Assert.Equal(plane.getObjArr[0].transform.parent, plane.rotateBg.parent);
 
-		Tap(plane.transform.FindChild("btn_GetReward"));
+		Scenes.Tap(plane.transform.FindChild("btn_GetReward"));
 		Run(() => Data.IsSigned);
 
-		Assert.Equal(1, RequestCount(2, 20));
+		Assert.Equal(1, Scenes.Sent(server, 2, 20));
 		Assert.Equal(1, Data.Sign_num);
 		Assert.Equal(20500, Data.gold);
 		Assert.Equal("Reward received", RolePlane.self.tipsTm.text);
@@ -623,7 +495,7 @@ public class ShopTests : GameTest
 		SignInPlane plane = OpenSignInPlane();
 		server.State["Is_signed"] = 1;
 
-		Tap(plane.transform.FindChild("btn_GetReward"));
+		Scenes.Tap(plane.transform.FindChild("btn_GetReward"));
 		Run(() => Data.IsSigned);
 
 		Assert.Equal(0, Data.Sign_num);
@@ -640,20 +512,20 @@ public class ShopTests : GameTest
 		GameObject go = new GameObject("UISignIn");
 		go.SetActive(false);
 		UISignIn board = go.AddComponent<UISignIn>();
-		board.psRewardPrefab = Child<PackedSprite>("reward", go.transform);
-		Child<PackedSprite>("isSigned", board.psRewardPrefab.transform);
-		Child<SpriteText>("lbl_num", board.psRewardPrefab.transform);
-		UIButton button = Child<UIButton>("btn_SignIn", go.transform);
+		board.psRewardPrefab = Scenes.Child<PackedSprite>(go, "reward");
+		Scenes.Child<PackedSprite>(board.psRewardPrefab.transform, "isSigned");
+		Scenes.Child<SpriteText>(board.psRewardPrefab.transform, "lbl_num");
+		UIButton button = Scenes.Child<UIButton>(go, "btn_SignIn");
 		button.scriptWithMethodToInvoke = board;
 		button.methodToInvoke = "OnPressSignIn";
 		go.SetActive(true);
 		EngineLoop.Step();
 		Assert.Equal("2000", go.transform.FindChild("reward0").FindChild("lbl_num").GetComponent<SpriteText>().Text);
 
-		TapControl(button);
+		Scenes.TapControl(button);
 		Run(() => Data.IsSigned);
 
-		Assert.Equal(1, RequestCount(2, 20));
+		Assert.Equal(1, Scenes.Sent(server, 2, 20));
 		Assert.Equal(1, Data.Sign_num);
 		Assert.True(board == null);
 	}

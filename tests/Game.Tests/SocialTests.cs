@@ -20,7 +20,7 @@ public class SocialTests : GameTest
 		FriendNet.lstFriendRequest.Clear();
 		GameObject root = new GameObject("UI Root");
 		root.AddComponent<UIRoot>();
-		Child<Camera>(root, "Camera").gameObject.AddComponent<UICamera>();
+		Scenes.Child<Camera>(root, "Camera").gameObject.AddComponent<UICamera>();
 		// the float-message prefab holds a label
 		GameObject message = new GameObject("float_message");
 		message.SetActive(false);
@@ -33,24 +33,16 @@ public class SocialTests : GameTest
 		EngineLoop.Step();
 	}
 
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
 	/// <summary>A list row prefab of a MomoListItem kind: the name bar with name, distance, sex and icon.</summary>
 	static T MomoRow<T>() where T : MomoListItem
 	{
 		GameObject row = new GameObject("row");
 		T item = row.AddComponent<T>();
-		GameObject bar = new GameObject("tex_NameBar");
-		bar.transform.parent = row.transform;
-		item.label = Child<UILabel>(bar, "lb_Name");
-		item.lb_distance = Child<UILabel>(bar, "lb_distance");
-		item.tex_Sex = Child<UISprite>(bar, "tex_Sex");
-		item.tex_Icon = Child<UITexture>(bar, "tex_Icon");
+		GameObject bar = Scenes.Child(row, "tex_NameBar");
+		item.label = Scenes.Child<UILabel>(bar, "lb_Name");
+		item.lb_distance = Scenes.Child<UILabel>(bar, "lb_distance");
+		item.tex_Sex = Scenes.Child<UISprite>(bar, "tex_Sex");
+		item.tex_Icon = Scenes.Child<UITexture>(bar, "tex_Icon");
 		row.SetActive(false);
 		return item;
 	}
@@ -65,11 +57,6 @@ public class SocialTests : GameTest
 	static T[] Rows<T>(InfiniteListPopulator list) where T : Component
 	{
 		return list.GetComponentsInChildren<T>().ToArray();
-	}
-
-	bool Saw(int mid, int aid)
-	{
-		return server.Requests.Any(r => r.mid == mid && r.aid == aid);
 	}
 
 	/// <summary>The friend-request list loaded from the server, its row filled from the SDK's profile.</summary>
@@ -105,7 +92,7 @@ public class SocialTests : GameTest
 		FriendRequestsListPopulator list;
 		FriendRequestShown(out list).SendMessage("OnClickReject");
 		Run(() => Data.FriendRequestMsgNum == 0);
-		Assert.True(Saw(6, 14));
+		Assert.True(Scenes.Sent(server, 6, 14) > 0);
 		Assert.Empty(Rows<FriendRequestLIstItem>(list));
 		Assert.False(FriendNet.friendInfoDic.ContainsKey("G:00000003"));
 		Assert.Empty(server.State["Friend_requests"].AsObject());
@@ -118,7 +105,7 @@ public class SocialTests : GameTest
 		FriendRequestLIstItem row = FriendRequestShown(out list);
 		server.State["Friend_max"] = 1;
 		row.SendMessage("OnClickAccept");
-		Run(() => Saw(6, 13) && PlaneManager.isCanTouch);
+		Run(() => Scenes.Sent(server, 6, 13) > 0 && PlaneManager.isCanTouch);
 		Run(() => GameObject.Find("float_message(Clone)") != null);
 		Assert.Equal(Localization.instance.Get("FRIEND_FULL"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
 		Assert.Equal(1, Data.FriendRequestMsgNum);
@@ -132,11 +119,11 @@ public class SocialTests : GameTest
 		OpenMain();
 		server.State["Invited"] = new System.Text.Json.Nodes.JsonObject { ["M2"] = 1 };
 		InviteMomoFriendListItem rowPrefab = MomoRow<InviteMomoFriendListItem>();
-		rowPrefab.btn_Invite = Child<UIImageButton>(rowPrefab.gameObject, "btn_Invite").gameObject.AddComponent<UIImageButtonEnable>();
+		rowPrefab.btn_Invite = Scenes.Child<UIImageButton>(rowPrefab.gameObject, "btn_Invite").gameObject.AddComponent<UIImageButtonEnable>();
 		rowPrefab.btn_Invite.target = rowPrefab.btn_Invite.GetComponent<UIImageButton>();
 		InviteMomoFriendInfiniteListPopulator list = List<InviteMomoFriendInfiniteListPopulator>(rowPrefab.gameObject);
-		list.topTip = Child<UILabel>(list.gameObject, "topTip");
-		Run(() => Saw(7, 1) && PlaneManager.isCanTouch == false && list.topTip.text != "");
+		list.topTip = Scenes.Child<UILabel>(list.gameObject, "topTip");
+		Run(() => Scenes.Sent(server, 7, 1) > 0 && PlaneManager.isCanTouch == false && list.topTip.text != "");
 		Assert.Contains("3", list.topTip.text);
 		// the SDK answers with the friends who do not play yet
 		momo.SendMessage("MomoSuccessFunction", "{\"Id\":\"M2\",\"Name\":\"Two\"};{\"Id\":\"M1\",\"Name\":\"One\"}");
@@ -156,7 +143,7 @@ public class SocialTests : GameTest
 	{
 		OpenMain();
 		InviteMomoFriendListItem row = MomoRow<InviteMomoFriendListItem>();
-		row.btn_Invite = Child<UIImageButton>(row.gameObject, "btn_Invite").gameObject.AddComponent<UIImageButtonEnable>();
+		row.btn_Invite = Scenes.Child<UIImageButton>(row.gameObject, "btn_Invite").gameObject.AddComponent<UIImageButtonEnable>();
 		row.gameObject.SetActive(true);
 		row.Init(new MomoUserInfo("M1", "One", false, "1"));
 		row.SendMessage("OnClickInvite");
@@ -164,7 +151,7 @@ public class SocialTests : GameTest
 		EngineLoop.Step();
 		Assert.True(PlaneManager.isCanTouch);
 		Assert.Equal(Localization.instance.Get("InviteFail"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
-		Assert.False(Saw(7, 0));
+		Assert.False(Scenes.Sent(server, 7, 0) > 0);
 	}
 
 	/// <summary>A game friend known from the SDK, with the game's card of him.</summary>
@@ -182,9 +169,9 @@ public class SocialTests : GameTest
 		GameObject rowObj = new GameObject("row");
 		FriendListItem row = MomoRowParts(rowObj, rowObj.AddComponent<FriendListItem>());
 		row.lb_Name = row.label;
-		row.lb_sumChallengeScore = Child<UILabel>(rowObj, "lb_sumChallengeScore");
-		row.tex_Hero = Child<UISprite>(rowObj, "tex_Hero");
-		row.btn_sendEnergy = Child<UIImageButton>(rowObj, "btn_sendEnergy");
+		row.lb_sumChallengeScore = Scenes.Child<UILabel>(rowObj, "lb_sumChallengeScore");
+		row.tex_Hero = Scenes.Child<UISprite>(rowObj, "tex_Hero");
+		row.btn_sendEnergy = Scenes.Child<UIImageButton>(rowObj, "btn_sendEnergy");
 		row.btn_sendEnergy.gameObject.AddComponent<BoxCollider>();
 		row.Init("G:00000002");
 		Assert.Equal("Two", row.lb_Name.text);
@@ -198,12 +185,11 @@ public class SocialTests : GameTest
 
 	static T MomoRowParts<T>(GameObject row, T item) where T : InfiniteItemBehavior
 	{
-		GameObject bar = new GameObject("tex_NameBar");
-		bar.transform.parent = row.transform;
-		item.label = Child<UILabel>(bar, "lb_Name");
-		Child<UILabel>(bar, "lb_distance");
-		Child<UISprite>(bar, "tex_Sex");
-		Child<UITexture>(bar, "tex_Icon");
+		GameObject bar = Scenes.Child(row, "tex_NameBar");
+		item.label = Scenes.Child<UILabel>(bar, "lb_Name");
+		Scenes.Child<UILabel>(bar, "lb_distance");
+		Scenes.Child<UISprite>(bar, "tex_Sex");
+		Scenes.Child<UITexture>(bar, "tex_Icon");
 		return item;
 	}
 
@@ -214,11 +200,11 @@ public class SocialTests : GameTest
 		GameFriend("G:00000002");
 		PhysicalPowerNet.PhysicalPower = 60;
 		PhysicalPowerListItem rowPrefab = MomoRow<PhysicalPowerListItem>();
-		rowPrefab.lb_time = Child<UILabel>(rowPrefab.gameObject, "lb_time");
-		rowPrefab.tex_FriendType = Child<UISprite>(rowPrefab.gameObject, "tex_FriendType");
+		rowPrefab.lb_time = Scenes.Child<UILabel>(rowPrefab.gameObject, "lb_time");
+		rowPrefab.tex_FriendType = Scenes.Child<UISprite>(rowPrefab.gameObject, "tex_FriendType");
 		PhysicalPowerInfiniteListPopulator list = List<PhysicalPowerInfiniteListPopulator>(rowPrefab.gameObject);
-		list.TopTips = Child<UILabel>(list.gameObject, "TopTips");
-		Run(() => Data.PpMsgNum == 1 && Saw(6, 11) && PlaneManager.isCanTouch);
+		list.TopTips = Scenes.Child<UILabel>(list.gameObject, "TopTips");
+		Run(() => Data.PpMsgNum == 1 && Scenes.Sent(server, 6, 11) > 0 && PlaneManager.isCanTouch);
 		return list;
 	}
 
@@ -243,7 +229,7 @@ public class SocialTests : GameTest
 		PhysicalPowerInfiniteListPopulator list = EnergyGiftsShown();
 		list.SendMessage("OnClickBtn_TakeAll");
 		Run(() => Data.PpMsgNum == 0);
-		Assert.True(Saw(9, 3));
+		Assert.True(Scenes.Sent(server, 9, 3) > 0);
 		Assert.Equal(65, PhysicalPowerNet.PhysicalPower);
 		Assert.Empty(server.State["Pp_messages"].AsObject());
 	}
@@ -256,7 +242,7 @@ public class SocialTests : GameTest
 		Rows<PhysicalPowerListItem>(list).Single().SendMessage("OnClickBtn_PhysicalPower");
 		list.SendMessage("OnClickBtn_TakeAll");
 		EngineLoop.Step();
-		Assert.False(Saw(9, 2) || Saw(9, 3));
+		Assert.False(Scenes.Sent(server, 9, 2) > 0 || Scenes.Sent(server, 9, 3) > 0);
 		Assert.Equal(Localization.instance.Get("ENERGY_FULL"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
 	}
 
@@ -279,13 +265,13 @@ public class SocialTests : GameTest
 		Data.monthlyCard = 0;
 		GameObject rowObj = new GameObject("row");
 		SystemInfoListItem row = rowObj.AddComponent<SystemInfoListItem>();
-		row.sysMsgTitleLabel = Child<UILabel>(rowObj, "title");
-		row.sysMsgTextLabel = Child<UILabel>(rowObj, "text");
+		row.sysMsgTitleLabel = Scenes.Child<UILabel>(rowObj, "title");
+		row.sysMsgTextLabel = Scenes.Child<UILabel>(rowObj, "text");
 		row.texIconArr = new Texture2D[3];
-		row.sysIcon = Child<UITexture>(rowObj, "sysIcon");
-		row.lbTakeSp = Child<UISprite>(rowObj, "lbTake");
-		row.maskSp = Child<UISprite>(rowObj, "mask");
-		row.btnTake = Child<UIImageButton>(rowObj, "btnTake");
+		row.sysIcon = Scenes.Child<UITexture>(rowObj, "sysIcon");
+		row.lbTakeSp = Scenes.Child<UISprite>(rowObj, "lbTake");
+		row.maskSp = Scenes.Child<UISprite>(rowObj, "mask");
+		row.btnTake = Scenes.Child<UIImageButton>(rowObj, "btnTake");
 		rowObj.SetActive(false);
 		SystemInfiniteListPopulator list = List<SystemInfiniteListPopulator>(rowObj);
 		Run(() => Rows<SystemInfoListItem>(list).Length == 1 && PlaneManager.isCanTouch);
@@ -315,7 +301,7 @@ public class SocialTests : GameTest
 		SystemInfiniteListPopulator list = SystemMessagesShown();
 		list.SendMessage("OnClickBtn_TakeAll");
 		Run(() => Data.SysMsgNum == 0);
-		Assert.True(Saw(9, 6));
+		Assert.True(Scenes.Sent(server, 9, 6) > 0);
 		Assert.Equal(20500, Data.gold);
 		Assert.Equal(510, Data.gem);
 		Assert.Empty(server.State["Sys_messages"].AsObject());
@@ -327,34 +313,19 @@ public class SocialTests : GameTest
 		SystemInfiniteListPopulator list = SystemMessagesShown();
 		server.State["Sys_messages"].AsObject().Clear();
 		Rows<SystemInfoListItem>(list).Single().SendMessage("OnClickGetReward");
-		Run(() => Saw(9, 5) && PlaneManager.isCanTouch);
+		Run(() => Scenes.Sent(server, 9, 5) > 0 && PlaneManager.isCanTouch);
 		Run(() => GameObject.Find("float_message(Clone)") != null);
 		Assert.Equal(Localization.instance.Get("RESP_SYS_MSG_NOT_EXIST"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
 		Assert.Equal(20000, Data.gold);
 		Assert.Equal(1, Data.SysMsgNum);
 	}
 
-	/// <summary>The persistent RolePlane as far as the tip it shows reads it: the tip box, its text and the box plane's camera.</summary>
+	/// <summary>The persistent RolePlane as far as the tip it shows reads it (the tap effect's camera places the
+	/// tips), and the main camera.</summary>
 	static void RolePlaneForTips()
 	{
-		GameObject roleObj = new GameObject("RolePlane");
-		roleObj.SetActive(false);
-		RolePlane role = roleObj.AddComponent<RolePlane>();
-		role.unloadArrMat = new Material[0];
-		role.tipsBoxPs = Child<PackedSprite>(Child<Transform>(roleObj, "tips").gameObject, "tipsBox");
-		role.tipsBoxPs.gameObject.AddComponent<Animation>();
-		role.tipsTm = Child<TextMesh>(roleObj, "tipsText");
-		role.boxPlaneScript = Child<BoxPlane>(roleObj, "BoxPlane");
-		RolePlane.self = role;
-		// the tap effect's camera places the tips (the effect itself is not shown)
-		GameObject tapObj = new GameObject("TapEffect");
-		tapObj.SetActive(false);
-		TapEffect.self = tapObj.AddComponent<TapEffect>();
-		TapEffect.self.cam = Child<Camera>(tapObj, "cam");
-		GameObject mainCamera = new GameObject("Main Camera");
-		mainCamera.tag = "MainCamera";
-		mainCamera.AddComponent<Camera>();
-		role.isShowFriendCardPlane = false;
+		Scenes.Hub(Vector3.zero).isShowFriendCardPlane = false;
+		Scenes.MainCamera(z: 0f);
 	}
 
 	/// <summary>The player-card prefab: its texts, sprites, buttons and its own camera at z -10 looking at the buttons.</summary>
@@ -364,19 +335,19 @@ public class SocialTests : GameTest
 		card.SetActive(false);
 		PlayerCardPlane plane = card.AddComponent<PlayerCardPlane>();
 		plane.unloadArrMat = new Material[0];
-		plane.playerSexPs = Child<PackedSprite>(card, "sex");
-		plane.friendTypePs = Child<PackedSprite>(card, "friendType");
-		plane.playerNameTm = Child<TextMesh>(card, "name");
+		plane.playerSexPs = Scenes.Child<PackedSprite>(card, "sex");
+		plane.friendTypePs = Scenes.Child<PackedSprite>(card, "friendType");
+		plane.playerNameTm = Scenes.Child<TextMesh>(card, "name");
 		plane.playerNameTm.gameObject.AddComponent<MeshRenderer>();
-		plane.playerDisTm = Child<TextMesh>(card, "distance");
-		plane.playerIdTm = Child<TextMesh>(card, "id");
-		plane.headPhotoObj = Child<MeshRenderer>(card, "headPhoto").gameObject;
+		plane.playerDisTm = Scenes.Child<TextMesh>(card, "distance");
+		plane.playerIdTm = Scenes.Child<TextMesh>(card, "id");
+		plane.headPhotoObj = Scenes.Child<MeshRenderer>(card, "headPhoto").gameObject;
 		plane.showBoxAnim = card.AddComponent<Animation>();
-		plane.camPlayerCardPlane = Child<Camera>(card, "cam");
+		plane.camPlayerCardPlane = Scenes.Child<Camera>(card, "cam");
 		plane.camPlayerCardPlane.transform.position = new Vector3(0, 0, -10);
-		plane.btnAddFriend = Child<UIButton>(card, "btn_AddFriend");
-		plane.btnAddMomoFriend = Child<UIButton>(card, "btn_AddMoMoFriend");
-		plane.btnDeleteFriend = Child<UIButton>(card, "btn_DeleteFriend");
+		plane.btnAddFriend = Scenes.Child<UIButton>(card, "btn_AddFriend");
+		plane.btnAddMomoFriend = Scenes.Child<UIButton>(card, "btn_AddMoMoFriend");
+		plane.btnDeleteFriend = Scenes.Child<UIButton>(card, "btn_DeleteFriend");
 		plane.btnApplication = new GameObject("btnApplication");
 		plane.btnApplication.transform.parent = card.transform;
 		// the buttons side by side, 3 units apart, off the camera's centre
@@ -395,11 +366,7 @@ public class SocialTests : GameTest
 	static void Tap(GameObject button)
 	{
 		button.transform.position = new Vector3(0, 0, button.transform.position.z);
-		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
+		Scenes.TapCentre();
 	}
 
 	[Fact]
@@ -446,28 +413,21 @@ public class SocialTests : GameTest
 
 	// ---- J33 rank ----
 
-	static NumControlText Number(GameObject parent, string name)
-	{
-		NumControlText number = Child<NumControlText>(parent, name);
-		number.numPlane = Child<PackedSprite>(number.gameObject, "num").gameObject;
-		return number;
-	}
-
 	/// <summary>The list's row: photo, name, distance, sex, medal, mech, energy mark, background, score and rank.</summary>
 	static RankBox RankRow(GameObject parent)
 	{
-		RankBox row = Child<RankBox>(parent, "RankBox");
+		RankBox row = Scenes.Child<RankBox>(parent, "RankBox");
 		GameObject go = row.gameObject;
-		row.photoObj = Child<MeshRenderer>(go, "photo").gameObject;
-		row.nameTm = Child<TextMesh>(go, "name");
-		row.distanceTm = Child<TextMesh>(go, "distance");
-		row.sexPs = Child<PackedSprite>(go, "sex");
-		row.rankMedalPs = Child<PackedSprite>(go, "rankMedal");
-		row.mechPs = Child<PackedSprite>(go, "mech");
-		row.phySendPs = Child<PackedSprite>(go, "btn_SendPhy");
-		row.boxBgPs = Child<PackedSprite>(go, "boxBg");
-		row.scoreNt = Number(go, "score");
-		row.rankNt = Number(go, "rank");
+		row.photoObj = Scenes.Child<MeshRenderer>(go, "photo").gameObject;
+		row.nameTm = Scenes.Child<TextMesh>(go, "name");
+		row.distanceTm = Scenes.Child<TextMesh>(go, "distance");
+		row.sexPs = Scenes.Child<PackedSprite>(go, "sex");
+		row.rankMedalPs = Scenes.Child<PackedSprite>(go, "rankMedal");
+		row.mechPs = Scenes.Child<PackedSprite>(go, "mech");
+		row.phySendPs = Scenes.Child<PackedSprite>(go, "btn_SendPhy");
+		row.boxBgPs = Scenes.Child<PackedSprite>(go, "boxBg");
+		row.scoreNt = Scenes.Number(go, "score");
+		row.rankNt = Scenes.Number(go, "rank");
 		return row;
 	}
 
@@ -477,16 +437,16 @@ public class SocialTests : GameTest
 		GameObject window = new GameObject("ReceiveAwards");
 		window.SetActive(false);
 		ReceiveAwards awards = window.AddComponent<ReceiveAwards>();
-		awards.btnConfirm = Child<UIButton>(window, "btn_Confirm");
-		awards.titleRewardTm = Child<TextMesh>(Child<Transform>(window, "title").gameObject, "titleReward");
-		awards.rewardPlane = Child<Transform>(window, "rewardPlane").gameObject;
+		awards.btnConfirm = Scenes.Child<UIButton>(window, "btn_Confirm");
+		awards.titleRewardTm = Scenes.Child<TextMesh>(Scenes.Child<Transform>(window, "title").gameObject, "titleReward");
+		awards.rewardPlane = Scenes.Child<Transform>(window, "rewardPlane").gameObject;
 		awards.rewardPlane.SetActive(false);
-		awards.btnWordPs = Child<PackedSprite>(window, "btnWord");
-		awards.goldNt = Number(Child<Transform>(window, "gold").gameObject, "goldNum");
-		awards.crystalNt = Number(Child<Transform>(window, "crystal").gameObject, "crystalNum");
-		awards.crystalPs = Child<PackedSprite>(awards.crystalNt.transform.parent.gameObject, "crystalIcon");
-		awards.frameInPs = Child<PackedSprite>(window, "frameIn");
-		awards.frameOutPs = Child<PackedSprite>(window, "frameOut");
+		awards.btnWordPs = Scenes.Child<PackedSprite>(window, "btnWord");
+		awards.goldNt = Scenes.Number(Scenes.Child<Transform>(window, "gold").gameObject, "goldNum");
+		awards.crystalNt = Scenes.Number(Scenes.Child<Transform>(window, "crystal").gameObject, "crystalNum");
+		awards.crystalPs = Scenes.Child<PackedSprite>(awards.crystalNt.transform.parent.gameObject, "crystalIcon");
+		awards.frameInPs = Scenes.Child<PackedSprite>(window, "frameIn");
+		awards.frameOutPs = Scenes.Child<PackedSprite>(window, "frameOut");
 		EngineLoop.AddAsset("ReceiveAwards", window);
 		return window;
 	}
@@ -498,20 +458,20 @@ public class SocialTests : GameTest
 		GameObject prefab = new GameObject("RankPlane");
 		prefab.SetActive(false);
 		RankPlane rank = prefab.AddComponent<RankPlane>();
-		rank.challengePlaneObj = Child<Transform>(prefab, "ChallengePlane").gameObject;
-		rank.triggerBgPsArr = new[] { Child<PackedSprite>(prefab, "btn_TriggerBar1"), Child<PackedSprite>(prefab, "btn_TriggerBar2") };
+		rank.challengePlaneObj = Scenes.Child<Transform>(prefab, "ChallengePlane").gameObject;
+		rank.triggerBgPsArr = new[] { Scenes.Child<PackedSprite>(prefab, "btn_TriggerBar1"), Scenes.Child<PackedSprite>(prefab, "btn_TriggerBar2") };
 		foreach (PackedSprite tab in rank.triggerBgPsArr)
 		{
 			tab.gameObject.AddComponent<BoxCollider>();
 			tab.transform.localPosition = new Vector3(0, 3, 0);
 		}
 		rank.receiveAwardsObj = RankRewardPrefab();
-		SlidePlane slide = rank.slidePlane = Child<SlidePlane>(prefab, "SlidePlane");
+		SlidePlane slide = rank.slidePlane = Scenes.Child<SlidePlane>(prefab, "SlidePlane");
 		slide.transform.localPosition = new Vector3(0, -3, 0);
-		slide.slideCam = Child<Camera>(slide.gameObject, "slideCam");
-		slide.topLeftTra = Child<Transform>(slide.gameObject, "topLeft");
-		slide.bottomRightTra = Child<Transform>(slide.gameObject, "bottomRight");
-		slide.dragPointTra = Child<Transform>(slide.gameObject, "dragPoint");
+		slide.slideCam = Scenes.Child<Camera>(slide.gameObject, "slideCam");
+		slide.topLeftTra = Scenes.Child<Transform>(slide.gameObject, "topLeft");
+		slide.bottomRightTra = Scenes.Child<Transform>(slide.gameObject, "bottomRight");
+		slide.dragPointTra = Scenes.Child<Transform>(slide.gameObject, "dragPoint");
 		slide.dragCol = slide.gameObject.AddComponent<BoxCollider>();
 		slide.slidePrefabObj = RankRow(slide.gameObject).gameObject;
 		EngineLoop.AddAsset("RankPlane", prefab);
@@ -533,34 +493,15 @@ public class SocialTests : GameTest
 		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
 		Data.slStep = 0;
 		RolePlaneForTips();
-		RolePlane role = RolePlane.self;
-		role.energyTm = Child<TextMesh>(role.gameObject, "energy");
-		role.gemTm = Child<TextMesh>(role.gameObject, "gem");
-		role.goldTm = Child<TextMesh>(role.gameObject, "gold");
-		role.lvTm = Child<TextMesh>(role.gameObject, "lv");
-		role.nameTm = Child<TextMesh>(role.gameObject, "name");
-		role.playerIconMat = new Material((Shader)null);
-		role.missionNumTm = Child<TextMesh>(role.gameObject, "missionNum");
-		role.missionRedPointPs = Child<PackedSprite>(role.gameObject, "missionRedPoint");
-		role.sysMsgRedPointPs = Child<PackedSprite>(role.gameObject, "sysMsgRedPoint");
 		Camera.main.transform.position = new Vector3(0, 0, -10);
 		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
-		GameObject announcement = new GameObject("Announcement");
-		announcement.AddComponent<BoxCollider>();
-		announcement.AddComponent<Announcement>();
-		announcement.SetActive(false);
+		Scenes.ClosedAnnouncement();
 
-		GameObject ring = new GameObject("StepPlane");
-		ring.SetActive(false);
-		StepPlane step = ring.AddComponent<StepPlane>();
-		step.clickChallengeSou = ring.AddComponent<AudioSource>();
-		step.mat = new Material((Shader)null);
-		step.stepPlaneBgMat = new Material((Shader)null);
-		step.planeMainMat = new Material((Shader)null) { name = "PlaneMain" };
-		step.moveStepAnim = ring.AddComponent<Animation>();
-		step.goblinPsArr = new[] { Child<PackedSprite>(ring, "tex_BattleGoblin"), Child<PackedSprite>(ring, "tex_ChallengeGoblin") };
+		StepPlane step = Scenes.Ring();
+		GameObject ring = step.gameObject;
+		step.clickChallengeSou = ring.GetComponent<AudioSource>();
+		step.goblinPsArr = new[] { Scenes.Child<PackedSprite>(ring, "tex_BattleGoblin"), Scenes.Child<PackedSprite>(ring, "tex_ChallengeGoblin") };
 		step.goblinPsArr[1].gameObject.AddComponent<BoxCollider>();
-		step.stepPsArr = new PackedSprite[0];
 		step.challengePrefabObj = RankPlanePrefab();
 		ring.SetActive(true);
 		Run(() => step.planeMainMat.mainTexture != null && PlaneManager.isCanTouch);
@@ -599,7 +540,7 @@ public class SocialTests : GameTest
 		momo.SendMessage("MomoSuccessFunction", "");
 		Assert.Empty(RankRows());
 		Assert.True(PlaneManager.isCanTouch);
-		Assert.False(Saw(2, 60));
+		Assert.False(Scenes.Sent(server, 2, 60) > 0);
 	}
 
 	/// <summary>The world-rank reward window RankPlane opens for the player's world rank (5), tapped on its confirm button.</summary>
@@ -608,8 +549,8 @@ public class SocialTests : GameTest
 		OpenRankPlane();
 		Run(() => ReceiveAwards.self != null && ReceiveAwards.self.rewardPlane.activeSelf);
 		ReceiveAwards window = ReceiveAwards.self;
-		window.btnConfirm.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
-		Run(() => Saw(8, 4));
+		Scenes.TapControl(window.btnConfirm);
+		Run(() => Scenes.Sent(server, 8, 4) > 0);
 		return window;
 	}
 

@@ -19,7 +19,7 @@ public class StartTests : GameTest
 		// A fresh process: nothing logged in yet.
 		NetworkRoutine.isInited = false;
 		Startup.hasMomoLogin = false;
-		EngineLoop.OnSceneLoad = name => { scenes.Add(name); if (name == "Main") MainCamera(new GameObject("Main Camera")); };
+		EngineLoop.OnSceneLoad = name => { scenes.Add(name); if (name == "Main") Scenes.MainCamera(); };
 		server.Log = line => { if (line.StartsWith("gate ")) gateAsked = true; };
 	}
 
@@ -29,51 +29,30 @@ public class StartTests : GameTest
 		base.Dispose();
 	}
 
-	static T Part<T>(string name, Transform parent) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
-	}
-
-	static Material Mat(string name)
-	{
-		return new Material((Shader)null) { name = name };
-	}
-
-	/// <summary>The scene's main camera (on the given object), looking down +z from z = -10.</summary>
-	static Camera MainCamera(GameObject go)
-	{
-		go.tag = "MainCamera";
-		go.transform.position = new Vector3(0, 0, -10);
-		return go.AddComponent<Camera>();
-	}
-
 	/// <summary>The title screen of "Cartoon": CartoonText on the camera, the button row, the fading background.</summary>
 	CartoonText TitleScreen(out Transform loginButton)
 	{
-		GameObject go = new GameObject("CartoonCamera");
-		MainCamera(go);
+		GameObject go = Scenes.MainCamera("CartoonCamera").gameObject;
 		AudioSource music = go.AddComponent<AudioSource>();
 		music.clip = new AudioClip();
 		music.loop = true;
 		Transform buttons = new GameObject("Buttons").transform;
-		loginButton = Part<PackedSprite>("btn_MomoLogin", buttons).transform;
+		loginButton = Scenes.Child<PackedSprite>(buttons, "btn_MomoLogin").transform;
 		loginButton.gameObject.AddComponent<BoxCollider>();
 		Transform bgRoot = new GameObject("BgRoot").transform;
 		bgRoot.gameObject.AddComponent<Animation>();
 		CartoonText title = go.AddComponent<CartoonText>();
 		title.spriteRootArr = new SpriteRoot[] { loginButton.GetComponent<PackedSprite>() };
-		title.bgTra = Part<MeshRenderer>("Bg", bgRoot).transform;
+		title.bgTra = Scenes.Child<MeshRenderer>(bgRoot, "Bg").transform;
 		title.logoTra = new GameObject("Logo").transform;
-		title.mat = Mat("Cartoon");
+		title.mat = Scenes.Mat("Cartoon");
 		title.musicAs = music;
 		return title;
 	}
 
 	static TextMesh Text(string name, Transform parent)
 	{
-		TextMesh text = Part<TextMesh>(name, parent);
+		TextMesh text = Scenes.Child<TextMesh>(parent, name);
 		text.gameObject.AddComponent<MeshRenderer>();
 		return text;
 	}
@@ -82,29 +61,16 @@ public class StartTests : GameTest
 	/// StepPlane's ring and RolePlane's top and bottom bars.</summary>
 	RolePlane MainHub()
 	{
-		MainCamera(new GameObject("Main Camera"));
-		GameObject announcement = new GameObject("Announcement");
-		announcement.AddComponent<BoxCollider>();
-		announcement.AddComponent<Announcement>();
-		announcement.SetActive(false);
+		Scenes.MainCamera();
+		Announcement announcement = Scenes.ClosedAnnouncement();
 		new GameObject("LevelPlane").AddComponent<LevelPlane>().enabled = false;
-
-		GameObject ring = new GameObject("StepPlane");
-		ring.SetActive(false);
-		ring.AddComponent<AudioSource>();
-		StepPlane step = ring.AddComponent<StepPlane>();
-		step.mat = Mat("StepPlane");
-		step.stepPlaneBgMat = Mat("StepPlaneBg");
-		step.planeMainMat = Mat("PlaneMain");
-		step.moveStepAnim = ring.AddComponent<Animation>();
-		step.goblinPsArr = step.stepPsArr = step.pvpEffectPsArr = new PackedSprite[0];
-		ring.SetActive(true);
+		Scenes.Ring().gameObject.SetActive(true);
 
 		GameObject bars = new GameObject("RolePlane");
 		bars.SetActive(false);
 		RolePlane role = bars.AddComponent<RolePlane>();
 		role.unloadArrMat = new Material[0];
-		role.announcement = announcement.GetComponent<Announcement>();
+		role.announcement = announcement;
 		role.topPlaneTra = new GameObject("TopPlane").transform;
 		role.bottomPlaneTra = new GameObject("BottomPlane").transform;
 		role.planeColliderMaskObj = new GameObject("ColliderMask");
@@ -117,33 +83,18 @@ public class StartTests : GameTest
 		role.tipsTm = Text("Tips", role.topPlaneTra);
 		role.missionNumTm = Text("MissionNum", role.bottomPlaneTra);
 		role.sysMsgNumTm = Text("SysMsgNum", role.bottomPlaneTra);
-		role.drawNumTm = Text("DrawNum", Part<PackedSprite>("DrawNumBg", role.bottomPlaneTra).transform);
-		role.missionRedPointPs = Part<PackedSprite>("MissionRedPoint", role.bottomPlaneTra);
-		role.sysMsgRedPointPs = Part<PackedSprite>("SysMsgRedPoint", role.bottomPlaneTra);
-		role.backIconPs = Part<PackedSprite>("BackIcon", role.bottomPlaneTra);
-		role.backIconBgPs = Part<PackedSprite>("BackIconBg", role.bottomPlaneTra);
-		role.tipsBoxPs = Part<PackedSprite>("TipsBox", role.topPlaneTra);
+		role.drawNumTm = Text("DrawNum", Scenes.Child<PackedSprite>(role.bottomPlaneTra, "DrawNumBg").transform);
+		role.missionRedPointPs = Scenes.Child<PackedSprite>(role.bottomPlaneTra, "MissionRedPoint");
+		role.sysMsgRedPointPs = Scenes.Child<PackedSprite>(role.bottomPlaneTra, "SysMsgRedPoint");
+		role.backIconPs = Scenes.Child<PackedSprite>(role.bottomPlaneTra, "BackIcon");
+		role.backIconBgPs = Scenes.Child<PackedSprite>(role.bottomPlaneTra, "BackIconBg");
+		role.tipsBoxPs = Scenes.Child<PackedSprite>(role.topPlaneTra, "TipsBox");
 		role.tipsBoxPs.gameObject.AddComponent<Animation>();
 		role.iconBgPsArr = new PackedSprite[0];
-		role.playerIconMat = Mat("PlayerIcon");
+		role.playerIconMat = Scenes.Mat("PlayerIcon");
 		role.guestIconTex = new Texture2D(8, 8);
 		bars.SetActive(true);
 		return role;
-	}
-
-	/// <summary>A press and release over the object as the player's finger gives it.</summary>
-	static void Tap(Transform target)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(target.position);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
-	}
-
-	int RequestCount(int mid, int aid)
-	{
-		return server.Requests.Count(r => r.mid == mid && r.aid == aid);
 	}
 
 	/// <summary>The User_id the server saw in the last log-in request.</summary>
@@ -213,7 +164,7 @@ public class StartTests : GameTest
 
 		Assert.True(Startup.hasMomoLogin);
 		Assert.Equal(new[] { "Loading", "Main" }, scenes);
-		Assert.Equal(1, RequestCount(0, 0));
+		Assert.Equal(1, Scenes.Sent(server, 0, 0));
 	}
 
 	[Fact]
@@ -246,7 +197,7 @@ public class StartTests : GameTest
 		Startup.StartLoginMomo(true);
 		Run(NetworkRoutine.HasCompleteConnect);
 
-		Assert.Equal(2, RequestCount(0, 0));
+		Assert.Equal(2, Scenes.Sent(server, 0, 0));
 		Assert.Equal(777, Data.gold);
 		Assert.Empty(scenes);
 		Assert.Equal("Main", Application.loadedLevelName);
@@ -304,13 +255,13 @@ public class StartTests : GameTest
 		Assert.False(title.musicAs.isPlaying);
 		Run(() => title.musicAs.isPlaying, 3f);
 
-		Tap(loginButton);
+		Scenes.Tap(loginButton);
 		Run(() => Application.loadedLevelName == "Loading");
 
 		Assert.False(Data.isUseGuest);
 		Assert.Equal("G:", NetworkRoutine.info.User_id.Substring(0, 2));
 		Run(() => Application.loadedLevelName == "Main");
-		Assert.Equal(1, RequestCount(0, 0));
+		Assert.Equal(1, Scenes.Sent(server, 0, 0));
 	}
 
 	[Fact]

@@ -16,10 +16,7 @@ public class SystemTests : GameTest
 
 	void BuildCameras()
 	{
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0f, 0f, -10f);
-		mainCam = cam.AddComponent<Camera>();
+		mainCam = Scenes.MainCamera();
 		// the list camera looks at the rows placed at x = 100
 		GameObject slide = new GameObject("SlideCamera");
 		slide.transform.position = new Vector3(100f, 0f, -10f);
@@ -31,17 +28,17 @@ public class SystemTests : GameTest
 	/// <summary>A SlidePlane under parent whose rows (at x = 100) are clones of row; the drag box is in front of the main camera.</summary>
 	SlidePlane BuildSlidePlane(GameObject parent, GameObject row)
 	{
-		GameObject go = Child(parent, "SlidePlane");
+		GameObject go = Scenes.Child(parent, "SlidePlane");
 		SlidePlane slide = go.AddComponent<SlidePlane>();
 		slide.planeCam = mainCam;
 		slide.slideCam = slideCam;
-		slide.topLeftTra = Child(go, "TopLeft").transform;
+		slide.topLeftTra = Scenes.Child(go, "TopLeft").transform;
 		slide.topLeftTra.position = new Vector3(-3f, 2.5f, 0f);
-		slide.bottomRightTra = Child(go, "BottomRight").transform;
+		slide.bottomRightTra = Scenes.Child(go, "BottomRight").transform;
 		slide.bottomRightTra.position = new Vector3(3f, -2.5f, 0f);
-		slide.dragPointTra = Child(go, "DragPoint").transform;
+		slide.dragPointTra = Scenes.Child(go, "DragPoint").transform;
 		slide.dragPointTra.position = new Vector3(100f, 0f, 0f);
-		slide.dragCol = Child(go, "DragBox").AddComponent<BoxCollider>();
+		slide.dragCol = Scenes.Child(go, "DragBox").AddComponent<BoxCollider>();
 		slide.dragCol.size = new Vector3(20f, 20f, 1f);
 		row.transform.parent = go.transform;
 		row.transform.position = new Vector3(100f, 2f, 0f);
@@ -58,22 +55,22 @@ public class SystemTests : GameTest
 		GameObject plane = new GameObject("SettingPlane");
 		plane.SetActive(false);
 		SettingPlane setting = plane.AddComponent<SettingPlane>();
-		setting.manSliderTra = Child(plane, "ManSlider").transform;
-		setting.manPlaneBoxTra = Child(plane, "ManPlaneBox").transform;
+		setting.manSliderTra = Scenes.Child(plane, "ManSlider").transform;
+		setting.manPlaneBoxTra = Scenes.Child(plane, "ManPlaneBox").transform;
 
 		GameObject row = new GameObject("SettingItem");
 		SettingItem item = row.AddComponent<SettingItem>();
 		item.itemIcons = new Texture2D[9];
 		// the row texts name the item types, as the prefab's texts do in their own words
 		item.itemContents = System.Enum.GetNames(typeof(SettingItemType));
-		item.itemIcon = Child(row, "Icon");
+		item.itemIcon = Scenes.Child(row, "Icon");
 		item.itemIcon.AddComponent<MeshRenderer>();
-		item.itemContentTm = Child(row, "Content").AddComponent<TextMesh>();
-		item.wordSetPs = Child(row, "WordSet").AddComponent<PackedSprite>();
-		GameObject onOff = Child(row, "btn_SetOnOff");
+		item.itemContentTm = Scenes.Child(row, "Content").AddComponent<TextMesh>();
+		item.wordSetPs = Scenes.Child(row, "WordSet").AddComponent<PackedSprite>();
+		GameObject onOff = Scenes.Child(row, "btn_SetOnOff");
 		onOff.AddComponent<BoxCollider>();
 		item.btnOnOffPs = onOff.AddComponent<PackedSprite>();
-		GameObject set = Child(row, "btn_Set");
+		GameObject set = Scenes.Child(row, "btn_Set");
 		set.AddComponent<BoxCollider>();
 		item.btnSet = set.AddComponent<UIButton>();
 		item.handbookPlaneObj = BuildHandbookPlane();
@@ -86,8 +83,8 @@ public class SystemTests : GameTest
 	/// <summary>The handbook prefab: both preview scripts (disabled), one slide list, a monster row and a mech row of five boxes.</summary>
 	GameObject BuildHandbookPlane()
 	{
-		GameObject plane = Child(assets, "HandbookPlane");
-		GameObject back = Child(plane, "btn_RetunToSetting");
+		GameObject plane = Scenes.Child(assets, "HandbookPlane");
+		GameObject back = Scenes.Child(plane, "btn_RetunToSetting");
 		back.transform.localPosition = new Vector3(4f, 4f, -1f);
 		back.AddComponent<BoxCollider>();
 
@@ -99,21 +96,21 @@ public class SystemTests : GameTest
 		mechLine.previewBoxArr = new PreViewBox[5];
 		for (int i = 0; i < 5; i++)
 		{
-			GameObject m = Child(monsterRow, "item" + (i + 1));
+			GameObject m = Scenes.Child(monsterRow, "item" + (i + 1));
 			m.transform.localPosition = new Vector3(i - 2f, 0f, 0f);
 			m.AddComponent<BoxCollider>();
 			PreviewMonsterBox box = m.AddComponent<PreviewMonsterBox>();
 			box.monsterPs = m.AddComponent<PackedSprite>();
-			box.monsterBgPs = Child(m, "Bg").AddComponent<PackedSprite>();
+			box.monsterBgPs = Scenes.Child(m, "Bg").AddComponent<PackedSprite>();
 			monsterLine.previewMonsterBoxArr[i] = box;
 
-			GameObject c = Child(mechRow, "mechItem" + (i + 1));
+			GameObject c = Scenes.Child(mechRow, "mechItem" + (i + 1));
 			c.AddComponent<BoxCollider>();
 			PreViewBox mech = c.AddComponent<PreViewBox>();
 			mech.texMechPs = c.AddComponent<PackedSprite>();
-			GameObject stars = Child(c, "Stars");
-			mech.starObjArr = new GameObject[] { Child(stars, "Star1"), Child(stars, "Star2"), Child(stars, "Star3") };
-			mech.levelNt = Child(c, "Level").AddComponent<NumControlText>();
+			GameObject stars = Scenes.Child(c, "Stars");
+			mech.starObjArr = new GameObject[] { Scenes.Child(stars, "Star1"), Scenes.Child(stars, "Star2"), Scenes.Child(stars, "Star3") };
+			mech.levelNt = Scenes.Child(c, "Level").AddComponent<NumControlText>();
 			mechLine.previewBoxArr[i] = mech;
 		}
 		SlidePlane slide = BuildSlidePlane(plane, monsterRow);
@@ -124,52 +121,15 @@ public class SystemTests : GameTest
 		monsters.enabled = false;
 		monsters.slidePlane = slide;
 		monsters.slidePrefabObj = monsterRow;
-		monsters.titleWordPs = Child(plane, "Title").AddComponent<PackedSprite>();
+		monsters.titleWordPs = Scenes.Child(plane, "Title").AddComponent<PackedSprite>();
 		MechPreViewPlane mechs = plane.AddComponent<MechPreViewPlane>();
 		mechs.enabled = false;
 		mechs.slidePlane = slide;
 		mechs.slidePrefabObj = mechRow;
 		mechs.titleWordPs = monsters.titleWordPs;
-		mechs.returnButton = Child(plane, "btn_Return").AddComponent<UIButton>();
+		mechs.returnButton = Scenes.Child(plane, "btn_Return").AddComponent<UIButton>();
 		mechs.manMachineCam = mainCam;
 		return plane;
-	}
-
-	/// <summary>The InfoBoxPlane prefab as the monster details fill it: texts, sprites, the rows AdaptivePosition places and the close button wired to ButtonPress.</summary>
-	static InfoBoxPlane BuildInfoBoxPlane()
-	{
-		GameObject plane = new GameObject("InfoBoxPlane");
-		plane.SetActive(false);
-		InfoBoxPlane box = plane.AddComponent<InfoBoxPlane>();
-		box.image1 = Child(plane, "Image").AddComponent<SimpleSprite>();
-		box.trTitle = Child(plane, "Title").transform;
-		box.txtTitle = Child(box.trTitle.gameObject, "Text").AddComponent<TextMesh>();
-		box.txtTitle.gameObject.AddComponent<MeshRenderer>();
-		box.trInfo3 = Child(plane, "Info3").transform;
-		box.txtInfo3_1 = Child(box.trInfo3.gameObject, "Text1").AddComponent<TextMesh>();
-		box.txtInfo3_1.gameObject.AddComponent<MeshRenderer>();
-		box.txtInfo3_2 = Child(box.trInfo3.gameObject, "Text2").AddComponent<TextMesh>();
-		box.txtInfo3_3 = Child(box.trInfo3.gameObject, "Text3").AddComponent<TextMesh>();
-		box.bgBigTitle = Child(plane, "BgBigTitle").AddComponent<PackedSprite>();
-		box.bgBigTitle2 = Child(plane, "BgBigTitle2").AddComponent<PackedSprite>();
-		box.bgTitle = Child(plane, "BgTitle").AddComponent<PackedSprite>();
-		box.bgInfo1 = Child(plane, "BgInfo1").AddComponent<PackedSprite>();
-		box.bgInfo2 = Child(plane, "BgInfo2").AddComponent<PackedSprite>();
-		box.bgInfo3 = Child(plane, "BgInfo3").AddComponent<PackedSprite>();
-		box.bgInfo4 = Child(plane, "BgInfo4").AddComponent<PackedSprite>();
-		box.bgInfo5 = Child(plane, "BgInfo5").AddComponent<PackedSprite>();
-		box.skillIcon = Child(box.trInfo3.gameObject, "SkillIcon").AddComponent<PackedSprite>();
-		box.weaknessIcon = Child(box.trInfo3.gameObject, "WeaknessIcon").AddComponent<PackedSprite>();
-		box.featureImg = new PackedSprite[0];
-		box.bg1 = Child(plane, "Bg1").AddComponent<PackedSprite>();
-		box.bg2 = Child(plane, "Bg2").AddComponent<PackedSprite>();
-		box.bg3 = Child(plane, "Bg3").AddComponent<PackedSprite>();
-		box.trBtnKnow = Child(plane, "btn_Know").transform;
-		UIButton know = box.trBtnKnow.gameObject.AddComponent<UIButton>();
-		know.scriptWithMethodToInvoke = box;
-		know.methodToInvoke = "ButtonPress";
-		EngineLoop.AddAsset("InfoBoxPlane", plane);
-		return box;
 	}
 
 	/// <summary>A tap on the list row of the given setting: press on the drag box, release on the row's button.</summary>
@@ -181,34 +141,12 @@ public class SystemTests : GameTest
 			{
 				if (button.gameObject.activeSelf && button.name.StartsWith("btn_Set") && row.GetComponent<SettingItem>().itemContentTm.text == type.ToString())
 				{
-					Tap(slideCam.WorldToScreenPoint(button.position));
+					Scenes.Tap(button, slideCam);
 					return;
 				}
 			}
 		}
 		Assert.Fail("no row " + type);
-	}
-
-	static void Tap(Vector3 screenPoint)
-	{
-		Input.mousePosition = screenPoint;
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static void TapOn(Camera cam, Transform target)
-	{
-		Tap(cam.WorldToScreenPoint(target.position));
 	}
 
 	void ResetSettings()
@@ -282,7 +220,7 @@ public class SystemTests : GameTest
 		Assert.Equal("DaShaGuai", page.previewMonsterBoxArr[2].monsterName);
 		Assert.False(page.previewMonsterBoxArr[3].gameObject.activeSelf);
 
-		TapOn(mainCam, handbook.transform.Find("btn_RetunToSetting"));
+		Scenes.Tap(handbook.transform.Find("btn_RetunToSetting"), mainCam);
 		EngineLoop.Step();
 		Assert.True(handbook == null);
 		Assert.True(setting.manSliderTra.gameObject.activeSelf);
@@ -295,13 +233,13 @@ public class SystemTests : GameTest
 		ResetSettings();
 		Data.isMomoUser = false;
 		new GameObject("MySoundManager").AddComponent<MySoundManager>();
-		BuildInfoBoxPlane();
+		Scenes.InfoBoxPrefab();
 		SettingPlane setting = BuildSettingPlane();
 		TapSetting(setting, SettingItemType.MonsterPreview);
 		EngineLoop.Step();
 		MonsterPreviewPlane handbook = setting.GetComponentInChildren<MonsterPreviewPlane>();
 		PreViewPlane page = handbook.slidePlane.slideObjArr[0].GetComponent<PreViewPlane>();
-		TapOn(slideCam, page.previewMonsterBoxArr[0].transform);
+		Scenes.Tap(page.previewMonsterBoxArr[0].transform, slideCam);
 		// the tip bundle TuFu_Tip is read, then the box is made under the settings plane
 		Run(() => setting.GetComponentInChildren<InfoBoxPlane>() != null);
 		InfoBoxPlane box = setting.GetComponentInChildren<InfoBoxPlane>();
@@ -314,7 +252,7 @@ public class SystemTests : GameTest
 		Assert.NotNull(box.image1.renderer.material.mainTexture);
 		Assert.Equal(LayerMask.NameToLayer("TapEffect"), box.gameObject.layer);
 
-		box.trBtnKnow.GetComponent<UIButton>().OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		Scenes.TapControl(box.trBtnKnow.GetComponent<UIButton>());
 		EngineLoop.Step();
 		Assert.True(box == null);
 		Assert.True(handbook.enabled);
@@ -337,7 +275,7 @@ public class SystemTests : GameTest
 		Assert.Equal(1030, page.previewBoxArr[3].mechIdSave);
 		Assert.False(page.previewBoxArr[4].gameObject.activeSelf);
 
-		handbook.returnButton.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		Scenes.TapControl(handbook.returnButton);
 		EngineLoop.Step();
 		Assert.True(handbook == null);
 		Assert.True(setting.manSliderTra.gameObject.activeSelf);
@@ -381,9 +319,9 @@ public class SystemTests : GameTest
 		GameObject panel = new GameObject("Announcement");
 		panel.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.1f);
 		Announcement announcement = panel.AddComponent<Announcement>();
-		announcement.trLeftTop = Child(panel, "LeftTop").transform;
+		announcement.trLeftTop = Scenes.Child(panel, "LeftTop").transform;
 		announcement.trLeftTop.localPosition = new Vector3(-3f, 2f, 0f);
-		GameObject close = Child(panel, "btn_CloseAnnouncement");
+		GameObject close = Scenes.Child(panel, "btn_CloseAnnouncement");
 		close.transform.localPosition = new Vector3(3f, 2f, -1f);
 		close.AddComponent<BoxCollider>();
 		return announcement;
@@ -403,7 +341,7 @@ public class SystemTests : GameTest
 			announcement.StartCoroutine(Announcement.SetAnnouncement());
 			EngineLoop.Step();
 			Assert.True(announcement.gameObject.activeSelf);
-			TapOn(mainCam, announcement.transform.Find("btn_CloseAnnouncement"));
+			Scenes.Tap(announcement.transform.Find("btn_CloseAnnouncement"), mainCam);
 			Assert.False(announcement.gameObject.activeSelf);
 			Assert.Empty(EngineLoop.Exceptions);
 		}
@@ -469,28 +407,15 @@ public class SystemTests : GameTest
 	[Fact]
 	public void J43_BackKeyInMenusAsksToQuit()
 	{
+		// the config folder the box's text is read from, set at the boot as Startup does
+		StaticFunctions.InitCacheUrl();
 		Data.whichStep = SCENE.main;
 		new GameObject("XCodeMsgManager").AddComponent<XCodeMsgManager>();
 		Announcement announcement = BuildAnnouncement();
 		announcement.gameObject.SetActive(false);
 		// the Main scene's RolePlane (not started here) with its message box, and TapEffect's camera
-		GameObject tap = new GameObject("TapEffect");
-		tap.SetActive(false);
-		TapEffect.self = tap.AddComponent<TapEffect>();
-		TapEffect.self.cam = mainCam;
-		GameObject role = new GameObject("RolePlane");
-		role.SetActive(false);
-		RolePlane.self = role.AddComponent<RolePlane>();
-		RolePlane.self.unloadArrMat = new Material[0];
-		GameObject box = new GameObject("BoxPlane");
-		box.SetActive(false);
-		BoxPlane boxPlane = box.AddComponent<BoxPlane>();
-		boxPlane.unloadArrMat = new Material[0];
-		boxPlane.selectPlaneObj = Child(box, "SelectPlane");
-		boxPlane.infoPlaneObj = Child(box, "InfoPlane");
-		boxPlane.selectWordTm = Child(boxPlane.selectPlaneObj, "Word").AddComponent<TextMesh>();
-		boxPlane.showBoxAnim = box.AddComponent<Animation>();
-		RolePlane.self.boxPlaneScript = boxPlane;
+		BoxPlane boxPlane = Scenes.Hub(new Vector3(0f, 0f, -10f)).boxPlaneScript;
+		GameObject box = boxPlane.gameObject;
 
 		Input.SetKeyDown(KeyCode.Escape);
 		EngineLoop.Step();

@@ -1,6 +1,6 @@
 // Main-menu jobs that talk to the server: J22 skills and the worker queue, J23 gunners and their
 // equipment, J24 the mech workshop, J38 the gift code, J41 feature unlocks and tips (the "Level" scene from
-// BattleTests' LevelScene; the unlock notice's prefab built here).
+// BattleTests' LevelScene, the unlock notice's prefab from Scenes).
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -11,78 +11,13 @@ public class WorkshopTests : GameTest
 	RolePlane rolePlane;
 	BoxPlane boxPlane;
 
-	/// <summary>The parts of the persistent RolePlane prefab the jobs' replies reach: the tip and the message box.</summary>
+	/// <summary>The persistent hub the jobs' replies reach (RolePlane's tip, top bar and message box), the tap
+	/// effect's camera as the main camera.</summary>
 	void BuildRolePlane()
 	{
-		GameObject role = new GameObject("RolePlane");
-		role.SetActive(false);
-		rolePlane = role.AddComponent<RolePlane>();
-		rolePlane.unloadArrMat = new Material[0];
-		rolePlane.tipsTm = new GameObject("tipsTm").AddComponent<TextMesh>();
-		GameObject tips = new GameObject("Tips");
-		GameObject tipsBox = new GameObject("tipsBoxPs");
-		tipsBox.transform.parent = tips.transform;
-		tipsBox.AddComponent<Animation>();
-		rolePlane.tipsBoxPs = tipsBox.AddComponent<PackedSprite>();
-
-		GameObject box = new GameObject("BoxPlane");
-		box.SetActive(false);
-		boxPlane = box.AddComponent<BoxPlane>();
-		boxPlane.unloadArrMat = new Material[0];
-		boxPlane.selectPlaneObj = new GameObject("SelectPlane");
-		boxPlane.infoPlaneObj = new GameObject("InfoPlane");
-		boxPlane.addFriendPlaneObj = new GameObject("AddFriendPlane");
-		boxPlane.employInfoPlaneObj = new GameObject("EmployInfoPlane");
-		boxPlane.bagFullPlaneObj = new GameObject("BagFullPlane");
-		boxPlane.firstPayPlaneObj = new GameObject("FirstPayPlane");
-		boxPlane.selectWordTm = new GameObject("selectWordTm").AddComponent<TextMesh>();
-		boxPlane.infoWordTm = new GameObject("infoWordTm").AddComponent<TextMesh>();
-		boxPlane.showBoxAnim = box.AddComponent<Animation>();
-		rolePlane.boxPlaneScript = boxPlane;
-		// the top bar
-		rolePlane.energyTm = Part<TextMesh>("energyTm");
-		rolePlane.gemTm = Part<TextMesh>("gemTm");
-		rolePlane.goldTm = Part<TextMesh>("goldTm");
-		rolePlane.lvTm = Part<TextMesh>("lvTm");
-		rolePlane.nameTm = Part<TextMesh>("nameTm");
-		rolePlane.playerIconMat = new Material((Shader)null);
-		rolePlane.missionNumTm = Part<TextMesh>("missionNumTm");
-		rolePlane.missionRedPointPs = Part<PackedSprite>("missionRedPoint");
-		rolePlane.sysMsgNumTm = Part<TextMesh>("sysMsgNumTm");
-		rolePlane.sysMsgRedPointPs = Part<PackedSprite>("sysMsgRedPoint");
-		RolePlane.self = rolePlane;
-
-		GameObject tap = new GameObject("TapEffect");
-		tap.tag = "MainCamera";
-		tap.transform.position = new Vector3(0f, 0f, -10f);
-		TapEffect tapEffect = tap.AddComponent<TapEffect>();
-		tapEffect.cam = tap.AddComponent<Camera>();
-		tapEffect.trParticleSystem = new GameObject("ParticleSystem").transform;
-		tapEffect.ps = tapEffect.trParticleSystem.gameObject.AddComponent<ParticleSystem>();
-	}
-
-	/// <summary>A tap on the button of that name, in the middle of the screen in front of the camera.</summary>
-	void Tap(string name)
-	{
-		GameObject button = new GameObject(name);
-		button.AddComponent<BoxCollider>();
-		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
-		Object.Destroy(button);
-		EngineLoop.Step();
-	}
-
-	int Sent(int mid, int aid)
-	{
-		return server.Requests.Count(r => r.mid == mid && r.aid == aid);
-	}
-
-	JsonObject LastSent(int mid, int aid)
-	{
-		return JsonNode.Parse(server.Requests.Last(r => r.mid == mid && r.aid == aid).json).AsObject();
+		rolePlane = Scenes.Hub(new Vector3(0f, 0f, -10f));
+		boxPlane = rolePlane.boxPlaneScript;
+		TapEffect.self.gameObject.tag = "MainCamera";
 	}
 
 	// ---- J22 skills, loadout, worker queue ----
@@ -97,9 +32,9 @@ public class WorkshopTests : GameTest
 		StrengNet.StrengSkill(0);
 
 		Run(() => Data.strengLevelInfo[0][0] == 2);
-		JsonObject sent = LastSent(3, 0);
+		JsonObject sent = Scenes.LastSent(server, 3, 0);
 		Assert.Equal(4, (int)sent["Type"]);
-		Assert.Equal(new[] { 4000, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(new[] { 4000, 0 }, Scenes.Ints(sent["Id"]));
 		Assert.Equal(20000 - 200, Data.gold);
 		Assert.Equal(120, StrengNet.gnomeTimeArr[0]);
 		Assert.True(PlaneManager.isCanTouch);
@@ -145,8 +80,8 @@ public class WorkshopTests : GameTest
 
 		StrengNet.SetSkillInfo();
 
-		Run(() => Sent(2, 5) == 1);
-		Assert.Equal("213", (string)LastSent(2, 5)["Skill_info"]);
+		Run(() => Scenes.Sent(server, 2, 5) == 1);
+		Assert.Equal("213", (string)Scenes.LastSent(server, 2, 5)["Skill_info"]);
 		Run(() => (string)server.State["Skill_equiped"] == "213");
 	}
 
@@ -158,7 +93,7 @@ public class WorkshopTests : GameTest
 		StrengNet.SetSkillInfo();
 		EngineLoop.RunUntil(() => false, 0.5f);
 
-		Assert.Equal(0, Sent(2, 5));
+		Assert.Equal(0, Scenes.Sent(server, 2, 5));
 	}
 
 	[Fact]
@@ -171,10 +106,10 @@ public class WorkshopTests : GameTest
 
 		gnome.ClickBox(0);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(111, "45"), boxPlane.selectWordTm.text);
-		Tap("btn_SelectOk");
+		Scenes.TapCentre();
 
 		Run(() => StrengNet.gnomeTimeArr[0] == 0);
-		Assert.Equal(1, (int)LastSent(3, 1)["Queue_id"]);
+		Assert.Equal(1, (int)Scenes.LastSent(server, 3, 1)["Queue_id"]);
 		Assert.Equal(500 - 10, Data.gem);
 		Assert.False(boxPlane.gameObject.activeSelf);
 	}
@@ -189,10 +124,10 @@ public class WorkshopTests : GameTest
 
 		gnome.ClickBox(2);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(118, "200"), boxPlane.selectWordTm.text);
-		Tap("btn_SelectOk");
+		Scenes.TapCentre();
 
 		Run(() => StrengNet.gnomeTimeArr.Length == 3);
-		Assert.Equal(1, Sent(3, 2));
+		Assert.Equal(1, Scenes.Sent(server, 3, 2));
 		Assert.Equal(1, StrengNet.buyGnomeNum);
 		Assert.Equal(500 - 50, Data.gem);
 	}
@@ -207,7 +142,7 @@ public class WorkshopTests : GameTest
 		GnomeBox gnome = new GameObject("btn_Gnome2").AddComponent<GnomeBox>();
 
 		gnome.ClickBox(2);
-		Tap("btn_SelectOk");
+		Scenes.TapCentre();
 
 		Run(() => boxPlane.gameObject.activeSelf && boxPlane.selectWordTm.text == GlobalTextInfo.GetGlobalText(128));
 		Assert.Equal(2, StrengNet.gnomeTimeArr.Length);
@@ -232,9 +167,9 @@ public class WorkshopTests : GameTest
 		GunnerNet.ChangeEquip(StrengPlane.gunnerIndex);
 
 		Run(() => !GunnerNet.gunnerInfoArr[0].IsChangeEquip());
-		JsonObject sent = LastSent(5, 1);
+		JsonObject sent = Scenes.LastSent(server, 5, 1);
 		Assert.Equal(1, (int)sent["Type"]);
-		Assert.Equal(new[] { 6001, 1, -1, 0, -1, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(new[] { 6001, 1, -1, 0, -1, 0 }, Scenes.Ints(sent["Id"]));
 		Assert.Equal(6001, (int)server.State["Gunner"][0]);
 		Assert.True(PlaneManager.isCanTouch);
 	}
@@ -250,9 +185,9 @@ public class WorkshopTests : GameTest
 		StrengNet.StrengGunner(0, equip);
 
 		Run(() => equip.lv == 2);
-		JsonObject sent = LastSent(3, 0);
+		JsonObject sent = Scenes.LastSent(server, 3, 0);
 		Assert.Equal(0, (int)sent["Type"]);
-		Assert.Equal(new[] { 6001, 1 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(new[] { 6001, 1 }, Scenes.Ints(sent["Id"]));
 		Assert.Equal(20000 - 200, Data.gold);
 		Assert.Equal(120, StrengNet.gnomeTimeArr[0]);
 	}
@@ -267,7 +202,7 @@ public class WorkshopTests : GameTest
 		GunnerNet.ExchangeEquip(new GunnerEquipInfo(6001, 1));
 
 		Run(() => GunnerNet.equipInfoList.Count == count + 1);
-		Assert.Equal(6001, (int)LastSent(5, 4)["Id"]);
+		Assert.Equal(6001, (int)Scenes.LastSent(server, 5, 4)["Id"]);
 		Assert.Equal(10, GunnerNet.equipFragDic[6910].num);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(16), rolePlane.tipsTm.text);
 	}
@@ -300,7 +235,7 @@ public class WorkshopTests : GameTest
 		GunnerNet.SellEquip();
 
 		Run(() => !GunnerNet.equipInfoList.Contains(equip));
-		Assert.Equal(new[] { 6001, 1 }, LastSent(5, 3)["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(new[] { 6001, 1 }, Scenes.Ints(Scenes.LastSent(server, 5, 3)["Id"]));
 		Assert.Equal(20000 + 100, Data.gold);
 		Assert.Empty(GunnerNet.sellEquipList);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(7), rolePlane.tipsTm.text);
@@ -325,9 +260,9 @@ public class WorkshopTests : GameTest
 		MechNet.StrengObj();
 
 		Run(() => MechNet.currentMechInfo.nowExp == 100);
-		JsonObject sent = LastSent(4, 0);
-		Assert.Equal(new[] { 1010, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
-		Assert.Equal(new[] { 3001, 0 }, sent["Mat"].AsArray().Select(n => (int)n).ToArray());
+		JsonObject sent = Scenes.LastSent(server, 4, 0);
+		Assert.Equal(new[] { 1010, 0 }, Scenes.Ints(sent["Id"]));
+		Assert.Equal(new[] { 3001, 0 }, Scenes.Ints(sent["Mat"]));
 		Assert.Equal(1, (int)sent["Type"]);
 		Assert.Same(MechNet.currentMechInfo, MechNet.currentStrengObjInfo);
 		Assert.DoesNotContain(material, MechNet.objInfoList);
@@ -381,7 +316,7 @@ public class WorkshopTests : GameTest
 		MechNet.EvolutionObj();
 
 		Run(() => MechNet.currentMechInfo.id == 1011);
-		Assert.Equal(1, (int)LastSent(4, 1)["Type"]);
+		Assert.Equal(1, (int)Scenes.LastSent(server, 4, 1)["Type"]);
 		Assert.Same(MechNet.currentMechInfo, MechNet.evoltuionAfterObj);
 		Assert.Null(MechNet.currentStrengObjInfo);
 		Assert.DoesNotContain(MechNet.objInfoList, o => o.id == 3001);
@@ -401,8 +336,8 @@ public class WorkshopTests : GameTest
 		MechNet.ChangeObj();
 
 		Run(() => MechNet.currentLastMechInfo.id == 1020);
-		JsonObject sent = LastSent(4, 2);
-		Assert.Equal(new[] { 1020, 0 }, sent["Id"].AsArray().Select(n => (int)n).ToArray());
+		JsonObject sent = Scenes.LastSent(server, 4, 2);
+		Assert.Equal(new[] { 1020, 0 }, Scenes.Ints(sent["Id"]));
 		Assert.Equal(1, (int)sent["Type"]);
 		Assert.Equal(1020, (int)server.State["Mech"][0]);
 		Assert.Equal(150, Data.fightPower);
@@ -420,7 +355,7 @@ public class WorkshopTests : GameTest
 		MechNet.SellMech();
 
 		Run(() => Data.gold == 20000 + 100);
-		Assert.Equal(new[] { 3001, 0 }, LastSent(4, 4)["Id"].AsArray().Select(n => (int)n).ToArray());
+		Assert.Equal(new[] { 3001, 0 }, Scenes.Ints(Scenes.LastSent(server, 4, 4)["Id"]));
 		Assert.DoesNotContain(sold, MechNet.objInfoList);
 		Assert.Null(MechNet.sellInfoArr[0]);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(7), rolePlane.tipsTm.text);
@@ -431,52 +366,34 @@ public class WorkshopTests : GameTest
 
 	ReceiveAwards giftPlane;
 
-	static T Part<T>(string name, Transform parent = null) where T : Component
-	{
-		GameObject obj = new GameObject(name);
-		if (parent != null)
-		{
-			obj.transform.parent = parent;
-		}
-		return obj.AddComponent<T>();
-	}
-
-	static NumControlText Number(string name)
-	{
-		NumControlText number = Part<NumControlText>(name, new GameObject(name + "Row").transform);
-		number.numPlane = new GameObject("num");
-		number.numPlane.AddComponent<PackedSprite>();
-		return number;
-	}
-
 	/// <summary>The settings screen opens the gift-code window: the parts of its prefab the gift-code path reads.</summary>
 	void OpenGiftCodeWindow()
 	{
 		// the number pool the Main hub sets up (StepPlane.Awake)
 		NumControlText.InitSceneObj();
-		SettingPlane setting = Part<SettingPlane>("SettingPlane");
+		SettingPlane setting = Scenes.New<SettingPlane>("SettingPlane");
 		setting.gameObject.SetActive(false);
 		SettingPlane.self = setting;
 		GameObject window = new GameObject("ReceiveAwards");
 		window.SetActive(false);
 		giftPlane = window.AddComponent<ReceiveAwards>();
-		giftPlane.btnGetReward = Part<UIButton>("btn_GetReward");
-		giftPlane.btnConfirm = Part<UIButton>("btn_Confirm");
-		giftPlane.btnClose = Part<UIButton>("btn_Close");
-		giftPlane.textField = Part<UITextField>("textField");
+		giftPlane.btnGetReward = Scenes.New<UIButton>("btn_GetReward");
+		giftPlane.btnConfirm = Scenes.New<UIButton>("btn_Confirm");
+		giftPlane.btnClose = Scenes.New<UIButton>("btn_Close");
+		giftPlane.textField = Scenes.New<UITextField>("textField");
 		giftPlane.textField.gameObject.AddComponent<SpriteText>();
 		giftPlane.rewardPlane = new GameObject("rewardPlane");
 		giftPlane.rewardPlane.SetActive(false);
 		giftPlane.enterCodePlane = new GameObject("enterCodePlane");
-		giftPlane.frameInPs = Part<PackedSprite>("frameIn");
-		giftPlane.frameOutPs = Part<PackedSprite>("frameOut");
-		giftPlane.btnWordPs = Part<PackedSprite>("btnWord");
-		giftPlane.crystalPs = Part<PackedSprite>("crystal");
-		giftPlane.titleTm = Part<TextMesh>("title", new GameObject("titleRow").transform);
+		giftPlane.frameInPs = Scenes.New<PackedSprite>("frameIn");
+		giftPlane.frameOutPs = Scenes.New<PackedSprite>("frameOut");
+		giftPlane.btnWordPs = Scenes.New<PackedSprite>("btnWord");
+		giftPlane.crystalPs = Scenes.New<PackedSprite>("crystal");
+		giftPlane.titleTm = Scenes.Child<TextMesh>(new GameObject("titleRow"), "title");
 		giftPlane.titleStrArr = new[] { "Gift code", "Gift" };
-		giftPlane.goldNt = Number("gold");
-		giftPlane.crystalNt = Number("crystal");
-		giftPlane.energyItemPs = Part<PackedSprite>("energyItem", new GameObject("energyRow").transform);
+		giftPlane.goldNt = Scenes.Number(new GameObject("goldRow"), "gold");
+		giftPlane.crystalNt = Scenes.Number(new GameObject("crystalRow"), "crystal");
+		giftPlane.energyItemPs = Scenes.Child<PackedSprite>(new GameObject("energyRow"), "energyItem");
 		giftPlane.mechObjParentTra = new GameObject("mechObjs").transform;
 		giftPlane.mechObjParentTra.parent = new GameObject("mechRow").transform;
 		window.SetActive(true);
@@ -486,7 +403,7 @@ public class WorkshopTests : GameTest
 	void EnterGiftCode(string code)
 	{
 		giftPlane.textField.Text = code;
-		giftPlane.btnGetReward.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		Scenes.TapControl(giftPlane.btnGetReward);
 	}
 
 	[Fact]
@@ -500,7 +417,7 @@ public class WorkshopTests : GameTest
 		EnterGiftCode("ABCD1234");
 
 		Run(() => giftPlane.rewardPlane.activeSelf);
-		Assert.Equal("ABCD1234", (string)LastSent(2, 50)["Code"]);
+		Assert.Equal("ABCD1234", (string)Scenes.LastSent(server, 2, 50)["Code"]);
 		Assert.Equal(20000 + 1000, Data.gold);
 		Assert.Equal(500 + 20, Data.gem);
 		Assert.False(giftPlane.enterCodePlane.activeSelf);
@@ -536,7 +453,7 @@ public class WorkshopTests : GameTest
 
 		Assert.Equal(GlobalTextInfo.GetGlobalText(14), rolePlane.tipsTm.text);
 		EngineLoop.RunUntil(() => false, 0.5f);
-		Assert.Equal(0, Sent(2, 50));
+		Assert.Equal(0, Scenes.Sent(server, 2, 50));
 	}
 
 	// ---- J41 feature unlocks and tips (FunctionOpen on the boot scene's guide object, run when "Level" loads) ----
@@ -547,53 +464,9 @@ public class WorkshopTests : GameTest
 		server.State["Guide_state"] = 0x1fff;
 		server.State["Unlock_state"] = unlockState;
 		LogIn();
-		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
-		new GameObject("PlaneHandle").AddComponent<PlaneHandle>();
-		new GameObject("MySoundManager").AddComponent<MySoundManager>();
-		GameObject guide = new GameObject("GuideManager");
-		guide.AddComponent<GuideManager>();
-		guide.AddComponent<FunctionOpen>();
-		new GameObject("Global").AddComponent<Global>();
-		EngineLoop.OnSceneLoad = name => { if (name == "Level") LevelScene.Build(); };
-		EngineLoop.AddAsset("InfoBoxPlane", InfoBoxPlanePrefab());
-		LevelPlane.isHellMode = false;
-		SelectLevel.li = SelectLevel.levelList.Find(l => l.id == levelId);
-		Loading.LoadLevelAsync("Level");
+		Scenes.InfoBoxPrefab();
+		Scenes.LoadLevel(levelId);
 		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null);
-	}
-
-	/// <summary>The unlock notice: its backgrounds, picture, texts and the "got it" button.</summary>
-	static GameObject InfoBoxPlanePrefab()
-	{
-		GameObject go = new GameObject("InfoBoxPlane");
-		go.SetActive(false);
-		Transform t = go.transform;
-		InfoBoxPlane box = go.AddComponent<InfoBoxPlane>();
-		box.bg1 = Part<PackedSprite>("bg1", t);
-		box.bg2 = Part<PackedSprite>("bg2", t);
-		box.bgTitle = Part<PackedSprite>("bgTitle", t);
-		box.bgBigTitle = Part<PackedSprite>("bgBigTitle", t);
-		box.bgBigTitle2 = Part<PackedSprite>("bgBigTitle2", t);
-		box.bgInfo1 = Part<PackedSprite>("bgInfo1", t);
-		box.bgInfo2 = Part<PackedSprite>("bgInfo2", t);
-		box.bgInfo3 = Part<PackedSprite>("bgInfo3", t);
-		box.bgInfo4 = Part<PackedSprite>("bgInfo4", t);
-		box.bgInfo5 = Part<PackedSprite>("bgInfo5", t);
-		box.skillIcon = Part<PackedSprite>("skillIcon", t);
-		box.weaknessIcon = Part<PackedSprite>("weaknessIcon", t);
-		box.featureImg = new PackedSprite[0];
-		box.image1 = Part<SimpleSprite>("image1", t);
-		box.trTitle = Part<Transform>("title", t);
-		box.txtTitle = Part<TextMesh>("txtTitle", box.trTitle);
-		box.txtTitle.gameObject.AddComponent<MeshRenderer>();
-		box.trInfo = Part<Transform>("info", t);
-		box.txtInfo = Part<TextMesh>("txtInfo", box.trInfo);
-		box.txtInfo.gameObject.AddComponent<MeshRenderer>();
-		UIButton know = Part<UIButton>("btnKnow", t);
-		know.scriptWithMethodToInvoke = box;
-		know.methodToInvoke = "ButtonPress";
-		box.trBtnKnow = know.transform;
-		return go;
 	}
 
 	[Fact]
@@ -602,8 +475,8 @@ public class WorkshopTests : GameTest
 		EnterLevelWithUnlocks(0, 1001);
 
 		// level 1001 unlocks combine1to2 (bit 0) silently and cannonTower (bit 16) with its notice
-		Run(() => Sent(2, 4) == 1);
-		Assert.Equal(1 | 1 << 16, (int)LastSent(2, 4)["Unlock_state"]);
+		Run(() => Scenes.Sent(server, 2, 4) == 1);
+		Assert.Equal(1 | 1 << 16, (int)Scenes.LastSent(server, 2, 4)["Unlock_state"]);
 		Assert.Equal(1 | 1 << 16, FunctionOpen.unlockState);
 		Assert.True(FunctionOpen.dicUnlockState["cannonTower"]);
 		Assert.False(TouchManager.instance.canHit);
@@ -611,7 +484,7 @@ public class WorkshopTests : GameTest
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Equal(1 | 1 << 16, (int)server.State["Unlock_state"]);
 
-		InfoBoxPlane.self.trBtnKnow.GetComponent<UIButton>().OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		Scenes.TapControl(InfoBoxPlane.self.trBtnKnow.GetComponent<UIButton>());
 		EngineLoop.Step();
 		Assert.True(InfoBoxPlane.self == null);
 		Assert.Equal(1f, Time.timeScale);
@@ -627,7 +500,7 @@ public class WorkshopTests : GameTest
 		EngineLoop.RunUntil(() => false, 3f);
 
 		Assert.Equal(1 | 1 << 16, FunctionOpen.unlockState);
-		Assert.Equal(0, Sent(2, 4));
+		Assert.Equal(0, Scenes.Sent(server, 2, 4));
 		Assert.True(InfoBoxPlane.self == null);
 		Assert.Empty(TipManager.instance.unlockTipList);
 		Assert.True(TouchManager.instance.canHit);

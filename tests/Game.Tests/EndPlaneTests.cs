@@ -1,0 +1,242 @@
+// The end screen of a battle: the win's end screen and its OK back to "Main" (J16), sharing a challenge result
+// (J40). The EndPlane prefab is an engine asset that is not written: EndPlanePrefab builds the objects it holds,
+// with the project's own components and the inspector fields the end screen reads; the Level scene is
+// BattleTests' LevelScene.
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+public class EndPlaneTests : GameTest
+{
+	/// <summary>Logged in with the boot scene's persistent objects the battle uses (as BattleTests enters a level), then
+	/// the level started by enter; the scene's UIButtonManager holds the end plane prefab.</summary>
+	void EnterLevel(System.Action enter)
+	{
+		// a player past the guides and the unlock tips
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Unlock_state"] = int.MaxValue;
+		TowerSkillButton.SetStatuss(new int[8]);
+		// the digits' pool, taken once by the start screens (StepPlane)
+		NumControlText.InitSceneObj();
+		LogIn();
+		Scenes.Managers();
+		GameObject guide = new GameObject("GuideManager");
+		guide.AddComponent<GuideManager>();
+		guide.AddComponent<FunctionOpen>();
+		new GameObject("Global").AddComponent<Global>();
+		EngineLoop.OnSceneLoad = name =>
+		{
+			if (name == "Level")
+			{
+				LevelScene.Build();
+				// the digits of the battle's wave and point numbers (a challenge shows them)
+				UIButtonManager.ubm.nctWave.numPlane = Scenes.Child<PackedSprite>(UIButtonManager.ubm.gameObject, "num").gameObject;
+				UIButtonManager.ubm.monsterPointNt.numPlane = UIButtonManager.ubm.nctWave.numPlane;
+			}
+		};
+		enter();
+		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
+		EngineLoop.AddAsset("EndPlane", EndPlanePrefab());
+		UIButtonManager.ubm.endPlanePrefabObj = (GameObject)Resources.Load("EndPlane");
+		// the UI camera the end screen casts its rays from: just before the end plane (made at z -4), which lies
+		// nearer than the touch blocker a defeat puts 2 before the camera (StaticFunctions.AddCollider)
+		UIButtonManager.ubm.transform.position = new Vector3(0f, 0f, -5f);
+	}
+
+	public override void Dispose()
+	{
+		EngineLoop.OnSceneLoad = null;
+		// the battle's static flags outlive the test
+		Global.isPaused = false;
+		Global.isEnd = false;
+		base.Dispose();
+	}
+
+	/// <summary>Main's RolePlane, kept across the scenes, with the message box the end screen closes as it leaves.</summary>
+	static void RolePlaneWithBox()
+	{
+		GameObject role = new GameObject("RolePlane");
+		role.SetActive(false);
+		Object.DontDestroyOnLoad(role);
+		RolePlane.self = role.AddComponent<RolePlane>();
+		RolePlane.self.boxPlaneScript = Scenes.MessageBox();
+		Object.DontDestroyOnLoad(RolePlane.self.boxPlaneScript);
+	}
+
+	/// <summary>The end plane: the victory, defeat and challenge screens with what each fills, its OK and share
+	/// buttons, the material the panel's atlas loads into and the info material its effects wait for.</summary>
+	static GameObject EndPlanePrefab()
+	{
+		GameObject go = new GameObject("EndPlane");
+		go.SetActive(false);
+		EndPlane plane = go.AddComponent<EndPlane>();
+		plane.unloadArrMat = new[] { Scenes.Mat("EndPlane") };
+		plane.endPlaneInfoMat = Scenes.Mat("EndPlaneInfo");
+		plane.maskPs = Scenes.Child<PackedSprite>(go, "mask");
+		plane.maskObj = plane.maskPs.gameObject;
+
+		GameObject victory = plane.victoryPlaneObj = Panel(go, "VictoryPlane");
+		plane.victoryTitlePs = Animated(victory, "victoryTitle");
+		plane.showStarArr = new PackedSprite[3];
+		plane.getObjPsArr = new PackedSprite[3];
+		plane.starEffectParArr = new ParticleSystem[3];
+		plane.objEffectParArr = new ParticleSystem[3];
+		for (int i = 0; i < 3; i++)
+		{
+			plane.showStarArr[i] = Animated(Scenes.Child(victory, "star" + i), "starPs");
+			plane.getObjPsArr[i] = Animated(victory, "getObj" + i);
+			plane.starEffectParArr[i] = Scenes.Child<ParticleSystem>(victory, "starEffect" + i);
+			plane.objEffectParArr[i] = Scenes.Child<ParticleSystem>(victory, "objEffect" + i);
+		}
+		plane.threeStarObj = Scenes.Child(victory, "threeStar");
+		plane.openInfoObj = Scenes.Child(victory, "openInfo");
+		plane.levelUpPs = Animated(Scenes.Child(victory, "levelUp"), "levelUpPs");
+		plane.expBarPs = Scenes.Child<PackedSprite>(victory, "expBar");
+		plane.barHeadTra = Scenes.Child(victory, "barHead").transform;
+		plane.lvTm = Scenes.Child<TextMesh>(victory, "lv");
+		plane.expTm = Scenes.Child<TextMesh>(victory, "exp");
+		plane.pveGoldNt = Scenes.Number(victory, "pveGold");
+		plane.pveFriendPointNt = Scenes.Number(victory, "pveFriendPoint");
+		plane.expNt = Scenes.Number(victory, "expNum");
+		Scenes.Button(victory, "btn_Ok", 0f, -3f, 0f);
+
+		plane.defeatPlaneObj = Panel(go, "DefeatPlane");
+		plane.defeatTitlePs = Scenes.Child<PackedSprite>(plane.defeatPlaneObj, "defeatTitle");
+
+		GameObject challenge = plane.challengePlaneObj = Panel(go, "ChallengePlane");
+		plane.propPs = Scenes.Child<PackedSprite>(challenge, "prop");
+		plane.propWordPs = Scenes.Child<PackedSprite>(challenge, "propWord");
+		plane.propLvNt = Scenes.Number(challenge, "propLv");
+		plane.goldNt = Scenes.Number(challenge, "gold");
+		plane.friendPointNt = Scenes.Number(challenge, "friendPoint");
+		plane.monsterPointNt = Scenes.Number(challenge, "monsterPoint");
+		plane.maxHighPs = Animated(challenge, "maxHigh");
+		plane.challengeGetObjArr = new[] { Animated(Scenes.Child(challenge, "getObjs"), "getObj0") };
+		plane.challengeObjEffectParArr = new[] { Scenes.Child<ParticleSystem>(challenge, "objEffect0") };
+		GameObject share = Scenes.Button(challenge, "btn_Share", 2f, -3f, 0f);
+		share.AddComponent<Animation>();
+		plane.shareBtn = share.AddComponent<UIButton>();
+		return go;
+	}
+
+	/// <summary>One of the three screens, hidden until the end screen's start shows the one it is for.</summary>
+	static GameObject Panel(GameObject parent, string name)
+	{
+		GameObject go = Scenes.Child(parent, name);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>A sprite with the animation its effect plays.</summary>
+	static PackedSprite Animated(GameObject parent, string name)
+	{
+		PackedSprite sprite = Scenes.Child<PackedSprite>(parent, name);
+		sprite.gameObject.AddComponent<Animation>();
+		return sprite;
+	}
+
+	/// <summary>A tap over the object as the end screen's ray camera (the UI camera) sees it.</summary>
+	static void Tap(GameObject target)
+	{
+		Scenes.Tap(target, UIButtonManager.ubm.camera);
+	}
+
+	/// <summary>What a number shows: its digit sprites from the left (the default colour's frames: a digit is its
+	/// own frame, '+' is 159).</summary>
+	static string Shown(NumControlText number)
+	{
+		string text = "";
+		foreach (PackedSprite digit in number.GetComponentsInChildren<PackedSprite>().Where(s => s.transform.parent == number.transform && s.CurAnimIndex >= 0))
+		{
+			int frame = int.Parse(digit.GetCurAnim().name);
+			text = (frame == 159 ? "+" : frame.ToString()) + text;
+		}
+		return text;
+	}
+
+	[Fact]
+	public void J16_EndScreenShowsTheWinAndOkReturnsToMain()
+	{
+		// level 1001 not won yet
+		server.State["Level_star"].AsObject()["1001"] = 0;
+		EnterLevel(() =>
+		{
+			LevelPlane.isHellMode = false;
+			SelectLevel.li = SelectLevel.levelList.Find(l => l.id == 1001);
+			Loading.LoadLevelAsync("Level");
+		});
+		int gold = Data.gold;
+
+		// every wave spawned and no monster left, with no life lost
+		Global.isSpawnOver = true;
+		Run(() => EndPlane.self != null && EndPlane.self.victoryPlaneObj.activeSelf);
+		JsonObject sent = Scenes.LastSent(server, 2, 41);
+		Assert.Equal(3, (int)sent["Star"]);
+		Assert.Equal(3, Data.levelStarInfo[1001]);
+		Assert.Equal(gold + 100, Data.gold);
+
+		// the three stars, then the gold the reply gave
+		EndPlane plane = EndPlane.self;
+		Run(() => Shown(plane.pveGoldNt) == "+100");
+		Assert.All(plane.showStarArr, star => Assert.True(star.gameObject.activeSelf));
+		Assert.False(plane.challengePlaneObj.activeSelf);
+
+		Tap(plane.victoryPlaneObj.transform.FindChild("btn_Ok").gameObject);
+		Run(() => Application.loadedLevelName == "Main");
+		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("EndPlane")));
+	}
+
+	/// <summary>The first normal challenge started from its screen and ended by the last life lost after the one revive,
+	/// with 1200 points from its kills; returned once its end screen shows the share button and waits for a release.</summary>
+	EndPlane ChallengeEndScreen()
+	{
+		EnterLevel(() =>
+		{
+			// the challenge screen's main camera, then its start of the first normal challenge
+			Scenes.MainCamera();
+			ChallengeNet.challengeKind = ChallengeKind.NORMAL;
+			ChallengeNet.employFriendInfo = null;
+			ChallengePlane.nowSelectLevel = 0;
+			ChallengeNet.BeginChallenge(0);
+		});
+		Assert.True(StaticFunctions.JudgeChallenge());
+		RolePlaneWithBox();
+		ChallengeNet.monsterPoint = 1200;
+		Global.instance.resurrectionCount = 1;
+		Player.instance.SetLife(Player.instance.life);
+		Run(() => EndPlane.self != null && EndPlane.self.challengePlaneObj.activeSelf);
+		// the score, the gold and the rewards run, then the share button shows; 1.5 s on the screen waits for a release
+		EndPlane plane = EndPlane.self;
+		Run(() => plane.shareBtn.gameObject.activeSelf);
+		EngineLoop.RunUntil(() => false, 2f);
+		return plane;
+	}
+
+	[Fact]
+	public void J40_ShareOnTheChallengeEndScreenKeepsTheScreen()
+	{
+		EndPlane plane = ChallengeEndScreen();
+		int[] info = Scenes.Ints(Scenes.LastSent(server, 8, 1)["Info"]);
+		Assert.Equal(1011, info[0]);
+		Assert.Equal(1200, info[2]);
+		Assert.Equal(1200, ChallengeNet.highPoint[0]);
+		Assert.Equal("1200", Shown(plane.monsterPointNt));
+		Assert.True(plane.maxHighPs.gameObject.activeSelf);
+
+		Tap(plane.shareBtn.gameObject);
+		EngineLoop.RunUntil(() => false, 1f);
+		// not destroyed
+		Assert.True(plane != null);
+		Assert.Equal("Level", Application.loadedLevelName);
+		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("EndPlane")));
+	}
+
+	[Fact]
+	public void J40_AReleaseOffTheButtonsLeavesTheChallengeEndScreenForMain()
+	{
+		EndPlane plane = ChallengeEndScreen();
+		Tap(plane.maxHighPs.gameObject);
+		Run(() => Application.loadedLevelName == "Main");
+	}
+}
