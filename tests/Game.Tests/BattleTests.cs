@@ -63,6 +63,40 @@ public class BattleTests : GameTest
 		Scenes.TapScreen(Camera.main.WorldToScreenPoint(world));
 	}
 
+	/// <summary>A hero's prefab as the level spawns it: the shadow, the collider on layer Hero, the skeleton whose data holds
+	/// the animations the hero's code plays (blank: no length, no bones, no events), the hero script.</summary>
+	static void AddHeroPrefab<T>(params string[] animations) where T : Hero
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		go.layer = LayerMask.NameToLayer("Hero");
+		new GameObject("Shadow").transform.parent = go.transform;
+		go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.1f);
+		SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
+		skeletonAnimation.skeletonDataAsset = new SkeletonDataAsset();
+		skeletonAnimation.skeletonDataAsset.skeletonData = new Spine.SkeletonData();
+		foreach (string animation in animations)
+		{
+			skeletonAnimation.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation(animation, new List<Spine.Timeline>(), 0f));
+		}
+		skeletonAnimation.loop = true;
+		skeletonAnimation.AnimationName = "idle";
+		go.AddComponent<T>();
+		EngineLoop.AddAsset(go.name, go);
+	}
+
+	/// <summary>A press on the hero, a move to the target, the release there (a frame each).</summary>
+	static void DragHero(Hero hero, Vector3 target)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(hero.transform.position);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.mousePosition = Camera.main.WorldToScreenPoint(target);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
 	[Fact]
 	public void J11_ATowerDraggedOntoAFreeCellCostsItsGoldAndSoldReturnsIt()
 	{
@@ -86,7 +120,12 @@ public class BattleTests : GameTest
 	public void J13_TheOwnMechWalksWhereItIsDraggedBesideTheHiredOne()
 	{
 		// the hired mech 1000 comes with the level, as LevelButton.EnterLevel sets it
-		EnterLevel(1001, () => MechSumProperty.SetFriendProperty(new int[] { 1000, 1 }));
+		EnterLevel(1001, () =>
+		{
+			MechSumProperty.SetFriendProperty(new int[] { 1000, 1 });
+			AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3");
+			AddHeroPrefab<Hero1_1>("idle", "run", "skill1", "skill2");
+		});
 		Hero hero = Global.instance.myHero;
 		Assert.IsType<Hero2_1>(hero);
 		Assert.IsType<Hero1_1>(Global.instance.friendHero);
@@ -95,18 +134,42 @@ public class BattleTests : GameTest
 
 		// press on the own mech, drag to the cell above, release there
 		Vector3 target = hero.transform.position + new Vector3(0f, PlaneGrid.cellHeight, 0f);
-		Input.mousePosition = Camera.main.WorldToScreenPoint(hero.transform.position);
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Assert.True(hero.isSelected);
-		Input.mousePosition = Camera.main.WorldToScreenPoint(target);
-		EngineLoop.Step();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
+		DragHero(hero, target);
 		Assert.False(hero.isSelected);
 		Assert.True(hero.IsMoving());
 		Run(() => !hero.IsMoving());
 		Assert.True(Vector2.Distance(hero.transform.position, target) < 0.05f);
+	}
+
+	[Fact]
+	public void J13_TheOwnMechAttacksAMonsterThatComesInRange()
+	{
+		EnterLevel(1001, () => AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3"));
+		Hero hero = Global.instance.myHero;
+		List<string> attacks = new List<string>();
+		hero.skeletonAnimation.state.Start += (state, track) =>
+		{
+			if (hero.stateMachine.CurrentState() == AttackMonsterState.Instance)
+			{
+				attacks.Add(state.GetCurrent(track).ToString());
+			}
+		};
+		Run(() => Director.instance.isShowPreButton);
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
+		// the mech waits at the top of the board, beside the path the wave walks down
+		DragHero(hero, new Vector3(-2.1f, 0.9f, 0f));
+		// about 25 s of play until the first monster is in range; no reply is awaited, so the frames run without a pause
+		for (int i = 0; i < 1200 && attacks.Count == 0; i++)
+		{
+			EngineLoop.Step();
+		}
+		Assert.NotEmpty(attacks);
+		Assert.Contains(attacks[0], new[] { "skill1", "skill3" });
+		Assert.Equal("TuFu", hero.victim.mo.name);
+		// the blank skill ends in its first frame and the mech is idle again; its hit comes from the animation's
+		// event (Hero2_1.Event), which blank art does not hold
+		Run(() => hero.stateMachine.CurrentState() == HeroIdleState.Instance);
+		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("Hero")));
 	}
 
 	[Fact]

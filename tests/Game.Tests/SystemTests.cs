@@ -105,6 +105,7 @@ public class SystemTests : GameTest
 			monsterLine.previewMonsterBoxArr[i] = box;
 
 			GameObject c = Scenes.Child(mechRow, "mechItem" + (i + 1));
+			c.transform.localPosition = m.transform.localPosition;
 			c.AddComponent<BoxCollider>();
 			PreViewBox mech = c.AddComponent<PreViewBox>();
 			mech.texMechPs = c.AddComponent<PackedSprite>();
@@ -115,6 +116,7 @@ public class SystemTests : GameTest
 		}
 		SlidePlane slide = BuildSlidePlane(plane, monsterRow);
 		mechRow.transform.parent = slide.transform;
+		mechRow.transform.position = monsterRow.transform.position;
 		mechRow.SetActive(false);
 
 		MonsterPreviewPlane monsters = plane.AddComponent<MonsterPreviewPlane>();
@@ -128,8 +130,46 @@ public class SystemTests : GameTest
 		mechs.slidePrefabObj = mechRow;
 		mechs.titleWordPs = monsters.titleWordPs;
 		mechs.returnButton = Scenes.Child(plane, "btn_Return").AddComponent<UIButton>();
-		mechs.manMachineCam = mainCam;
+		BuildMechDetail(plane, mechs);
 		return plane;
+	}
+
+	/// <summary>The handbook's mech detail panel (closed), off to the side at x = 200 under its own camera: the skeleton
+	/// with one blank data asset per kind and star, the name, five stars, five property texts, two skill slots and btn_Close.</summary>
+	void BuildMechDetail(GameObject plane, MechPreViewPlane mechs)
+	{
+		mechs.manMachineCam = Scenes.New<Camera>("MachineCam");
+		mechs.manMachineCam.transform.position = new Vector3(200f, 0f, -10f);
+		GameObject panel = mechs.machePlaneObj = Scenes.Child(plane, "MachinePlane");
+		panel.transform.localPosition = new Vector3(200f, 0f, 0f);
+		panel.SetActive(false);
+		mechs.machineAnim = Scenes.Child<SkeletonAnimation>(panel, "anim_MachineAnim");
+		mechs.machineDataAssetArr = new SkeletonDataAsset[20];
+		for (int i = 0; i < 20; i++)
+		{
+			mechs.machineDataAssetArr[i] = new SkeletonDataAsset { name = "Mech" + i };
+		}
+		mechs.machineNamePs = Scenes.Child<PackedSprite>(panel, "Name");
+		GameObject stars = Scenes.Child(panel, "Stars");
+		mechs.machineStarObjArr = new GameObject[5];
+		mechs.machinePropertyTmArr = new TextMesh[5];
+		for (int i = 0; i < 5; i++)
+		{
+			mechs.machineStarObjArr[i] = Scenes.Child(stars, "Star" + (i + 1));
+			mechs.machinePropertyTmArr[i] = Scenes.Child<TextMesh>(panel, "Property" + i);
+		}
+		mechs.machineSkillNameTmArr = new TextMesh[2];
+		mechs.machineSkillExplainTmArr = new TextMesh[2];
+		mechs.machineSkillIconPsArr = new PackedSprite[2];
+		mechs.machineSkillNtArr = new NumControlText[2];
+		for (int i = 0; i < 2; i++)
+		{
+			mechs.machineSkillNameTmArr[i] = Scenes.Child<TextMesh>(panel, "SkillName" + i);
+			mechs.machineSkillExplainTmArr[i] = Scenes.Child<TextMesh>(panel, "SkillExplain" + i);
+			mechs.machineSkillIconPsArr[i] = Scenes.Child<PackedSprite>(panel, "SkillIcon" + i);
+			mechs.machineSkillNtArr[i] = Scenes.Number(panel, "SkillNum" + i);
+		}
+		Scenes.Button(panel, "btn_Close", -4f, 4f, -1f);
 	}
 
 	/// <summary>A tap on the list row of the given setting: press on the drag box, release on the row's button.</summary>
@@ -279,6 +319,41 @@ public class SystemTests : GameTest
 		EngineLoop.Step();
 		Assert.True(handbook == null);
 		Assert.True(setting.manSliderTra.gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J37_TappingAMechOpensItsDetails()
+	{
+		ResetSettings();
+		// the digits' pool, as Main's StepPlane sets it up
+		NumControlText.InitSceneObj();
+		Data.isMomoUser = false;
+		SettingPlane setting = BuildSettingPlane();
+		TapSetting(setting, SettingItemType.MechPreview);
+		EngineLoop.Step();
+		MechPreViewPlane handbook = setting.GetComponentInChildren<MechPreViewPlane>();
+		PreViewPlane page = handbook.slidePlane.slideObjArr[0].GetComponent<PreViewPlane>();
+		// mech 1010 (kind 1, one star) at full experience: level 10 of MechInfo row 101
+		Scenes.Tap(page.previewBoxArr[1].transform, slideCam);
+		Assert.True(handbook.machePlaneObj.activeSelf);
+		Assert.Same(handbook.manMachineCam, UIManager.instance.uiCameras[1].camera);
+		Assert.Same(handbook.machineDataAssetArr[5], handbook.machineAnim.skeletonDataAsset);
+		Assert.Equal("1010", handbook.machineNamePs.GetCurAnim().name);
+		Assert.Equal(new[] { true, false, false, false, false }, Array.ConvertAll(handbook.machineStarObjArr, star => star.activeSelf));
+		Assert.Equal(new[] { "LV: 10 / 10", "228", "120", "110", "36.25" }, Array.ConvertAll(handbook.machinePropertyTmArr, tm => tm.text));
+		Assert.Equal("Blade walker skill 1", handbook.machineSkillNameTmArr[0].text);
+		Assert.Equal("Skill 1 of the blade walker", handbook.machineSkillExplainTmArr[0].text);
+		// its value, property 4 ("36.25"), one digit sprite a character
+		Assert.Equal(5, handbook.machineSkillNtArr[0].Length);
+		// a one-star mech has no turbo skill
+		Assert.False(handbook.machineSkillNameTmArr[1].gameObject.activeSelf);
+		Assert.Equal("", handbook.machineSkillExplainTmArr[1].text);
+
+		Scenes.Tap(handbook.machePlaneObj.transform.Find("btn_Close"), handbook.manMachineCam);
+		Assert.False(handbook.machePlaneObj.activeSelf);
+		Assert.DoesNotContain(UIManager.instance.uiCameras, settings => settings.camera == handbook.manMachineCam);
+		Assert.True(handbook.enabled);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
