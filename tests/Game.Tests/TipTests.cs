@@ -1,7 +1,7 @@
 // J41 feature unlocks and tips, beside the single unlock on entering "Level" (WorkshopTests): the one-time unlock
 // popup of OpenPlane, the level-map tips FunctionOpen puts on the map of "Main", and TipManager's queue when one
-// level unlocks several features. The screens are prefabs and scenes of the editor: built here with the project's
-// own components, holding what the tested path reads.
+// level unlocks several features, and the skill a level opens, equipped and saved. The screens are prefabs and
+// scenes of the editor: built here with the project's own components, holding what the tested path reads.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -205,5 +205,42 @@ public class TipTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		// (the battle behind runs on: a hero's attack needs the animations placeholder skeletons lack, README)
 		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("InfoBoxPlane") || e.StackTrace.Contains("TipManager") || e.StackTrace.Contains("FunctionOpen")));
+	}
+
+	// ---- FunctionOpen on "Level": the skill a level opens ----
+
+	[Fact]
+	public void J41_ASkillOpenedByTheLevelIsEquippedAndSaved()
+	{
+		// all guides done, no unlocks, an empty loadout
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Unlock_state"] = 0;
+		server.State["Skill_equiped"] = "000";
+		LogIn();
+		Scenes.InfoBoxPrefab();
+		Scenes.LoadLevel(2001);
+
+		// level 2001 opens the fire ball (skill 1): it takes the first free slot and the loadout is saved
+		Run(() => Application.loadedLevelName == "Level" && Scenes.Sent(server, 2, 5) == 1);
+		Assert.Equal("100", (string)Scenes.LastSent(server, 2, 5)["Skill_info"]);
+		Assert.Equal(new[] { 1, 0, 0 }, Data.skillEquipInfo);
+		Run(() => (string)server.State["Skill_equiped"] == "100");
+		Assert.True(FunctionOpen.dicUnlockState["fireBall"]);
+	}
+
+	[Fact]
+	public void J41_AFullLoadoutKeepsItsSkillsAndSendsNothing()
+	{
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Unlock_state"] = 0;
+		server.State["Skill_equiped"] = "234";
+		LogIn();
+		Scenes.InfoBoxPrefab();
+		Scenes.LoadLevel(2001);
+
+		// no slot is free for the fire ball: the loadout stays as the server has it, and no request goes
+		Run(() => Application.loadedLevelName == "Level" && Scenes.Sent(server, 2, 4) == 1);
+		Assert.Equal(new[] { 2, 3, 4 }, Data.skillEquipInfo);
+		Assert.Equal(0, Scenes.Sent(server, 2, 5));
 	}
 }
