@@ -25,7 +25,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataDir);
 		server = new GameServer(0, 0, Path.Combine(AppContext.BaseDirectory, "player.json"));
 		server.Start();
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "gate.game.example:9090=127.0.0.1:" + server.HttpPort);
+		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "gate.game.example:9090=127.0.0.1:" + server.HttpPort + ";config.example=127.0.0.1:" + server.HttpPort);
 	}
 
 	/// <summary>The start as the program runs it: the boot scene, the player's tap on the title screen, the log-in, "Main".</summary>
