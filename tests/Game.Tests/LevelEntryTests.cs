@@ -10,28 +10,10 @@ using Xunit;
 
 public class LevelEntryTests : GameTest
 {
-	/// <summary>The level-select screen of the "Main" scene, with what Awake, Start and Battle read.</summary>
+	/// <summary>The level-select screen of "Main", after its first frame.</summary>
 	static LevelPlane BuildLevelPlane()
 	{
-		GameObject go = new GameObject("LevelPlane");
-		go.SetActive(false);
-		LevelPlane plane = go.AddComponent<LevelPlane>();
-		plane.modeButton = Scenes.Child(go, "btn_Mode").AddComponent<UIButton>();
-		plane.modeSprite = Scenes.Child(go, "ModeSprite").AddComponent<PackedSprite>();
-		plane.objSM = Scenes.Child(go, "SM");
-		plane.objSM.AddComponent<MeshRenderer>();
-		plane.objMap1 = Scenes.Child(go, "Map1");
-		plane.objMap2 = Scenes.Child(go, "Map2");
-		foreach (GameObject map in new[] { plane.objMap1, plane.objMap2 })
-		{
-			map.AddComponent<SimpleSprite>();
-			map.AddComponent<BoxCollider>();
-			map.AddComponent<MeshRenderer>();
-		}
-		plane.trHell = Scenes.Child(go, "Hell").transform;
-		plane.buttonLeft = Scenes.Child<UIButton>(go, "btn_Left");
-		plane.buttonRight = Scenes.Child<UIButton>(go, "btn_Right");
-		go.SetActive(true);
+		LevelPlane plane = Scenes.BuildLevelPlane();
 		EngineLoop.Step();
 		return plane;
 	}
@@ -56,28 +38,6 @@ public class LevelEntryTests : GameTest
 		step.goblinPsArr = new[] { goblin.AddComponent<PackedSprite>() };
 		go.SetActive(true);
 		return goblin;
-	}
-
-	/// <summary>The pool prefabs of the map page: the level flag (opening the given detail prefab) and the windmill.</summary>
-	static void MapPoolPrefabs(GameObject levelDetailPrefab)
-	{
-		GameObject flag = new GameObject("LevelButton");
-		flag.SetActive(false);
-		flag.AddComponent<BoxCollider>();
-		LevelButton lb = flag.AddComponent<LevelButton>();
-		lb.levelDetailPlane = levelDetailPrefab;
-		lb.control = flag.AddComponent<UIButton>();
-		lb.sprite = Scenes.Child<PackedSprite>(flag, "flag");
-		lb.starObj = new[] { Scenes.Child(flag, "star1"), Scenes.Child(flag, "star2"), Scenes.Child(flag, "star3") };
-		lb.btnfriendHead = Scenes.Child<UIButton>(flag, "btn_FriendHead");
-		lb.btnfriendHead.gameObject.SetActive(false);
-		lb.otherFramePs = Scenes.Child<PackedSprite>(flag, "otherFrame");
-		lb.otherHeadObj = Scenes.Child(flag, "otherHead");
-		EngineLoop.AddAsset("LevelButton", flag);
-		GameObject windmill = new GameObject("Windmill");
-		windmill.SetActive(false);
-		windmill.AddComponent<PackedSprite>();
-		EngineLoop.AddAsset("Windmill", windmill);
 	}
 
 	/// <summary>
@@ -501,7 +461,7 @@ public class LevelEntryTests : GameTest
 		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
 		BuildBoxPlane();
 		PlayerIcon(RolePlane.self);
-		MapPoolPrefabs(LevelDetailPrefab());
+		Scenes.MapPoolPrefabs(LevelDetailPrefab());
 
 		Scenes.Tap(goblin);
 		Run(() => plane.isLevelPlaneShow && plane.levelButtons.Count == 10);

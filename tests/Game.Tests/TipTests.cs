@@ -58,25 +58,10 @@ public class TipTests : GameTest
 
 	// ---- FunctionOpen on "Main": the tips on the level map ----
 
-	/// <summary>The pool prefabs of the map: the level flag, the windmill and the tip.</summary>
+	/// <summary>The pool prefabs of the map: the level flag and the windmill (shared), and the tip.</summary>
 	static void MapPoolPrefabs()
 	{
-		GameObject flag = new GameObject("LevelButton");
-		flag.SetActive(false);
-		flag.AddComponent<BoxCollider>();
-		LevelButton lb = flag.AddComponent<LevelButton>();
-		lb.control = flag.AddComponent<UIButton>();
-		lb.sprite = Scenes.Child<PackedSprite>(flag, "flag");
-		lb.starObj = new[] { Scenes.Child(flag, "star1"), Scenes.Child(flag, "star2"), Scenes.Child(flag, "star3") };
-		lb.btnfriendHead = Scenes.Child<UIButton>(flag, "btn_FriendHead");
-		lb.otherFramePs = Scenes.Child<PackedSprite>(flag, "otherFrame");
-		lb.otherHeadObj = Scenes.Child(flag, "otherHead");
-		EngineLoop.AddAsset("LevelButton", flag);
-
-		GameObject windmill = new GameObject("Windmill");
-		windmill.SetActive(false);
-		windmill.AddComponent<PackedSprite>();
-		EngineLoop.AddAsset("Windmill", windmill);
+		Scenes.MapPoolPrefabs(null);
 
 		GameObject tip = new GameObject("LevelTip");
 		tip.SetActive(false);
@@ -98,23 +83,7 @@ public class TipTests : GameTest
 		Scenes.ClosedAnnouncement();
 		Scenes.Child(Scenes.Child(Scenes.Child(RolePlane.self.gameObject, "man_TopPlane"), "man_Info"), "tex_PlayerIcon");
 
-		GameObject go = new GameObject("LevelPlane");
-		go.SetActive(false);
-		LevelPlane plane = go.AddComponent<LevelPlane>();
-		plane.modeButton = Scenes.Child<UIButton>(go, "btn_Mode");
-		plane.modeSprite = Scenes.Child<PackedSprite>(go, "ModeSprite");
-		plane.objSM = Scenes.Child<MeshRenderer>(go, "SM").gameObject;
-		plane.objMap1 = Scenes.Child<SimpleSprite>(go, "Map1").gameObject;
-		plane.objMap2 = Scenes.Child<SimpleSprite>(go, "Map2").gameObject;
-		foreach (GameObject map in new[] { plane.objMap1, plane.objMap2 })
-		{
-			map.AddComponent<BoxCollider>();
-			map.AddComponent<MeshRenderer>();
-		}
-		plane.trHell = Scenes.Child(go, "Hell").transform;
-		plane.buttonLeft = Scenes.Child<UIButton>(go, "btn_Left");
-		plane.buttonRight = Scenes.Child<UIButton>(go, "btn_Right");
-		go.SetActive(true);
+		Scenes.BuildLevelPlane();
 
 		StepPlane step = Scenes.Ring();
 		Scenes.Child<SimpleSprite>(step.gameObject, "tex_PlaneBg");
