@@ -16,6 +16,7 @@ public class LevelDetailPlane : PlaneManager
 	public Transform wordHireMechTrn; //招募背景中間mech 底字
 
 	public LevelDetailInfo levelDetailInfo;
+	public GameObject sweepPlanePrefabObj; // the sweep dialog (UISweep)
 
 	protected override void Start ()
 	{
@@ -54,6 +55,11 @@ public class LevelDetailPlane : PlaneManager
 				break;
 			case "btn_BeginBattle":
 				BeginBattleEvent ();
+				break;
+			case "btn_Sweep":
+				// The sweep dialog for this level; its start button runs this screen's go-on.
+				SweepInfo.SweepLevel = SelectLevel.li;
+				(Instantiate (sweepPlanePrefabObj) as GameObject).GetComponent<UISweep> ().SetEnterLevelDelegate (ButtonGoOnEvent);
 				break;
 			case "LevelDetailInfo":
 				MySoundManager.instance.PlaySound (AllSound.GetAudioClip ("menuHit"), 1f);

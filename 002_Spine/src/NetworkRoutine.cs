@@ -33,7 +33,7 @@ public class NetworkRoutine
 
 		{ Key(2, 3), new NetPacket(null, GuideManager.SetGuideState_CallBack) },
 		{ Key(2, 4), new NetPacket(null, FunctionOpen.SetUnlockState_CallBack) },
-		{ Key(2, 6), new NetPacket(null, null) },
+		{ Key(2, 6), new NetPacket(null, UISweep.SweepLevel_CallBack) },
 		{ Key(2, 9), new NetPacket(null, ShopNet.LuckDraw_CallBack) },
 		{ Key(2, 10), new NetPacket(null, ShopNet.UpdateLuckDrawList_CallBack) },
 		{ Key(2, 19), new NetPacket(null, ShopNet.EndPay_CallBack) },

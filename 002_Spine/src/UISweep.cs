@@ -131,4 +131,22 @@ public class UISweep : MonoBehaviour
         enterLevelDelegate = del;
     }
 
+    /// <summary>
+    /// Reply of the sweep: the player's power, gems, gold and exp after it.
+    /// </summary>
+    public static void SweepLevel_CallBack(string ret)
+    {
+        NetworkRoutine.CompleteOneTask();
+        MiniJSON2.JSON js = StaticFunctions.GetJsonInfo(ret);
+        if (!BoxPlane.HasErrorPlane((ResultInfo)js.ToInt("Result")))
+        {
+            PhysicalPowerNet.PhysicalPower = js.ToInt("Phy_power");
+            Data.gem = js.ToInt("Crystal");
+            Data.gold = js.ToInt("Gold");
+            Data.playerTotalExp = js.ToInt("Exp");
+            Data.SetPlayerLevel(Data.playerTotalExp);
+            RolePlane.UpdateBaseInfo();
+        }
+    }
+
 }

@@ -300,12 +300,18 @@ public class GameServer
 		On(2, 5, (q, r) => { State["Skill_equiped"] = S(q["Skill_info"]); return 0; });
 		On(2, 6, (q, r) =>
 		{
-			// the costs UISweep shows: 10 power and 1 gem a sweep (SweepInfo.hpCostPerSweep, gemCostPerSweep)
+			// the costs UISweep shows: 10 power and 1 gem a sweep (SweepInfo.hpCostPerSweep, gemCostPerSweep);
+			// the gains it shows: the level's exp and gold a sweep (expPerSweep, goldPerSweep of the level file)
 			int n = Math.Max(1, N(q["Sweep_num"]));
+			int[] gain = Arr(Obj("Level_sweep")[S(q["Level"])]);
+			if (gain.Length < 2) return BAD_PARAM;
 			if (Get("Phy_power") < 10 * n) return PHYSICALPOWER_NOT_ENOUGH;
 			int err = Spend("Crystal", n, GEM_NOT_ENOUGH);
 			if (err != 0) return err;
 			Add("Phy_power", -10 * n);
+			Add("Exp", gain[0] * n);
+			Add("Gold", gain[1] * n);
+			Copy(r, "Phy_power", "Crystal", "Gold", "Exp");
 			return 0;
 		});
 		On(2, 9, (q, r) =>

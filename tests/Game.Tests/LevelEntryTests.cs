@@ -1,8 +1,8 @@
 // Level entry jobs: prologue and guide state (J05), level selection (J08), hiring a friend's mech (J09),
-// starting a level (J10), hell mode for adventure levels (J35), challenge mode (J34) and the legacy world map
-// (J44). The screens come from prefabs and scenes that are engine assets and are not written: the helpers build
-// the objects those hold, with the project's own components and the inspector fields the tested path reads. The
-// tests stop once "Level" (or, from the world map, "Main") is loaded.
+// starting a level (J10), sweeping a level (J17), hell mode for adventure levels (J35), challenge mode (J34) and
+// the legacy world map (J44). The screens come from prefabs and scenes that are engine assets and are not
+// written: the helpers build the objects those hold, with the project's own components and the inspector fields
+// the tested path reads. The tests stop once "Level" (or, from the world map, "Main") is loaded.
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -535,6 +535,77 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(1005, (int)sent["Level"]);
 		Assert.Equal("G:00000002", (string)sent["EmployID"]);
 		Assert.Equal((int)FriendType.MomoFriend, (int)sent["EmployClass"]);
+	}
+
+	/// <summary>The sweep dialog prefab (UISweep): the count list with its item, the cost and reward texts, the
+	/// buttons and the level's number.</summary>
+	static GameObject SweepDialogPrefab()
+	{
+		GameObject go = new GameObject("UISweep");
+		go.SetActive(false);
+		UISweep sweep = go.AddComponent<UISweep>();
+		sweep.list = Scenes.Child<UIScrollList>(go, "list");
+		sweep.itemObj = Scenes.Child<UIListItem>(go, "item").gameObject;
+		sweep.txtSweepCost = Scenes.Child<SpriteText>(go, "txtSweepCost");
+		sweep.txtSweepRewardExp = Scenes.Child<SpriteText>(go, "txtSweepRewardExp");
+		sweep.txtSweepRewardGold = Scenes.Child<SpriteText>(go, "txtSweepRewardGold");
+		sweep.btnClose = Scenes.Child<UIButton>(go, "btnClose");
+		sweep.btnStart = Scenes.Child<UIButton>(go, "btnStart");
+		sweep.btnSweep = Scenes.Child<UIButton>(go, "btnSweep");
+		sweep.numctl = Scenes.Number(go, "numctl");
+		EngineLoop.AddAsset("UISweep", go);
+		return go;
+	}
+
+	/// <summary>The sweep dialog the level-detail screen's sweep button opens, after its first frame.</summary>
+	static UISweep OpenSweep(GameObject sweepButton)
+	{
+		Scenes.Tap(sweepButton);
+		EngineLoop.Step();
+		return GameObject.Find("UISweep(Clone)").GetComponent<UISweep>();
+	}
+
+	[Fact]
+	public void J17_SweepALevelUntilTheGemsRunOutThenStartIt()
+	{
+		server.State["Crystal"] = 3;
+		LogIn();
+		Scenes.MainCamera();
+		BuildLevelPlane();
+		LevelPlane.isHellMode = false;
+		LevelDetailPlane detail = OpenLevelDetail(1001);
+		detail.sweepPlanePrefabObj = SweepDialogPrefab();
+		GameObject sweepButton = Scenes.Button(detail.levelDetailInfo.gameObject, "btn_Sweep", -2, -5, 0);
+
+		// two sweeps of level 1001 (10 exp and 100 gold a sweep in the level table)
+		UISweep sweep = OpenSweep(sweepButton);
+		sweep.list.ScrollToItem(1, 0);
+		Assert.Equal("Costs 20 power and 2 gems", sweep.txtSweepCost.Text);
+		Assert.Equal("200", sweep.txtSweepRewardGold.Text);
+		Scenes.TapControl(sweep.btnSweep);
+		Run(() => Data.gem == 1);
+		JsonObject sent = Scenes.LastSent(server, 2, 6);
+		Assert.Equal(1001, (int)sent["Level"]);
+		Assert.Equal(2, (int)sent["Sweep_num"]);
+		Assert.Equal(60 - 20, PhysicalPowerNet.PhysicalPower);
+		Assert.Equal(20000 + 200, Data.gold);
+		Assert.Equal(20, Data.playerTotalExp);
+		Assert.True(sweep == null);
+
+		// one more with the last gem
+		Scenes.TapControl(OpenSweep(sweepButton).btnSweep);
+		Run(() => Data.gem == 0);
+		Assert.Equal(20000 + 300, Data.gold);
+		Assert.Equal(30, Data.playerTotalExp);
+
+		// without gems the dialog offers no sweep; its start button starts the level as the screen's go-on does
+		sweep = OpenSweep(sweepButton);
+		Assert.False(sweep.btnSweep.controlIsEnabled);
+		Scenes.TapControl(sweep.btnSweep);
+		Scenes.TapControl(sweep.btnStart);
+		Run(() => Application.loadedLevelName == "Level");
+		Assert.Equal(2, Scenes.Sent(server, 2, 6));
+		Assert.Equal(1001, (int)Scenes.LastSent(server, 2, 40)["Level"]);
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Main-menu jobs that talk to the server: starter mech (J06), sweep (J17), shop (J19), draws and energy (J20),
+// Main-menu jobs that talk to the server: starter mech (J06), shop (J19), draws and energy (J20),
 // lucky shop (J21), daily sign-in (J31). Screens that come from prefabs are built here with the project's own
 // components, holding only what the tested path reads.
 using System.Linq;
@@ -37,66 +37,6 @@ public class ShopTests : GameTest
 		EngineLoop.Step();
 		Assert.True(plane == null);
 		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	/// <summary>The sweep dialog (a prefab in the game) for level 1001, as the level's opener leaves it.</summary>
-	UISweep SweepDialog()
-	{
-		NumControlText.InitSceneObj();
-		SweepInfo.SweepLevel = SelectLevel.levelList.First(l => l.id == 1001);
-		GameObject go = new GameObject("UISweep");
-		go.SetActive(false);
-		UISweep sweep = go.AddComponent<UISweep>();
-		sweep.list = new GameObject("list").AddComponent<UIScrollList>();
-		sweep.itemObj = new GameObject("item");
-		sweep.itemObj.AddComponent<UIListItem>();
-		sweep.txtSweepCost = new GameObject("txtSweepCost").AddComponent<SpriteText>();
-		sweep.txtSweepRewardExp = new GameObject("txtSweepRewardExp").AddComponent<SpriteText>();
-		sweep.txtSweepRewardGold = new GameObject("txtSweepRewardGold").AddComponent<SpriteText>();
-		sweep.btnClose = new GameObject("btnClose").AddComponent<UIButton>();
-		sweep.btnStart = new GameObject("btnStart").AddComponent<UIButton>();
-		sweep.btnSweep = new GameObject("btnSweep").AddComponent<UIButton>();
-		sweep.numctl = Scenes.Number(go, "numctl");
-		go.SetActive(true);
-		EngineLoop.Step();
-		return sweep;
-	}
-
-	[Fact]
-	public void J17_SweepALevel()
-	{
-		LogIn();
-		UISweep sweep = SweepDialog();
-		sweep.list.ScrollToItem(2, 0);
-		Assert.Equal("Costs 30 power and 3 gems", sweep.txtSweepCost.Text);
-		Assert.Equal("300", sweep.txtSweepRewardGold.Text);
-
-		Scenes.TapControl(sweep.btnSweep);
-		Run(() => Scenes.Sent(server, 2, 6) == 1);
-
-		JsonNode request = JsonNode.Parse(server.Requests.Last().json);
-		Assert.Equal(1001, (int)request["Level"]);
-		Assert.Equal(3, (int)request["Sweep_num"]);
-		Run(() => (int)server.State["Phy_power"] != 60);
-		Assert.Equal(60 - 30, (int)server.State["Phy_power"]);
-		Assert.Equal(500 - 3, (int)server.State["Crystal"]);
-		EngineLoop.Step();
-		Assert.True(sweep == null);
-		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	[Fact]
-	public void J17_SweepNeedsPowerForOneSweep()
-	{
-		LogIn();
-		PhysicalPowerNet.PhysicalPower = 9;
-		UISweep sweep = SweepDialog();
-
-		Assert.False(sweep.btnSweep.controlIsEnabled);
-		Scenes.TapControl(sweep.btnSweep);
-		EngineLoop.Step();
-		Assert.Equal(0, Scenes.Sent(server, 2, 6));
-		Assert.True(sweep != null);
 	}
 
 	static TextMesh[] TextsWithSprites(string name, Transform parent)
