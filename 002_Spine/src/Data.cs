@@ -121,13 +121,14 @@ public static class Data
 
 	/// <summary>
 	/// Builds the player's own Momo info from the native user JSON and, when it names a user,
-	/// takes its name and puts it on the player's own friend card.
+	/// logs in as that user and takes its name and puts it on the player's own friend card.
 	/// </summary>
 	public static void InitMyUserInfo(string userJson)
 	{
 		myMomoInfo = new MomoUserInfo(userJson);
 		if (!string.IsNullOrEmpty(myMomoInfo.id))
 		{
+			NetworkRoutine.info.User_id = myMomoInfo.id;
 			playerNameStr = myMomoInfo.name;
 			FriendNet.InitSelMomoInfo(myMomoInfo);
 		}

@@ -1,4 +1,4 @@
-// The start: boot housekeeping and the CG (J01), the editor log-in (J02), gate, config step, connect and
+// The start: boot housekeeping and the CG (J01), the editor and SDK log-ins (J02), gate, config step, connect and
 // log-in to "Main" (J03), the title screen (J04) and the main hub's top bar (J07). Scenes are engine
 // assets: the title screen and the hub are built here with the project's own components, holding what
 // the tested path reads.
@@ -168,6 +168,23 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	[Fact]
+	public void J02_SdkLogInLogsInAsTheSignedInUser()
+	{
+		BootScene.Create();
+		Run(() => Application.loadedLevelName == "Cartoon");
+
+		// the SDK's reply: the user's profile, the log-in code, a Momo user
+		GameObject.Find("MomoMsgManager").SendMessage("MomoLoginSuccess", "{\"Id\":\"M100\",\"Name\":\"Momo\"};code1;1");
+		Run(() => Application.loadedLevelName == "Main");
+
+		JsonObject login = Scenes.LastSent(server, 0, 0);
+		Assert.Equal("M100", (string)login["User_id"]);
+		Assert.Equal("code1", (string)login["LoginCode"]);
+		Assert.True(Data.isMomoUser);
+		Assert.Equal("Momo", Data.playerNameStr);
+	}
+
 	public void J03_StartReachesMainWithThePlayersState()
 	{
 		server.State["Guide_state"] = 1;
