@@ -500,7 +500,8 @@ public class GameServer
 			// the client numbers workers from 1 (GnomeBox.AccelerateStart)
 			int at = N(q["Queue_id"]) - 1;
 			if (at < 0 || at >= queue.Length) return BAD_PARAM;
-			int err = Spend("Crystal", 10, GEM_NOT_ENOUGH);
+			// the price GnomeBox.ClickBox shows: 5 gems for every started 10 s left
+			int err = Spend("Crystal", 5 * ((queue[at] + 9) / 10), GEM_NOT_ENOUGH);
 			if (err != 0) return err;
 			queue[at] = 0;
 			State["Streng_time"] = J(queue);
@@ -510,7 +511,8 @@ public class GameServer
 		});
 		On(3, 2, (q, r) =>
 		{
-			int err = Spend("Crystal", 50, GEM_NOT_ENOUGH);
+			// the price GnomeBox shows for the next worker (GnomeBox.buyGemArr by the number bought)
+			int err = Spend("Crystal", new[] { 200, 200, 300, 500 }[Get("Queue_buynum")], GEM_NOT_ENOUGH);
 			if (err != 0) return err;
 			Add("Queue_buynum", 1);
 			AddPairs("Streng_time", new[] { 0 });

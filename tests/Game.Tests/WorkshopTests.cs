@@ -110,7 +110,7 @@ public class WorkshopTests : GameTest
 
 		Run(() => StrengNet.gnomeTimeArr[0] == 0);
 		Assert.Equal(1, (int)Scenes.LastSent(server, 3, 1)["Queue_id"]);
-		Assert.Equal(500 - 10, Data.gem);
+		Assert.Equal(500 - 45, Data.gem);
 		Assert.False(boxPlane.gameObject.activeSelf);
 	}
 
@@ -129,7 +129,7 @@ public class WorkshopTests : GameTest
 		Run(() => StrengNet.gnomeTimeArr.Length == 3);
 		Assert.Equal(1, Scenes.Sent(server, 3, 2));
 		Assert.Equal(1, StrengNet.buyGnomeNum);
-		Assert.Equal(500 - 50, Data.gem);
+		Assert.Equal(500 - 200, Data.gem);
 	}
 
 	[Fact]
