@@ -2,6 +2,7 @@
 // log-in to "Main" (J03), the title screen (J04) and the main hub's top bar (J07). Scenes are engine
 // assets: the title screen and the hub are built here with the project's own components, holding what
 // the tested path reads.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -168,7 +169,6 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
-	[Fact]
 	public void J02_SdkLogInLogsInAsTheSignedInUser()
 	{
 		BootScene.Create();
@@ -185,6 +185,7 @@ public class StartTests : GameTest
 		Assert.Equal("Momo", Data.playerNameStr);
 	}
 
+	[Fact]
 	public void J03_StartReachesMainWithThePlayersState()
 	{
 		server.State["Guide_state"] = 1;
@@ -244,12 +245,23 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
-	public void J03_GateMustUpdateStopsTheStart()
+	public void J03_GateMustUpdateOpensTheStore()
 	{
 		server.GateResult = 2;
+		// the engine stand-in logs the URL Application.OpenURL opens
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(TextWriter.Synchronized(log));
+		try
+		{
+			StartUntilAfterTheGate();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
 
-		StartUntilAfterTheGate();
-
+		Assert.Contains("Application.OpenURL: https://itunes.apple.com/us/app/", log.ToString());
 		Assert.Equal("Loading", Application.loadedLevelName);
 		Assert.Empty(server.Requests);
 	}
