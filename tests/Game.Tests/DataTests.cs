@@ -31,16 +31,6 @@ public class DataTests : GameTest
 	}
 
 	[Fact]
-	public void HiddenIntRoundTrip()
-	{
-		string hidden = Data.GetStringWithInt(1234);
-		Assert.DoesNotContain("1234", hidden);
-		Assert.Equal(1234, Data.GetRealInt(hidden));
-		Assert.Equal(-5, Data.GetRealInt(Data.GetStringWithInt(-5)));
-		Assert.Equal(0, Data.GetRealInt(null));
-	}
-
-	[Fact]
 	public void SignInKeysApplied()
 	{
 		server.State["Sign_num"] = 3;

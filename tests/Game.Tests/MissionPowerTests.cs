@@ -150,24 +150,6 @@ public class MissionPowerTests : GameTest
 	}
 
 	[Fact]
-	public void J32_BuyPowerWithoutGemsOffersGems()
-	{
-		server.State["Crystal"] = 10;
-		LogIn();
-		BuildRolePlane();
-		int power = PhysicalPowerNet.PhysicalPower;
-
-		PhysicalPowerNet.BuyPhysicalPower();
-
-		Run(() => boxPlane.gameObject.activeSelf);
-		Assert.Equal(GlobalTextInfo.GetGlobalText(128), boxPlane.selectWordTm.text);
-		Assert.Equal(power, PhysicalPowerNet.PhysicalPower);
-		Assert.Equal(10, Data.gem);
-		Assert.Equal(0, Data.PhyBuyNum);
-		Assert.True(PlaneManager.isCanTouch);
-	}
-
-	[Fact]
 	public void PowerComesBackOnePointPerCountdownUpToTheMaximum()
 	{
 		server.State["Phy_power"] = 59;

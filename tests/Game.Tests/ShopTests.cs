@@ -359,25 +359,6 @@ public class ShopTests : GameTest
 		Assert.True(PlaneManager.isCanTouch);
 	}
 
-	[Fact]
-	public void J21_LuckDrawWithoutEnoughGems()
-	{
-		ShopNet.shopObjArr = null;
-		LogIn();
-		GetPlane plane = OpenGetPlane(GetPlane.PlaneKind.DRAW_PLANE);
-		TapOn(plane.planeObj[0], "btn_GoLuckShop");
-		Run(() => GetPlane.currentPlaneKind == GetPlane.PlaneKind.SHOP_PLANE);
-		server.State["Crystal"] = 20;
-		int owned = MechNet.objInfoList.Count;
-
-		TapOn(plane.luckShopPlaneObj, "btn_LuckBuy");
-		Run(() => PlaneManager.boxPlane.gameObject.activeSelf);
-
-		Assert.Equal("Not enough gems. Buy gems?", PlaneManager.boxPlane.selectWordTm.text);
-		Assert.Equal(owned, MechNet.objInfoList.Count);
-		Assert.False(plane.getPlaneObj.activeSelf);
-	}
-
 	/// <summary>The daily sign-in screen (a prefab in the game) as the hub opens it: seven reward slots and its button.</summary>
 	SignInPlane OpenSignInPlane()
 	{

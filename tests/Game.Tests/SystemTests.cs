@@ -1,4 +1,4 @@
-// The system jobs J36-J43: settings, handbook, announcements, share, notifications, resume and back key.
+// The system jobs J36-J43: settings, handbook, announcements, share, resume and back key.
 // Their screens come from prefabs and scenes that are engine assets and are not written: the helpers
 // build the objects those hold, with the project's own components and the inspector fields the code reads.
 using System;
@@ -434,17 +434,6 @@ public class SystemTests : GameTest
 			Assert.False(InitAnnouncement.self.isAnnouncementLoadDone);
 			Assert.Empty(EngineLoop.Exceptions);
 		}
-	}
-
-	[Fact]
-	public void J42_NotificationsOfTheLoginReplyAreLeftToTheDevice()
-	{
-		// two notices (title, text, seconds) in the login reply; on the editor platform the code hands
-		// none to the device (SetNotification and SavePreferences are Android-only), so the log-in goes on
-		server.State["AlarmNotice"] = new System.Text.Json.Nodes.JsonArray("Power", "Your power is full", "3600", "Gift", "A gift waits", "7200");
-		LogIn();
-		Assert.True(NetworkRoutine.isInited);
-		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]

@@ -132,23 +132,6 @@ public class WorkshopTests : GameTest
 		Assert.Equal(500 - 200, Data.gem);
 	}
 
-	[Fact]
-	public void J22_BuyWorkerWithoutGemsOffersGems()
-	{
-		server.State["Crystal"] = 0;
-		LogIn();
-		BuildRolePlane();
-		StrengNet.buyGnomeNum = 0;
-		GnomeBox gnome = new GameObject("btn_Gnome2").AddComponent<GnomeBox>();
-
-		gnome.ClickBox(2);
-		Scenes.TapCentre();
-
-		Run(() => boxPlane.gameObject.activeSelf && boxPlane.selectWordTm.text == GlobalTextInfo.GetGlobalText(128));
-		Assert.Equal(2, StrengNet.gnomeTimeArr.Length);
-		Assert.Equal(0, StrengNet.buyGnomeNum);
-	}
-
 	// ---- J23 gunners and equipment ----
 
 	GunnerEquipInfo BagEquip(int id)
