@@ -243,7 +243,7 @@ public class Startup : MonoBehaviour
 		if (StaticFunctions.isConfigEncrypt) {
 			// Remove the BOM from the text of the file
 			string _byteOrderMarkUtf8          = Encoding.UTF8.GetString(Encoding.UTF8.GetPreamble());
-			if (text.StartsWith(_byteOrderMarkUtf8)) {
+			if (text.StartsWith(_byteOrderMarkUtf8, StringComparison.Ordinal)) {
 				text = text.Remove(0, _byteOrderMarkUtf8.Length);
 			}
 			text = StaticFunctions.Decrypt(text);

@@ -1,6 +1,8 @@
 // Stands in for the game's server (not the real one), on loopback only:
 // - HTTP gate: POST /api/get_server -> {"Result":0,"ServerHost":"127.0.0.1","ServerPort":<tcp port>}
 //   (or the notice / must-update answer when GateResult is 1 / 2).
+// - Config host on the same port: GET /TD_1.0/v1.1.1_encrypt/<file> (StaticFunctions.configDownloadURL) -> the
+//   file of ConfigFolder: updateInfo.txt (lines "version:file") and the files it lists, encrypted as the game reads them.
 // - TCP game endpoint with NetTransport's frame: [len hi][len lo][mid][aid][JSON, every byte XOR 84],
 //   len = JSON bytes + 2; one reply frame with the same mid/aid per request, the connection stays open
 //   until the client closes it.
@@ -31,6 +33,9 @@ public class GameServer
 	public Action<string> Log = s => { };
 	/// <summary>The gate's Result (ServerStatus.cs): 0 gives the game endpoint, 1 a notice with an update URL, 2 must update.</summary>
 	public int GateResult { get; set; }
+	/// <summary>The config host's folder: updateInfo.txt and the files it lists, stored as the game reads them; null answers 404.</summary>
+	public string ConfigFolder { get; set; }
+	const string ConfigPath = "/TD_1.0/v1.1.1_encrypt/";
 
 	readonly string stateFile;
 	readonly object gate = new object();
@@ -112,12 +117,16 @@ public class GameServer
 		byte[] form = new byte[lengthLine == null ? 0 : int.Parse(lengthLine.Substring(15).Trim())];
 		ReadFull(stream, form);
 		Log("gate " + lines[0] + " " + Encoding.UTF8.GetString(form));
-		bool isGate = first[0] == "POST" && first.Length > 1 && first[1].Split('?')[0] == "/api/get_server";
+		string path = first.Length > 1 ? first[1].Split('?')[0] : "";
+		bool isGate = first[0] == "POST" && path == "/api/get_server";
+		// the config host: a file of ConfigFolder under the path of StaticFunctions.configDownloadURL
+		string configFile = ConfigFolder != null && first[0] == "GET" && path.StartsWith(ConfigPath) ? Path.Combine(ConfigFolder, Path.GetFileName(path)) : null;
+		bool isConfig = configFile != null && File.Exists(configFile);
 		string body = !isGate ? "404 Not Found" : GateResult == 0 ? "{\"Result\":0,\"ServerHost\":\"127.0.0.1\",\"ServerPort\":" + TcpPort + "}"
 			: "{\"Result\":" + GateResult + ",\"Notice\":\"New version\",\"UpdateURL\":\"http://update.game.example/\"}";
-		byte[] bytes = Encoding.UTF8.GetBytes(body);
-		string status = isGate ? "200 OK" : "404 Not Found";
-		byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: application/json\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n");
+		byte[] bytes = isConfig ? File.ReadAllBytes(configFile) : Encoding.UTF8.GetBytes(body);
+		string status = isGate || isConfig ? "200 OK" : "404 Not Found";
+		byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: " + (isConfig ? "text/plain" : "application/json") + "\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n");
 		stream.Write(header, 0, header.Length);
 		stream.Write(bytes, 0, bytes.Length);
 	}

@@ -237,6 +237,44 @@ public class StartTests : GameTest
 		Assert.Empty(server.Requests);
 	}
 
+	/// <summary>The start with the config host serving the server stand-in's config folder; the paths it was asked for.</summary>
+	List<string> StartWithTheConfigHost()
+	{
+		server.State["Guide_state"] = 1;
+		server.ConfigFolder = Path.Combine(System.AppContext.BaseDirectory, "config");
+		List<string> asked = new List<string>();
+		server.Log = line => { lock (asked) asked.Add(line); };
+		StartGame();
+		// the battle grid of level 1001 reads map 1's monster route
+		SelectLevel.li = SelectLevel.GetLevelInfoByID(1001);
+		new GameObject("PlaneGrid").AddComponent<PlaneGrid>();
+		lock (asked) return new List<string>(asked);
+	}
+
+	[Fact]
+	public void J03_ANewerConfigFileIsDownloadedAndReadInsteadOfTheBundledOne()
+	{
+		List<string> asked = StartWithTheConfigHost();
+
+		// updateInfo.txt lists freePath.txt at version 1, newer than none: fetched and its version kept
+		Assert.Contains(asked, line => line.Contains("/TD_1.0/v1.1.1_encrypt/freePath.txt?p="));
+		Assert.Equal(1, PlayerPrefs.GetInt("freePath.txt"));
+		Assert.Equal(new[] { 4, 12, 20, 28, 36, 44, 52, 60, 68, 76 }, PlaneGrid.freePathDic["A1"]);
+		Assert.Equal("Main", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void J03_AConfigFileAtTheListedVersionIsNotDownloadedAgain()
+	{
+		PlayerPrefs.SetInt("freePath.txt", 1);
+
+		List<string> asked = StartWithTheConfigHost();
+
+		Assert.Contains(asked, line => line.Contains("/TD_1.0/v1.1.1_encrypt/updateInfo.txt?p="));
+		Assert.DoesNotContain(asked, line => line.Contains("freePath.txt"));
+		Assert.Equal(new[] { 1, 9, 17, 25, 33, 41, 49, 57, 65, 73 }, PlaneGrid.freePathDic["A1"]);
+	}
+
 	[Fact]
 	public void J04_TitleScreenShowsItsButtonsAndATapLogsIn()
 	{
