@@ -180,7 +180,8 @@ namespace UnityEngine
 	}
 
 	// A bundle file here is a placeholder: loading an asset from it gives a fresh blank asset of the asked type.
-	// The main asset's type is the first asset type named in the file's text (GameObject when none is named).
+	// The main asset's type is the first asset type named in the file's text (GameObject when none is named);
+	// a GameObject main asset is the prefab the host gave under the bundle's file name (EngineLoop.AddAsset), if any.
 	public sealed class AssetBundle : Object
 	{
 		byte[] data;
@@ -206,6 +207,8 @@ namespace UnityEngine
 					int i = text.IndexOf(t.Name, StringComparison.Ordinal);
 					if (i >= 0 && i < best) { best = i; type = t; }
 				}
+				Object prefab;
+				if (type == typeof(GameObject) && Resources.cache.TryGetValue(name + "|" + typeof(GameObject).FullName, out prefab) && prefab) return prefab;
 				main = Resources.MakeAsset(type, name, data);
 				return main;
 			}
