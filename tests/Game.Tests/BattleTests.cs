@@ -65,7 +65,7 @@ public class BattleTests : GameTest
 
 	/// <summary>A hero's prefab as the level spawns it: the shadow, the collider on layer Hero, the skeleton whose data holds
 	/// the animations the hero's code plays (blank: no length, no bones, no events), the hero script.</summary>
-	static void AddHeroPrefab<T>(params string[] animations) where T : Hero
+	internal static void AddHeroPrefab<T>(params string[] animations) where T : Hero
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
@@ -347,6 +347,27 @@ public class BattleTests : GameTest
 		Assert.Equal("TuFu", monster.name);
 		Assert.Equal("A1_", monster.pathname.Substring(0, 3));
 		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("MonsterOne")));
+	}
+
+	[Fact]
+	public void J12_EveryLevelTheListsOfferHasItsWavesAndItsThreeStarReward()
+	{
+		// as Startup.Awake does before anything reads a file
+		StaticFunctions.InitCacheUrl();
+		List<int> missing = new List<int>();
+		foreach (bool hell in new[] { false, true })
+		{
+			foreach (LevelInfo level in hell ? SelectLevel.levelList_hell : SelectLevel.levelList)
+			{
+				// the wave file Global.LoadWaves reads; the prologue (0) and the eleventh level have no detail plane
+				string waves = StaticFunctions.ReadText((hell ? "wavehell_" : "wave_") + level.bigLevel + "_" + level.smallLevel + ".txt");
+				if (waves == null || level.smallLevel % 11 != 0 && level.threeStarExp == 0)
+				{
+					missing.Add(hell ? -level.id : level.id);
+				}
+			}
+		}
+		Assert.Empty(missing);
 	}
 }
 

@@ -1,7 +1,9 @@
 // Shared set-up of the tests: the engine stand-in's loop, a fresh game server stand-in on loopback
 // that the gate's host name points at, a fresh persistent-data folder, and the ways in.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +23,8 @@ public abstract class GameTest : IDisposable
 		NetworkRoutine.hasCompleteConnect = false;
 		Data.whichStep = default(SCENE);
 		PlaneManager.isCanTouch = true;
+		// a bundle download the last test's end cut off would hold back this test's download of that bundle
+		((List<string>)typeof(AssetBundleManager).GetField("listLoading", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataDir);
 		server = new GameServer(0, 0, Path.Combine(AppContext.BaseDirectory, "player.json"));

@@ -1,8 +1,8 @@
-// Level entry jobs: prologue and guide state (J05), level selection (J08), hiring a friend's mech (J09),
-// starting a level (J10), hell mode for adventure levels (J35), challenge mode (J34) and the legacy world map
-// (J44). The screens come from prefabs and scenes that are engine assets and are not written: the helpers build
-// the objects those hold, with the project's own components and the inspector fields the tested path reads. The
-// tests stop once "Level" (or, from the world map, "Main") is loaded.
+// Level entry jobs: prologue and guide state (J05), the starter mech of the map's guide (J06), level selection
+// (J08), hiring a friend's mech (J09), starting a level (J10), hell mode for adventure levels (J35), challenge mode
+// (J34) and the legacy world map (J44). The screens come from prefabs and scenes that are engine assets and are not
+// written: the helpers build the objects those hold, with the project's own components and the inspector fields the
+// tested path reads. The tests stop once "Level" (or, from the prologue and the world map, "Main") is loaded.
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -203,57 +203,62 @@ public class LevelEntryTests : GameTest
 	}
 
 	[Fact]
-	public void J05_PrologueBeforeLevel0IsPassed()
+	public void J05_ThePrologueEndTappedThroughSavesTheGuideStateAndGoesToMain()
 	{
+		// a new player: no guide done; the mech 1010 the server gives
 		server.State["Guide_state"] = 0;
-		NetworkRoutine.isInited = false;
-		LevelPlane.isHellMode = false;
+		BattleTests.AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3");
+		Scenes.GuidePrefabs();
+		// the prologue's portal picture with its text
+		GameObject prelude = new GameObject("Prelude");
+		prelude.SetActive(false);
+		prelude.AddComponent<PackedSprite>();
+		Scenes.Child<PackedSprite>(prelude, "Text");
+		EngineLoop.AddAsset("Prelude", prelude);
+		EngineLoop.OnSceneLoad = name => { if (name == "Level") LevelScene.Build(); else if (name == "Main") Scenes.MainCamera(); };
 		StartGame();
-		Run(() => Application.loadedLevelName == "Level");
-
+		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null);
 		Assert.Equal(1000, SelectLevel.li.id);
-		Assert.False(GuideManager.dicGuideState["level0"]);
-		Assert.NotNull(GuideManager.self.gl0);
-	}
+		GuideLevel0 prologue = GuideManager.self.gl0;
 
-	[Fact]
-	public void J05_PrologueEndSendsGuideStateAndGoesToMain()
-	{
-		server.State["Guide_state"] = 0;
-		LogIn();
-		new GameObject("GuideManager").AddComponent<GuideManager>();
-		EngineLoop.OnSceneLoad = name => { if (name == "Main") Scenes.MainCamera(); };
-		Data.isUseGuest = false;
-
-		// the prologue's last step (GuideLevel0.Victory3)
-		GuideManager.isSetLevel0 = true;
-		GuideManager.self.SaveGuideState("level0");
+		// the last wave is over and no monster is left: the goblin's two closing words, each tapped away
+		Global.isSpawnOver = true;
+		Run(() => prologue.hasMessageBoard);
+		Scenes.TapCentre();
+		Run(() => prologue.hasMessageBoard);
+		Scenes.TapCentre();
 		Run(() => Application.loadedLevelName == "Main");
 
 		Assert.Equal(1, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
 		Assert.Equal(1, (int)server.State["Guide_state"]);
-		Assert.Equal(1, GuideManager.guideState);
 		Assert.True(GuideManager.dicGuideState["level0"]);
 		Assert.False(GuideManager.isSetLevel0);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
-	public void J10_StartLevelSendsBeginPveAndLoadsLevel()
+	public void J10_GoOnStartsTheLevelWithItsOwnWaves()
 	{
+		server.State["Guide_state"] = 0x1fff;
 		LogIn();
 		Scenes.MainCamera();
 		BuildLevelPlane();
+		Scenes.BattleBootObjects();
+		BattleTests.AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3");
 		LevelPlane.isHellMode = false;
-		ChooseLevel(1001);
+		LevelDetailPlane detail = OpenLevelDetail(1002);
 
-		LevelButton.EnterLevel();
-		Run(() => Application.loadedLevelName == "Level");
+		// below the friend list's level "Go on" enters at once
+		Scenes.Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
+		Run(() => Application.loadedLevelName == "Level" && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
 
 		JsonObject sent = Scenes.LastSent(server, 2, 40);
-		Assert.Equal(1001, (int)sent["Level"]);
+		Assert.Equal(1002, (int)sent["Level"]);
 		Assert.False(sent.ContainsKey("EmployID"));
 		Assert.Equal(54, PhysicalPowerNet.PhysicalPower);
 		Assert.Equal(54, (int)server.State["Phy_power"]);
+		// the one wave of wave_1_2
+		Assert.Equal("0/1", UIButtonManager.ubm.txtWave.text);
 		Assert.True(PlaneManager.isCanTouch);
 	}
 
@@ -311,6 +316,28 @@ public class LevelEntryTests : GameTest
 
 		Assert.False(LevelPlane.isHellMode);
 		Assert.Equal(0, PlayerPrefs.GetInt(NetworkRoutine.info.User_id + "mode"));
+	}
+
+	[Fact]
+	public void J35_TheModeButtonShowsTheHellFlagsAndRightTheNextHellPage()
+	{
+		server.State["Level_star"]["4010"] = 3;
+		LevelPlane plane = ShowTheMap();
+		Assert.False(LevelPlane.isHellMode);
+
+		Scenes.TapControl(plane.modeButton);
+		Assert.True(LevelPlane.isHellMode);
+		Assert.Equal(1, PlayerPrefs.GetInt(NetworkRoutine.info.User_id + "mode"));
+		// level_hell's page 1 for a player with no hell stars: the first flag open
+		Assert.Equal(new[] { true, false, false, false, false, false, false, false, false, false }, OpenFlags(plane));
+
+		// the second page's map comes onto the map behind
+		Scenes.TapControl(plane.buttonRight);
+		Run(() => plane.objMap2.renderer.sharedMaterial.mainTexture != null);
+		Assert.Equal(2, plane.curLevel);
+		Assert.Equal("levelselect2", plane.objMap2.renderer.sharedMaterial.mainTexture.name);
+		Assert.True(LevelPlane.isHellMode);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>A bar of the challenge list: map, stone and backgrounds, best score, stone text and level, lock mask and
@@ -448,30 +475,116 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(5, (int)server.State["Phy_power"]);
 	}
 
-	[Fact]
-	public void J08_BattleGoblinShowsTheMapAndAFlagOpensItsLevel()
+	/// <summary>Main's camera, level plane, ring (its battle goblin returned), bars with the message box, and the map's pool
+	/// prefabs.</summary>
+	static GameObject MainMap(out LevelPlane plane)
 	{
-		server.State["Guide_state"] = 1;
-		LogIn();
 		FriendNet.friendInfoDic.Clear();
 		Data.slStep = 0;
 		Scenes.MainCamera();
-		LevelPlane plane = BuildLevelPlane();
+		plane = Scenes.BuildLevelPlane();
 		GameObject goblin = BuildStepPlane();
-		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
 		BuildBoxPlane();
 		PlayerIcon(RolePlane.self);
 		Scenes.MapPoolPrefabs(LevelDetailPrefab());
+		return goblin;
+	}
+
+	/// <summary>Logged in past the prologue, Main's map screen; then the battle goblin tapped: the map opens on the player's
+	/// furthest page with its flags.</summary>
+	LevelPlane ShowTheMap()
+	{
+		server.State["Guide_state"] = 1;
+		LogIn();
+		LevelPlane plane;
+		GameObject goblin = MainMap(out plane);
+		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
 
 		Scenes.Tap(goblin);
 		Run(() => plane.isLevelPlaneShow && plane.levelButtons.Count == 10);
 		EngineLoop.Step();
+		return plane;
+	}
+
+	static bool[] OpenFlags(LevelPlane plane)
+	{
+		return plane.levelButtons.Select(b => b.collider.enabled).ToArray();
+	}
+
+	/// <summary>The starter-mech picker (Resources "Guide/GuideSelectHero"): its backgrounds, the three mechs and OK.</summary>
+	static void MechPickerPrefab()
+	{
+		GameObject go = new GameObject("GuideSelectHero");
+		go.SetActive(false);
+		go.AddComponent<MeshRenderer>();
+		GuideSelectHero picker = go.AddComponent<GuideSelectHero>();
+		picker.planeBg1 = Scenes.Child<PackedSprite>(go, "planeBg1");
+		picker.planeBg2 = Scenes.Child<PackedSprite>(go, "planeBg2");
+		picker.planeBg3 = Scenes.Child<PackedSprite>(go, "planeBg3");
+		for (int i = 1; i <= 3; i++)
+		{
+			Scenes.Button(go, "btn_Hero" + i, 2 * i - 4, 0, 0);
+		}
+		Scenes.Button(go, "btn_OK", 0, -3, 0);
+		EngineLoop.AddAsset("Guide/GuideSelectHero", go);
+	}
+
+	[Fact]
+	public void J06_TheMechGuideOnTheMapOpensThePickerAndSetsTheTappedMech()
+	{
+		// back in Main after the first level won: the prologue, first-time and level-1 guides done, not the mech guide
+		server.State["Guide_state"] = 7;
+		server.State["Level_star"]["1002"] = 0;
+		server.State["Level_star"]["1003"] = 0;
+		Scenes.GuidePrefabs();
+		MechPickerPrefab();
+		LogIn();
+		new GameObject("GuideManager").AddComponent<GuideManager>();
+		LevelPlane plane = null;
+		GameObject goblin = null;
+		EngineLoop.OnSceneLoad = name => { if (name == "Main") goblin = MainMap(out plane); };
+		Loading.LoadLevelAsync("Main");
+		// the guides' touch shield on the camera is off once the screen shows
+		Run(() => goblin != null && PlaneManager.isCanTouch && Camera.main.cullingMask != 0 && Camera.main.collider == null);
+		GuideHeroEquip guide = GuideManager.self.ghe;
+
+		// on the map the guide's word, tapped away, opens the picker
+		Scenes.Tap(goblin);
+		Run(() => guide.hasMessageBoard);
+		Scenes.TapCentre();
+		Run(() => GuideSelectHero.self != null && GuideSelectHero.self.transform.localScale == Vector3.one);
+		Transform picker = GuideSelectHero.self.transform;
+
+		// OK does nothing before a mech is picked
+		Scenes.Tap(picker.Find("btn_OK"));
+		Scenes.Tap(picker.Find("btn_Hero1"));
+		Scenes.Tap(picker.Find("btn_OK"));
+		Run(() => guide.hasMessageBoard);
+		Assert.Equal(1, Scenes.Sent(server, 4, 5));
+		Assert.Equal(1, (int)Scenes.LastSent(server, 4, 5)["Id"]);
+		Assert.Equal(1000, MechNet.currentMechInfo.id);
+		Assert.Contains(MechNet.currentMechInfo, MechNet.objInfoList);
+		Assert.Equal(new[] { 1000, 0 }, Scenes.Ints(server.State["Mech"]));
+		Assert.True(picker == null);
+
+		// the guide's last word tapped away: the mech guide is done and saved
+		Scenes.TapCentre();
+		Run(() => Scenes.Sent(server, 2, 3) == 1);
+		Assert.Equal(15, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
+		Assert.True(GuideManager.dicGuideState["heroEquip"]);
+		Assert.True(GuideManager.self.ghe == null);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J08_BattleGoblinShowsTheMapAndAFlagOpensItsLevel()
+	{
+		LevelPlane plane = ShowTheMap();
 
 		Assert.Equal(1, plane.curLevel);
 		Assert.NotNull(plane.objMap1.renderer.sharedMaterial.mainTexture);
 		// the played levels (1001-1003) and the first unplayed one can be tapped, the rest are shut
-		Assert.Equal(new[] { true, true, true, true, false, false, false, false, false, false },
-			plane.levelButtons.Select(b => b.collider.enabled).ToArray());
+		Assert.Equal(new[] { true, true, true, true, false, false, false, false, false, false }, OpenFlags(plane));
 		Assert.True(plane.levelButtons[0].starObj[2].activeSelf);
 		Assert.False(plane.levelButtons[2].starObj[1].activeSelf);
 		Assert.Equal(3, plane.objMap1.GetComponentsInChildren<PackedSprite>().Count(ps => ps.name == "Windmill"));
@@ -482,6 +595,27 @@ public class LevelEntryTests : GameTest
 
 		Assert.Equal(1004, SelectLevel.li.id);
 		Assert.True(LevelDetailPlane.self.levelDetailInfo.limitLessTm.gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J08_APlayerPastArea1SeesArea2sPage()
+	{
+		for (int id = 1001; id <= 1010; id++)
+		{
+			server.State["Level_star"][id.ToString()] = 3;
+		}
+		LevelPlane plane = ShowTheMap();
+
+		Assert.Equal(2, plane.curLevel);
+		Assert.Equal("levelselect2", plane.objMap1.renderer.sharedMaterial.mainTexture.name);
+		Assert.Equal(new[] { true, false, false, false, false, false, false, false, false, false }, OpenFlags(plane));
+
+		Scenes.TapControl(plane.levelButtons[0].control);
+		Run(() => LevelDetailPlane.self != null && PlaneManager.isCanTouch);
+		Assert.Equal(2001, SelectLevel.li.id);
+		// its row of LevelDetailInfo
+		Assert.Equal(60, SelectLevel.li.threeStarExp);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

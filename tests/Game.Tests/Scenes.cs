@@ -252,15 +252,48 @@ static class Scenes
 	/// <summary>The boot scene's objects the battle uses, then the level loaded as LevelPlane.Battle does ("Level" from LevelScene).</summary>
 	internal static void LoadLevel(int levelId)
 	{
+		BattleBootObjects();
+		LevelPlane.isHellMode = false;
+		SelectLevel.li = SelectLevel.levelList.Find(l => l.id == levelId);
+		Loading.LoadLevelAsync("Level");
+	}
+
+	/// <summary>The boot scene's objects the battle uses; "Level" is built from LevelScene when it loads.</summary>
+	internal static void BattleBootObjects()
+	{
 		Managers();
 		GameObject guide = new GameObject("GuideManager");
 		guide.AddComponent<GuideManager>();
 		guide.AddComponent<FunctionOpen>();
 		new GameObject("Global").AddComponent<Global>();
 		EngineLoop.OnSceneLoad = name => { if (name == "Level") LevelScene.Build(); };
-		LevelPlane.isHellMode = false;
-		SelectLevel.li = SelectLevel.levelList.Find(l => l.id == levelId);
-		Loading.LoadLevelAsync("Level");
+	}
+
+	/// <summary>The guides' prefabs: the arrow (Resources "Guide/Arrow"), the message board ("Guide/TextMessage": the board, its
+	/// text and mask) and the goblin who speaks (the main asset of bundle Guide/Goblin: a skeleton whose one blank animation
+	/// is the one the guide plays).</summary>
+	internal static void GuidePrefabs()
+	{
+		GameObject arrow = new GameObject("Arrow");
+		arrow.SetActive(false);
+		arrow.AddComponent<MeshRenderer>();
+		arrow.AddComponent<PackedSprite>();
+		EngineLoop.AddAsset("Guide/Arrow", arrow);
+		GameObject message = new GameObject("TextMessage");
+		message.SetActive(false);
+		GameObject board = Child(message, "Board");
+		board.AddComponent<Animation>();
+		board.AddComponent<MeshRenderer>();
+		board.AddComponent<PackedSprite>();
+		Child<TextMesh>(message, "Text");
+		Child(message, "Mask");
+		EngineLoop.AddAsset("Guide/TextMessage", message);
+		GameObject goblin = new GameObject("Goblin");
+		goblin.SetActive(false);
+		SkeletonAnimation skeleton = goblin.AddComponent<SkeletonAnimation>();
+		skeleton.skeletonDataAsset = new SkeletonDataAsset { skeletonData = new Spine.SkeletonData() };
+		skeleton.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation("animation", new System.Collections.Generic.List<Spine.Timeline>(), 0f));
+		EngineLoop.AddAsset("Goblin", goblin);
 	}
 
 	/// <summary>The level-select screen of the "Main" scene, with what Awake, Start and Battle read.</summary>
@@ -284,6 +317,10 @@ static class Scenes
 		plane.trHell = Scenes.Child(go, "Hell").transform;
 		plane.buttonLeft = Scenes.Child<UIButton>(go, "btn_Left");
 		plane.buttonRight = Scenes.Child<UIButton>(go, "btn_Right");
+		// the arrows call the plane's page turns
+		plane.buttonLeft.scriptWithMethodToInvoke = plane.buttonRight.scriptWithMethodToInvoke = plane;
+		plane.buttonLeft.methodToInvoke = "Left_Press";
+		plane.buttonRight.methodToInvoke = "Right_Press";
 		go.SetActive(true);
 		return plane;
 	}

@@ -1,4 +1,4 @@
-// Main-menu jobs that talk to the server: starter mech (J06), sweep (J17), shop (J19), draws and energy (J20),
+// Main-menu jobs that talk to the server: sweep (J17), shop (J19), draws and energy (J20),
 // lucky shop (J21), daily sign-in (J31). Screens that come from prefabs are built here with the project's own
 // components, holding only what the tested path reads.
 using System.Linq;
@@ -8,37 +8,6 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-	[Fact]
-	public void J06_PickStarterMech()
-	{
-		LogIn();
-		Scenes.MainCamera(z: 0f);
-		GameObject plane = new GameObject("GuideSelectHero");
-		plane.SetActive(false);
-		GuideSelectHero picker = plane.AddComponent<GuideSelectHero>();
-		picker.planeBg1 = new GameObject("planeBg1").AddComponent<PackedSprite>();
-		picker.planeBg2 = new GameObject("planeBg2").AddComponent<PackedSprite>();
-		picker.planeBg3 = new GameObject("planeBg3").AddComponent<PackedSprite>();
-		GameObject hero1 = Scenes.Button(plane, "btn_Hero1", -2, 0, 10);
-		GameObject ok = Scenes.Button(plane, "btn_OK", 0, -3, 10);
-		bool done = false;
-		picker.SetOKAction(() => done = true);
-		plane.SetActive(true);
-
-		Scenes.Tap(ok);
-		Scenes.Tap(hero1);
-		Scenes.Tap(ok);
-		Run(() => done);
-
-		Assert.Equal(1, Scenes.Sent(server, 4, 5));
-		Assert.Equal(1000, MechNet.currentMechInfo.id);
-		Assert.Contains(MechNet.currentMechInfo, MechNet.objInfoList);
-		Assert.Equal(new[] { 1000, 0 }, Scenes.Ints(server.State["Mech"]));
-		EngineLoop.Step();
-		Assert.True(plane == null);
-		Assert.Empty(EngineLoop.Exceptions);
-	}
-
 	/// <summary>The sweep dialog (a prefab in the game) for level 1001, as the level's opener leaves it.</summary>
 	UISweep SweepDialog()
 	{

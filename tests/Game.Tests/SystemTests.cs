@@ -279,13 +279,13 @@ public class SystemTests : GameTest
 		EngineLoop.Step();
 		MonsterPreviewPlane handbook = setting.GetComponentInChildren<MonsterPreviewPlane>();
 		PreViewPlane page = handbook.slidePlane.slideObjArr[0].GetComponent<PreViewPlane>();
-		Scenes.Tap(page.previewMonsterBoxArr[0].transform, slideCam);
-		// the tip bundle TuFu_Tip is read, then the box is made under the settings plane
+		Scenes.Tap(page.previewMonsterBoxArr[2].transform, slideCam);
+		// the tip bundle DaShaGuai_Tip is read, then the box is made under the settings plane
 		Run(() => setting.GetComponentInChildren<InfoBoxPlane>() != null);
 		InfoBoxPlane box = setting.GetComponentInChildren<InfoBoxPlane>();
-		// MonsterInfo of "1_TuFu"
-		Assert.Equal("屠夫", box.txtTitle.text);
-		Assert.Equal("A slow butcher.", box.txtInfo3_1.text);
+		// MonsterInfo of "1_DaShaGuai"
+		Assert.Equal("大沙怪", box.txtTitle.text);
+		Assert.Equal("A sand giant.", box.txtInfo3_1.text);
 		Assert.Equal("Magic.", box.txtInfo3_3.text);
 		Assert.False(box.bg3.IsHidden());
 		Assert.False(box.bgInfo3.IsHidden());
