@@ -4,18 +4,18 @@ using MiniJSON2;
 public class ConfigInfo : MonoBehaviour
 {
 
-    public static float challengeAddBloodPer;
+    public static float challengeAddBloodPer = config.ToFloat("challengeAddBloodPer");
 
-    public static float monsterBloodAddPer;
+    public static float monsterBloodAddPer = config.ToFloat("monsterBloodAddPer");
 
     /// <summary>
     /// Light blue tint used for slowed targets.
     /// </summary>
     public static Color speedDownColor = new Color(0.72f, 0.96f, 1f, 1f);
 
-    public static int monsterGearNumber;
-    public static float monsterGearProbability;
-    public static float monsterGearDuration;
+    public static int monsterGearNumber = config.ToInt("monsterGearNumber");
+    public static float monsterGearProbability = config.ToFloat("monsterGearProbability");
+    public static float monsterGearDuration = config.ToFloat("monsterGearDuration");
 
     static JSON _config;
     public static JSON config

@@ -229,8 +229,7 @@ public class Global : MonoBehaviour
 
 	/// <summary>
 	/// Spawns the hero prefab of mech index (0-based) and star level; the prefab and class are
-	/// Hero&lt;index+1&gt;_&lt;star&gt;, falling back to the highest star that has one. A bare object (no
-	/// prefab in Resources) is given what the hero prefabs hold, with a skeleton that has no animations.
+	/// Hero&lt;index+1&gt;_&lt;star&gt;, falling back to the highest star that has one.
 	/// </summary>
 	Hero CreateHero(int index, int starLevel, bool isFriend, Vector3 pos)
 	{
@@ -240,19 +239,7 @@ public class Global : MonoBehaviour
 			starLevel--;
 			className = "Hero" + (index + 1) + "_" + starLevel;
 		}
-		GameObject go = PI.PoolManager.Spawn(className, pos);
-		Hero hero = go.GetComponent<Hero>();
-		if (hero == null)
-		{
-			go.layer = LayerMask.NameToLayer("Hero");
-			new GameObject("Shadow").transform.parent = go.transform;
-			go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.1f);
-			// as the hero prefabs: the skeleton starts idle, looping
-			SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
-			skeletonAnimation.loop = true;
-			skeletonAnimation.AnimationName = "idle";
-			hero = go.AddComponent(className) as Hero;
-		}
+		Hero hero = PI.PoolManager.Spawn(className, pos).GetComponent<Hero>();
 		hero.isFriendHero = isFriend;
 		hero.SetIDAndStar(index + 1, starLevel);
 		return hero;

@@ -6,7 +6,7 @@ namespace PI
 {
 	/// <summary>
 	/// One pool per prefab name. Spawn reuses a despawned instance or makes a new one from
-	/// Resources (a bare object of that name when nothing is there); Despawn hides the object and
+	/// the prefab of that name in Resources; Despawn hides the object and
 	/// keeps it for the next Spawn of its name, whatever it has been renamed to.
 	/// </summary>
 	public static class PoolManager
@@ -68,8 +68,7 @@ namespace PI
 
 		static GameObject Create(string name)
 		{
-			GameObject prefab = Resources.Load(name, typeof(GameObject)) as GameObject;
-			GameObject obj = prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab) : new GameObject();
+			GameObject obj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(name, typeof(GameObject)));
 			obj.name = name;
 			PoolObject po = obj.GetComponent<PoolObject>();
 			if (po == null)

@@ -63,28 +63,6 @@ public class BattleTests : GameTest
 		Scenes.TapScreen(Camera.main.WorldToScreenPoint(world));
 	}
 
-	/// <summary>A hero's prefab as the level spawns it: the shadow, the collider on layer Hero, the skeleton whose data holds
-	/// the animations the hero's code plays (blank: no length, no bones, no events), the hero script.</summary>
-	static void AddHeroPrefab<T>(params string[] animations) where T : Hero
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		go.layer = LayerMask.NameToLayer("Hero");
-		new GameObject("Shadow").transform.parent = go.transform;
-		go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.1f);
-		SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
-		skeletonAnimation.skeletonDataAsset = new SkeletonDataAsset();
-		skeletonAnimation.skeletonDataAsset.skeletonData = new Spine.SkeletonData();
-		foreach (string animation in animations)
-		{
-			skeletonAnimation.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation(animation, new List<Spine.Timeline>(), 0f));
-		}
-		skeletonAnimation.loop = true;
-		skeletonAnimation.AnimationName = "idle";
-		go.AddComponent<T>();
-		EngineLoop.AddAsset(go.name, go);
-	}
-
 	/// <summary>A press on the hero, a move to the target, the release there (a frame each).</summary>
 	static void DragHero(Hero hero, Vector3 target)
 	{
@@ -120,12 +98,7 @@ public class BattleTests : GameTest
 	public void J13_TheOwnMechWalksWhereItIsDraggedBesideTheHiredOne()
 	{
 		// the hired mech 1000 comes with the level, as LevelButton.EnterLevel sets it
-		EnterLevel(1001, () =>
-		{
-			MechSumProperty.SetFriendProperty(new int[] { 1000, 1 });
-			AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3");
-			AddHeroPrefab<Hero1_1>("idle", "run", "skill1", "skill2");
-		});
+		EnterLevel(1001, () => MechSumProperty.SetFriendProperty(new int[] { 1000, 1 }));
 		Hero hero = Global.instance.myHero;
 		Assert.IsType<Hero2_1>(hero);
 		Assert.IsType<Hero1_1>(Global.instance.friendHero);
@@ -144,7 +117,7 @@ public class BattleTests : GameTest
 	[Fact]
 	public void J13_TheOwnMechAttacksAMonsterThatComesInRange()
 	{
-		EnterLevel(1001, () => AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3"));
+		EnterLevel();
 		Hero hero = Global.instance.myHero;
 		List<string> attacks = new List<string>();
 		hero.skeletonAnimation.state.Start += (state, track) =>
@@ -165,11 +138,13 @@ public class BattleTests : GameTest
 		}
 		Assert.NotEmpty(attacks);
 		Assert.Contains(attacks[0], new[] { "skill1", "skill3" });
-		Assert.Equal("TuFu", hero.victim.mo.name);
-		// the blank skill ends in its first frame and the mech is idle again; its hit comes from the animation's
-		// event (Hero2_1.Event), which blank art does not hold
+		MonsterOne monster = hero.victim.mo;
+		Assert.Equal("TuFu", monster.name);
+		// the skill's hit event (Hero2_1.Event) deals the mech's damage: at once for skill1, 0.2 s later for skill3;
+		// the blank skill ends in its first frame and the mech is idle again
+		Run(() => monster.curHP < monster.allHP);
 		Run(() => hero.stateMachine.CurrentState() == HeroIdleState.Instance);
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("Hero")));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -188,7 +163,7 @@ public class BattleTests : GameTest
 		Assert.Equal(1, Global.instance.skillUserDic[201]);
 		Assert.True(fireBall.isCooling);
 		Assert.Equal((int)ConfigInfo.config.ToFloat("FireBall_CD"), fireBall.showValue);
-		// 100 magic damage against 60 life
+		// 100 magic damage against 66 life (60, raised for level 1-1)
 		Run(() => monster.isDie);
 	}
 
@@ -346,7 +321,9 @@ public class BattleTests : GameTest
 		MonsterOne monster = (MonsterOne)Object.FindObjectsOfType(typeof(MonsterOne))[0];
 		Assert.Equal("TuFu", monster.name);
 		Assert.Equal("A1_", monster.pathname.Substring(0, 3));
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("MonsterOne")));
+		// its health grows by the config's monsterBloodAddPer for each level of the area: 60 × (1 + 1 × 0.1) at 1-1
+		Assert.Equal(66, monster.allHP);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
 
@@ -423,6 +400,7 @@ public static class LevelScene
 		ubm.powerLevel = Scenes.Child<PackedSprite>(ui, "powerLevel");
 		ubm.progressBar_Green = Scenes.Child<UIProgressBar>(ui, "progressBar_Green");
 		ubm.progressBar_Yellow = Scenes.Child<UIProgressBar>(ui, "progressBar_Yellow");
+		ubm.trGearSprite = Scenes.Child<Transform>(ui, "trGearSprite");
 
 		// the pause plane prefab
 		GameObject pause = new GameObject("PausePlane");
@@ -485,6 +463,17 @@ public static class LevelScene
 		GameObject preButton = New("PreButton", prefabs);
 		preButton.AddComponent<PreButton>();
 
+		// the gear a monster may drop, flown to the gear counter
+		GameObject gear = New("Gear", prefabs);
+		Gear g = gear.AddComponent<Gear>();
+		g.displayAnim = gear.AddComponent<Animation>();
+		g.gearPs = Scenes.Child<PackedSprite>(gear, "gear");
+		g.gearObj = g.gearPs.gameObject;
+
+		// the mechs of the tests: the own mech 1010 and the hired 1000
+		HeroPrefab<Hero2_1>(prefabs, "idle", "run", "skill1", "skill3");
+		HeroPrefab<Hero1_1>(prefabs, "idle", "run", "skill1", "skill2");
+
 		foreach (string name in new[] { "TuFu", "LieHu" })
 		{
 			GameObject m = New(name, prefabs);
@@ -508,6 +497,34 @@ public static class LevelScene
 		{
 			EngineLoop.AddAsset(go.name, go);
 		}
+	}
+
+	/// <summary>A hero's prefab as the level spawns it: the shadow, the collider on layer Hero, the skeleton whose data holds
+	/// the animations the hero's code plays (blank: no length and no bones; a skill keys its hit event at its start), the
+	/// hero script.</summary>
+	static void HeroPrefab<T>(List<GameObject> prefabs, params string[] animations) where T : Hero
+	{
+		GameObject go = New(typeof(T).Name, prefabs);
+		go.layer = LayerMask.NameToLayer("Hero");
+		Scenes.Child(go, "Shadow");
+		go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.1f);
+		SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
+		skeletonAnimation.skeletonDataAsset = new SkeletonDataAsset();
+		skeletonAnimation.skeletonDataAsset.skeletonData = new Spine.SkeletonData();
+		foreach (string animation in animations)
+		{
+			List<Spine.Timeline> timelines = new List<Spine.Timeline>();
+			if (animation.StartsWith("skill"))
+			{
+				Spine.EventTimeline hit = new Spine.EventTimeline(1);
+				hit.SetFrame(0, 0f, new Spine.Event("hit"));
+				timelines.Add(hit);
+			}
+			skeletonAnimation.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation(animation, timelines, 0f));
+		}
+		skeletonAnimation.loop = true;
+		skeletonAnimation.AnimationName = "idle";
+		go.AddComponent<T>();
 	}
 
 	/// <summary>An inactive object kept in the list (activated with the scene, or made a pool's asset).</summary>

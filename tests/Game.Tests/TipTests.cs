@@ -172,8 +172,7 @@ public class TipTests : GameTest
 		Assert.Empty(TipManager.instance.unlockTipList);
 		Assert.True(TouchManager.instance.canHit);
 		Assert.Equal(1f, Time.timeScale);
-		// (the battle behind runs on: a hero's attack needs the animations placeholder skeletons lack, README)
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("InfoBoxPlane") || e.StackTrace.Contains("TipManager") || e.StackTrace.Contains("FunctionOpen")));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	// ---- FunctionOpen on "Level": the skill a level opens ----

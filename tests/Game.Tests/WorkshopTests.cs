@@ -489,7 +489,7 @@ public class WorkshopTests : GameTest
 		Assert.True(InfoBoxPlane.self == null);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(TouchManager.instance.canHit);
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("InfoBoxPlane") || e.StackTrace.Contains("TipManager") || e.StackTrace.Contains("FunctionOpen")));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
