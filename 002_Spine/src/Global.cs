@@ -132,6 +132,8 @@ public class Global : MonoBehaviour
 	{
 		StopAllCoroutines();
 		Data.whichStep = SCENE.battle;
+		// at normal speed, also when restarted from the pause plane (time stopped)
+		StaticFunctions.ChangeTimeScale(1f);
 
 		isPaused = false;
 		isEnd = false;

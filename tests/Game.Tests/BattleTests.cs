@@ -230,22 +230,52 @@ public class BattleTests : GameTest
 		Assert.False(UIButtonManager.ubm.powerButton.controlIsEnabled);
 	}
 
+	/// <summary>A tap on a button of the pause plane through the UI camera.</summary>
+	static void TapPause(string button)
+	{
+		Scenes.Tap(Pause.self.transform.FindChild(button), UIButtonManager.ubm.camera);
+	}
+
 	[Fact]
-	public void J15_PauseStopsTheBattleAndSpeedUpDoublesTime()
+	public void J15_SpeedUpDoublesTimeAndPauseStopsTheBattleUntilContinueOrRestart()
 	{
 		EnterLevel();
+		UIButton speedUp = GameObject.Find("SpeedUp").GetComponent<UIButton>();
+		UIButton pause = GameObject.Find("Pause").GetComponent<UIButton>();
 		// speed-up opens with level 1005 won
-		UIButtonManager.ubm.SpeedUp_Press();
+		Scenes.TapControl(speedUp);
 		Assert.Equal(1f, Time.timeScale);
 		Data.levelStarInfo[1005] = 1;
-		UIButtonManager.ubm.SpeedUp_Press();
+		Scenes.TapControl(speedUp);
 		Assert.Equal(2f, Time.timeScale);
-		UIButtonManager.ubm.SpeedUp_Press();
+		Scenes.TapControl(speedUp);
 		Assert.Equal(1f, Time.timeScale);
 
-		UIButtonManager.ubm.Pause_Press();
+		// pause: the pause plane over the stopped battle, whose board takes no touches
+		Scenes.TapControl(pause);
+		Run(() => Pause.self != null);
 		Assert.True(Global.isPaused);
+		Assert.Equal(0f, Time.timeScale);
 		Assert.False(TouchManager.instance.canHit);
+
+		// continue: the plane goes, time and the board's touches come back
+		TapPause("btn_Continue");
+		Assert.True(Pause.self == null);
+		Assert.False(Global.isPaused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(TouchManager.instance.canHit);
+
+		// paused again, restart: begin_pve, then the level loads anew and runs
+		Scenes.TapControl(pause);
+		Run(() => Pause.self != null);
+		UIButtonManager before = UIButtonManager.ubm;
+		TapPause("btn_Restart");
+		Run(() => Scenes.Sent(server, 2, 40) == 1);
+		Run(() => UIButtonManager.ubm != before && UIButtonManager.ubm != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
+		Assert.Equal(1001, (int)Scenes.LastSent(server, 2, 40)["Level"]);
+		Assert.False(Global.isPaused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -402,10 +432,26 @@ public static class LevelScene
 		ubm.progressBar_Yellow = Scenes.Child<UIProgressBar>(ui, "progressBar_Yellow");
 		ubm.trGearSprite = Scenes.Child<Transform>(ui, "trGearSprite");
 
-		// the pause plane prefab
+		// the speed-up and pause buttons
+		foreach (string name in new[] { "SpeedUp", "Pause" })
+		{
+			UIButton button = Scenes.Child<UIButton>(ui, name);
+			button.scriptWithMethodToInvoke = ubm;
+			button.methodToInvoke = name + "_Press";
+		}
+
+		// the pause plane prefab and its buttons; made at z -4 before the UI camera, nearer than the touch blocker the
+		// pause puts 2 before it (StaticFunctions.AddCollider)
+		ui.transform.position = new Vector3(0f, 0f, -5f);
 		GameObject pause = new GameObject("PausePlane");
 		pause.SetActive(false);
-		pause.AddComponent<Pause>();
+		pause.AddComponent<Pause>().unloadArrMat = new Material[0];
+		string[] buttons = { "btn_Continue", "btn_Restart", "btn_Return", "btn_Music", "btn_Sound" };
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			Scenes.Button(pause, buttons[i], i - 2f, 0f, 0f);
+		}
+		EngineLoop.AddAsset("PausePlane", pause);
 		ubm.pausePlaneObj = pause;
 
 		// the sell/branch button prefab: a UIButton with its sprite as last child
@@ -441,6 +487,8 @@ public static class LevelScene
 		t.bc = tip.AddComponent<BoxCollider>();
 		t.sprite = tip.AddComponent<PackedSprite>();
 		New("SimpleSprite", prefabs).AddComponent<SimpleSprite>();
+		// the hint's words (StaticFunctions.ShowMessage_Routine)
+		New("Guide/SimpleSprite", prefabs).AddComponent<SimpleSprite>();
 
 		GameObject tower = New("Tower", prefabs);
 		tower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
