@@ -291,11 +291,15 @@ namespace UnityEngine
 
 	public sealed class GUILayoutOption { }
 
-	// Immediate-mode GUI without a screen: nothing is drawn and nothing is clicked.
+	// Immediate-mode GUI without a screen: nothing is drawn; a button is clicked by a mouse release in its rectangle
+	// (GUI's y runs down from the top of the screen).
 	public class GUI
 	{
 		public static void Box(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
+		public static bool Button(Rect position, string text)
+		{
+			return Input.GetMouseButtonUp(0) && position.Contains(new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y, 0f));
+		}
 		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static bool Toggle(Rect position, bool value, string text) { return value; }

@@ -3,8 +3,6 @@
 // inspector fields the code reads.
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using MiniJSON2;
 using UnityEngine;
 using Xunit;
 
@@ -281,37 +279,47 @@ public class BattleTests : GameTest
 	[Fact]
 	public void J18_AReplayedTowerPlacementAppearsOnItsCellAtItsTime()
 	{
+		// a player past the guides and the unlock tips, started and logged in up to "Main"; the debug boot scene holds
+		// ReplayInit on the Startup object, whose buttons show over every scene
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Unlock_state"] = int.MaxValue;
+		TowerSkillButton.SetStatuss(new int[8]);
+		LevelPlane.isHellMode = false;
+		EngineLoop.OnSceneLoad = name =>
+		{
+			if (name == "Main") Scenes.MainCamera();
+			if (name == "Level") LevelScene.Build();
+		};
+		StartGame();
+		GameObject.Find("Startup").AddComponent<ReplayInit>();
+
 		// the replay where InitData reads it (ReadText "temp.txt": the cache folder, encrypted; the LZMA unpack does
-		// nothing): the header, then CreateTower (9) of ArrowTower1 (id 11) on cell 10 at 2 s under hash key 77
-		StaticFunctions.InitCacheUrl();
+		// nothing): the header, then CreateTower (9) of ArrowTower1 (id 11) on cell 10 under hash key 77, 3 s from now
+		// (replay times count from the start: StaticFunctions.replayStartTime stays 0)
+		int at = (int)Time.time + 3;
 		Directory.CreateDirectory(StaticFunctions.fileUrl);
 		File.WriteAllText(StaticFunctions.fileUrl + "temp.txt", StaticFunctions.Encrypt(
-			"{\"mapID\":1001,\"skillEquipInfo\":[1,2,3],\"mechInfo\":[1010,0,0,0]}\n9;2;10;11;77\n"));
-		StaticFunctions.replayStartTime = 0f;
+			"{\"mapID\":1001,\"skillEquipInfo\":[1,2,3],\"mechInfo\":[1010,0,0,0]}\n9;" + at + ";10;11;77\n"));
 
-		// what the "play" button of ReplayInit does (GUI.Button is never pressed here), the level load in EnterLevel
-		LevelPlane.isHellMode = false;
-		EnterLevel(1001, () =>
-		{
-			StaticFunctions.isReplaying = true;
-			PlayReplay.InitData();
-			ReplayInit init = new GameObject("Startup").AddComponent<ReplayInit>();
-			typeof(ReplayInit).GetMethod("JoinInLevel_Replay", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(init, new object[] { new JSON { serialized = PlayReplay.lines[0] } });
-		});
+		// a click on "play" (GUI's rectangle 0, 0, 200, 200 from the top left) starts the replay and leaves the start
+		Scenes.TapScreen(new Vector3(100f, Screen.height - 100f, 0f));
+		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
+		Assert.True(StaticFunctions.isReplaying);
 		Assert.Equal(1010, MechNet.currentMechInfo.id);
 		Assert.True(Data.isUseGuest);
+		Assert.True(Startup.self == null);
 
 		// the Level scene's player of the replay
 		new GameObject("PlayReplay").AddComponent<PlayReplay>();
-		Assert.True(Time.time < 2f);
+		Assert.True(Time.time < at);
 		EngineLoop.Step();
 		Assert.False(Global.placedTower.ContainsKey(10));
 		Run(() => Global.placedTower.ContainsKey(10));
-		Assert.True(Time.time > 2f);
+		Assert.True(Time.time > at);
 		Assert.Equal("ArrowTower1", Global.placedTower[10].name);
 		Assert.Same(Global.placedTower[10].GetComponent<TowerManager2>(), StaticFunctions.table[77]);
 		Assert.DoesNotContain(10, PlaneGrid.freeSpace);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
