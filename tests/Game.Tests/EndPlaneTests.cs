@@ -187,6 +187,54 @@ public class EndPlaneTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("EndPlane")));
 	}
 
+	/// <summary>Level 1001 entered by a player who is not a guest, who then loses the last life: the revive box (15) opens
+	/// over the stopped battle.</summary>
+	BoxPlane ReviveBox()
+	{
+		EnterLevel(() =>
+		{
+			LevelPlane.isHellMode = false;
+			SelectLevel.li = SelectLevel.levelList.Find(l => l.id == 1001);
+			Loading.LoadLevelAsync("Level");
+		});
+		BoxPlane box = Scenes.Hub(new Vector3(0f, 0f, -10f)).boxPlaneScript;
+		Player.instance.SetLife(Player.instance.life);
+		Run(() => box.gameObject.activeSelf);
+		Assert.Equal("Revive and fight on?", box.selectWordTm.text);
+		Assert.True(Global.isEnd);
+		Assert.Equal(0f, Time.timeScale);
+		return box;
+	}
+
+	[Fact]
+	public void J16_OkOnTheReviveBoxGivesTheLivesBackAndTheBattleGoesOn()
+	{
+		BoxPlane box = ReviveBox();
+		Scenes.Tap(box.selectPlaneObj.transform.FindChild("btn_SelectOk"), TapEffect.self.cam);
+		Assert.False(box.gameObject.activeSelf);
+		Assert.Equal(Player.instance.life.ToString(), UIButtonManager.ubm.txtLife.text);
+		Assert.False(Global.isEnd);
+		Assert.False(Global.isPaused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(1, Global.instance.resurrectionCount);
+		// the revive's fire ball clears the board, then the battle runs on without an end screen
+		EngineLoop.RunUntil(() => false, 2f);
+		Assert.False(Global.isResurrecting);
+		Assert.True(EndPlane.self == null);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J16_CancelOnTheReviveBoxShowsTheDefeatScreen()
+	{
+		BoxPlane box = ReviveBox();
+		Scenes.Tap(box.selectPlaneObj.transform.FindChild("btn_Cancel"), TapEffect.self.cam);
+		Run(() => EndPlane.self != null && EndPlane.self.defeatPlaneObj.activeSelf);
+		Assert.Equal(EndPlane.ShowEndPlane.PVE_DEFEAT_PLANE, EndPlane.showPlane);
+		Assert.Equal("0", UIButtonManager.ubm.txtLife.text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	/// <summary>The first normal challenge started from its screen and ended by the last life lost after the one revive,
 	/// with 1200 points from its kills; returned once its end screen shows the share button and waits for a release.</summary>
 	EndPlane ChallengeEndScreen()

@@ -126,7 +126,7 @@ static class Scenes
 	}
 
 	/// <summary>RolePlane's message box (PlaneManager.boxPlane), closed: its info and select panels with their words,
-	/// the select panel's ok button, the other panels.</summary>
+	/// the select panel's ok and cancel buttons, the other panels.</summary>
 	internal static BoxPlane MessageBox()
 	{
 		GameObject go = new GameObject("BoxPlane");
@@ -138,6 +138,7 @@ static class Scenes
 		box.selectWordTm = Child<TextMesh>(box.selectPlaneObj, "word_Select");
 		box.infoWordTm = Child<TextMesh>(box.infoPlaneObj, "word_Info");
 		Child<BoxCollider>(box.selectPlaneObj, "btn_SelectOk");
+		Button(box.selectPlaneObj, "btn_Cancel", 1.5f, 0f, 0f);
 		box.addFriendPlaneObj = Child(go, "addFriendPlane");
 		box.employInfoPlaneObj = Child(go, "employInfoPlane");
 		box.bagFullPlaneObj = Child(go, "bagFullPlane");
