@@ -3,6 +3,7 @@
 // with the project's own components and the inspector fields the end screen reads; the Level scene is
 // BattleTests' LevelScene.
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -182,9 +183,11 @@ public class EndPlaneTests : GameTest
 		Assert.All(plane.showStarArr, star => Assert.True(star.gameObject.activeSelf));
 		Assert.False(plane.challengePlaneObj.activeSelf);
 
+		// "Main" holds its main camera, which the guides' touch shield covers as it loads (GuideManager.ShieldTouch)
+		EngineLoop.OnSceneLoad = name => { if (name == "Main") Scenes.MainCamera(); };
 		Tap(plane.victoryPlaneObj.transform.FindChild("btn_Ok").gameObject);
 		Run(() => Application.loadedLevelName == "Main");
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("EndPlane")));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>Level 1001 entered by a player who is not a guest, who then loses the last life: the revive box (15) opens
@@ -273,11 +276,14 @@ public class EndPlaneTests : GameTest
 		Assert.True(plane.maxHighPs.gameObject.activeSelf);
 
 		Tap(plane.shareBtn.gameObject);
+		// the release was the share button's (EndPlane.cs:308): its frame's status is the click's, so the challenge
+		// effect does not take it for a leave (the status lives for that frame only)
+		Assert.Equal("CLICK_EVENT", typeof(EndPlane).GetField("endStatus", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plane).ToString());
 		EngineLoop.RunUntil(() => false, 1f);
 		// not destroyed
 		Assert.True(plane != null);
 		Assert.Equal("Level", Application.loadedLevelName);
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("EndPlane")));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
