@@ -3,8 +3,6 @@
 // inspector fields the code reads.
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using MiniJSON2;
 using UnityEngine;
 using Xunit;
 
@@ -63,28 +61,6 @@ public class BattleTests : GameTest
 		Scenes.TapScreen(Camera.main.WorldToScreenPoint(world));
 	}
 
-	/// <summary>A hero's prefab as the level spawns it: the shadow, the collider on layer Hero, the skeleton whose data holds
-	/// the animations the hero's code plays (blank: no length, no bones, no events), the hero script.</summary>
-	internal static void AddHeroPrefab<T>(params string[] animations) where T : Hero
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		go.layer = LayerMask.NameToLayer("Hero");
-		new GameObject("Shadow").transform.parent = go.transform;
-		go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.1f);
-		SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
-		skeletonAnimation.skeletonDataAsset = new SkeletonDataAsset();
-		skeletonAnimation.skeletonDataAsset.skeletonData = new Spine.SkeletonData();
-		foreach (string animation in animations)
-		{
-			skeletonAnimation.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation(animation, new List<Spine.Timeline>(), 0f));
-		}
-		skeletonAnimation.loop = true;
-		skeletonAnimation.AnimationName = "idle";
-		go.AddComponent<T>();
-		EngineLoop.AddAsset(go.name, go);
-	}
-
 	/// <summary>A press on the hero, a move to the target, the release there (a frame each).</summary>
 	static void DragHero(Hero hero, Vector3 target)
 	{
@@ -120,12 +96,7 @@ public class BattleTests : GameTest
 	public void J13_TheOwnMechWalksWhereItIsDraggedBesideTheHiredOne()
 	{
 		// the hired mech 1000 comes with the level, as LevelButton.EnterLevel sets it
-		EnterLevel(1001, () =>
-		{
-			MechSumProperty.SetFriendProperty(new int[] { 1000, 1 });
-			AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3");
-			AddHeroPrefab<Hero1_1>("idle", "run", "skill1", "skill2");
-		});
+		EnterLevel(1001, () => MechSumProperty.SetFriendProperty(new int[] { 1000, 1 }));
 		Hero hero = Global.instance.myHero;
 		Assert.IsType<Hero2_1>(hero);
 		Assert.IsType<Hero1_1>(Global.instance.friendHero);
@@ -144,7 +115,7 @@ public class BattleTests : GameTest
 	[Fact]
 	public void J13_TheOwnMechAttacksAMonsterThatComesInRange()
 	{
-		EnterLevel(1001, () => AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3"));
+		EnterLevel();
 		Hero hero = Global.instance.myHero;
 		List<string> attacks = new List<string>();
 		hero.skeletonAnimation.state.Start += (state, track) =>
@@ -165,11 +136,13 @@ public class BattleTests : GameTest
 		}
 		Assert.NotEmpty(attacks);
 		Assert.Contains(attacks[0], new[] { "skill1", "skill3" });
-		Assert.Equal("TuFu", hero.victim.mo.name);
-		// the blank skill ends in its first frame and the mech is idle again; its hit comes from the animation's
-		// event (Hero2_1.Event), which blank art does not hold
+		MonsterOne monster = hero.victim.mo;
+		Assert.Equal("TuFu", monster.name);
+		// the skill's hit event (Hero2_1.Event) deals the mech's damage: at once for skill1, 0.2 s later for skill3;
+		// the blank skill ends in its first frame and the mech is idle again
+		Run(() => monster.curHP < monster.allHP);
 		Run(() => hero.stateMachine.CurrentState() == HeroIdleState.Instance);
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("Hero")));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -188,7 +161,7 @@ public class BattleTests : GameTest
 		Assert.Equal(1, Global.instance.skillUserDic[201]);
 		Assert.True(fireBall.isCooling);
 		Assert.Equal((int)ConfigInfo.config.ToFloat("FireBall_CD"), fireBall.showValue);
-		// 100 magic damage against 60 life
+		// 100 magic damage against 66 life (60, raised for level 1-1)
 		Run(() => monster.isDie);
 	}
 
@@ -255,58 +228,98 @@ public class BattleTests : GameTest
 		Assert.False(UIButtonManager.ubm.powerButton.controlIsEnabled);
 	}
 
+	/// <summary>A tap on a button of the pause plane through the UI camera.</summary>
+	static void TapPause(string button)
+	{
+		Scenes.Tap(Pause.self.transform.FindChild(button), UIButtonManager.ubm.camera);
+	}
+
 	[Fact]
-	public void J15_PauseStopsTheBattleAndSpeedUpDoublesTime()
+	public void J15_SpeedUpDoublesTimeAndPauseStopsTheBattleUntilContinueOrRestart()
 	{
 		EnterLevel();
+		UIButton speedUp = GameObject.Find("SpeedUp").GetComponent<UIButton>();
+		UIButton pause = GameObject.Find("Pause").GetComponent<UIButton>();
 		// speed-up opens with level 1005 won
-		UIButtonManager.ubm.SpeedUp_Press();
+		Scenes.TapControl(speedUp);
 		Assert.Equal(1f, Time.timeScale);
 		Data.levelStarInfo[1005] = 1;
-		UIButtonManager.ubm.SpeedUp_Press();
+		Scenes.TapControl(speedUp);
 		Assert.Equal(2f, Time.timeScale);
-		UIButtonManager.ubm.SpeedUp_Press();
+		Scenes.TapControl(speedUp);
 		Assert.Equal(1f, Time.timeScale);
 
-		UIButtonManager.ubm.Pause_Press();
+		// pause: the pause plane over the stopped battle, whose board takes no touches
+		Scenes.TapControl(pause);
+		Run(() => Pause.self != null);
 		Assert.True(Global.isPaused);
+		Assert.Equal(0f, Time.timeScale);
 		Assert.False(TouchManager.instance.canHit);
+
+		// continue: the plane goes, time and the board's touches come back
+		TapPause("btn_Continue");
+		Assert.True(Pause.self == null);
+		Assert.False(Global.isPaused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(TouchManager.instance.canHit);
+
+		// paused again, restart: begin_pve, then the level loads anew and runs
+		Scenes.TapControl(pause);
+		Run(() => Pause.self != null);
+		UIButtonManager before = UIButtonManager.ubm;
+		TapPause("btn_Restart");
+		Run(() => Scenes.Sent(server, 2, 40) == 1);
+		Run(() => UIButtonManager.ubm != before && UIButtonManager.ubm != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
+		Assert.Equal(1001, (int)Scenes.LastSent(server, 2, 40)["Level"]);
+		Assert.False(Global.isPaused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
 	public void J18_AReplayedTowerPlacementAppearsOnItsCellAtItsTime()
 	{
+		// a player past the guides and the unlock tips, started and logged in up to "Main"; the debug boot scene holds
+		// ReplayInit on the Startup object, whose buttons show over every scene
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Unlock_state"] = int.MaxValue;
+		TowerSkillButton.SetStatuss(new int[8]);
+		LevelPlane.isHellMode = false;
+		EngineLoop.OnSceneLoad = name =>
+		{
+			if (name == "Main") Scenes.MainCamera();
+			if (name == "Level") LevelScene.Build();
+		};
+		StartGame();
+		GameObject.Find("Startup").AddComponent<ReplayInit>();
+
 		// the replay where InitData reads it (ReadText "temp.txt": the cache folder, encrypted; the LZMA unpack does
-		// nothing): the header, then CreateTower (9) of ArrowTower1 (id 11) on cell 10 at 2 s under hash key 77
-		StaticFunctions.InitCacheUrl();
+		// nothing): the header, then CreateTower (9) of ArrowTower1 (id 11) on cell 10 under hash key 77, 3 s from now
+		// (replay times count from the start: StaticFunctions.replayStartTime stays 0)
+		int at = (int)Time.time + 3;
 		Directory.CreateDirectory(StaticFunctions.fileUrl);
 		File.WriteAllText(StaticFunctions.fileUrl + "temp.txt", StaticFunctions.Encrypt(
-			"{\"mapID\":1001,\"skillEquipInfo\":[1,2,3],\"mechInfo\":[1010,0,0,0]}\n9;2;10;11;77\n"));
-		StaticFunctions.replayStartTime = 0f;
+			"{\"mapID\":1001,\"skillEquipInfo\":[1,2,3],\"mechInfo\":[1010,0,0,0]}\n9;" + at + ";10;11;77\n"));
 
-		// what the "play" button of ReplayInit does (GUI.Button is never pressed here), the level load in EnterLevel
-		LevelPlane.isHellMode = false;
-		EnterLevel(1001, () =>
-		{
-			StaticFunctions.isReplaying = true;
-			PlayReplay.InitData();
-			ReplayInit init = new GameObject("Startup").AddComponent<ReplayInit>();
-			typeof(ReplayInit).GetMethod("JoinInLevel_Replay", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(init, new object[] { new JSON { serialized = PlayReplay.lines[0] } });
-		});
+		// a click on "play" (GUI's rectangle 0, 0, 200, 200 from the top left) starts the replay and leaves the start
+		Scenes.TapScreen(new Vector3(100f, Screen.height - 100f, 0f));
+		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
+		Assert.True(StaticFunctions.isReplaying);
 		Assert.Equal(1010, MechNet.currentMechInfo.id);
 		Assert.True(Data.isUseGuest);
+		Assert.True(Startup.self == null);
 
 		// the Level scene's player of the replay
 		new GameObject("PlayReplay").AddComponent<PlayReplay>();
-		Assert.True(Time.time < 2f);
+		Assert.True(Time.time < at);
 		EngineLoop.Step();
 		Assert.False(Global.placedTower.ContainsKey(10));
 		Run(() => Global.placedTower.ContainsKey(10));
-		Assert.True(Time.time > 2f);
+		Assert.True(Time.time > at);
 		Assert.Equal("ArrowTower1", Global.placedTower[10].name);
 		Assert.Same(Global.placedTower[10].GetComponent<TowerManager2>(), StaticFunctions.table[77]);
 		Assert.DoesNotContain(10, PlaneGrid.freeSpace);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -346,7 +359,9 @@ public class BattleTests : GameTest
 		MonsterOne monster = (MonsterOne)Object.FindObjectsOfType(typeof(MonsterOne))[0];
 		Assert.Equal("TuFu", monster.name);
 		Assert.Equal("A1_", monster.pathname.Substring(0, 3));
-		Assert.Empty(EngineLoop.Exceptions.FindAll(e => e.StackTrace.Contains("MonsterOne")));
+		// its health grows by the config's monsterBloodAddPer for each level of the area: 60 × (1 + 1 × 0.1) at 1-1
+		Assert.Equal(66, monster.allHP);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -444,11 +459,28 @@ public static class LevelScene
 		ubm.powerLevel = Scenes.Child<PackedSprite>(ui, "powerLevel");
 		ubm.progressBar_Green = Scenes.Child<UIProgressBar>(ui, "progressBar_Green");
 		ubm.progressBar_Yellow = Scenes.Child<UIProgressBar>(ui, "progressBar_Yellow");
+		ubm.trGearSprite = Scenes.Child<Transform>(ui, "trGearSprite");
 
-		// the pause plane prefab
+		// the speed-up and pause buttons
+		foreach (string name in new[] { "SpeedUp", "Pause" })
+		{
+			UIButton button = Scenes.Child<UIButton>(ui, name);
+			button.scriptWithMethodToInvoke = ubm;
+			button.methodToInvoke = name + "_Press";
+		}
+
+		// the pause plane prefab and its buttons; made at z -4 before the UI camera, nearer than the touch blocker the
+		// pause puts 2 before it (StaticFunctions.AddCollider)
+		ui.transform.position = new Vector3(0f, 0f, -5f);
 		GameObject pause = new GameObject("PausePlane");
 		pause.SetActive(false);
-		pause.AddComponent<Pause>();
+		pause.AddComponent<Pause>().unloadArrMat = new Material[0];
+		string[] buttons = { "btn_Continue", "btn_Restart", "btn_Return", "btn_Music", "btn_Sound" };
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			Scenes.Button(pause, buttons[i], i - 2f, 0f, 0f);
+		}
+		EngineLoop.AddAsset("PausePlane", pause);
 		ubm.pausePlaneObj = pause;
 
 		// the sell/branch button prefab: a UIButton with its sprite as last child
@@ -484,6 +516,8 @@ public static class LevelScene
 		t.bc = tip.AddComponent<BoxCollider>();
 		t.sprite = tip.AddComponent<PackedSprite>();
 		New("SimpleSprite", prefabs).AddComponent<SimpleSprite>();
+		// the hint's words (StaticFunctions.ShowMessage_Routine)
+		New("Guide/SimpleSprite", prefabs).AddComponent<SimpleSprite>();
 
 		GameObject tower = New("Tower", prefabs);
 		tower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
@@ -505,6 +539,17 @@ public static class LevelScene
 
 		GameObject preButton = New("PreButton", prefabs);
 		preButton.AddComponent<PreButton>();
+
+		// the gear a monster may drop, flown to the gear counter
+		GameObject gear = New("Gear", prefabs);
+		Gear g = gear.AddComponent<Gear>();
+		g.displayAnim = gear.AddComponent<Animation>();
+		g.gearPs = Scenes.Child<PackedSprite>(gear, "gear");
+		g.gearObj = g.gearPs.gameObject;
+
+		// the mechs of the tests: the own mech 1010 and the hired 1000
+		HeroPrefab<Hero2_1>(prefabs, "idle", "run", "skill1", "skill3");
+		HeroPrefab<Hero1_1>(prefabs, "idle", "run", "skill1", "skill2");
 
 		foreach (string name in new[] { "TuFu", "LieHu" })
 		{
@@ -529,6 +574,34 @@ public static class LevelScene
 		{
 			EngineLoop.AddAsset(go.name, go);
 		}
+	}
+
+	/// <summary>A hero's prefab as the level spawns it: the shadow, the collider on layer Hero, the skeleton whose data holds
+	/// the animations the hero's code plays (blank: no length and no bones; a skill keys its hit event at its start), the
+	/// hero script.</summary>
+	static void HeroPrefab<T>(List<GameObject> prefabs, params string[] animations) where T : Hero
+	{
+		GameObject go = New(typeof(T).Name, prefabs);
+		go.layer = LayerMask.NameToLayer("Hero");
+		Scenes.Child(go, "Shadow");
+		go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.1f);
+		SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
+		skeletonAnimation.skeletonDataAsset = new SkeletonDataAsset();
+		skeletonAnimation.skeletonDataAsset.skeletonData = new Spine.SkeletonData();
+		foreach (string animation in animations)
+		{
+			List<Spine.Timeline> timelines = new List<Spine.Timeline>();
+			if (animation.StartsWith("skill"))
+			{
+				Spine.EventTimeline hit = new Spine.EventTimeline(1);
+				hit.SetFrame(0, 0f, new Spine.Event("hit"));
+				timelines.Add(hit);
+			}
+			skeletonAnimation.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation(animation, timelines, 0f));
+		}
+		skeletonAnimation.loop = true;
+		skeletonAnimation.AnimationName = "idle";
+		go.AddComponent<T>();
 	}
 
 	/// <summary>An inactive object kept in the list (activated with the scene, or made a pool's asset).</summary>

@@ -206,9 +206,8 @@ public class LevelEntryTests : GameTest
 	[Fact]
 	public void J05_ThePrologueEndTappedThroughSavesTheGuideStateAndGoesToMain()
 	{
-		// a new player: no guide done; the mech 1010 the server gives
+		// a new player: no guide done
 		server.State["Guide_state"] = 0;
-		BattleTests.AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3");
 		Scenes.GuidePrefabs();
 		// the prologue's portal picture with its text
 		GameObject prelude = new GameObject("Prelude");
@@ -245,7 +244,6 @@ public class LevelEntryTests : GameTest
 		Scenes.MainCamera();
 		BuildLevelPlane();
 		Scenes.BattleBootObjects();
-		BattleTests.AddHeroPrefab<Hero2_1>("idle", "run", "skill1", "skill3");
 		LevelPlane.isHellMode = false;
 		LevelDetailPlane detail = OpenLevelDetail(1002);
 
