@@ -3,46 +3,28 @@ using System.Collections.Generic;
 
 namespace Spine {
 	public class EventTimeline : Timeline {
-		internal float[] frames; // time, ...
+		float[] times;
 		Event[] events;
 
 		public EventTimeline (int frameCount) {
-			frames = new float[frameCount];
+			times = new float[frameCount];
 			events = new Event[frameCount];
 		}
 
 		public void SetFrame (int frameIndex, float time, Event e) {
-			frames[frameIndex] = time;
+			times[frameIndex] = time;
 			events[frameIndex] = e;
 		}
 
-		/// <summary>Fires the events keyed after lastTime up to time; a looping animation that wrapped fires the rest of
-		/// its pass first.</summary>
+		/// <summary>Adds the events keyed after lastTime up to time. A looping animation that wrapped round (time below
+		/// lastTime) passed the keys after lastTime and those up to time. A new track starts at lastTime -1.</summary>
 		public void Apply (Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha) {
 			if (firedEvents == null) return;
-			float[] frames = this.frames;
-			int frameCount = frames.Length;
-
-			if (lastTime > time) { // Fire events after last time for looped animations.
-				Apply(skeleton, lastTime, int.MaxValue, firedEvents, alpha);
-				lastTime = -1f;
-			} else if (lastTime >= frames[frameCount - 1]) // Last time is after last frame.
-				return;
-			if (time < frames[0]) return; // Time is before first frame.
-
-			int frameIndex;
-			if (lastTime < frames[0])
-				frameIndex = 0;
-			else {
-				frameIndex = Animation.binarySearch(frames, lastTime, 1);
-				float frame = frames[frameIndex];
-				while (frameIndex > 0) { // Fire multiple events with the same frame.
-					if (frames[frameIndex - 1] != frame) break;
-					frameIndex--;
-				}
+			bool wrapped = time < lastTime;
+			for (int i = 0; i < times.Length; i++) {
+				bool afterLast = times[i] > lastTime, upToNow = times[i] <= time;
+				if (wrapped ? afterLast || upToNow : afterLast && upToNow) firedEvents.Add(events[i]);
 			}
-			for (; frameIndex < frameCount && time >= frames[frameIndex]; frameIndex++)
-				firedEvents.Add(events[frameIndex]);
 		}
 	}
 }
