@@ -40,9 +40,6 @@ public class EndPlaneTests : GameTest
 		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
 		EngineLoop.AddAsset("EndPlane", EndPlanePrefab());
 		UIButtonManager.ubm.endPlanePrefabObj = (GameObject)Resources.Load("EndPlane");
-		// the UI camera the end screen casts its rays from: just before the end plane (made at z -4), which lies
-		// nearer than the touch blocker a defeat puts 2 before the camera (StaticFunctions.AddCollider)
-		UIButtonManager.ubm.transform.position = new Vector3(0f, 0f, -5f);
 	}
 
 	public override void Dispose()
