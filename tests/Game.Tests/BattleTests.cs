@@ -8,9 +8,9 @@ using Xunit;
 
 public class BattleTests : GameTest
 {
-	/// <summary>Logged in, the persistent objects of the boot scene the battle uses, then level 1001 entered as LevelPlane.Battle does
-	/// (after beforeLevel, what the level entry set up).</summary>
-	protected void EnterLevel(int levelId = 1001, System.Action beforeLevel = null)
+	/// <summary>Logged in, then the level entered by enter: by default level 1001 with the persistent objects of the boot scene
+	/// the battle uses, as LevelPlane.Battle does.</summary>
+	protected void EnterLevel(System.Action enter = null)
 	{
 		// a player past the guides and the unlock tips
 		server.State["Guide_state"] = 0x1fff;
@@ -20,11 +20,7 @@ public class BattleTests : GameTest
 		TouchManager.isLimitCombine = false;
 		TouchManager.isLimitSell = false;
 		LogIn();
-		if (beforeLevel != null)
-		{
-			beforeLevel();
-		}
-		Scenes.LoadLevel(levelId);
+		(enter ?? (() => Scenes.LoadLevel(1001)))();
 		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
 	}
 
@@ -96,7 +92,11 @@ public class BattleTests : GameTest
 	public void J13_TheOwnMechWalksWhereItIsDraggedBesideTheHiredOne()
 	{
 		// the hired mech 1000 comes with the level, as LevelButton.EnterLevel sets it
-		EnterLevel(1001, () => MechSumProperty.SetFriendProperty(new int[] { 1000, 1 }));
+		EnterLevel(() =>
+		{
+			MechSumProperty.SetFriendProperty(new int[] { 1000, 1 });
+			Scenes.LoadLevel(1001);
+		});
 		Hero hero = Global.instance.myHero;
 		Assert.IsType<Hero2_1>(hero);
 		Assert.IsType<Hero1_1>(Global.instance.friendHero);
@@ -365,6 +365,32 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void J12_AChallengeSweptToWave24SpawnsTheMonstersOfItsFourthWave()
+	{
+		// the first normal challenge's best wave
+		server.State["Chl_wave"][0] = 24;
+		EnterLevel(() =>
+		{
+			// the digits' pool, the challenge screen's main camera, then its sweep of the first normal challenge
+			NumControlText.InitSceneObj();
+			Scenes.BattleBootObjects();
+			Scenes.MainCamera();
+			LevelPlane.isHellMode = false;
+			ChallengeNet.challengeKind = ChallengeKind.NORMAL;
+			ChallengeNet.employFriendInfo = null;
+			ChallengePlane.nowSelectLevel = 0;
+			ChallengeNet.SkipChallenge(ChallengePlane.nowSelectLevel);
+		});
+		Assert.Equal("24", UIButtonManager.ubm.txtWave.text);
+		Run(() => Director.instance.isShowPreButton);
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
+		// the 20 waves of wave_1_11 repeat: wave 24 is its wave 4, seven TuFu
+		Run(() => Global.monsterNumOnGrand == 7);
+		Assert.Equal("TuFu", Object.FindObjectsOfType(typeof(MonsterOne))[0].name);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void J12_EveryLevelTheListsOfferHasItsWavesAndItsThreeStarReward()
 	{
 		// as Startup.Awake does before anything reads a file
@@ -435,8 +461,9 @@ public static class LevelScene
 		ubm.txtGear = Scenes.Child<TextMesh>(ui, "txtGear");
 		ubm.txtLife = Scenes.Child<TextMesh>(ui, "txtLife");
 		ubm.txtWave = Scenes.Child<TextMesh>(ui, "txtWave");
-		ubm.nctWave = Scenes.Child<NumControlText>(ui, "nctWave");
-		ubm.monsterPointNt = Scenes.Child<NumControlText>(ui, "monsterPointNt");
+		// the digits of a challenge's wave and point numbers
+		ubm.nctWave = Scenes.Number(ui, "nctWave");
+		ubm.monsterPointNt = Scenes.Number(ui, "monsterPointNt");
 		ubm.trChallengeReward = Scenes.Child<Transform>(ui, "trChallengeReward");
 		ubm.trTop = Scenes.Child<Transform>(ui, "trTop");
 		ubm.trBottom = Scenes.Child<Transform>(ui, "trBottom");

@@ -245,20 +245,21 @@ public class LevelEntryTests : GameTest
 		BuildLevelPlane();
 		Scenes.BattleBootObjects();
 		LevelPlane.isHellMode = false;
-		LevelDetailPlane detail = OpenLevelDetail(1002);
+		LevelDetailPlane detail = OpenLevelDetail(3002);
 
 		// below the friend list's level "Go on" enters at once
 		Scenes.Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
 		Run(() => Application.loadedLevelName == "Level" && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
 
 		JsonObject sent = Scenes.LastSent(server, 2, 40);
-		Assert.Equal(1002, (int)sent["Level"]);
+		Assert.Equal(3002, (int)sent["Level"]);
 		Assert.False(sent.ContainsKey("EmployID"));
 		Assert.Equal(54, PhysicalPowerNet.PhysicalPower);
 		Assert.Equal(54, (int)server.State["Phy_power"]);
-		// the one wave of wave_1_2
+		// the one wave of wave_3_2, whose early-call button comes
 		Assert.Equal("0/1", UIButtonManager.ubm.txtWave.text);
 		Assert.True(PlaneManager.isCanTouch);
+		Run(() => Director.instance.isShowPreButton);
 	}
 
 	[Fact]
@@ -321,21 +322,27 @@ public class LevelEntryTests : GameTest
 	public void J35_TheModeButtonShowsTheHellFlagsAndRightTheNextHellPage()
 	{
 		server.State["Level_star"]["4010"] = 3;
+		for (int id = 1001; id <= 1010; id++)
+		{
+			server.State["Hell_level_star"][id.ToString()] = 1;
+		}
 		LevelPlane plane = ShowTheMap();
 		Assert.False(LevelPlane.isHellMode);
 
 		Scenes.TapControl(plane.modeButton);
 		Assert.True(LevelPlane.isHellMode);
 		Assert.Equal(1, PlayerPrefs.GetInt(NetworkRoutine.info.User_id + "mode"));
-		// level_hell's page 1 for a player with no hell stars: the first flag open
-		Assert.Equal(new[] { true, false, false, false, false, false, false, false, false, false }, OpenFlags(plane));
+		// level_hell's page 1, all won in hell mode
+		Assert.Equal(Enumerable.Repeat(true, 10), OpenFlags(plane));
 
-		// the second page's map comes onto the map behind
+		// the second page's map comes onto the map behind; once it is in place its flags are laid out and FunctionOpen
+		// puts the tips of its seven locked features on it
 		Scenes.TapControl(plane.buttonRight);
-		Run(() => plane.objMap2.renderer.sharedMaterial.mainTexture != null);
+		Run(() => !plane.isMoving && Object.FindObjectsOfType(typeof(LevelTip)).Length == 7);
 		Assert.Equal(2, plane.curLevel);
-		Assert.Equal("levelselect2", plane.objMap2.renderer.sharedMaterial.mainTexture.name);
+		Assert.Equal("levelselect2", plane.curMap.renderer.sharedMaterial.mainTexture.name);
 		Assert.True(LevelPlane.isHellMode);
+		Assert.Equal(new[] { true, false, false, false, false, false, false, false, false, false }, OpenFlags(plane));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -489,15 +496,19 @@ public class LevelEntryTests : GameTest
 		return goblin;
 	}
 
-	/// <summary>Logged in past the prologue, Main's map screen; then the battle goblin tapped: the map opens on the player's
-	/// furthest page with its flags.</summary>
+	/// <summary>Logged in past the prologue, "Main" loaded with its map screen and the boot scene's FunctionOpen (which puts
+	/// the tips of the locked features on the map); then the battle goblin tapped: the map opens on the player's furthest
+	/// page with its flags.</summary>
 	LevelPlane ShowTheMap()
 	{
 		server.State["Guide_state"] = 1;
 		LogIn();
-		LevelPlane plane;
-		GameObject goblin = MainMap(out plane);
-		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
+		Object.DontDestroyOnLoad(new GameObject("GuideManager").AddComponent<FunctionOpen>());
+		LevelPlane plane = null;
+		GameObject goblin = null;
+		EngineLoop.OnSceneLoad = name => goblin = MainMap(out plane);
+		Application.LoadLevel("Main");
+		Run(() => plane != null && PlaneManager.isCanTouch && Camera.main.cullingMask != 0);
 
 		Scenes.Tap(goblin);
 		Run(() => plane.isLevelPlaneShow && plane.levelButtons.Count == 10);
@@ -598,23 +609,28 @@ public class LevelEntryTests : GameTest
 	}
 
 	[Fact]
-	public void J08_APlayerPastArea1SeesArea2sPage()
+	public void J08_APlayerPastArea2SeesArea3sPage()
 	{
-		for (int id = 1001; id <= 1010; id++)
+		foreach (int area in new[] { 1000, 2000 })
 		{
-			server.State["Level_star"][id.ToString()] = 3;
+			for (int id = area + 1; id <= area + 10; id++)
+			{
+				server.State["Level_star"][id.ToString()] = 3;
+			}
 		}
 		LevelPlane plane = ShowTheMap();
+		// and FunctionOpen has put the tips of area 3's locked skills on it
+		Run(() => Object.FindObjectsOfType(typeof(LevelTip)).Length == 3);
 
-		Assert.Equal(2, plane.curLevel);
-		Assert.Equal("levelselect2", plane.objMap1.renderer.sharedMaterial.mainTexture.name);
+		Assert.Equal(3, plane.curLevel);
+		Assert.Equal("levelselect3", plane.objMap1.renderer.sharedMaterial.mainTexture.name);
 		Assert.Equal(new[] { true, false, false, false, false, false, false, false, false, false }, OpenFlags(plane));
 
 		Scenes.TapControl(plane.levelButtons[0].control);
 		Run(() => LevelDetailPlane.self != null && PlaneManager.isCanTouch);
-		Assert.Equal(2001, SelectLevel.li.id);
+		Assert.Equal(3001, SelectLevel.li.id);
 		// its row of LevelDetailInfo
-		Assert.Equal(60, SelectLevel.li.threeStarExp);
+		Assert.Equal(100, SelectLevel.li.threeStarExp);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

@@ -326,7 +326,7 @@ static class Scenes
 		return plane;
 	}
 
-	/// <summary>The pool prefabs of the map page: the level flag (opening the given detail prefab) and the windmill.</summary>
+	/// <summary>The pool prefabs of the map page: the level flag (opening the given detail prefab), the windmill and the tip.</summary>
 	internal static void MapPoolPrefabs(GameObject levelDetailPrefab)
 	{
 		GameObject flag = new GameObject("LevelButton");
@@ -346,6 +346,13 @@ static class Scenes
 		windmill.SetActive(false);
 		windmill.AddComponent<PackedSprite>();
 		EngineLoop.AddAsset("Windmill", windmill);
+		GameObject tip = new GameObject("LevelTip");
+		tip.SetActive(false);
+		LevelTip levelTip = tip.AddComponent<LevelTip>();
+		levelTip.control = tip.AddComponent<UIButton>();
+		levelTip.simpleSprite = Scenes.Child<SimpleSprite>(tip, "image");
+		levelTip.simpleSprite.gameObject.AddComponent<MeshRenderer>();
+		EngineLoop.AddAsset("LevelTip", tip);
 	}
 
 	/// <summary>How many requests (mid, aid) the server saw.</summary>

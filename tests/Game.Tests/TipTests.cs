@@ -58,20 +58,6 @@ public class TipTests : GameTest
 
 	// ---- FunctionOpen on "Main": the tips on the level map ----
 
-	/// <summary>The pool prefabs of the map: the level flag and the windmill (shared), and the tip.</summary>
-	static void MapPoolPrefabs()
-	{
-		Scenes.MapPoolPrefabs(null);
-
-		GameObject tip = new GameObject("LevelTip");
-		tip.SetActive(false);
-		LevelTip levelTip = tip.AddComponent<LevelTip>();
-		levelTip.control = tip.AddComponent<UIButton>();
-		levelTip.simpleSprite = Scenes.Child<SimpleSprite>(tip, "image");
-		levelTip.simpleSprite.gameObject.AddComponent<MeshRenderer>();
-		EngineLoop.AddAsset("LevelTip", tip);
-	}
-
 	/// <summary>
 	/// The scene "Main" as far as the map reads it: the camera, the closed announcement, the map's LevelPlane,
 	/// StepPlane's ring (its background and battle goblin) and the player icon on RolePlane's top bar, under which
@@ -108,7 +94,7 @@ public class TipTests : GameTest
 		guide.AddComponent<GuideManager>();
 		guide.AddComponent<FunctionOpen>();
 		Object.DontDestroyOnLoad(Scenes.Hub(new Vector3(-1000, 0, 0)));
-		MapPoolPrefabs();
+		Scenes.MapPoolPrefabs(null);
 		FriendNet.friendInfoDic.Clear();
 		LevelPlane.isHellMode = false;
 		// back from a level of area 1: the map opens there
