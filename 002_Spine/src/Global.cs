@@ -132,8 +132,6 @@ public class Global : MonoBehaviour
 	{
 		StopAllCoroutines();
 		Data.whichStep = SCENE.battle;
-		// at normal speed, also when restarted from the pause plane (time stopped)
-		StaticFunctions.ChangeTimeScale(1f);
 
 		isPaused = false;
 		isEnd = false;

@@ -42,16 +42,7 @@ public class LevelDetailPlane : PlaneManager
 		if (Input.GetButtonUp ("Fire1") && TouchControl () && !slidePlane.HasDragNow()) {
 			switch (hit.transform.name) {
 			case "btn_GoOn":
-				// A remaining daily count of 0 opens info box 9 instead of continuing. Indexing
-				// throws if the stage id has no entry.
-				if(Data.levelTimeLimitInfo[SelectLevel.li.id] == 0)
-				{
-					boxPlane.OpenInfoPlane(9);
-				}
-				else
-				{
-					ButtonGoOnEvent ();
-				}
+				GoOn ();
 				break;
 			case "btn_BeginBattle":
 				BeginBattleEvent ();
@@ -59,7 +50,7 @@ public class LevelDetailPlane : PlaneManager
 			case "btn_Sweep":
 				// The sweep dialog for this level; its start button runs this screen's go-on.
 				SweepInfo.SweepLevel = SelectLevel.li;
-				(Instantiate (sweepPlanePrefabObj) as GameObject).GetComponent<UISweep> ().SetEnterLevelDelegate (ButtonGoOnEvent);
+				(Instantiate (sweepPlanePrefabObj) as GameObject).GetComponent<UISweep> ().SetEnterLevelDelegate (GoOn);
 				break;
 			case "LevelDetailInfo":
 				MySoundManager.instance.PlaySound (AllSound.GetAudioClip ("menuHit"), 1f);
@@ -195,6 +186,20 @@ public class LevelDetailPlane : PlaneManager
 	{
 		FriendCardInfo currentFriendInfo = obj.transform.parent.GetComponent<HireMechPLane> ().friendInfoSave;
 		RolePlane.self.ShowFriendCardPlane (currentFriendInfo);
+	}
+
+	void GoOn ()
+	{
+		// A remaining daily count of 0 opens info box 9 instead of continuing. Indexing
+		// throws if the stage id has no entry.
+		if(Data.levelTimeLimitInfo[SelectLevel.li.id] == 0)
+		{
+			boxPlane.OpenInfoPlane(9);
+		}
+		else
+		{
+			ButtonGoOnEvent ();
+		}
 	}
 
 	protected void ButtonGoOnEvent ()

@@ -34,6 +34,8 @@ public class Loading : MonoBehaviour
 			DontDestroyOnLoad(go);
 			self = go.AddComponent<Loading>();
 		}
+		// 暂停中离开战斗时时间停着, 新场景以正常速度开始
+		StaticFunctions.ChangeTimeScale(1f);
 		isShowProgress = showProgress;
 		if (progressDone)
 		{

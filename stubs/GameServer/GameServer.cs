@@ -23,7 +23,7 @@ public class GameServer
 {
 	// Result codes (ResultInfo.cs)
 	const int BAD_PARAM = 1, GEM_NOT_ENOUGH = 2, GOLD_NOT_ENOUGH = 3, PHYSICALPOWER_NOT_ENOUGH = 4, LOTTERY_NOT_ENOUGH = 12,
-		STRENG_QUEUE_COLDING = 10, FRIEND_NOT_EXIST = 29, FRIEND_FULL = 45, HAS_SIGN = 46, POINT_NOT_ENOUTH = 53, ALREADY_FRIEND = 64,
+		STRENG_QUEUE_COLDING = 10, FRIEND_NOT_EXIST = 29, FRIEND_FULL = 45, HAS_SIGN = 46, POINT_NOT_ENOUTH = 53, EMPLOY_IN_WATITIME = 56, ALREADY_FRIEND = 64,
 		MECH_NOT_EXIST = 67, TASK_CANNOT_CHECK = 125, NO_RANK_REWARD = 68, CODE_INVALID = 69, GIFT_RECEIVED = 70, EQUIPFRAG_NOT_ENOUGH = 73,
 		PPMSG_NOT_EXIST = 134, RESP_SYS_MSG_NOT_EXIST = 135;
 
@@ -208,6 +208,11 @@ public class GameServer
 	void Add(string key, int value) { State[key] = Get(key) + value; }
 	JsonObject Obj(string key) { if (!(State[key] is JsonObject)) State[key] = new JsonObject(); return State[key].AsObject(); }
 	void Copy(JsonObject reply, params string[] keys) { foreach (string k in keys) reply[k] = State[k]?.DeepClone(); }
+
+	static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+
+	/// <summary>Seconds left of a hired friend's cool-down (Employ_end: when it ends, Unix seconds; Employ_wait long).</summary>
+	int EmployWait(string id) { return Math.Max(0, N(Obj("Employ_end")[id]) - Now()); }
 
 	/// <summary>Takes cost from a counter; the error code when there is not enough.</summary>
 	int Spend(string key, int cost, int error)
@@ -416,9 +421,15 @@ public class GameServer
 		});
 		On(2, 40, (q, r) =>
 		{
-			int err = Spend("Phy_power", 6, PHYSICALPOWER_NOT_ENOUGH);
+			// the power the level-detail screen shows (LevelDetailInfo.Init), by the level as sent (hell levels negated)
+			JsonNode cost = Obj("Level_power")[S(q["Level"])];
+			if (cost == null) return BAD_PARAM;
+			string friend = S(q["EmployID"]);
+			if (EmployWait(friend) > 0) return EMPLOY_IN_WATITIME;
+			int err = Spend("Phy_power", N(cost), PHYSICALPOWER_NOT_ENOUGH);
 			if (err != 0) return err;
-			r["Employ_time"] = 0;
+			if (friend != "") Obj("Employ_end")[friend] = Now() + Get("Employ_wait");
+			r["Employ_time"] = EmployWait(friend);
 			Copy(r, "Phy_lefttime", "Phy_power", "Task", "Activities");
 			return 0;
 		});
@@ -461,7 +472,12 @@ public class GameServer
 			JsonObject players = Obj("Players");
 			if (q["Ids"] is JsonArray ids)
 				foreach (JsonNode id in ids)
-					if (players.ContainsKey(S(id))) info[S(id)] = players[S(id)].DeepClone();
+					if (players.ContainsKey(S(id)))
+					{
+						info[S(id)] = players[S(id)].DeepClone();
+						// the card's hire wait (GameUserInfo: "2" index 1)
+						if (info[S(id)]["2"] is JsonArray user && user.Count > 1) user[1] = EmployWait(S(id));
+					}
 			r["Info"] = info;
 			return 0;
 		});

@@ -235,7 +235,7 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
-	public void J15_SpeedUpDoublesTimeAndPauseStopsTheBattleUntilContinueOrRestart()
+	public void J15_SpeedUpDoublesTimeAndPauseStopsTheBattleUntilContinueRestartOrReturn()
 	{
 		EnterLevel();
 		UIButton speedUp = GameObject.Find("SpeedUp").GetComponent<UIButton>();
@@ -272,6 +272,17 @@ public class BattleTests : GameTest
 		Run(() => UIButtonManager.ubm != before && UIButtonManager.ubm != null && !string.IsNullOrEmpty(UIButtonManager.ubm.txtWave.text));
 		Assert.Equal(1001, (int)Scenes.LastSent(server, 2, 40)["Level"]);
 		Assert.False(Global.isPaused);
+		Assert.Equal(1f, Time.timeScale);
+
+		// paused again, return and OK on "Leave this battle?" (box 21): end_pve with -1 stars, then "Main" with time running
+		BoxPlane box = Scenes.Hub(new Vector3(0f, 0f, -10f)).boxPlaneScript;
+		Scenes.TapControl(GameObject.Find("Pause").GetComponent<UIButton>());
+		Run(() => Pause.self != null);
+		TapPause("btn_Return");
+		Scenes.Tap(box.selectPlaneObj.transform.FindChild("btn_SelectOk"), TapEffect.self.cam);
+		EngineLoop.OnSceneLoad = name => { if (name == "Main") Scenes.MainCamera(); };
+		Run(() => Application.loadedLevelName == "Main");
+		Assert.Equal(-1, (int)Scenes.LastSent(server, 2, 41)["Star"]);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(EngineLoop.Exceptions);
 	}

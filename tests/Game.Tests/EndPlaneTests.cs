@@ -100,7 +100,9 @@ public class EndPlaneTests : GameTest
 		Scenes.Button(victory, "btn_Ok", 0f, -3f, 0f);
 
 		plane.defeatPlaneObj = Panel(go, "DefeatPlane");
-		plane.defeatTitlePs = Scenes.Child<PackedSprite>(plane.defeatPlaneObj, "defeatTitle");
+		plane.defeatTitlePs = Animated(plane.defeatPlaneObj, "defeatTitle");
+		plane.defeatTitlePar = Scenes.Child<ParticleSystem>(plane.defeatPlaneObj, "defeatTitleEffect");
+		Scenes.Button(plane.defeatPlaneObj, "btn_Ok", 0f, -3f, 0f);
 
 		GameObject challenge = plane.challengePlaneObj = Panel(go, "ChallengePlane");
 		plane.propPs = Scenes.Child<PackedSprite>(challenge, "prop");
@@ -142,7 +144,7 @@ public class EndPlaneTests : GameTest
 
 	/// <summary>What a number shows: its digit sprites from the left (the default colour's frames: a digit is its
 	/// own frame, '+' is 159).</summary>
-	static string Shown(NumControlText number)
+	internal static string Shown(NumControlText number)
 	{
 		string text = "";
 		foreach (PackedSprite digit in number.GetComponentsInChildren<PackedSprite>().Where(s => s.transform.parent == number.transform && s.CurAnimIndex >= 0))
@@ -225,13 +227,22 @@ public class EndPlaneTests : GameTest
 	}
 
 	[Fact]
-	public void J16_CancelOnTheReviveBoxShowsTheDefeatScreen()
+	public void J16_CancelOnTheReviveBoxShowsTheDefeatScreenAndOkReturnsToMain()
 	{
 		BoxPlane box = ReviveBox();
 		Scenes.Tap(box.selectPlaneObj.transform.FindChild("btn_Cancel"), TapEffect.self.cam);
 		Run(() => EndPlane.self != null && EndPlane.self.defeatPlaneObj.activeSelf);
 		Assert.Equal(EndPlane.ShowEndPlane.PVE_DEFEAT_PLANE, EndPlane.showPlane);
 		Assert.Equal("0", UIButtonManager.ubm.txtLife.text);
+
+		// the title comes after the effect's 0.5 s; OK then reports the loss (0 stars) and leaves for "Main"
+		EndPlane plane = EndPlane.self;
+		EngineLoop.RunUntil(() => false, 1.5f);
+		Assert.True(plane.defeatTitlePs.gameObject.activeSelf);
+		EngineLoop.OnSceneLoad = name => { if (name == "Main") Scenes.MainCamera(); };
+		Tap(plane.defeatPlaneObj.transform.FindChild("btn_Ok").gameObject);
+		Run(() => Application.loadedLevelName == "Main");
+		Assert.Equal(0, (int)Scenes.LastSent(server, 2, 41)["Star"]);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

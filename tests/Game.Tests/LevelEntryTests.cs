@@ -87,6 +87,9 @@ public class LevelEntryTests : GameTest
 		info.texFrameInPs = Scenes.Child<PackedSprite>(infoObj, "texFrameIn");
 		info.texFrameOutPs = Scenes.Child<PackedSprite>(infoObj, "texFrameOut");
 		info.texFrameOutPs.gameObject.AddComponent<BoxCollider>().enabled = false;
+		// the boss row: a slot in the row's holder
+		info.bossTra = Scenes.Child(infoObj, "boss").transform;
+		info.monstersPs = new[] { Scenes.Child<PackedSprite>(Scenes.Child(Scenes.Child(info.bossTra, "bosses"), "slot0"), "monster0") };
 
 		GameObject scroll = plane.scrollPlane = Scenes.Child(go, "scrollPlane");
 		scroll.SetActive(false);
@@ -254,11 +257,29 @@ public class LevelEntryTests : GameTest
 		JsonObject sent = Scenes.LastSent(server, 2, 40);
 		Assert.Equal(1002, (int)sent["Level"]);
 		Assert.False(sent.ContainsKey("EmployID"));
-		Assert.Equal(54, PhysicalPowerNet.PhysicalPower);
-		Assert.Equal(54, (int)server.State["Phy_power"]);
+		Assert.Equal(50, PhysicalPowerNet.PhysicalPower);
+		Assert.Equal(50, (int)server.State["Phy_power"]);
 		// the one wave of wave_1_2
 		Assert.Equal("0/1", UIButtonManager.ubm.txtWave.text);
 		Assert.True(PlaneManager.isCanTouch);
+	}
+
+	[Fact]
+	public void J10_ALevelWithABossCostsThe20PowerItsDetailShows()
+	{
+		LogIn();
+		Scenes.MainCamera();
+		BuildLevelPlane();
+		LevelPlane.isHellMode = false;
+		// with no friend to hire, "Go on" enters at once
+		FriendNet.friendInfoDic.Clear();
+		new GameObject("GuideManager").AddComponent<GuideManager>();
+		LevelDetailPlane detail = OpenLevelDetail(1010);
+		Run(() => EndPlaneTests.Shown(detail.levelDetailInfo.numCostPhysicalNt) == "20", 5f);
+
+		Scenes.Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
+		Run(() => Scenes.Sent(server, 2, 40) == 1 && PlaneManager.isCanTouch);
+		Assert.Equal(40, PhysicalPowerNet.PhysicalPower);
 	}
 
 	[Fact]
@@ -636,38 +657,89 @@ public class LevelEntryTests : GameTest
 		Assert.DoesNotContain(server.Requests, r => r.mid == 2 && r.aid == 40);
 	}
 
-	[Fact]
-	public void J09_HireAFriendsMechSendsItWithBeginPve()
+	/// <summary>Logged in with friend G:00000002 (the SDK's friend list, then the game's card of that friend from the
+	/// server), on the map of "Main".</summary>
+	void LogInWithAFriend()
 	{
+		// past the guides
+		server.State["Guide_state"] = 0x1fff;
 		LogIn();
 		FriendNet.friendInfoDic.Clear();
-		// the SDK's friend list, then the game's card of that friend from the server
 		Data.AddMomoInfo("{\"Id\":\"G:00000002\",\"Name\":\"Two\"}", FriendType.MomoFriend);
 		FriendNet.GetPlayerInfo(new[] { "G:00000002" }, infos => FriendNet.friendInfoDic["G:00000002"].gameUserInfo = infos["G:00000002"]);
 		Run(() => FriendNet.friendInfoDic["G:00000002"].gameUserInfo != null);
+		LevelPlane.isHellMode = false;
+		MainMap();
+	}
+
+	/// <summary>"Main"'s camera, guides, sounds and level-select screen.</summary>
+	static void MainMap()
+	{
 		Scenes.MainCamera();
 		new GameObject("GuideManager").AddComponent<GuideManager>();
 		new GameObject("MySoundManager").AddComponent<MySoundManager>();
 		BuildLevelPlane();
-		LevelPlane.isHellMode = false;
-		LevelDetailPlane detail = OpenLevelDetail(1005);
+	}
 
+	/// <summary>The friend's row of the hire list that the level's detail screen shows on "Go on".</summary>
+	static HireMechPLane FriendRow(int id)
+	{
+		LevelDetailPlane detail = OpenLevelDetail(id);
 		Scenes.Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
-		HireMechPLane row = detail.slidePlane.slideObjArr.Single().GetComponent<HireMechPLane>();
+		return detail.slidePlane.slideObjArr.Single().GetComponent<HireMechPLane>();
+	}
+
+	/// <summary>The hire list's battle button.</summary>
+	static void BeginBattle()
+	{
+		Scenes.Tap(LevelDetailPlane.self.scrollPlane.transform.FindChild("btn_BeginBattle").gameObject);
+	}
+
+	[Fact]
+	public void J09_HireAFriendsMechSendsItWithBeginPveAndItCoolsDown()
+	{
+		LogInWithAFriend();
+		HireMechPLane row = FriendRow(1005);
 		Assert.Equal("G:00000002", row.friendInfoSave.momoUserInfo.id);
 		Assert.Equal(HireObjType.NoHire, row.currentObjType);
 
-		Scenes.Tap(row.transform, detail.slidePlane.slideCam);
+		Scenes.Tap(row.transform, LevelDetailPlane.self.slidePlane.slideCam);
 		Assert.Equal(HireObjType.Hired, row.currentObjType);
 		Assert.Same(FriendNet.friendInfoDic["G:00000002"], SelectLevel.employInfo);
 
-		Scenes.Tap(detail.scrollPlane.transform.FindChild("btn_BeginBattle").gameObject);
+		BeginBattle();
 		Run(() => Application.loadedLevelName == "Level");
-
 		JsonObject sent = Scenes.LastSent(server, 2, 40);
 		Assert.Equal(1005, (int)sent["Level"]);
 		Assert.Equal("G:00000002", (string)sent["EmployID"]);
 		Assert.Equal((int)FriendType.MomoFriend, (int)sent["EmployClass"]);
+
+		// back on the map the friend's row shows the hour it rests (Employ_wait), and a tap does not hire it
+		Application.LoadLevel("Main");
+		EngineLoop.Step();
+		MainMap();
+		row = FriendRow(1005);
+		Assert.Equal(HireObjType.HireCoolDown, row.currentObjType);
+		Assert.Equal("01:00", row.waitTimeTm.text);
+		Scenes.Tap(row.transform, LevelDetailPlane.self.slidePlane.slideCam);
+		Assert.Equal(HireObjType.HireCoolDown, row.currentObjType);
+	}
+
+	[Fact]
+	public void J09_AFriendStillRestingIsRefusedWithTheRestingBox()
+	{
+		LogInWithAFriend();
+		BoxPlane box = BuildBoxPlane();
+		// hired on another run since the client read its card
+		server.State["Employ_end"] = new JsonObject { ["G:00000002"] = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600 };
+
+		Scenes.Tap(FriendRow(1005).transform, LevelDetailPlane.self.slidePlane.slideCam);
+		BeginBattle();
+		Run(() => box.gameObject.activeSelf && PlaneManager.isCanTouch);
+		Assert.True(box.infoPlaneObj.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(123), box.infoWordTm.text);
+		Assert.Equal(60, (int)server.State["Phy_power"]);
+		Assert.NotEqual("Level", Application.loadedLevelName);
 	}
 
 	/// <summary>The sweep dialog prefab (UISweep): the count list with its item, the cost and reward texts, the
@@ -739,6 +811,25 @@ public class LevelEntryTests : GameTest
 		Run(() => Application.loadedLevelName == "Level");
 		Assert.Equal(2, Scenes.Sent(server, 2, 6));
 		Assert.Equal(1001, (int)Scenes.LastSent(server, 2, 40)["Level"]);
+	}
+
+	[Fact]
+	public void J17_TheDialogsStartOnALevelWithNoRunsLeftShowsInfoBox9()
+	{
+		server.State["Level_limit"] = new JsonObject { ["1004"] = 0 };
+		LogIn();
+		Scenes.MainCamera();
+		BoxPlane box = BuildBoxPlane();
+		new GameObject("GuideManager").AddComponent<GuideManager>();
+		LevelPlane.isHellMode = false;
+		LevelDetailPlane detail = OpenLevelDetail(1004);
+		detail.sweepPlanePrefabObj = SweepDialogPrefab();
+
+		Scenes.TapControl(OpenSweep(Scenes.Button(detail.levelDetailInfo.gameObject, "btn_Sweep", -2, -5, 0)).btnStart);
+		EngineLoop.RunUntil(() => false, 1f);
+		Assert.True(box.infoPlaneObj.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(109), box.infoWordTm.text);
+		Assert.DoesNotContain(server.Requests, r => r.mid == 2 && r.aid == 40);
 	}
 
 	[Fact]
