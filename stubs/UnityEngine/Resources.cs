@@ -181,7 +181,7 @@ namespace UnityEngine
 
 	// A bundle file here is a placeholder: loading an asset from it gives a fresh blank asset of the asked type.
 	// The main asset's type is the first asset type named in the file's text (GameObject when none is named);
-	// a GameObject main asset is the prefab the host gave under the bundle's file name (EngineLoop.AddAsset), if any.
+	// a GameObject main asset, or a GameObject loaded by name, is the prefab the host gave under that name (EngineLoop.AddAsset), if any.
 	public sealed class AssetBundle : Object
 	{
 		byte[] data;
@@ -207,8 +207,8 @@ namespace UnityEngine
 					int i = text.IndexOf(t.Name, StringComparison.Ordinal);
 					if (i >= 0 && i < best) { best = i; type = t; }
 				}
-				Object prefab;
-				if (type == typeof(GameObject) && Resources.cache.TryGetValue(name + "|" + typeof(GameObject).FullName, out prefab) && prefab) return prefab;
+				Object prefab = type == typeof(GameObject) ? Prefab(name) : null;
+				if (prefab) return prefab;
 				main = Resources.MakeAsset(type, name, data);
 				return main;
 			}
@@ -218,7 +218,13 @@ namespace UnityEngine
 		public Object Load(string name, Type type)
 		{
 			if (type == typeof(Object)) return mainAsset;
-			return Resources.MakeAsset(type, name, data);
+			Object prefab = type == typeof(GameObject) ? Prefab(name) : null;
+			return prefab ? prefab : Resources.MakeAsset(type, name, data);
+		}
+		static Object Prefab(string name)
+		{
+			Object prefab;
+			return Resources.cache.TryGetValue(name + "|" + typeof(GameObject).FullName, out prefab) ? prefab : null;
 		}
 		public Object[] LoadAll() { return new[] { mainAsset }; }
 		public void Unload(bool unloadAllLoadedObjects)

@@ -1,5 +1,10 @@
 // Config data the jobs read: each loader reads its file through StaticFunctions.ReadText as the
 // program does, and a value of it lands where a job reads it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -64,5 +69,24 @@ public class ConfigTests : GameTest
 
 		// GlobalTextInfo (plain): the power purchase question with its count
 		Assert.Equal("Not enough power. Buy power? (bought 2 times today)", GlobalTextInfo.GetGlobalText(110, 2));
+	}
+
+	[Fact]
+	public void EveryBundleTheCodeLoadsByNameHasItsFile()
+	{
+		// the names the scripts write out in full, each monster of MonsterInfo (MonsterOne.LoadAssetBundle), the witch's
+		// particles (LoadMonsterParticle) and the combine tips of FunctionOpen (InfoBoxPlane.CombineTowerUnlock_Routine)
+		string src = Path.Combine(AppContext.BaseDirectory, "../../../../../002_Spine/src");
+		List<string> names = Directory.GetFiles(src, "*.cs").SelectMany(f => Regex.Matches(File.ReadAllText(f),
+			@"(?<!Resources\.Load\()""((?:Effects|Guide|Particle|Tips)/[\w.]+)""(?!\s*\+)").Select(m => m.Groups[1].Value)).ToList();
+		foreach (string row in StaticFunctions.ReadText("MonsterInfo").Split('\n').Skip(1).Where(r => r.Contains(";")))
+		{
+			string name = row.Split(';')[1];
+			names.Add("Monster/" + name.Substring(name.IndexOf('_') + 1));
+		}
+		names.AddRange(new[] { "Particle/NvYaoParticle", "Tips/combine1to2", "Tips/combine2to3", "Tips/combine3to4", "Tips/combine4to5" });
+		string bundles = Path.Combine(AppContext.BaseDirectory, "Resources/Data/assets/android");
+		Assert.Contains("Effects/Hit", names);
+		Assert.Empty(names.Where(n => !File.Exists(Path.Combine(bundles, n + ".unity3d"))).Distinct());
 	}
 }

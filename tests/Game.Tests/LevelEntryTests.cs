@@ -203,36 +203,89 @@ public class LevelEntryTests : GameTest
 		SelectLevel.employMechInfo = null;
 	}
 
-	[Fact]
-	public void J05_ThePrologueEndTappedThroughSavesTheGuideStateAndGoesToMain()
+	/// <summary>A tower dragged from the first tower button onto a cell (released dragOffsetY below it).</summary>
+	static void DragTower(int cell)
 	{
-		// a new player: no guide done
+		UIButton button = Global.towerButtons[0].thisUIButton;
+		button.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.DRAG, devicePos = new Vector3(100f, 0f, 0f) });
+		Scenes.TapScreen(Camera.main.WorldToScreenPoint(PlaneGrid.gridPos[cell] - new Vector3(0f, Global.dragOffsetY, 0f)));
+	}
+
+	[Fact]
+	public void J05_TheProloguePlayedFromItsStartSavesTheGuideStateAndGoesToMain()
+	{
+		// a new player: no guide done, in normal mode
 		server.State["Guide_state"] = 0;
+		LevelPlane.isHellMode = false;
 		Scenes.GuidePrefabs();
-		// the prologue's portal picture with its text
+		Scenes.InfoBoxPrefab();
+		// the prologue's portal picture with its text, the guide's finger (Resources Guide/Finger), the frame round the
+		// cell it shows, and the witch's spell (bundle Particle/NvYaoParticle) with its particles
 		GameObject prelude = new GameObject("Prelude");
 		prelude.SetActive(false);
 		prelude.AddComponent<PackedSprite>();
 		Scenes.Child<PackedSprite>(prelude, "Text");
 		EngineLoop.AddAsset("Prelude", prelude);
+		GameObject finger = new GameObject("Finger");
+		finger.SetActive(false);
+		finger.AddComponent<MeshRenderer>();
+		EngineLoop.AddAsset("Guide/Finger", finger);
+		EngineLoop.AddAsset("Tutorial_Frame", new GameObject("Tutorial_Frame"));
+		GameObject spell = new GameObject("NvYaoParticle");
+		spell.SetActive(false);
+		spell.AddComponent<ParticleManager>().particleParent = Scenes.Child<ParticleSystem>(spell, "particles");
+		EngineLoop.AddAsset("NvYaoParticle", spell);
 		EngineLoop.OnSceneLoad = name => { if (name == "Level") LevelScene.Build(); else if (name == "Main") Scenes.MainCamera(); };
 		StartGame();
 		Run(() => Application.loadedLevelName == "Level" && Global.instance.goMap != null);
 		Assert.Equal(1000, SelectLevel.li.id);
 		GuideLevel0 prologue = GuideManager.self.gl0;
 
-		// the last wave is over and no monster is left: the goblin's two closing words, each tapped away
-		Global.isSpawnOver = true;
+		// the portal fades; the goblin's two words tapped away; three towers dragged where the finger shows
 		Run(() => prologue.hasMessageBoard);
 		Scenes.TapCentre();
 		Run(() => prologue.hasMessageBoard);
 		Scenes.TapCentre();
-		Run(() => Application.loadedLevelName == "Main");
+		foreach (int cell in new[] { 17, 24, 25 })
+		{
+			Run(() => PlaneGrid.freeSpace.Contains(cell));
+			DragTower(cell);
+		}
+		// the top bar's hints, the last tapped away; the wave's start button tapped once the arrow points at it
+		Run(() => prologue.tapAction != null);
+		Scenes.TapCentre();
+		Run(() => GameObject.Find("Arrow(Clone)") != null);
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
 
+		// the fourth kill of wave 1 brings the combine step while monsters are still on the ground
+		Run(() => Global.combineTowerAction != null && prologue.tapAction != null, 120f);
+		Assert.Equal(4, prologue.diedMonsterNumber);
+		Assert.True(Global.monsterNumOnGrand > 0);
+		Scenes.TapScreen(Camera.main.WorldToScreenPoint(PlaneGrid.gridPos[25]));
+		Assert.Equal(new[] { 25 }, Global.placedTower.Keys);
+		Run(() => InfoBoxPlane.self != null && InfoBoxPlane.self.txtTitle.text == "二级合成");
+		Scenes.TapControl(InfoBoxPlane.self.trBtnKnow.GetComponent<UIButton>());
+
+		// once the wave is cleared, the goblin's word on free building; then a tower on a cell of the player's choice
+		Run(() => prologue.tapAction != null, 120f);
+		Assert.Equal(0, Global.monsterNumOnGrand);
+		Scenes.TapCentre();
+		int free = PlaneGrid.freeSpace.First(c => c != 25);
+		DragTower(free);
+		Assert.True(Global.placedTower.ContainsKey(free));
+
+		// the remaining waves and words, each word tapped away, to the end
+		while (Application.loadedLevelName != "Main")
+		{
+			Run(() => prologue.tapAction != null || Application.loadedLevelName == "Main", 300f);
+			if (Application.loadedLevelName != "Main")
+			{
+				Scenes.TapCentre();
+			}
+		}
 		Assert.Equal(1, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
 		Assert.Equal(1, (int)server.State["Guide_state"]);
 		Assert.True(GuideManager.dicGuideState["level0"]);
-		Assert.False(GuideManager.isSetLevel0);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
