@@ -74,8 +74,9 @@ public class ConfigTests : GameTest
 	[Fact]
 	public void EveryBundleTheCodeLoadsByNameHasItsFile()
 	{
-		// the names the scripts write out in full, each monster of MonsterInfo (MonsterOne.LoadAssetBundle), the witch's
-		// particles (LoadMonsterParticle) and the combine tips of FunctionOpen (InfoBoxPlane.CombineTowerUnlock_Routine)
+		// the names the scripts write out in full, each monster of MonsterInfo (MonsterOne.LoadAssetBundle) and its tip
+		// (Tip.LoadMonsterImages), the witch's particles (LoadMonsterParticle), the tips of FunctionOpen's unlocks (combine
+		// tips, LevelTip's flag and its box, InfoBoxPlane.AdvancedTower), ShowMessage_Routine's words and each level's map
 		string src = Path.Combine(AppContext.BaseDirectory, "../../../../../002_Spine/src");
 		List<string> names = Directory.GetFiles(src, "*.cs").SelectMany(f => Regex.Matches(File.ReadAllText(f),
 			@"(?<!Resources\.Load\()""((?:Effects|Guide|Particle|Tips)/[\w.]+)""(?!\s*\+)").Select(m => m.Groups[1].Value)).ToList();
@@ -83,8 +84,16 @@ public class ConfigTests : GameTest
 		{
 			string name = row.Split(';')[1];
 			names.Add("Monster/" + name.Substring(name.IndexOf('_') + 1));
+			names.Add("Tips/" + name.Substring(name.IndexOf('_') + 1) + "_Tip");
 		}
-		names.AddRange(new[] { "Particle/NvYaoParticle", "Tips/combine1to2", "Tips/combine2to3", "Tips/combine3to4", "Tips/combine4to5" });
+		names.AddRange(new[] { "Particle/NvYaoParticle", "Tips/combine1to2", "Tips/combine2to3", "Tips/combine3to4", "Tips/combine4to5",
+			"Tips/energyGroove1", "Tips/energyGroove2", "Tips/energyGroove3", "Tips/openHellMode", "Tips/openSpeedUp", "SM/map0", "SM/map1" });
+		string[] branchTowers = { "ArrowTower41", "MagicTower41", "MagicTower42", "CannonTower41", "CannonTower42", "ArrowTower42" };
+		names.AddRange(branchTowers.Select(t => "Tips/" + t));
+		foreach (string unlock in branchTowers.Concat(new[] { "cannonTower", "magicTower", "fireBall", "heroic", "novaSkill", "becomeSheep", "bombSheep" }))
+		{
+			names.AddRange(new[] { "Tips/clo_" + unlock + "_tip", "Tips/clo_" + unlock });
+		}
 		string bundles = Path.Combine(AppContext.BaseDirectory, "Resources/Data/assets/android");
 		Assert.Contains("Effects/Hit", names);
 		Assert.Empty(names.Where(n => !File.Exists(Path.Combine(bundles, n + ".unity3d"))).Distinct());
