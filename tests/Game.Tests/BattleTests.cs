@@ -589,7 +589,8 @@ public static class LevelScene
 		HeroPrefab<Hero2_1>(prefabs, "idle", "run", "skill1", "skill3");
 		HeroPrefab<Hero1_1>(prefabs, "idle", "run", "skill1", "skill2");
 
-		foreach (string name in new[] { "TuFu", "LieHu" })
+		// the monsters of the waves, and the army the prologue's boss scene shows (GuideLevel0.BossAppear)
+		foreach (string name in new[] { "TuFu", "LieHu", "DaShaGuai", "DaXueGuai", "JiaoHuang", "KuLouWang", "NvYao", "HuoEMo" })
 		{
 			GameObject m = New(name, prefabs);
 			// the monster's Awake takes the pool's callbacks from the prefab's PoolObject

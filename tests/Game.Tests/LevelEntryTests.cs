@@ -276,19 +276,26 @@ public class LevelEntryTests : GameTest
 		int free = PlaneGrid.freeSpace.First(c => c != 25);
 		DragTower(free);
 		Assert.True(Global.placedTower.ContainsKey(free));
+		// wave 2 called early in a frame where it is held: while its button counts down, GuideLevel0's Update releases the
+		// hold and PreButtonAutoDisappear sets it again 0.1 s later, and only a wave that starts held brings the boss scene
+		do { EngineLoop.Step(); } while (!(Director.instance.isShowPreButton && Director.isPreButtonStop));
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
 
-		// the remaining waves and words, each word tapped away, to the end
+		// the remaining waves and words, each word tapped away, to the end: the witch's army, her spell, then victory
+		var words = new System.Collections.Generic.List<string>();
 		while (Application.loadedLevelName != "Main")
 		{
 			Run(() => prologue.tapAction != null || Application.loadedLevelName == "Main", 300f);
 			if (Application.loadedLevelName != "Main")
 			{
+				words.Add(prologue.tapAction.Method.Name);
 				Scenes.TapCentre();
 			}
 		}
 		Assert.Equal(1, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
 		Assert.Equal(1, (int)server.State["Guide_state"]);
 		Assert.True(GuideManager.dicGuideState["level0"]);
+		Assert.Equal(new[] { "EMoSay1", "BossAppear", "EMoSay3", "EMoSay4", "BossDisAppear", "AutoCreateTower", "Victory2", "Victory3" }, words);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

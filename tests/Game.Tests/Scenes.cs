@@ -289,12 +289,16 @@ static class Scenes
 		Child<TextMesh>(message, "Text");
 		Child(message, "Mask");
 		EngineLoop.AddAsset("Guide/TextMessage", message);
-		GameObject goblin = new GameObject("Goblin");
-		goblin.SetActive(false);
-		SkeletonAnimation skeleton = goblin.AddComponent<SkeletonAnimation>();
-		skeleton.skeletonDataAsset = new SkeletonDataAsset { skeletonData = new Spine.SkeletonData() };
-		skeleton.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation("animation", new System.Collections.Generic.List<Spine.Timeline>(), 0f));
-		EngineLoop.AddAsset("Goblin", goblin);
+		// the goblin and the witch who talk on the board (bundles Guide/Goblin, Guide/Emo)
+		foreach (string name in new[] { "Goblin", "Emo" })
+		{
+			GameObject speaker = new GameObject(name);
+			speaker.SetActive(false);
+			SkeletonAnimation skeleton = speaker.AddComponent<SkeletonAnimation>();
+			skeleton.skeletonDataAsset = new SkeletonDataAsset { skeletonData = new Spine.SkeletonData() };
+			skeleton.skeletonDataAsset.skeletonData.animations.Add(new Spine.Animation("animation", new System.Collections.Generic.List<Spine.Timeline>(), 0f));
+			EngineLoop.AddAsset(name, speaker);
+		}
 	}
 
 	/// <summary>The level-select screen of the "Main" scene, with what Awake, Start and Battle read.</summary>
