@@ -146,6 +146,65 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void J13_EveryMechsHeroPlaysEachOfItsSkillsWithoutAnException()
+	{
+		// every mech id of MechInfo (read as after Startup.Awake), two to a level: the own mech, set as the replay's start sets
+		// it, and the hired one, set as LevelButton.EnterLevel sets it
+		StaticFunctions.InitCacheUrl();
+		List<int> ids = new List<int>(MechInfo.self.mechInfoDic.Keys);
+		ids.Sort();
+		// the skills of each hero class not yet started
+		Dictionary<string, List<string>> unplayed = new Dictionary<string, List<string>>();
+		for (int i = 0; i < ids.Count; i += 2)
+		{
+			int own = ids[i], hired = ids[i + 1];
+			System.Action mechs = () =>
+			{
+				MechNet.currentMechInfo = new ObjInfo(own, 0);
+				MechNet.ComputeCurrentMechProperty();
+				MechSumProperty.SetFriendProperty(new int[] { hired, 0 });
+			};
+			if (i == 0)
+			{
+				EnterLevel(() => { mechs(); Scenes.LoadLevel(1001); });
+			}
+			else
+			{
+				// paused and restarted: the level is built anew with the next two
+				mechs();
+				UIButtonManager before = UIButtonManager.ubm;
+				Scenes.TapControl(GameObject.Find("Pause").GetComponent<UIButton>());
+				Run(() => Pause.self != null);
+				TapPause("btn_Restart");
+				Run(() => UIButtonManager.ubm != before && Global.instance.friendHero != null);
+			}
+			Hero[] heroes = { Global.instance.myHero, Global.instance.friendHero };
+			foreach (Hero hero in heroes)
+			{
+				List<string> skills = hero.skeletonAnimation.skeleton.Data.Animations.ConvertAll(a => a.name).FindAll(n => n.StartsWith("skill"));
+				unplayed[hero.GetType().Name] = skills;
+				hero.skeletonAnimation.state.Start += (state, track) => skills.Remove(state.GetCurrent(track).ToString());
+			}
+			// both dragged onto the path, where a monster of the first wave's kind comes on a lane as the waves pick it, level
+			// with them, while fewer than four are on the board; at most 150 s of play (a level takes 8 s on average)
+			EngineLoop.Step();
+			DragHero(heroes[0], new Vector3(-2.45f, 0.5f, 0f));
+			DragHero(heroes[1], new Vector3(-2.1f, 0.5f, 0f));
+			for (int f = 0; f < 4500 && System.Array.Exists(heroes, h => unplayed[h.GetType().Name].Count > 0); f++)
+			{
+				if (Global.monsterNumOnGrand < 4)
+				{
+					Director.instance.CreateMonster("1_TuFu", Global.instance.GetPathName(1, 0), 0.43f);
+				}
+				EngineLoop.Step();
+			}
+		}
+		Assert.Equal(ids.Count, unplayed.Count);
+		Assert.All(unplayed, hero => Assert.Empty(hero.Value));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void J14_AFireBallDroppedOnTheMonstersKillsThemAndStartsTheCooldown()
 	{
 		EnterLevel();
@@ -585,9 +644,20 @@ public static class LevelScene
 		g.gearPs = Scenes.Child<PackedSprite>(gear, "gear");
 		g.gearObj = g.gearPs.gameObject;
 
-		// the mechs of the tests: the own mech 1010 and the hired 1000
-		HeroPrefab<Hero2_1>(prefabs, "idle", "run", "skill1", "skill3");
+		// the mechs MechInfo holds (ids 1000-1032: Hero1_1 to Hero4_3), each with the skills its Attack plays (Hero2_1 plays
+		// its second band as skill3) and the bones it reads
 		HeroPrefab<Hero1_1>(prefabs, "idle", "run", "skill1", "skill2");
+		HeroPrefab<Hero1_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero1_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero2_1>(prefabs, "idle", "run", "skill1", "skill3");
+		HeroPrefab<Hero2_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero2_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3", "skill4");
+		HeroPrefab<Hero3_1>(prefabs, "idle", "run", "skill1", "skill2");
+		HeroPrefab<Hero3_2>(prefabs, "idle", "run", "skill1", "skill2");
+		HeroPrefab<Hero3_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3", "skill4");
+		HeroPrefab<Hero4_1>(prefabs, "idle", "run", "skill1", "skill2", "skill3").bones.Add(new Spine.BoneData("R_hand", null));
+		HeroPrefab<Hero4_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero4_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3").bones.Add(new Spine.BoneData("R_foot", null));
 
 		foreach (string name in new[] { "TuFu", "LieHu" })
 		{
@@ -615,9 +685,9 @@ public static class LevelScene
 	}
 
 	/// <summary>A hero's prefab as the level spawns it: the shadow, the collider on layer Hero, the skeleton whose data holds
-	/// the animations the hero's code plays (blank: no length and no bones; a skill keys its hit event at its start), the
-	/// hero script.</summary>
-	static void HeroPrefab<T>(List<GameObject> prefabs, params string[] animations) where T : Hero
+	/// the animations the hero's code plays (blank: no length, and no bones but those the caller adds to the data it gives; a
+	/// skill keys its hit event at its start), the hero script.</summary>
+	static Spine.SkeletonData HeroPrefab<T>(List<GameObject> prefabs, params string[] animations) where T : Hero
 	{
 		GameObject go = New(typeof(T).Name, prefabs);
 		go.layer = LayerMask.NameToLayer("Hero");
@@ -640,6 +710,7 @@ public static class LevelScene
 		skeletonAnimation.loop = true;
 		skeletonAnimation.AnimationName = "idle";
 		go.AddComponent<T>();
+		return skeletonAnimation.skeletonDataAsset.skeletonData;
 	}
 
 	/// <summary>An inactive object kept in the list (activated with the scene, or made a pool's asset).</summary>
