@@ -264,6 +264,7 @@ public class Hero : MonoBehaviour {
 		curIndex = PlaneGrid.AtWhichIndex(_transform.position);
 		
 		SetAttackTimeScale();
+		isReady = true;
 	}
 	
 	private void SetRange() {

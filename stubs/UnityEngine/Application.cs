@@ -118,7 +118,7 @@ namespace UnityEngine
 
 	public sealed class Screen
 	{
-		static int w = 960, h = 640;
+		static int w = 640, h = 960;
 		public static int width { get { return w; } }
 		public static int height { get { return h; } }
 		public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }

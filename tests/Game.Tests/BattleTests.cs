@@ -10,10 +10,10 @@ public class BattleTests : GameTest
 {
 	/// <summary>Logged in, then the level entered by enter: by default level 1001 with the persistent objects of the boot scene
 	/// the battle uses, as LevelPlane.Battle does.</summary>
-	protected void EnterLevel(System.Action enter = null)
+	protected void EnterLevel(System.Action enter = null, int guideState = 0x1fff)
 	{
-		// a player past the guides and the unlock tips
-		server.State["Guide_state"] = 0x1fff;
+		// a player past the guides (unless told otherwise) and the unlock tips
+		server.State["Guide_state"] = guideState;
 		server.State["Unlock_state"] = int.MaxValue;
 		// no guide holds the bottom buttons or the tower taps (the prologue's guide leaves them held)
 		TowerSkillButton.SetStatuss(new int[8]);
@@ -202,6 +202,32 @@ public class BattleTests : GameTest
 		Assert.Equal(ids.Count, unplayed.Count);
 		Assert.All(unplayed, hero => Assert.Empty(hero.Value));
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J05_Level1002sGuideTeachesTheMechOnceItIsReadyAndEndsAtTheWaveStart()
+	{
+		// every guide done but level 1002's (bit 4); the boot scene's tap effect holds the guide's board
+		Scenes.GuidePrefabs();
+		Scenes.TapEffectAt(Vector3.zero);
+		EnterLevel(() => Scenes.LoadLevel(1002), 0x1fff & ~(1 << 4));
+		GuideLevel2 guide = GuideManager.self.gl2;
+		Hero hero = Global.instance.myHero;
+
+		// the word on the mech once it is ready, tapped away; the mech dragged onto cell 19 as the finger shows
+		Run(() => guide.hasMessageBoard);
+		Scenes.TapCentre();
+		DragHero(hero, PlaneGrid.gridPos[19]);
+		Run(() => guide.hasMessageBoard);
+		Assert.Equal(19, PlaneGrid.AtWhichIndex(hero.transform.position));
+		Assert.False(Global.isMonsterPause);
+		// "Well done", tapped away; the wave's start button pressed ends the guide
+		Scenes.TapCentre();
+		Run(() => Director.instance.preButtons.Count > 0 && Director.instance.preButtons[0].activeSelf);
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
+		Run(() => Scenes.Sent(server, 2, 3) == 1);
+		Assert.Equal(0x1fff, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
+		Assert.Null(GuideManager.self.gl2);
 	}
 
 	[Fact]

@@ -222,17 +222,13 @@ public class LevelEntryTests : GameTest
 		LevelPlane.isHellMode = false;
 		Scenes.GuidePrefabs();
 		Scenes.InfoBoxPrefab();
-		// the prologue's portal picture with its text, the guide's finger (Resources Guide/Finger), the frame round the
-		// cell it shows, and the witch's spell (bundle Particle/NvYaoParticle) with its particles
+		// the prologue's portal picture with its text, the frame round the cell the guide's finger shows, and the witch's
+		// spell (bundle Particle/NvYaoParticle) with its particles
 		GameObject prelude = new GameObject("Prelude");
 		prelude.SetActive(false);
 		prelude.AddComponent<PackedSprite>();
 		Scenes.Child<PackedSprite>(prelude, "Text");
 		EngineLoop.AddAsset("Prelude", prelude);
-		GameObject finger = new GameObject("Finger");
-		finger.SetActive(false);
-		finger.AddComponent<MeshRenderer>();
-		EngineLoop.AddAsset("Guide/Finger", finger);
 		EngineLoop.AddAsset("Tutorial_Frame", new GameObject("Tutorial_Frame"));
 		GameObject spell = new GameObject("NvYaoParticle");
 		spell.SetActive(false);

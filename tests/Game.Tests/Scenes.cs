@@ -280,6 +280,10 @@ static class Scenes
 		arrow.AddComponent<MeshRenderer>();
 		arrow.AddComponent<PackedSprite>();
 		EngineLoop.AddAsset("Guide/Arrow", arrow);
+		GameObject finger = new GameObject("Finger");
+		finger.SetActive(false);
+		finger.AddComponent<MeshRenderer>();
+		EngineLoop.AddAsset("Guide/Finger", finger);
 		GameObject message = new GameObject("TextMessage");
 		message.SetActive(false);
 		GameObject board = Child(message, "Board");
