@@ -1,7 +1,11 @@
 // What several test files build or do the same way: objects with components, the finger's taps, the main
 // camera, the persistent hub (TapEffect, RolePlane and its message box), the boot scene's managers, the
 // level load, and the requests the server saw.
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -177,6 +181,49 @@ static class Scenes
 	}
 
 	/// <summary>Main's announcement panel, closed.</summary>
+	/// <summary>The announcement page on loopback, with the host of InitAnnouncement's URL pointed at it; answers status and keeps the asked paths.</summary>
+	internal static HttpListener ServeAnnouncement(int status, List<string> asked)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		listener.Start();
+		listener.BeginGetContext(Answer, null);
+		void Answer(IAsyncResult ar)
+		{
+			HttpListenerContext context;
+			try { context = listener.EndGetContext(ar); } catch (Exception) { return; }
+			lock (asked) asked.Add(context.Request.Url.PathAndQuery);
+			context.Response.StatusCode = status;
+			byte[] page = System.Text.Encoding.UTF8.GetBytes("<html><body>News</body></html>");
+			context.Response.OutputStream.Write(page, 0, page.Length);
+			context.Response.Close();
+			listener.BeginGetContext(Answer, null);
+		}
+		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", Environment.GetEnvironmentVariable("UNITY_HOST_MAP") + ";announcements.example=127.0.0.1:" + port);
+		return listener;
+	}
+
+	/// <summary>The Main scene's announcement objects: InitAnnouncement with its web view, and the Announcement panel with its close button.</summary>
+	internal static Announcement Announcement()
+	{
+		GameObject web = new GameObject("InitAnnouncement");
+		web.AddComponent<Kogarasi.WebView.WebViewBehavior>();
+		web.AddComponent<InitAnnouncement>();
+		GameObject panel = new GameObject("Announcement");
+		panel.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.1f);
+		Announcement announcement = panel.AddComponent<Announcement>();
+		announcement.trLeftTop = Child(panel, "LeftTop").transform;
+		announcement.trLeftTop.localPosition = new Vector3(-3f, 2f, 0f);
+		GameObject close = Child(panel, "btn_CloseAnnouncement");
+		close.transform.localPosition = new Vector3(3f, 2f, -1f);
+		close.AddComponent<BoxCollider>();
+		return announcement;
+	}
+
 	internal static Announcement ClosedAnnouncement()
 	{
 		GameObject go = new GameObject("Announcement");

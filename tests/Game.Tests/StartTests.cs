@@ -63,7 +63,8 @@ public class StartTests : GameTest
 	RolePlane MainHub()
 	{
 		Scenes.MainCamera();
-		Announcement announcement = Scenes.ClosedAnnouncement();
+		Announcement announcement = Scenes.Announcement();
+		announcement.gameObject.SetActive(false);
 		new GameObject("LevelPlane").AddComponent<LevelPlane>().enabled = false;
 		Scenes.Ring().gameObject.SetActive(true);
 
@@ -339,6 +340,8 @@ public class StartTests : GameTest
 		RolePlane role = null;
 		EngineLoop.OnSceneLoad = name => { if (name == "Main") role = MainHub(); };
 		Data.slStep = 0;
+		// the day's announcement page, which the hub may open over itself on the first visit
+		using System.Net.HttpListener page = Scenes.ServeAnnouncement(200, new List<string>());
 
 		StartGame();
 		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0 && role.gemTm.text != "");

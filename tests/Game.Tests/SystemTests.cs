@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -357,56 +356,19 @@ public class SystemTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	/// <summary>The announcement page on loopback, with the host of InitAnnouncement's URL pointed at it; answers status and keeps the asked paths.</summary>
-	HttpListener ServeAnnouncement(int status, List<string> asked)
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		HttpListener listener = new HttpListener();
-		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		listener.Start();
-		listener.BeginGetContext(Answer, null);
-		void Answer(IAsyncResult ar)
-		{
-			HttpListenerContext context;
-			try { context = listener.EndGetContext(ar); } catch (Exception) { return; }
-			lock (asked) asked.Add(context.Request.Url.PathAndQuery);
-			context.Response.StatusCode = status;
-			byte[] page = System.Text.Encoding.UTF8.GetBytes("<html><body>News</body></html>");
-			context.Response.OutputStream.Write(page, 0, page.Length);
-			context.Response.Close();
-			listener.BeginGetContext(Answer, null);
-		}
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", Environment.GetEnvironmentVariable("UNITY_HOST_MAP") + ";announcements.example=127.0.0.1:" + port);
-		return listener;
-	}
-
-	/// <summary>The Main scene's announcement objects: InitAnnouncement with its web view, and the Announcement panel with its close button.</summary>
+	/// <summary>The Main scene's cameras and sound, with its announcement objects.</summary>
 	Announcement BuildAnnouncement()
 	{
 		BuildCameras();
 		new GameObject("MySoundManager").AddComponent<MySoundManager>();
-		GameObject web = new GameObject("InitAnnouncement");
-		web.AddComponent<Kogarasi.WebView.WebViewBehavior>();
-		web.AddComponent<InitAnnouncement>();
-		GameObject panel = new GameObject("Announcement");
-		panel.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.1f);
-		Announcement announcement = panel.AddComponent<Announcement>();
-		announcement.trLeftTop = Scenes.Child(panel, "LeftTop").transform;
-		announcement.trLeftTop.localPosition = new Vector3(-3f, 2f, 0f);
-		GameObject close = Scenes.Child(panel, "btn_CloseAnnouncement");
-		close.transform.localPosition = new Vector3(3f, 2f, -1f);
-		close.AddComponent<BoxCollider>();
-		return announcement;
+		return Scenes.Announcement();
 	}
 
 	[Fact]
 	public void J39_AnnouncementPageLoadsShowsAndCloses()
 	{
 		List<string> asked = new List<string>();
-		using (HttpListener page = ServeAnnouncement(200, asked))
+		using (HttpListener page = Scenes.ServeAnnouncement(200, asked))
 		{
 			PlaneManager.isCanTouch = true;
 			Announcement announcement = BuildAnnouncement();
@@ -426,7 +388,7 @@ public class SystemTests : GameTest
 	public void J39_AFailedAnnouncementPageIsNeverMarkedLoaded()
 	{
 		List<string> asked = new List<string>();
-		using (HttpListener page = ServeAnnouncement(404, asked))
+		using (HttpListener page = Scenes.ServeAnnouncement(404, asked))
 		{
 			BuildAnnouncement();
 			Run(() => { lock (asked) return asked.Count == 1; });
