@@ -134,10 +134,10 @@ public class GuideLevel0 : Guide
                     GoblinSay_End();
                 }
             }
-            else // 非boss波消失就出下波
+            else if (!Director.instance.isShowPreButton) // 非boss波消失就出下波
             {
-                // Clearing the stop flag releases the next wave, and PreButtonAutoDisappear sets
-                // it again if the new wave is 2.
+                // Clearing the stop flag releases the next wave once, and PreButtonAutoDisappear sets
+                // it again if the new wave is 2; while the released wave's button counts down it stays set.
                 Director.isPreButtonStop = false;
                 StartCoroutine(PreButtonAutoDisappear());
             }

@@ -272,9 +272,8 @@ public class LevelEntryTests : GameTest
 		int free = PlaneGrid.freeSpace.First(c => c != 25);
 		DragTower(free);
 		Assert.True(Global.placedTower.ContainsKey(free));
-		// wave 2 called early in a frame where it is held: while its button counts down, GuideLevel0's Update releases the
-		// hold and PreButtonAutoDisappear sets it again 0.1 s later, and only a wave that starts held brings the boss scene
-		do { EngineLoop.Step(); } while (!(Director.instance.isShowPreButton && Director.isPreButtonStop));
+		// wave 2 called early once its button shows
+		Run(() => Director.instance.isShowPreButton);
 		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
 
 		// the remaining waves and words, each word tapped away, to the end: the witch's army, her spell, then victory
