@@ -25,7 +25,7 @@ public class GameServer
 	const int BAD_PARAM = 1, GEM_NOT_ENOUGH = 2, GOLD_NOT_ENOUGH = 3, PHYSICALPOWER_NOT_ENOUGH = 4, LOTTERY_NOT_ENOUGH = 12,
 		STRENG_QUEUE_COLDING = 10, FRIEND_NOT_EXIST = 29, FRIEND_FULL = 45, HAS_SIGN = 46, POINT_NOT_ENOUTH = 53, EMPLOY_IN_WATITIME = 56, ALREADY_FRIEND = 64,
 		MECH_NOT_EXIST = 67, TASK_CANNOT_CHECK = 125, NO_RANK_REWARD = 68, CODE_INVALID = 69, GIFT_RECEIVED = 70, EQUIPFRAG_NOT_ENOUGH = 73,
-		PPMSG_NOT_EXIST = 134, RESP_SYS_MSG_NOT_EXIST = 135;
+		LEVELNUM_NOT_ENOUGH = 54, PPMSG_NOT_EXIST = 134, RESP_SYS_MSG_NOT_EXIST = 135;
 
 	public int HttpPort { get; private set; }
 	public int TcpPort { get; private set; }
@@ -276,6 +276,28 @@ public class GameServer
 		return pool.Length == 0 ? 0 : pool[random.Next(pool.Length)];
 	}
 
+	/// <summary>Raises a mission counter (Params[kind]) as the client raises its own; a mission of that kind (id / 1000)
+	/// still 0 in Task whose ProgressRate the counter reaches becomes 1 (reward waiting).</summary>
+	void Count(int kind, int amount)
+	{
+		int[] counters = Arr(State["Params"]);
+		if (counters.Length <= kind) Array.Resize(ref counters, kind + 1);
+		counters[kind] += amount;
+		State["Params"] = J(counters);
+		int[] task = Arr(State["Task"]);
+		for (int i = 0; i + 1 < task.Length; i += 2)
+		{
+			JsonNode mission = (State["Missions"] as JsonArray ?? new JsonArray()).FirstOrDefault(m => N(m["Id"]) == task[i]);
+			if (task[i] / 1000 == kind && task[i + 1] == 0 && mission != null && counters[kind] >= N(mission["ProgressRate"])) task[i + 1] = 1;
+		}
+		State["Task"] = J(task);
+	}
+
+	/// <summary>The runs left today of a level (its id unsigned) from Level_limit; -1 where it names none (no limit).</summary>
+	int RunsLeft(string id) { return Obj("Level_limit").ContainsKey(id) ? N(Obj("Level_limit")[id]) : -1; }
+	bool HasRuns(string id, int n) { return RunsLeft(id) < 0 || RunsLeft(id) >= n; }
+	void UseRuns(string id, int n) { if (RunsLeft(id) >= 0) Obj("Level_limit")[id] = Math.Max(0, RunsLeft(id) - n); }
+
 	void On(int mid, int aid, Func<JsonObject, JsonObject, int> handler) { handlers[mid << 8 | aid] = handler; }
 
 	// ---- requests (map/protocol.md section 6) ----
@@ -320,8 +342,10 @@ public class GameServer
 			int[] gain = Arr(Obj("Level_sweep")[S(q["Level"])]);
 			if (gain.Length < 2) return BAD_PARAM;
 			if (Get("Phy_power") < 10 * n) return PHYSICALPOWER_NOT_ENOUGH;
+			if (!HasRuns(S(q["Level"]), n)) return LEVELNUM_NOT_ENOUGH;
 			int err = Spend("Crystal", n, GEM_NOT_ENOUGH);
 			if (err != 0) return err;
+			UseRuns(S(q["Level"]), n);
 			Add("Phy_power", -10 * n);
 			Add("Exp", gain[0] * n);
 			Add("Gold", gain[1] * n);
@@ -424,11 +448,18 @@ public class GameServer
 			// the power the level-detail screen shows (LevelDetailInfo.Init), by the level as sent (hell levels negated)
 			JsonNode cost = Obj("Level_power")[S(q["Level"])];
 			if (cost == null) return BAD_PARAM;
+			if (!HasRuns(Math.Abs(N(q["Level"])).ToString(), 1)) return LEVELNUM_NOT_ENOUGH;
 			string friend = S(q["EmployID"]);
 			if (EmployWait(friend) > 0) return EMPLOY_IN_WATITIME;
 			int err = Spend("Phy_power", N(cost), PHYSICALPOWER_NOT_ENOUGH);
 			if (err != 0) return err;
 			if (friend != "") Obj("Employ_end")[friend] = Now() + Get("Employ_wait");
+			// PveNet counts the power (10, 20 with a boss: the cost LevelDetailInfo shows), a hired friend
+			// (EmployClass GameFriend or MomoFriend) and the start; LevelButton a level with a boss
+			Count(16, N(cost));
+			if (N(q["EmployClass"]) == 2 || N(q["EmployClass"]) == 3) Count(13, 1);
+			Count(14, 1);
+			if (N(cost) == 20) Count(24, 1);
 			r["Employ_time"] = EmployWait(friend);
 			Copy(r, "Phy_lefttime", "Phy_power", "Task", "Activities");
 			return 0;
@@ -442,8 +473,21 @@ public class GameServer
 			if (star > 0)
 			{
 				if (star > old) stars[id] = star;
-				Add("Gold", 100);
-				Add("Exp", 10);
+				// the level's exp and gold as a sweep of it gives them (a sweep sends the level's id unsigned)
+				int[] gain = Arr(Obj("Level_sweep")[id]);
+				if (gain.Length >= 2)
+				{
+					Add("Exp", gain[0]);
+					Add("Gold", gain[1]);
+				}
+				if (RunsLeft(id) >= 0)
+				{
+					UseRuns(id, 1);
+					// the next level by VictoryNet.EndPve_CallBack's rule: x010 -> (x+1)001, else id + 1
+					int next = Math.Abs(level) % 10 == 0 ? (Math.Abs(level) / 1000 + 1) * 1000 + 1 : Math.Abs(level) + 1;
+					r["Level_num"] = RunsLeft(id);
+					r["Level_next"] = RunsLeft(next.ToString());
+				}
 			}
 			r["First_3star"] = star == 3 && old < 3 ? 1 : 0;
 			r["Props"] = new JsonArray();
@@ -514,6 +558,8 @@ public class GameServer
 					break;
 				}
 			}
+			// StrengNet counts a skill (type 4) and other equipment apart
+			Count(type == 4 ? 19 : 18, 1);
 			r["Level"] = J(new[] { id[0], level + 1 });
 			r["ColdTime"] = J(queue);
 			Copy(r, "Gold", "Fight", "Task");
@@ -584,6 +630,8 @@ public class GameServer
 				err = Spend("Friendpoint", 200 * count, POINT_NOT_ENOUTH);
 			}
 			if (err != 0) return err;
+			// MechNet counts the friend-point draws (the points spent / 200)
+			if (type >= 2) Count(9, count);
 			int[] got = Enumerable.Range(0, count).SelectMany(i => new[] { PickFrom("Draw_pool"), 0 }).ToArray();
 			Give(got);
 			r["Id"] = J(got);
@@ -708,6 +756,11 @@ public class GameServer
 		{
 			int err = Spend("Phy_power", 10, PHYSICALPOWER_NOT_ENOUGH);
 			if (err != 0) return err;
+			// ChallengeNet counts the power, the start and a hired friend (Employ_type 3 a platform friend, 2 a
+			// game friend or another player)
+			Count(16, 10);
+			Count(14, 1);
+			if (N(q["Employ_type"]) == 3 || N(q["Employ_type"]) == 2 && Obj("Friends").ContainsKey(S(q["Employ_id"]))) Count(13, 1);
 			r["Employ_time"] = 0;
 			Copy(r, "Phy_power", "Phy_lefttime", "Task", "Activities");
 			return 0;
@@ -735,6 +788,9 @@ public class GameServer
 			if (err != 0) return err;
 			int at = ChallengeIndex(N(q["Chl_id"]));
 			int[] waves = ChallengeWaves();
+			// ChallengeNet counts a sweep's start and 20 power
+			Count(14, 1);
+			Count(16, 20);
 			r["Friend_point"] = Get("Friendpoint");
 			r["Props"] = new JsonArray();
 			r["Employ_time"] = 0;
@@ -763,6 +819,7 @@ public class GameServer
 		On(9, 0, (q, r) =>
 		{
 			Obj("Pp_sent")[S(q["ReceiverId"])] = 1;
+			Count(12, 1);
 			Copy(r, "Task");
 			return 0;
 		});
@@ -841,6 +898,12 @@ public class GameServer
 		list[at] = isEvolution ? target[0] + 1 : target[0];
 		list[at + 1] = isEvolution ? 0 : target[1] + 100 * (mat.Length / 2);
 		State[key] = J(list);
+		// MechNet counts a strengthening's materials and the strengthening
+		if (!isEvolution)
+		{
+			Count(11, mat.Length / 2);
+			Count(17, 1);
+		}
 		r["Id"] = J(new[] { list[at], list[at + 1] });
 		Copy(r, "Gold", "Fight", "Task");
 		return 0;

@@ -158,27 +158,30 @@ public class EndPlaneTests : GameTest
 	[Fact]
 	public void J16_EndScreenShowsTheWinAndOkReturnsToMain()
 	{
-		// level 1001 not won yet
-		server.State["Level_star"].AsObject()["1001"] = 0;
+		// level 1002 not won yet, with 2 runs left today
+		server.State["Level_star"].AsObject()["1002"] = 0;
+		server.State["Level_limit"] = new JsonObject { ["1002"] = 2 };
 		EnterLevel(() =>
 		{
 			LevelPlane.isHellMode = false;
-			SelectLevel.li = SelectLevel.levelList.Find(l => l.id == 1001);
+			SelectLevel.li = SelectLevel.levelList.Find(l => l.id == 1002);
 			Loading.LoadLevelAsync("Level");
 		});
-		int gold = Data.gold;
+		int gold = Data.gold, exp = Data.playerTotalExp;
 
 		// every wave spawned and no monster left, with no life lost
 		Global.isSpawnOver = true;
 		Run(() => EndPlane.self != null && EndPlane.self.victoryPlaneObj.activeSelf);
 		JsonObject sent = Scenes.LastSent(server, 2, 41);
 		Assert.Equal(3, (int)sent["Star"]);
-		Assert.Equal(3, Data.levelStarInfo[1001]);
-		Assert.Equal(gold + 100, Data.gold);
+		Assert.Equal(3, Data.levelStarInfo[1002]);
+		// the level's exp and gold, as its sweep shows them (12 and 120 in the level table)
+		Assert.Equal(gold + SelectLevel.li.GoldPerSweep, Data.gold);
+		Assert.Equal(exp + SelectLevel.li.ExpPerSweep, Data.playerTotalExp);
 
 		// the three stars, then the gold the reply gave
 		EndPlane plane = EndPlane.self;
-		Run(() => Shown(plane.pveGoldNt) == "+100");
+		Run(() => Shown(plane.pveGoldNt) == "+120");
 		Assert.All(plane.showStarArr, star => Assert.True(star.gameObject.activeSelf));
 		Assert.False(plane.challengePlaneObj.activeSelf);
 
@@ -186,6 +189,20 @@ public class EndPlaneTests : GameTest
 		EngineLoop.OnSceneLoad = name => { if (name == "Main") Scenes.MainCamera(); };
 		Tap(plane.victoryPlaneObj.transform.FindChild("btn_Ok").gameObject);
 		Run(() => Application.loadedLevelName == "Main");
+
+		// its detail screen shows 1 run left; a sweep of 2 is refused and takes nothing
+		BoxPlane box = Scenes.Hub(Vector3.zero).boxPlaneScript;
+		LevelDetailPlane detail = LevelEntryTests.OpenLevelDetail(1002);
+		Assert.Equal("1", Shown(detail.levelDetailInfo.numDayTimesNt));
+		detail.sweepPlanePrefabObj = LevelEntryTests.SweepDialogPrefab();
+		UISweep sweep = LevelEntryTests.OpenSweep(Scenes.Button(detail.levelDetailInfo.gameObject, "btn_Sweep", -2, -5, 0));
+		sweep.list.ScrollToItem(1, 0);
+		Scenes.TapControl(sweep.btnSweep);
+		Run(() => box.gameObject.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(109), box.infoWordTm.text);
+		Assert.Equal(gold + 120, (int)server.State["Gold"]);
+		Assert.Equal(500, (int)server.State["Crystal"]);
+		Assert.Equal(1, (int)server.State["Level_limit"]["1002"]);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

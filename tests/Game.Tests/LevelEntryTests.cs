@@ -129,7 +129,7 @@ public class LevelEntryTests : GameTest
 	}
 
 	/// <summary>The level-detail screen opened for the level as a flag tap opens it.</summary>
-	static LevelDetailPlane OpenLevelDetail(int id)
+	internal static LevelDetailPlane OpenLevelDetail(int id)
 	{
 		SelectLevel.li = SelectLevel.GetLevelInfoByID(id, LevelPlane.isHellMode);
 		PlaneHandle.InstantiatePlane(LevelDetailPrefab(), false, null);
@@ -815,7 +815,7 @@ public class LevelEntryTests : GameTest
 
 	/// <summary>The sweep dialog prefab (UISweep): the count list with its item, the cost and reward texts, the
 	/// buttons and the level's number.</summary>
-	static GameObject SweepDialogPrefab()
+	internal static GameObject SweepDialogPrefab()
 	{
 		GameObject go = new GameObject("UISweep");
 		go.SetActive(false);
@@ -834,7 +834,7 @@ public class LevelEntryTests : GameTest
 	}
 
 	/// <summary>The sweep dialog the level-detail screen's sweep button opens, after its first frame.</summary>
-	static UISweep OpenSweep(GameObject sweepButton)
+	internal static UISweep OpenSweep(GameObject sweepButton)
 	{
 		Scenes.Tap(sweepButton);
 		EngineLoop.Step();

@@ -1,6 +1,8 @@
 // J30 missions (MissionPlane -> MissionNet) and J32 physical power (the message box's purchase ->
 // PhysicalPowerNet), against the server stand-in; the counter and countdown rules they rest on.
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -93,6 +95,34 @@ public class MissionPowerTests : GameTest
 		Assert.False(rewarded);
 		Assert.Equal(20000, Data.gold);
 		Assert.Equal(MissionDoneType.NotSatisfied, MissionNet.missionInfoDic[17001].type);
+	}
+
+	[Fact]
+	public void J30_AMissionDoneByPlayIsClaimedOnce()
+	{
+		// mission 17001 (strengthen a mech) asks for 2, and the bag holds 2 materials
+		server.State["Missions"][1]["ProgressRate"] = 2;
+		server.State["Mech_bag"] = new JsonArray(3001, 0, 3001, 0);
+		LogIn();
+		BuildRolePlane();
+		MechNet.currentStrengObjInfo = MechNet.currentMechInfo;
+		foreach (MissionDoneType state in new[] { MissionDoneType.NotSatisfied, MissionDoneType.GetRewardNotDone })
+		{
+			MechNet.strengInfoArr[0] = MechNet.objInfoList.First(o => o.id == 3001);
+			MechNet.StrengObj();
+			Run(() => MechNet.strengInfoArr[0] == null && PlaneManager.isCanTouch);
+			Assert.Equal(state, MissionNet.missionInfoDic[17001].type);
+		}
+
+		int claims = 0;
+		MissionNet.GetTaskReward(17001, () => claims++);
+		Run(() => claims == 1 && PlaneManager.isCanTouch);
+		Assert.Equal(510, Data.gem);
+		// a second claim is refused (125)
+		MissionNet.GetTaskReward(17001, () => claims++);
+		Run(() => Scenes.Sent(server, 2, 30) == 2 && PlaneManager.isCanTouch);
+		Assert.Equal(1, claims);
+		Assert.Equal(510, (int)server.State["Crystal"]);
 	}
 
 	[Fact]
