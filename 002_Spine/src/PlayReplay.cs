@@ -28,9 +28,9 @@ public class PlayReplay : MonoBehaviour
 	
 	public static void InitData()
 	{
-		// The replay is stored compressed; it is unpacked to a temp file before being read as
-		// text.
-		StaticFunctions.DecompressFileLZMA(Application.persistentDataPath+"/replay_csv.zip",Application.persistentDataPath+"/temp.txt");
+		// The replay is stored compressed; it is unpacked to a temp file in the cache folder, where
+		// ReadText reads it as text.
+		StaticFunctions.DecompressFileLZMA(Application.persistentDataPath+"/replay_csv.zip",StaticFunctions.fileUrl+"temp.txt");
 		string str = StaticFunctions.ReadText("temp.txt",true);
 		// Carriage returns are stripped so lines written with CRLF parse the same as LF.
 		lines = str.Replace("\r",string.Empty).Split('\n');

@@ -1220,8 +1220,18 @@ public class StaticFunctions : MonoBehaviour
     {
     }
 
+    // The 7-Zip SDK's layout: 5 property bytes, the unpacked length (8 bytes, little-endian), then the data.
     public static void DecompressFileLZMA(string inFile, string outFile)
     {
+        using (var input = new FileStream(inFile, FileMode.Open))
+        using (var output = new FileStream(outFile, FileMode.Create))
+        {
+            var reader = new BinaryReader(input);
+            var coder = new SharpCompress.Compressors.LZMA.Decoder();
+            coder.SetDecoderProperties(reader.ReadBytes(5));
+            long outSize = reader.ReadInt64();
+            coder.Code(input, output, input.Length - input.Position, outSize, null);
+        }
     }
 
     //获取 “hh:mm:ss”格式字符串

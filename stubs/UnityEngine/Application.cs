@@ -1,4 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Application, Time, PlayerPrefs, Debug, Screen, Input, Handheld, Social.
+// The game runs as a player (Application.isEditor is false) on the editor's platform (OSXEditor), so the native SDK's
+// calls and the store are skipped as they are off the device.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +25,7 @@ namespace UnityEngine
 		internal static string resourcesPath { get { return Setting("UNITY_RESOURCES_PATH", Path.Combine(AppContext.BaseDirectory, "Resources")); } }
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.OSXEditor; } }
-		public static bool isEditor { get { return true; } }
+		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string dataPath { get { return resourcesPath + "/Data"; } }

@@ -175,23 +175,46 @@ namespace UnityEngine
 		}
 	}
 
+	// A clip as the host gives it (Animation.AddClip): no curves here, only its length in seconds.
+	public sealed class AnimationClip : Object
+	{
+		public float length { get; set; }
+	}
+
+	// While a state plays, its time runs by speed x deltaTime (brought up to Time.time when read), and normalizedTime
+	// is that time over the length of its clip (0 without one). Past its end a Once (Default) state stops and rewinds,
+	// ClampForever holds the end, Loop and PingPong run on.
 	public sealed class AnimationState
 	{
-		internal float startTime;
-		internal bool playing;
+		internal Animation animation;
+		bool playing;
+		float time, at, speedValue = 1f;
 		public string name { get; internal set; }
-		public float length { get; set; }
-		public float speed { get; set; } = 1f;
-		public float normalizedTime { get; set; }
-		public WrapMode wrapMode { get; set; }
-		internal bool IsPlaying(WrapMode mode)
+		public float length { get; internal set; }
+		public float speed { get { return speedValue; } set { Run(); speedValue = value; } }
+		public float normalizedTime
 		{
-			WrapMode m = wrapMode != WrapMode.Default ? wrapMode : mode;
-			return playing && (m == WrapMode.Loop || m == WrapMode.PingPong || m == WrapMode.ClampForever || Time.time < startTime + length / Math.Max(Math.Abs(speed), 1e-6f));
+			get { Run(); return length > 0 ? time / length : 0; }
+			set { Run(); time = value * length; }
+		}
+		public WrapMode wrapMode { get; set; }
+		internal bool isPlaying { get { Run(); return playing; } }
+		internal void Play() { Run(); playing = true; }
+		internal void Stop() { playing = false; time = 0; }
+		void Run()
+		{
+			if (playing)
+			{
+				time += speedValue * (Time.time - at);
+				WrapMode m = wrapMode != WrapMode.Default ? wrapMode : animation.wrapMode;
+				if (m == WrapMode.ClampForever) time = Mathf.Clamp(time, 0, length);
+				else if (m != WrapMode.Loop && m != WrapMode.PingPong && (speedValue > 0 ? time >= length : speedValue < 0 && time <= 0)) Stop();
+			}
+			at = Time.time;
 		}
 	}
 
-	// Holds the named states; a state plays for its length (no clip data here, so 0 unless set) unless it loops.
+	// Holds the named states, each with the length of the clip the host added under its name.
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -201,23 +224,22 @@ namespace UnityEngine
 			get
 			{
 				AnimationState s;
-				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name };
+				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, animation = this };
 				return s;
 			}
 		}
-		public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.IsPlaying(wrapMode)) return true; return false; } }
-		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.IsPlaying(wrapMode); }
+		public void AddClip(AnimationClip clip, string newName) { this[newName].length = clip.length; }
+		public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.isPlaying) return true; return false; } }
+		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.isPlaying; }
 		public bool Play() { return Play(states.Count > 0 ? new List<string>(states.Keys)[0] : (gameObject.name)); }
 		public bool Play(string animation)
 		{
-			foreach (AnimationState s in states.Values) s.playing = false;
 			AnimationState st = this[animation];
-			st.playing = true;
-			st.startTime = Time.time;
-			st.normalizedTime = 0;
+			foreach (AnimationState s in states.Values) if (s != st) s.Stop();
+			st.Play();
 			return true;
 		}
-		public void Stop() { foreach (AnimationState s in states.Values) s.playing = false; }
+		public void Stop() { foreach (AnimationState s in states.Values) s.Stop(); }
 		public IEnumerator GetEnumerator() { return states.Values.GetEnumerator(); }
 	}
 

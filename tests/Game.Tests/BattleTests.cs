@@ -3,6 +3,7 @@
 // inspector fields the code reads.
 using System.Collections.Generic;
 using System.IO;
+using SharpCompress.Compressors.LZMA;
 using UnityEngine;
 using Xunit;
 
@@ -389,13 +390,26 @@ public class BattleTests : GameTest
 		StartGame();
 		GameObject.Find("Startup").AddComponent<ReplayInit>();
 
-		// the replay where InitData reads it (ReadText "temp.txt": the cache folder, encrypted; the LZMA unpack does
-		// nothing): the header, then CreateTower (9) of ArrowTower1 (id 11) on cell 10 under hash key 77, 3 s from now
-		// (replay times count from the start: StaticFunctions.replayStartTime stays 0)
+		// the replay where InitData unpacks it (replay_csv.zip, packed with LZMA in the 7-Zip SDK's layout: the properties,
+		// the unpacked length, the data) into the text ReadText reads (encrypted): the header, then CreateTower (9) of
+		// ArrowTower1 (id 11) on cell 10 under hash key 77, 3 s from now (replay times count from the start:
+		// StaticFunctions.replayStartTime stays 0)
 		int at = (int)Time.time + 3;
-		Directory.CreateDirectory(StaticFunctions.fileUrl);
-		File.WriteAllText(StaticFunctions.fileUrl + "temp.txt", StaticFunctions.Encrypt(
+		byte[] text = System.Text.Encoding.UTF8.GetBytes(StaticFunctions.Encrypt(
 			"{\"mapID\":1001,\"skillEquipInfo\":[1,2,3],\"mechInfo\":[1010,0,0,0]}\n9;" + at + ";10;11;77\n"));
+		MemoryStream packed = new MemoryStream();
+		// the cache folder, which the config downloads make
+		Directory.CreateDirectory(StaticFunctions.fileUrl);
+		using (FileStream zip = File.Create(Application.persistentDataPath + "/replay_csv.zip"))
+		{
+			using (LzmaStream lzma = new LzmaStream(LzmaEncoderProperties.Default, false, packed))
+			{
+				lzma.Write(text, 0, text.Length);
+				zip.Write(lzma.Properties, 0, 5);
+			}
+			zip.Write(System.BitConverter.GetBytes((long)text.Length), 0, 8);
+			zip.Write(packed.ToArray(), 0, (int)packed.Length);
+		}
 
 		// a click on "play" (GUI's rectangle 0, 0, 200, 200 from the top left) starts the replay and leaves the start
 		Scenes.TapScreen(new Vector3(100f, Screen.height - 100f, 0f));

@@ -88,7 +88,14 @@ public class EndPlaneTests : GameTest
 			plane.objEffectParArr[i] = Scenes.Child<ParticleSystem>(victory, "objEffect" + i);
 		}
 		plane.threeStarObj = Scenes.Child(victory, "threeStar");
-		plane.openInfoObj = Scenes.Child(victory, "openInfo");
+		plane.openInfoObj = Panel(victory, "openInfo");
+		// a feature's unlock: its icon, the icon's effect, its words and where the icon flies to
+		plane.openIconPs = Animated(plane.openInfoObj, "openIcon");
+		plane.openIconEffectPar = Scenes.Child<ParticleSystem>(plane.openInfoObj, "openIconEffect");
+		plane.openTitleTm = Scenes.Child<TextMesh>(plane.openInfoObj, "openTitle");
+		plane.openExplainTm = Scenes.Child<TextMesh>(plane.openInfoObj, "openExplain");
+		plane.openIconPosTra = Scenes.Child(victory, "openIconPos").transform;
+		plane.openIconPosTra.localPosition = new Vector3(2f, 3f, 0f);
 		plane.levelUpPs = Animated(Scenes.Child(victory, "levelUp"), "levelUpPs");
 		plane.expBarPs = Scenes.Child<PackedSprite>(victory, "expBar");
 		plane.barHeadTra = Scenes.Child(victory, "barHead").transform;
@@ -186,6 +193,30 @@ public class EndPlaneTests : GameTest
 		EngineLoop.OnSceneLoad = name => { if (name == "Main") Scenes.MainCamera(); };
 		Tap(plane.victoryPlaneObj.transform.FindChild("btn_Ok").gameObject);
 		Run(() => Application.loadedLevelName == "Main");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J16_AWinThatUnlocksSpeedUpShowsItsOpenIcon()
+	{
+		// speed-up opens with level 1005 (RolePlane.openOtherDic)
+		EnterLevel(() =>
+		{
+			LevelPlane.isHellMode = false;
+			SelectLevel.li = SelectLevel.levelList.Find(l => l.id == 1005);
+			Loading.LoadLevelAsync("Level");
+		});
+
+		Global.isSpawnOver = true;
+		Run(() => EndPlane.self != null && EndPlane.self.openInfoObj.activeSelf);
+		EndPlane plane = EndPlane.self;
+		Assert.Equal(2, plane.openIconPs.CurAnimIndex);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(604), plane.openTitleTm.text);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(605), plane.openExplainTm.text);
+		Assert.Equal(1, PlayerPrefs.GetInt("Open2"));
+		// then the icon flies to its place on the screen
+		Run(() => plane.openIconPs.transform.position == plane.openIconPosTra.position);
+		Assert.False(plane.openIconEffectPar.gameObject.activeSelf);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

@@ -180,7 +180,6 @@ static class Scenes
 		return role;
 	}
 
-	/// <summary>Main's announcement panel, closed.</summary>
 	/// <summary>The announcement page on loopback, with the host of InitAnnouncement's URL pointed at it; answers status and keeps the asked paths.</summary>
 	internal static HttpListener ServeAnnouncement(int status, List<string> asked)
 	{
@@ -224,6 +223,7 @@ static class Scenes
 		return announcement;
 	}
 
+	/// <summary>Main's announcement panel, closed.</summary>
 	internal static Announcement ClosedAnnouncement()
 	{
 		GameObject go = new GameObject("Announcement");

@@ -59,17 +59,24 @@ public class SocialTests : GameTest
 		return list.GetComponentsInChildren<T>().ToArray();
 	}
 
-	/// <summary>The friend-request list loaded from the server, its row filled from the SDK's profile.</summary>
-	FriendRequestLIstItem FriendRequestShown(out FriendRequestsListPopulator list)
+	/// <summary>The friend-request list loaded from the server, its rows filled from the SDK's profiles of the requesters
+	/// (';'-separated).</summary>
+	FriendRequestLIstItem[] FriendRequestsShown(out FriendRequestsListPopulator list, string profiles)
 	{
 		OpenMain();
 		list = List<FriendRequestsListPopulator>(MomoRow<FriendRequestLIstItem>().gameObject);
 		EngineLoop.Step();
 		list.SetData();
-		Run(() => Data.FriendRequestMsgNum == 1);
-		// the SDK answers with the requester's profile
-		momo.SendMessage("_MomoGetUserListSuccessCallback", "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}");
-		return Rows<FriendRequestLIstItem>(list).Single();
+		Run(() => Data.FriendRequestMsgNum == profiles.Split(';').Length);
+		// the SDK answers with the requesters' profiles
+		momo.SendMessage("_MomoGetUserListSuccessCallback", profiles);
+		return Rows<FriendRequestLIstItem>(list);
+	}
+
+	/// <summary>The friend-request list with its one request, from G:00000003.</summary>
+	FriendRequestLIstItem FriendRequestShown(out FriendRequestsListPopulator list)
+	{
+		return FriendRequestsShown(out list, "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}").Single();
 	}
 
 	[Fact]
@@ -166,13 +173,7 @@ public class SocialTests : GameTest
 	{
 		OpenMain();
 		GameFriend("G:00000002");
-		GameObject rowObj = new GameObject("row");
-		FriendListItem row = MomoRowParts(rowObj, rowObj.AddComponent<FriendListItem>());
-		row.lb_Name = row.label;
-		row.lb_sumChallengeScore = Scenes.Child<UILabel>(rowObj, "lb_sumChallengeScore");
-		row.tex_Hero = Scenes.Child<UISprite>(rowObj, "tex_Hero");
-		row.btn_sendEnergy = Scenes.Child<UIImageButton>(rowObj, "btn_sendEnergy");
-		row.btn_sendEnergy.gameObject.AddComponent<BoxCollider>();
+		FriendListItem row = FriendRow();
 		row.Init("G:00000002");
 		Assert.Equal("Two", row.lb_Name.text);
 
@@ -181,6 +182,19 @@ public class SocialTests : GameTest
 		Assert.Contains(server.Requests, r => r.mid == 9 && r.aid == 0 && r.json.Contains("\"ReceiverId\":\"G:00000002\""));
 		Assert.True(FriendNet.friendInfoDic["G:00000002"].gameUserInfo.isSendPhy);
 		Assert.Equal(Localization.instance.Get("SendSuccessFully"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+	}
+
+	/// <summary>A row of the friend lists: the name bar, the mech, the challenge score and the send-energy button.</summary>
+	static FriendListItem FriendRow()
+	{
+		GameObject rowObj = new GameObject("row");
+		FriendListItem row = MomoRowParts(rowObj, rowObj.AddComponent<FriendListItem>());
+		row.lb_Name = row.label;
+		row.lb_sumChallengeScore = Scenes.Child<UILabel>(rowObj, "lb_sumChallengeScore");
+		row.tex_Hero = Scenes.Child<UISprite>(rowObj, "tex_Hero");
+		row.btn_sendEnergy = Scenes.Child<UIImageButton>(rowObj, "btn_sendEnergy");
+		row.btn_sendEnergy.gameObject.AddComponent<BoxCollider>();
+		return row;
 	}
 
 	static T MomoRowParts<T>(GameObject row, T item) where T : InfiniteItemBehavior
@@ -409,6 +423,41 @@ public class SocialTests : GameTest
 		Assert.True(server.State["Sent_requests"].AsObject().ContainsKey("G:00000003"));
 		Assert.True(PlayerCardPlane.self.btnApplication.activeSelf);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(2), RolePlane.self.tipsTm.text);
+	}
+
+	[Fact]
+	public void J25_AcceptedFriendsAndTheSdksFriendShowInTheFriendListsWithTheirCards()
+	{
+		// requests from G:00000003 and G:00000004, whose cards hold their mech and challenge score
+		server.State["Friend_requests"]["G:00000004"] = 1;
+		server.State["Players"]["G:00000003"]["2"][2] = 120;
+		server.State["Players"]["G:00000004"] = JsonNode.Parse("{\"1\": [1030, 0], \"2\": [0, 0, 250, 0, 0, 0, 0, 0]}");
+		FriendRequestsListPopulator requests;
+		FriendRequestsShown(out requests, "{\"Id\":\"G:00000003\",\"Name\":\"Three\"};{\"Id\":\"G:00000004\",\"Name\":\"Four\"}");
+		// the SDK's list of the player's Momo friends, G:00000003 (the game's code never asks for it: Data.AddMomoInfo keeps it)
+		MomoMsgManager.MomoGetFriendList(MomoMsgManager.MDKAuthType.MDKAuthTypeAuthorized, msg => Data.AddMomoInfo(msg, FriendType.MomoFriend));
+		momo.SendMessage("MomoSuccessFunction", "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}");
+
+		// both accepted; the SDK answers with the profile of the new friend the game asks it for
+		Rows<FriendRequestLIstItem>(requests)[0].SendMessage("OnClickAccept");
+		Run(() => Data.FriendRequestMsgNum == 1);
+		Rows<FriendRequestLIstItem>(requests).Single().SendMessage("OnClickAccept");
+		Run(() => Data.FriendRequestMsgNum == 0);
+		momo.SendMessage("_MomoGetUserInfoSuccessCallback", "{\"Id\":\"G:00000004\",\"Name\":\"Four\"}");
+
+		FriendListItem[] Shown<T>() where T : InfiniteListPopulator
+		{
+			T list = List<T>(FriendRow().gameObject);
+			EngineLoop.Step();
+			return Rows<FriendListItem>(list);
+		}
+		FriendListItem[] game = Shown<GameFriendInfiniteListPopulator>();
+		Assert.Equal(new[] { "Three", "Four" }, game.Select(r => r.lb_Name.text));
+		Assert.Equal(new[] { "1020", "1030_1031_1032" }, game.Select(r => r.tex_Hero.spriteName));
+		Assert.Equal(new[] { "120", "250" }, game.Select(r => r.lb_sumChallengeScore.text));
+		FriendListItem momoFriend = Shown<MomoFriendListPopulator>().Single();
+		Assert.Equal(new[] { "Three", "1020", "120" }, new[] { momoFriend.lb_Name.text, momoFriend.tex_Hero.spriteName, momoFriend.lb_sumChallengeScore.text });
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	// ---- J33 rank ----
