@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
 		NetworkRoutine.hasCompleteConnect = false;
 		Data.whichStep = default(SCENE);
 		PlaneManager.isCanTouch = true;
+		RolePlane.hasShowAnn = false;
 		// a bundle download the last test's end cut off would hold back this test's download of that bundle
 		((List<string>)typeof(AssetBundleManager).GetField("listLoading", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

@@ -449,7 +449,7 @@ public class LevelEntryTests : GameTest
 	/// challenge button) and the challenge screen: start, sweep and rank buttons (shown once a bar is chosen), the
 	/// stone panel and the bar list.
 	/// </summary>
-	static GameObject ChallengePrefab()
+	internal static GameObject ChallengePrefab()
 	{
 		GameObject go = new GameObject("ChallengePlane");
 		go.SetActive(false);

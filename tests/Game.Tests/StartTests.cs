@@ -1,6 +1,6 @@
 // The start: boot housekeeping and the CG (J01), the editor and SDK log-ins (J02), gate, config step, connect and
-// log-in to "Main" (J03), the title screen (J04) and the main hub's top bar (J07). Scenes are engine
-// assets: the title screen and the hub are built here with the project's own components, holding what
+// log-in to "Main" (J03), the title screen (J04), the main hub's top bar (J07) and its challenge guide (J05). Scenes
+// are engine assets: the title screen and the hub are built here with the project's own components, holding what
 // the tested path reads.
 using System;
 using System.Collections.Generic;
@@ -97,6 +97,88 @@ public class StartTests : GameTest
 		role.guestIconTex = new Texture2D(8, 8);
 		bars.SetActive(true);
 		return role;
+	}
+
+	/// <summary>The words on the guides' message board.</summary>
+	static string Words()
+	{
+		return GameObject.Find("TextMessage(Clone)").transform.Find("Text").GetComponent<TextMesh>().text.Replace(Environment.NewLine, "");
+	}
+
+	[Fact]
+	public void J05_TheChallengeGuideTurnsTheRingLeadsToTheRankScreenAndSavesItsBit()
+	{
+		// past every guide but the challenge's (bit 8), signed in today, unranked, with level 1-10 won and 2-1 not yet
+		server.State["Guide_state"] = 0x1fff & ~(1 << 8);
+		server.State["Is_signed"] = 1;
+		server.State["WorldRank"] = 0;
+		JsonObject stars = new JsonObject { ["2001"] = 0 };
+		for (int level = 1001; level <= 1010; level++)
+			stars[level.ToString()] = 3;
+		server.State["Level_star"] = stars;
+		Data.slStep = 0;
+		Scenes.GuidePrefabs();
+		GameObject goblin = null;
+		EngineLoop.OnSceneLoad = name =>
+		{
+			if (name != "Main") return;
+			MainHub().boxPlaneScript = Scenes.MessageBox();
+			// the ring's turn (a clip of 3 s), its background (where a touch on the hub lands), the battle goblin and the
+			// challenge goblin on its step, the challenge prefab
+			StepPlane ring = StepPlane.self;
+			ring.moveStepAnim.AddClip(new AnimationClip { length = 3f }, "anim_Move");
+			Scenes.Button(ring.gameObject, "tex_PlaneBg", 0, 0, 5).GetComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+			goblin = Scenes.Button(Scenes.Child(Scenes.Child(ring.gameObject, "man_Step"), "tex_ChallengeStep"), "tex_ChallengeGoblin", 0, 0, -1);
+			ring.goblinPsArr = new[] { Scenes.Child<PackedSprite>(ring.gameObject, "tex_BattleGoblin"), goblin.AddComponent<PackedSprite>() };
+			ring.clickChallengeSou = ring.audio;
+			ring.challengePrefabObj = LevelEntryTests.ChallengePrefab();
+			// the challenge list's drag collider on the list itself: the guide moves it 4 toward the camera, in front of the
+			// guide's touch shield, while a bar is to be chosen
+			SlidePlane bars = ring.challengePrefabObj.GetComponent<ChallengePlane>().slidePlane;
+			bars.dragCol = bars.gameObject.AddComponent<BoxCollider>();
+			bars.dragCol.size = new Vector3(40, 40, 1);
+			bars.dragCol.center = new Vector3(0, 0, -1);
+		};
+		StartGame();
+		GuideChallenge guide = GuideManager.self.gc;
+		// the day's announcement, closed
+		Run(() => Announcement.self.gameObject.activeSelf && Camera.main.collider == null);
+		Scenes.Tap(Announcement.self.transform.Find("btn_CloseAnnouncement"));
+
+		// once the hub's pop-ups are done the guide turns the ring a third of its turn, to the challenge step
+		Run(() => StepPlane.self.targetNormalizedNode > 0);
+		Assert.Equal(0.333334f, StepPlane.self.animNormalizedTime);
+		Assert.False(StepPlane.self.moveStepAnim.isPlaying);
+		// its words, then the finger over the goblin
+		Run(() => guide.hasMessageBoard && GameObject.Find("Arrow(Clone)") != null);
+		Assert.Equal("挑战模式已开放", Words());
+		Assert.Equal("fingertap", GameObject.Find("Arrow(Clone)").GetComponent<PackedSprite>().GetCurAnim().name);
+
+		Scenes.Tap(goblin);
+		Run(() => RankPlane.self != null && guide.hasMessageBoard);
+		Assert.Equal("这是排行榜,在这儿,你可与其他玩家一争高下", Words());
+
+		// the words tapped away, the finger on the normal challenge button, which opens the challenge screen
+		Scenes.TapCentre();
+		Run(() => guide.touchEvents.ContainsKey("btn_ReadyChallenge"));
+		Scenes.Tap(RankPlane.self.transform.FindChild("btn_NormalChallenge"));
+		Run(() => guide.hasMessageBoard);
+		Assert.Equal("在挑战中，你能够不断刷新自己的极限，并获得大量奖励", Words());
+		// then the word and the finger on the first bar, held until a bar is chosen
+		Scenes.TapCentre();
+		SlidePlane list = ChallengePlane.self.slidePlane;
+		Run(() => list.dragCol.center.z < -1);
+		Assert.Equal("点击可以选中一个挑战模式", Words());
+		Scenes.Tap(list.slideObjArr[0], list.slideCam);
+		Run(() => guide.hasMessageBoard);
+		Assert.Equal("干得好，你可以进行挑战，或返回战场继续闯关", Words());
+		Assert.Empty(EngineLoop.Exceptions);
+		// the last word tapped away ends the guide and saves its bit (as the guide's object goes, its OnDisable ends it a
+		// second time, GuideChallenge.cs:185, and that throws in GuideManager.EndGuideChallenge, as in the engine)
+		Scenes.TapCentre();
+		Run(() => Scenes.Sent(server, 2, 3) == 1);
+		Assert.Equal(0x1fff, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
+		Assert.True(GuideManager.self.gc == null);
 	}
 
 	/// <summary>The User_id the server saw in the last log-in request.</summary>
