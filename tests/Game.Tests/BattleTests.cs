@@ -3,6 +3,7 @@
 // inspector fields the code reads.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,8 @@ public class BattleTests : GameTest
 		Data.isUseGuest = false;
 		StaticFunctions.isReplaying = false;
 		MechSumProperty.SetFriendProperty(null);
+		SelectLevel.employInfo = null;
+		SelectLevel.employMechInfo = null;
 		base.Dispose();
 	}
 
@@ -148,11 +151,24 @@ public class BattleTests : GameTest
 	[Fact]
 	public void J13_EveryMechsHeroPlaysEachOfItsSkillsWithoutAnException()
 	{
-		// every mech id of MechInfo (read as after Startup.Awake), two to a level: the own mech, set as the replay's start sets
-		// it, and the hired one, set as LevelButton.EnterLevel sets it
+		// a mech id of MechInfo (read as after Startup.Awake) for each hero class it reaches (Global.CreateHero's
+		// Hero<kind + 1>_<star level>), two to a level: the own mech, set as the replay's start sets it, and the hired one, set
+		// as LevelButton.EnterLevel sets it
 		StaticFunctions.InitCacheUrl();
-		List<int> ids = new List<int>(MechInfo.self.mechInfoDic.Keys);
-		ids.Sort();
+		// the power of sixteen runs of 1001
+		server.State["Phy_power"] = 160;
+		List<int> ids = new List<int>();
+		List<string> classes = new List<string>();
+		foreach (int id in MechInfo.self.mechInfoDic.Keys)
+		{
+			ObjInfo mech = new ObjInfo(id);
+			string name = "Hero" + (mech.objIndex + 1) + "_" + mech.starLevel;
+			if (typeof(Hero).Assembly.GetType(name) != null && !classes.Contains(name))
+			{
+				classes.Add(name);
+				ids.Add(id);
+			}
+		}
 		// the skills of each hero class not yet started
 		Dictionary<string, List<string>> unplayed = new Dictionary<string, List<string>>();
 		for (int i = 0; i < ids.Count; i += 2)
@@ -186,11 +202,13 @@ public class BattleTests : GameTest
 				hero.skeletonAnimation.state.Start += (state, track) => skills.Remove(state.GetCurrent(track).ToString());
 			}
 			// both dragged onto the path, where a monster of the first wave's kind comes on a lane as the waves pick it, level
-			// with them, while fewer than four are on the board; at most 150 s of play (a level takes 8 s on average)
-			EngineLoop.Step();
+			// with them, while fewer than four are on the board; at most 600 s of play (a level takes 8 s on average; the rarest
+			// skills, Hero4_4's and Hero4_5's third, took up to 200 s). They are dragged once the first wave's button shows, as a
+			// player would (by then their effects are loaded), and no hero's skill holds them still (Hero10's first)
+			Run(() => Director.instance.isShowPreButton && Hero.isCanMove);
 			DragHero(heroes[0], new Vector3(-2.45f, 0.5f, 0f));
 			DragHero(heroes[1], new Vector3(-2.1f, 0.5f, 0f));
-			for (int f = 0; f < 4500 && System.Array.Exists(heroes, h => unplayed[h.GetType().Name].Count > 0); f++)
+			for (int f = 0; f < 18000 && System.Array.Exists(heroes, h => unplayed[h.GetType().Name].Count > 0); f++)
 			{
 				if (Global.monsterNumOnGrand < 4)
 				{
@@ -199,7 +217,8 @@ public class BattleTests : GameTest
 				EngineLoop.Step();
 			}
 		}
-		Assert.Equal(ids.Count, unplayed.Count);
+		// every hero class of the code
+		Assert.Equal(System.Array.FindAll(typeof(Hero).Assembly.GetTypes(), t => t.IsSubclassOf(typeof(Hero)) && t.Name.Contains('_')).Length, unplayed.Count);
 		Assert.All(unplayed, hero => Assert.Empty(hero.Value));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -228,6 +247,55 @@ public class BattleTests : GameTest
 		Run(() => Scenes.Sent(server, 2, 3) == 1);
 		Assert.Equal(0x1fff, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
 		Assert.Null(GuideManager.self.gl2);
+	}
+
+	[Fact]
+	public void J05_Level1004sGuideFromItsFlagHiresTheSampleHelperAndSavesTheLevel4Bit()
+	{
+		// every guide done but the helper's (bit 5) and level 1004's (bit 6), 1003 won: "Main" has the helper's guide, which
+		// puts the flag guide's finger on level 1004's flag
+		Scenes.GuidePrefabs();
+		Scenes.TapEffectAt(Vector3.zero);
+		EnterLevel(() =>
+		{
+			new GameObject("GuideManager").AddComponent<GuideManager>();
+			new GameObject("Global").AddComponent<Global>();
+			LevelPlane plane = null;
+			GameObject goblin = null;
+			EngineLoop.OnSceneLoad = name => { if (name == "Main") goblin = LevelEntryTests.MainMap(out plane); else LevelScene.Build(); };
+			Application.LoadLevel("Main");
+			Run(() => plane != null && PlaneManager.isCanTouch && Camera.main.cullingMask != 0 && Camera.main.collider == null);
+			Scenes.Tap(goblin);
+			Run(() => GuideManager.self.gf != null && GuideManager.self.gf.isArrowOnFlag);
+			Scenes.TapControl(plane.levelButtons[3].control);
+			Run(() => LevelDetailPlane.self != null && PlaneManager.isCanTouch);
+
+			// "Go on" lists the sample helper, a 7-star mech of kind 2, with the guide's word; tapped away, the helper hired
+			Scenes.Tap(LevelDetailPlane.self.levelDetailInfo.btnGoOnTra.gameObject);
+			GuideFriendHero guide = GuideManager.self.gfh;
+			Run(() => guide.hasMessageBoard);
+			HireMechPLane row = LevelDetailPlane.self.slidePlane.slideObjArr.Single().GetComponent<HireMechPLane>();
+			Assert.Equal(LevelDetailPlane.testID, row.friendInfoSave.momoUserInfo.id);
+			Scenes.TapCentre();
+			// the row tapped once the finger shows on it (the guide has then brought the list in front of its shield)
+			SlidePlane list = LevelDetailPlane.self.slidePlane;
+			Run(() => list.dragCol.center.z < 0);
+			Scenes.Tap(row.transform, list.slideCam);
+			Assert.Equal(1026, SelectLevel.employMechInfo[0]);
+			LevelEntryTests.BeginBattle();
+		}, 0x1fff & ~(3 << 5));
+		Assert.Equal(1004, SelectLevel.li.id);
+		Assert.IsType<Hero3_5>(Global.instance.friendHero);
+
+		// GuideLevel4's word once the helper is ready, tapped away: both bits saved
+		GuideLevel4 level4 = GuideManager.self.gl4;
+		Run(() => level4.hasMessageBoard);
+		Assert.Equal("战友们的机甲也可任你操作", GameObject.Find("TextMessage(Clone)").GetComponentInChildren<TextMesh>().text);
+		Scenes.TapCentre();
+		Run(() => Scenes.Sent(server, 2, 3) == 2);
+		Assert.Equal(0x1fff, (int)Scenes.LastSent(server, 2, 3)["Guide_state"]);
+		Assert.Null(GuideManager.self.gl4);
+		Assert.False(FriendNet.friendInfoDic.ContainsKey(LevelDetailPlane.testID));
 	}
 
 	[Fact]
@@ -641,6 +709,8 @@ public static class LevelScene
 		New("SimpleSprite", prefabs).AddComponent<SimpleSprite>();
 		// the hint's words (StaticFunctions.ShowMessage_Routine)
 		New("Guide/SimpleSprite", prefabs).AddComponent<SimpleSprite>();
+		// the line of Hero8's third skill (bundle Effects/FX_Hero8_2_skill3_line2), a sprite whose width it reads
+		New("FX_Hero8_2_skill3_line2", prefabs).AddComponent<PackedSprite>();
 
 		GameObject tower = New("Tower", prefabs);
 		tower.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
@@ -670,8 +740,9 @@ public static class LevelScene
 		g.gearPs = Scenes.Child<PackedSprite>(gear, "gear");
 		g.gearObj = g.gearPs.gameObject;
 
-		// the mechs MechInfo holds (ids 1000-1032: Hero1_1 to Hero4_3), each with the skills its Attack plays (Hero2_1 plays
-		// its second band as skill3) and the bones it reads
+		// every hero class the mechs of MechInfo reach (Hero1_1 to Hero4_5, Hero5_1 to Hero8_3, Hero10_4 and _5), each with the
+		// skills its Attack plays (Hero2_1 plays its second band as skill3, Hero10 never its empty second and third bands but
+		// skill3 once when ready, Hero5 skill3 as it lays an egg) and the bones it reads
 		HeroPrefab<Hero1_1>(prefabs, "idle", "run", "skill1", "skill2");
 		HeroPrefab<Hero1_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
 		HeroPrefab<Hero1_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
@@ -684,6 +755,26 @@ public static class LevelScene
 		HeroPrefab<Hero4_1>(prefabs, "idle", "run", "skill1", "skill2", "skill3").bones.Add(new Spine.BoneData("R_hand", null));
 		HeroPrefab<Hero4_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
 		HeroPrefab<Hero4_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3").bones.Add(new Spine.BoneData("R_foot", null));
+		HeroPrefab<Hero1_4>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero1_5>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero2_4>(prefabs, "idle", "run", "skill1", "skill2", "skill3", "skill4");
+		HeroPrefab<Hero2_5>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero3_4>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero3_5>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		Bones(HeroPrefab<Hero4_4>(prefabs, "idle", "run", "skill1", "skill2", "skill3", "skill4"), "R_foot");
+		Bones(HeroPrefab<Hero4_5>(prefabs, "idle", "run", "skill1", "skill2", "skill3", "skill4"), "R_foot");
+		HeroPrefab<Hero5_1>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero5_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		HeroPrefab<Hero5_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3");
+		Bones(HeroPrefab<Hero6_1>(prefabs, "idle", "run", "skill1", "skill2"), "01", "02", "03");
+		Bones(HeroPrefab<Hero6_2>(prefabs, "idle", "run", "skill1", "skill2"), "01", "02", "03");
+		Bones(HeroPrefab<Hero7_1>(prefabs, "idle", "run", "skill1", "skill2", "skill3"), "bone12");
+		Bones(HeroPrefab<Hero7_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3"), "bone12");
+		Bones(HeroPrefab<Hero8_1>(prefabs, "idle", "run", "skill1", "skill2", "skill3"), "R_hand", "L_hand", "R_foot");
+		Bones(HeroPrefab<Hero8_2>(prefabs, "idle", "run", "skill1", "skill2", "skill3"), "R_hand", "L_hand", "R_foot");
+		Bones(HeroPrefab<Hero8_3>(prefabs, "idle", "run", "skill1", "skill2", "skill3"), "R_hand", "L_hand", "R_foot");
+		HeroPrefab<Hero10_4>(prefabs, "idle", "run", "skill1", "skill3", "skill4");
+		HeroPrefab<Hero10_5>(prefabs, "idle", "run", "skill1", "skill3", "skill4");
 
 		// the monsters of the waves, and the army the prologue's boss scene shows (GuideLevel0.BossAppear)
 		foreach (string name in new[] { "TuFu", "LieHu", "DaShaGuai", "DaXueGuai", "JiaoHuang", "KuLouWang", "NvYao", "HuoEMo" })
@@ -738,6 +829,15 @@ public static class LevelScene
 		skeletonAnimation.AnimationName = "idle";
 		go.AddComponent<T>();
 		return skeletonAnimation.skeletonDataAsset.skeletonData;
+	}
+
+	/// <summary>Bones of the given names added to a hero's skeleton data.</summary>
+	static void Bones(Spine.SkeletonData data, params string[] names)
+	{
+		foreach (string name in names)
+		{
+			data.bones.Add(new Spine.BoneData(name, null));
+		}
 	}
 
 	/// <summary>An inactive object kept in the list (activated with the scene, or made a pool's asset).</summary>

@@ -43,7 +43,8 @@ public class LevelEntryTests : GameTest
 
 	/// <summary>
 	/// A list (SlidePlane) under the parent, its camera under camParent: the rows show in the list's camera (1000 to
-	/// the side); the list's drag collider fills the main camera's view behind the buttons.
+	/// the side); the list's drag collider, on the list itself as the guides move it, fills the main camera's view behind
+	/// the buttons.
 	/// </summary>
 	static SlidePlane List(GameObject parent, GameObject camParent)
 	{
@@ -53,7 +54,8 @@ public class LevelEntryTests : GameTest
 		slide.slideCam.transform.localPosition = new Vector3(1000, 0, 0);
 		slide.topLeftTra.localPosition = new Vector3(-2, 2, 0);
 		slide.bottomRightTra.localPosition = new Vector3(2, -2, 0);
-		slide.dragCol = Scenes.Button(slide.gameObject, "dragCol", 0, 0, 1).GetComponent<BoxCollider>();
+		slide.dragCol = slide.gameObject.AddComponent<BoxCollider>();
+		slide.dragCol.center = new Vector3(0, 0, 1);
 		slide.dragCol.size = new Vector3(40, 40, 1);
 		return slide;
 	}
@@ -82,8 +84,8 @@ public class LevelEntryTests : GameTest
 		info.limitLessTm.gameObject.SetActive(false);
 		info.dropItemObj = Scenes.Child(infoObj, "dropItem");
 		info.earnThingsPs = Scenes.Child<PackedSprite>(infoObj, "earnThings");
-		info.btnGoOnTra = Scenes.Button(infoObj, "btn_GoOn", 2, -5, 0).transform;
 		info.comtentTra = Scenes.Child(infoObj, "content").transform;
+		info.btnGoOnTra = Scenes.Button(info.comtentTra.gameObject, "btn_GoOn", 2, -5, 0).transform;
 		info.texFrameInPs = Scenes.Child<PackedSprite>(infoObj, "texFrameIn");
 		info.texFrameOutPs = Scenes.Child<PackedSprite>(infoObj, "texFrameOut");
 		info.texFrameOutPs.gameObject.AddComponent<BoxCollider>().enabled = false;
@@ -95,10 +97,13 @@ public class LevelEntryTests : GameTest
 		scroll.SetActive(false);
 		plane.hireLevel = Scenes.Number(scroll, "hireLevel");
 		plane.wordHireMechTrn = Scenes.Child(scroll, "word_HireMech").transform;
-		Scenes.Button(scroll, "btn_BeginBattle", -2, -3, 0);
+		Scenes.Button(Scenes.Child(Scenes.Child(scroll, "PlaneBox"), "man_PLaneBox"), "btn_BeginBattle", -2, -3, 0);
 		SlidePlane slide = plane.slidePlane = List(scroll, go);
 		plane.sliderBoxCol = slide.dragCol;
 		slide.slidePrefabObj = HireRow(slide.gameObject);
+		// the hire list 2.5 nearer the camera than the screen, so that its drag collider, moved 3 nearer by the helper's
+		// guide, is in front of the guide's shield (2 in front of the camera, the screen 6)
+		scroll.transform.localPosition = new Vector3(0, 0, -2.5f);
 		EngineLoop.AddAsset("LevelDetailPlane", go);
 		return go;
 	}
@@ -559,7 +564,7 @@ public class LevelEntryTests : GameTest
 
 	/// <summary>Main's camera, level plane, ring (its battle goblin returned), bars with the message box, and the map's pool
 	/// prefabs.</summary>
-	static GameObject MainMap(out LevelPlane plane)
+	internal static GameObject MainMap(out LevelPlane plane)
 	{
 		FriendNet.friendInfoDic.Clear();
 		Data.slStep = 0;
@@ -761,9 +766,9 @@ public class LevelEntryTests : GameTest
 	}
 
 	/// <summary>The hire list's battle button.</summary>
-	static void BeginBattle()
+	internal static void BeginBattle()
 	{
-		Scenes.Tap(LevelDetailPlane.self.scrollPlane.transform.FindChild("btn_BeginBattle").gameObject);
+		Scenes.Tap(LevelDetailPlane.self.scrollPlane.transform.FindChild("PlaneBox/man_PLaneBox/btn_BeginBattle").gameObject);
 	}
 
 	[Fact]

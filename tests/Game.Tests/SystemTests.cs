@@ -308,10 +308,12 @@ public class SystemTests : GameTest
 		EngineLoop.Step();
 		MechPreViewPlane handbook = setting.GetComponentInChildren<MechPreViewPlane>();
 		Assert.True(handbook.enabled);
-		// PreviewMechInfo: 1000, 1010, 1020, 1030 on one page
+		// PreviewMechInfo: 1000-1040 on the first page, 1050-1070 and the four-star 1093 on the second
 		PreViewPlane page = handbook.slidePlane.slideObjArr[0].GetComponent<PreViewPlane>();
 		Assert.Equal(1000, page.previewBoxArr[0].mechIdSave);
-		Assert.Equal(1030, page.previewBoxArr[3].mechIdSave);
+		Assert.Equal(1040, page.previewBoxArr[4].mechIdSave);
+		page = handbook.slidePlane.slideObjArr[1].GetComponent<PreViewPlane>();
+		Assert.Equal(1093, page.previewBoxArr[3].mechIdSave);
 		Assert.False(page.previewBoxArr[4].gameObject.activeSelf);
 
 		Scenes.TapControl(handbook.returnButton);

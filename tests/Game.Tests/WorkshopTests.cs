@@ -288,9 +288,68 @@ public class WorkshopTests : GameTest
 		Assert.Equal(20000, Data.gold);
 	}
 
+	/// <summary>The workshop (MachinePlane) opened as the hub's mech icon opens it, on its mech screen: the parts of its prefab
+	/// that screen reads (the mech's skeleton with one blank data asset per kind and star, icon, name, stars, properties, two
+	/// skill slots and the equipment slots), after its first frame.</summary>
+	static MachinePlane OpenWorkshop()
+	{
+		NumControlText.InitSceneObj();
+		GameObject go = new GameObject("MachinePlane");
+		go.SetActive(false);
+		MachinePlane plane = go.AddComponent<MachinePlane>();
+		plane.unloadArrMat = new Material[0];
+		plane.planeObjArr = new[] { Scenes.Child(go, "man_MachinePlane") };
+		plane.selectBarPsArr = plane.triggerMachinePsArr = new PackedSprite[0];
+		plane.slidePlane = Scenes.Slide(go);
+		plane.sellBtnObj = Scenes.Child(go, "btn_Sell");
+		plane.machine2ExplainObj = Scenes.Child(go, "machine2Explain");
+		plane.planeBoxPs = Scenes.Child<PlaneLocateManager>(go, "PlaneBox").gameObject.AddComponent<PackedSprite>();
+		plane.machineAnim = Scenes.Child<SkeletonAnimation>(go, "anim_MachineAnim");
+		plane.machineDataAssetArr = new SkeletonDataAsset[50];
+		for (int i = 0; i < 50; i++)
+		{
+			plane.machineDataAssetArr[i] = new SkeletonDataAsset();
+		}
+		plane.machinePs = Icon(go, "Machine");
+		plane.machineNamePs = Scenes.Child<PackedSprite>(go, "Name");
+		GameObject stars = Scenes.Child(go, "Stars");
+		plane.machineStarObjArr = new GameObject[5];
+		plane.machinePropertyTmArr = new TextMesh[5];
+		plane.machineEquipPsArr = new PackedSprite[3];
+		plane.machineEquipLvTmArr = new TextMesh[3];
+		for (int i = 0; i < 5; i++)
+		{
+			plane.machineStarObjArr[i] = Scenes.Child(stars, "Star" + i);
+			plane.machinePropertyTmArr[i] = Scenes.Child<TextMesh>(go, "Property" + i);
+			if (i < 3)
+			{
+				plane.machineEquipPsArr[i] = Icon(go, "Equip" + i);
+				plane.machineEquipLvTmArr[i] = Scenes.Child<TextMesh>(go, "EquipLv" + i);
+			}
+		}
+		plane.machineSkillNameTmArr = new[] { Scenes.Child<TextMesh>(go, "SkillName0"), Scenes.Child<TextMesh>(go, "SkillName1") };
+		plane.machineSkillExplainTmArr = new[] { Scenes.Child<TextMesh>(go, "SkillExplain0"), Scenes.Child<TextMesh>(go, "SkillExplain1") };
+		plane.machineSkillIconPsArr = new[] { Scenes.Child<PackedSprite>(go, "SkillIcon0"), Scenes.Child<PackedSprite>(go, "SkillIcon1") };
+		plane.machineSkillNtArr = new[] { Scenes.Number(go, "SkillNum0"), Scenes.Number(go, "SkillNum1") };
+		EngineLoop.AddAsset("MachinePlane", go);
+		PlaneHandle.InstantiatePlane(go, false, null);
+		EngineLoop.Step();
+		return MachinePlane.self;
+	}
+
+	/// <summary>An icon sprite with the level badge every icon holds.</summary>
+	static PackedSprite Icon(GameObject parent, string name)
+	{
+		PackedSprite icon = Scenes.Child<PackedSprite>(parent, name);
+		Scenes.Number(icon.gameObject, "num_Level");
+		return icon;
+	}
+
 	[Fact]
 	public void J24_EvolveWornMech()
 	{
+		// the worn mech at three stars and its top level (30, MechInfo's Exp[29])
+		server.State["Mech"] = new JsonArray(1012, 2900);
 		LogIn();
 		BuildRolePlane();
 		MechNet.currentStrengObjInfo = MechNet.currentMechInfo;
@@ -298,13 +357,22 @@ public class WorkshopTests : GameTest
 
 		MechNet.EvolutionObj();
 
-		Run(() => MechNet.currentMechInfo.id == 1011);
+		Run(() => MechNet.currentMechInfo.id == 1013);
 		Assert.Equal(1, (int)Scenes.LastSent(server, 4, 1)["Type"]);
 		Assert.Same(MechNet.currentMechInfo, MechNet.evoltuionAfterObj);
 		Assert.Null(MechNet.currentStrengObjInfo);
 		Assert.DoesNotContain(MechNet.objInfoList, o => o.id == 3001);
 		Assert.Equal(20000 - 500, Data.gold);
 		Assert.True(PlaneManager.isCanTouch);
+		Assert.Equal(4, MechNet.currentMechInfo.star);
+
+		// the workshop shows the four-star mech (appearance 1013) with its two skills, the turbo one shown from star level 3
+		MachinePlane workshop = OpenWorkshop();
+		Assert.Equal("LV: 1 / 40", workshop.machinePropertyTmArr[0].text);
+		Assert.Equal(new[] { "Blade walker IV skill 1", "Blade walker IV skill 2" }, workshop.machineSkillNameTmArr.Select(tm => tm.text));
+		Assert.Equal("Skill 2 of the blade walker IV", workshop.machineSkillExplainTmArr[1].text);
+		Assert.True(workshop.machineSkillNameTmArr[1].gameObject.activeSelf);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
