@@ -132,12 +132,9 @@ public class StartTests : GameTest
 			ring.goblinPsArr = new[] { Scenes.Child<PackedSprite>(ring.gameObject, "tex_BattleGoblin"), goblin.AddComponent<PackedSprite>() };
 			ring.clickChallengeSou = ring.audio;
 			ring.challengePrefabObj = LevelEntryTests.ChallengePrefab();
-			// the challenge list's drag collider on the list itself: the guide moves it 4 toward the camera, in front of the
-			// guide's touch shield, while a bar is to be chosen
-			SlidePlane bars = ring.challengePrefabObj.GetComponent<ChallengePlane>().slidePlane;
-			bars.dragCol = bars.gameObject.AddComponent<BoxCollider>();
-			bars.dragCol.size = new Vector3(40, 40, 1);
-			bars.dragCol.center = new Vector3(0, 0, -1);
+			// the bar list's drag collider 2 nearer the camera, so that once the guide moves it 4 nearer, while a bar is to
+			// be chosen, it is in front of the guide's touch shield
+			ring.challengePrefabObj.GetComponent<ChallengePlane>().slidePlane.dragCol.center = new Vector3(0, 0, -1);
 		};
 		StartGame();
 		GuideChallenge guide = GuideManager.self.gc;
