@@ -3,7 +3,7 @@
 // (J35), challenge mode (J34) and the legacy world map (J44). The screens come from prefabs and scenes that are engine
 // assets and are not written: the helpers build the objects those hold, with the project's own components and the
 // inspector fields the tested path reads. The tests stop once "Level" (or, from the prologue and the world map,
-// "Main") is loaded.
+// "Main") is loaded, but for the challenges, played on for four waves in the battle's scene (LevelScene).
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -475,13 +475,14 @@ public class LevelEntryTests : GameTest
 	}
 
 	[Fact]
-	public void J34_NormalChallengeFromRankPlaneSendsBeginChallengeAndLoadsLevel()
+	public void J34_NormalChallengeFromRankPlaneSendsBeginChallengeAndPlaysItsWaves()
 	{
 		// unranked in the world, so no reward window opens over the rank screen
 		server.State["WorldRank"] = 0;
 		LogIn();
 		FriendNet.friendInfoDic.Clear();
 		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
+		Scenes.BattleBootObjects();
 		Scenes.MainCamera();
 		PlaneHandle.InstantiatePlane(ChallengePrefab(), false, null);
 		Run(() => RankPlane.self != null && ChallengePlane.self != null);
@@ -492,50 +493,69 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(ChallengeKind.NORMAL, ChallengeNet.challengeKind);
 		Assert.False(RankPlane.self.gameObject.activeSelf);
 
-		// the first bar, then the start button it shows
-		GameObject bar = plane.slidePlane.slideObjArr[0];
+		// the third bar, then the start button it shows
+		GameObject bar = plane.slidePlane.slideObjArr[2];
 		Scenes.Tap(bar, plane.slidePlane.slideCam);
-		Assert.Equal(0, ChallengePlane.nowSelectLevel);
+		Assert.Equal(2, ChallengePlane.nowSelectLevel);
 		Assert.True(plane.startChallengeBtnObj.activeSelf);
 		Assert.False(plane.sweepBtnObj.activeSelf);
 
 		Scenes.Tap(plane.startChallengeBtnObj);
 		// the hire screen opens for the bar's level; with no friend to hire it starts the challenge at once
-		Assert.Equal(1011, SelectLevel.li.id);
+		Assert.Equal(3011, SelectLevel.li.id);
 		Assert.NotNull(LevelDetailPlane.self);
 		Run(() => Application.loadedLevelName == "Level");
 
 		JsonObject sent = Scenes.LastSent(server, 8, 0);
-		Assert.Equal(1011, (int)sent["Chl_id"]);
+		Assert.Equal(3011, (int)sent["Chl_id"]);
 		Assert.False(sent.ContainsKey("Employ_id"));
 		Assert.True(Data.isChallengeMode);
 		Assert.Equal(50, PhysicalPowerNet.PhysicalPower);
 		Assert.False(ChallengeNet.isSkip);
+		PlayChallengeTo(4, 3011);
+	}
+
+	/// <summary>The challenge's battle: each wave started by its button as it shows, until wave last has begun; the client
+	/// saves each wave on the server as it starts it (set_challenge).</summary>
+	void PlayChallengeTo(int last, int id)
+	{
+		while (Director.curWaveNum <= last)
+		{
+			Run(() => Director.instance != null && Director.instance.isShowPreButton);
+			Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
+			EngineLoop.Step();
+		}
+		Run(() => ChallengeNet.highWaveArr[SelectLevel.li.bigLevel - 1] == last);
+		Assert.Equal(new[] { id, last }, Scenes.Ints(Scenes.LastSent(server, 8, 1)["Info"]).Take(2));
+		Assert.True(Global.monsterNumOnGrand > 0);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
-	public void J34_HellSweepSendsTheIdNegatedAndStartsAtTheBestWave()
+	public void J34_HellSweepSendsTheIdNegatedAndPlaysOnFromTheBestWave()
 	{
-		// the hell stages' wave and point pairs follow the 8 normal ones
+		// the hell stages' wave and point pairs follow the 8 normal ones: the seventh's
 		JsonArray waves = server.State["Chl_wave"].AsArray();
-		waves[16] = 25;
-		waves[17] = 900;
+		waves[28] = 25;
+		waves[29] = 900;
 		LogIn();
+		NumControlText.InitSceneObj();
+		Scenes.BattleBootObjects();
 		Scenes.MainCamera();
 		ChallengeNet.challengeKind = ChallengeKind.HELL;
 		ChallengeNet.employFriendInfo = null;
-		ChallengePlane.nowSelectLevel = 0;
+		ChallengePlane.nowSelectLevel = 6;
 
 		ChallengeNet.SkipChallenge(ChallengePlane.nowSelectLevel);
 		Run(() => Application.loadedLevelName == "Level");
 
-		Assert.Equal(-1011, (int)Scenes.LastSent(server, 8, 2)["Chl_id"]);
-		Assert.Equal(1011, SelectLevel.li.id);
+		Assert.Equal(-7011, (int)Scenes.LastSent(server, 8, 2)["Chl_id"]);
+		Assert.Equal(7011, SelectLevel.li.id);
 		Assert.NotNull(SelectLevel.li.hellInfo);
 		Assert.True(ChallengeNet.isSkip);
 		Assert.Equal(25, Director.curWaveNum);
 		Assert.Equal(900, ChallengeNet.monsterPoint);
+		PlayChallengeTo(28, -7011);
 	}
 
 	[Fact]
