@@ -486,8 +486,44 @@ public class BattleTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	/// <summary>The monster images of the tips on the board.</summary>
+	static List<string> TipImages()
+	{
+		List<string> images = new List<string>();
+		foreach (Tip tip in Object.FindObjectsOfType(typeof(Tip)))
+		{
+			foreach (SimpleSprite image in tip.GetComponentsInChildren<SimpleSprite>())
+			{
+				images.Add(image.renderer.material.mainTexture.name);
+			}
+		}
+		return images;
+	}
+
 	[Fact]
-	public void J12_EveryLevelTheListsOfferHasItsWavesAndItsThreeStarReward()
+	public void J12_Level1010sBossComesWithItsTipOnceAndItsKillGivesTheBossGear()
+	{
+		EnterLevel(() => Scenes.LoadLevel(1010));
+		Run(() => Director.instance.isShowPreButton);
+		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
+		// the boss the level's detail names follows the wave's five TuFu, with its tip on the board
+		MonsterOne boss = null;
+		Run(() => (boss = (MonsterOne)System.Array.Find(Object.FindObjectsOfType(typeof(MonsterOne)), m => m.name == "DaShaGuai")) != null);
+		Run(() => TipImages().Contains("DaShaGuai_Image_Right"));
+		// another one brings no second tip
+		Director.instance.CreateMonster("1_DaShaGuai", Global.instance.GetPathName(1, 0));
+		EngineLoop.RunUntil(() => false, 1f);
+		Assert.Single(TipImages(), "DaShaGuai_Image_Right");
+
+		// its last hit (as a tower's arrow gives it) pays its gear and the boss's
+		int gear = Data.gear;
+		Assert.True(boss.ApplyDamage(boss.curHP, DamageType.pureDamage, DieStyle.dogmeat));
+		Assert.Equal(gear + boss.monsterGear + ConfigInfo.monsterGearNumber, Data.gear);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J12_EveryLevelTheListsOfferHasItsWavesWithItsBossesAndItsThreeStarReward()
 	{
 		// as Startup.Awake does before anything reads a file
 		StaticFunctions.InitCacheUrl();
@@ -496,9 +532,11 @@ public class BattleTests : GameTest
 		{
 			foreach (LevelInfo level in hell ? SelectLevel.levelList_hell : SelectLevel.levelList)
 			{
-				// the wave file Global.LoadWaves reads; the prologue (0) and the eleventh level have no detail plane
+				// the wave file Global.LoadWaves reads, with the bosses the detail plane names; the prologue (0) and the
+				// eleventh level have no detail plane
 				string waves = StaticFunctions.ReadText((hell ? "wavehell_" : "wave_") + level.bigLevel + "_" + level.smallLevel + ".txt");
-				if (waves == null || level.smallLevel % 11 != 0 && level.threeStarExp == 0)
+				if (waves == null || level.smallLevel % 11 != 0 && level.threeStarExp == 0
+					|| level.bossNames != null && !System.Array.TrueForAll(level.bossNames, boss => waves.Contains("_" + boss + ";")))
 				{
 					missing.Add(hell ? -level.id : level.id);
 				}

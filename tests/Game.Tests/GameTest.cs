@@ -23,8 +23,10 @@ public abstract class GameTest : IDisposable
 		NetworkRoutine.hasCompleteConnect = false;
 		Data.whichStep = default(SCENE);
 		PlaneManager.isCanTouch = true;
-		// a bundle download the last test's end cut off would hold back this test's download of that bundle
+		// a bundle download the last test's end cut off would hold back this test's download of that bundle, and a bundle it
+		// loaded would be there at once (a monster shown for display only takes its layer before it is marked so)
 		((List<string>)typeof(AssetBundleManager).GetField("listLoading", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		((Dictionary<string, AssetBundle>)typeof(AssetBundleManager).GetField("dictAssetBundleRefs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataDir);
 		server = new GameServer(0, 0, Path.Combine(AppContext.BaseDirectory, "player.json"));
