@@ -614,6 +614,8 @@ public class BattleTests : GameTest
 		{
 			foreach (LevelInfo level in hell ? SelectLevel.levelList_hell : SelectLevel.levelList)
 			{
+				// hell mode's pages above 4 show their flags closed (LevelPlane.cs:257); their challenge is offered
+				if (hell && level.bigLevel > 4 && level.smallLevel < 11) continue;
 				// the wave file Global.LoadWaves reads, with the bosses the detail plane names; the prologue (0) and the
 				// eleventh level have no detail plane
 				string waves = StaticFunctions.ReadText((hell ? "wavehell_" : "wave_") + level.bigLevel + "_" + level.smallLevel + ".txt");

@@ -424,6 +424,13 @@ public class LevelEntryTests : GameTest
 		Assert.Equal("levelselect2", plane.curMap.renderer.sharedMaterial.mainTexture.name);
 		Assert.True(LevelPlane.isHellMode);
 		Assert.Equal(new[] { true, false, false, false, false, false, false, false, false, false }, OpenFlags(plane));
+		// right on to page 5, which hell mode shows with all its flags closed (LevelPlane.cs:257)
+		for (int page = 3; page <= 5; page++)
+		{
+			Scenes.TapControl(plane.buttonRight);
+			Run(() => !plane.isMoving && plane.curLevel == page);
+		}
+		Assert.Equal(Enumerable.Repeat(false, 10), OpenFlags(plane));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
