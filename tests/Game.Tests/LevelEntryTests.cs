@@ -261,9 +261,10 @@ public class LevelEntryTests : GameTest
 		Run(() => GameObject.Find("Arrow(Clone)") != null);
 		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
 
-		// the fourth kill of wave 1 brings the combine step while monsters are still on the ground
+		// the fourth kill of wave 1 brings the combine step while monsters are still on the ground (two towers may kill in
+		// the same frame, before the guide's Update sees the fourth)
 		Run(() => Global.combineTowerAction != null && prologue.tapAction != null, 120f);
-		Assert.Equal(4, prologue.diedMonsterNumber);
+		Assert.True(prologue.diedMonsterNumber >= 4);
 		Assert.True(Global.monsterNumOnGrand > 0);
 		Scenes.TapScreen(Camera.main.WorldToScreenPoint(PlaneGrid.gridPos[25]));
 		Assert.Equal(new[] { 25 }, Global.placedTower.Keys);
