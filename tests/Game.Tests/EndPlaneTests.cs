@@ -87,7 +87,8 @@ public class EndPlaneTests : GameTest
 			plane.starEffectParArr[i] = Scenes.Child<ParticleSystem>(victory, "starEffect" + i);
 			plane.objEffectParArr[i] = Scenes.Child<ParticleSystem>(victory, "objEffect" + i);
 		}
-		plane.threeStarObj = Scenes.Child(victory, "threeStar");
+		plane.threeStarObj = Animated(victory, "threeStar").gameObject;
+		plane.threeStarEffectPar = Scenes.Child<ParticleSystem>(victory, "threeStarEffect");
 		plane.openInfoObj = Panel(victory, "openInfo");
 		// a feature's unlock: its icon, the icon's effect, its words and where the icon flies to
 		plane.openIconPs = Animated(plane.openInfoObj, "openIcon");
@@ -234,6 +235,8 @@ public class EndPlaneTests : GameTest
 		// then the icon flies to its place on the screen
 		Run(() => plane.openIconPs.transform.position == plane.openIconPosTra.position);
 		Assert.False(plane.openIconEffectPar.gameObject.activeSelf);
+		// then the level's first three stars
+		Run(() => plane.threeStarObj.activeSelf);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
