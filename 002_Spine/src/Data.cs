@@ -121,7 +121,8 @@ public static class Data
 
 	/// <summary>
 	/// Builds the player's own Momo info from the native user JSON and, when it names a user,
-	/// logs in as that user and takes its name and puts it on the player's own friend card.
+	/// logs in as that user and takes its name and puts it on the player's own friend card, and asks
+	/// the SDK for the user's Momo friends.
 	/// </summary>
 	public static void InitMyUserInfo(string userJson)
 	{
@@ -131,6 +132,7 @@ public static class Data
 			NetworkRoutine.info.User_id = myMomoInfo.id;
 			playerNameStr = myMomoInfo.name;
 			FriendNet.InitSelMomoInfo(myMomoInfo);
+			MomoMsgManager.MomoGetFriendList(MomoMsgManager.MDKAuthType.MDKAuthTypeAuthorized, msg => AddMomoInfo(msg, FriendType.MomoFriend));
 		}
 	}
 

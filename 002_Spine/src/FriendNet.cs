@@ -430,28 +430,7 @@ public class FriendNet {
 		switch (res){
 		case ResultInfo.SUCCEED:
 			FloatMessage.Instance.PlayFloatMessage(Localization.instance.Get("AcceptFriendRequestSuccess"));
-			// Info maps user id to game info. For a known id, MomoFriend becomes MomoGameFriend,
-			// any other type becomes GameFriend, and the game info is replaced. A new id goes into
-			// both dictionaries as the same object, and the rest of its info is fetched
-			// asynchronously.
-			MiniJSON2.JSON user_info = jsonInfo.fields ["Info"] as MiniJSON2.JSON;
-			foreach(KeyValuePair<string,object> k in user_info.fields){
-				FriendCardInfo newacceptInfo = new FriendCardInfo();
-				newacceptInfo.gameUserInfo = new GameUserInfo(k.Value as MiniJSON2.JSON);
-				newacceptInfo.friendType = FriendType.GameFriend;
-				if(FriendNet.friendInfoDic.ContainsKey(k.Key)){
-					if(FriendNet.friendInfoDic[k.Key].friendType == FriendType.MomoFriend){
-						FriendNet.friendInfoDic[k.Key].friendType = FriendType.MomoGameFriend;
-					}else{
-						FriendNet.friendInfoDic[k.Key].friendType = FriendType.GameFriend;
-					}
-					FriendNet.friendInfoDic[k.Key].gameUserInfo = newacceptInfo.gameUserInfo;
-				}else{
-                    FriendNet.friendInfoDic.Add(k.Key, newacceptInfo);
-                    FriendNet.friendInfoHireDic.Add(k.Key, newacceptInfo);
-					MomoMsgManager.MomoGetUserInfo(k.Key,Data.AddMomoInfoOfGameFriend);
-				}
-			}
+			AddGameFriends(jsonInfo.fields ["Info"] as MiniJSON2.JSON);
             // Decrements once per successful reply, however many entries Info holds.
             Data.FriendRequestMsgNum--;
             if(acceptOrRejectFriendRequestCallback != null)
@@ -468,6 +447,32 @@ public class FriendNet {
 		default:
 			FloatMessage.Instance.PlayFloatMessage(res.ToString());
 			break;
+		}
+	}
+	/// <summary>
+	/// Info maps user id to game info. For a known id, MomoFriend becomes MomoGameFriend,
+	/// any other type becomes GameFriend, and the game info is replaced. A new id goes into
+	/// both dictionaries as the same object, and the rest of its info is fetched
+	/// asynchronously.
+	/// </summary>
+	static void AddGameFriends(MiniJSON2.JSON user_info)
+	{
+		foreach(KeyValuePair<string,object> k in user_info.fields){
+			FriendCardInfo newacceptInfo = new FriendCardInfo();
+			newacceptInfo.gameUserInfo = new GameUserInfo(k.Value as MiniJSON2.JSON);
+			newacceptInfo.friendType = FriendType.GameFriend;
+			if(FriendNet.friendInfoDic.ContainsKey(k.Key)){
+				if(FriendNet.friendInfoDic[k.Key].friendType == FriendType.MomoFriend){
+					FriendNet.friendInfoDic[k.Key].friendType = FriendType.MomoGameFriend;
+				}else{
+					FriendNet.friendInfoDic[k.Key].friendType = FriendType.GameFriend;
+				}
+				FriendNet.friendInfoDic[k.Key].gameUserInfo = newacceptInfo.gameUserInfo;
+			}else{
+				FriendNet.friendInfoDic.Add(k.Key, newacceptInfo);
+				FriendNet.friendInfoHireDic.Add(k.Key, newacceptInfo);
+				MomoMsgManager.MomoGetUserInfo(k.Key,Data.AddMomoInfoOfGameFriend);
+			}
 		}
 	}
 	#endregion
@@ -586,7 +591,6 @@ public class FriendNet {
 	
 	public static void LoadFriendList_CallBack(string ret)
 	{
-		// The reply body is not parsed; success only runs the handler.
 		PlaneManager.isCanTouch = true;
 		MiniJSON2.JSON jsonInfo = StaticFunctions.GetJsonInfo(ret);
 		ResultInfo res = (ResultInfo)jsonInfo.ToInt("Result");
@@ -595,7 +599,7 @@ public class FriendNet {
 			switch (res)
 			{
 			case ResultInfo.SUCCEED:
-				
+				AddGameFriends(jsonInfo.fields ["Info"] as MiniJSON2.JSON);
 				if (useSuccessFunction != null)
 				{
 					useSuccessFunction();

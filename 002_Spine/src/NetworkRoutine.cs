@@ -191,6 +191,8 @@ public class NetworkRoutine
 		FraudCheckText.SetFraudCheck(js.ToInt("FraudCheck"));
 		GuideManager.guideState = js.ToInt("Guide_state");
 		FunctionOpen.unlockState = js.ToInt("Unlock_state");
+		// the reply does not hold the friends: they come with the friend list
+		FriendNet.LoadFriendList();
 
 		isInited = true;
 		hasCompleteConnect = true;

@@ -24,6 +24,8 @@ public abstract class GameTest : IDisposable
 		Data.whichStep = default(SCENE);
 		PlaneManager.isCanTouch = true;
 		RolePlane.hasShowAnn = false;
+		FriendNet.friendInfoDic.Clear();
+		FriendNet.friendInfoHireDic.Clear();
 		// a bundle download the last test's end cut off would hold back this test's download of that bundle, and a bundle it
 		// loaded would be there at once (a monster shown for display only takes its layer before it is marked so)
 		((List<string>)typeof(AssetBundleManager).GetField("listLoading", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
@@ -45,7 +47,7 @@ public abstract class GameTest : IDisposable
 		Run(() => Application.loadedLevelName == "Main");
 	}
 
-	/// <summary>Logged in without the scenes: NetTransport on an object and NetworkRoutine's log-in against the server.</summary>
+	/// <summary>Logged in without the scenes: NetTransport on an object and NetworkRoutine's log-in against the server, with its friend list.</summary>
 	protected void LogIn()
 	{
 		StaticFunctions.InitPhotoUrl();
@@ -56,7 +58,8 @@ public abstract class GameTest : IDisposable
 		NetworkRoutine.info.Server_address = "127.0.0.1";
 		NetworkRoutine.info.Server_port = server.TcpPort;
 		NetworkRoutine.ConnectToServer();
-		Run(NetworkRoutine.HasCompleteConnect);
+		// and the friend list the log-in asks for last: touch comes back with its reply
+		Run(() => NetworkRoutine.HasCompleteConnect() && PlaneManager.isCanTouch);
 	}
 
 	protected static void Run(Func<bool> condition, float seconds = 30f)

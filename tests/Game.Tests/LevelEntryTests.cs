@@ -777,7 +777,7 @@ public class LevelEntryTests : GameTest
 	}
 
 	/// <summary>"Main"'s camera, guides, sounds and level-select screen.</summary>
-	static void MainMap()
+	internal static void MainMap()
 	{
 		Scenes.MainCamera();
 		new GameObject("GuideManager").AddComponent<GuideManager>();

@@ -91,7 +91,7 @@ public class MissionPowerTests : GameTest
 
 		MissionNet.GetTaskReward(17001, () => rewarded = true);
 
-		Run(() => server.Requests.Count == 2 && PlaneManager.isCanTouch);
+		Run(() => server.Requests.Count == 3 && PlaneManager.isCanTouch);
 		Assert.False(rewarded);
 		Assert.Equal(20000, Data.gold);
 		Assert.Equal(MissionDoneType.NotSatisfied, MissionNet.missionInfoDic[17001].type);

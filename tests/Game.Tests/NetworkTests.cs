@@ -96,7 +96,7 @@ public class NetworkTests : GameTest
 		StrengNet.BuyGnome();
 
 		Run(() => StrengNet.buyGnomeNum == 1);
-		Assert.Equal(new[] { (4, 9), (3, 2) }, server.Requests.Skip(1).Select(r => (r.mid, r.aid)).ToArray());
+		Assert.Equal(new[] { (4, 9), (3, 2) }, server.Requests.Skip(2).Select(r => (r.mid, r.aid)).ToArray());
 	}
 
 	[Fact]
@@ -107,7 +107,7 @@ public class NetworkTests : GameTest
 		// a worker queue that does not exist: the server answers BAD_PARAM
 		StrengNet.AccelerateStreng(5);
 
-		Run(() => server.Requests.Count == 2 && PlaneManager.isCanTouch);
+		Run(() => server.Requests.Count == 3 && PlaneManager.isCanTouch);
 		Assert.Equal(500, Data.gem);
 		Assert.Equal(new[] { 0, 0 }, StrengNet.gnomeTimeArr);
 	}

@@ -425,6 +425,41 @@ public class SocialTests : GameTest
 		Assert.Equal(GlobalTextInfo.GetGlobalText(2), RolePlane.self.tipsTm.text);
 	}
 
+	/// <summary>The rows of a friend list of the friend screen.</summary>
+	static FriendListItem[] Shown<T>() where T : InfiniteListPopulator
+	{
+		T list = List<T>(FriendRow().gameObject);
+		EngineLoop.Step();
+		return Rows<FriendListItem>(list);
+	}
+
+	[Fact]
+	public void J25_TheServersFriendsShowFromTheLogInInTheFriendAndHireLists()
+	{
+		// two friends in the server's state, with their mechs and challenge scores; past the guides
+		server.State["Guide_state"] = 0x1fff;
+		server.State["Friends"] = JsonNode.Parse("{\"G:00000002\": {\"1\": [1010, 0], \"2\": [0, 0, 90, 0, 0, 0, 0, 0]}, \"G:00000003\": {\"1\": [1030, 0], \"2\": [0, 0, 250, 0, 0, 0, 0, 0]}}");
+		momo = new GameObject("MomoMsgManager");
+		momo.AddComponent<MomoMsgManager>();
+		LogIn();
+		// the SDK answers with the profiles of the friends the game asks it for
+		momo.SendMessage("_MomoGetUserInfoSuccessCallback", "{\"Id\":\"G:00000002\",\"Name\":\"Two\"}");
+		momo.SendMessage("_MomoGetUserInfoSuccessCallback", "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}");
+
+		FriendListItem[] game = Shown<GameFriendInfiniteListPopulator>();
+		Assert.Equal(new[] { "Two", "Three" }, game.Select(r => r.lb_Name.text));
+		Assert.Equal(new[] { "1010", "1030_1031_1032" }, game.Select(r => r.tex_Hero.spriteName));
+		Assert.Equal(new[] { "90", "250" }, game.Select(r => r.lb_sumChallengeScore.text));
+
+		// level 1-5's "Go on" opens the hire list with both
+		LevelPlane.isHellMode = false;
+		LevelEntryTests.MainMap();
+		LevelDetailPlane detail = LevelEntryTests.OpenLevelDetail(1005);
+		Scenes.Tap(detail.levelDetailInfo.btnGoOnTra.gameObject);
+		Assert.Equal(new[] { "G:00000002", "G:00000003" }, detail.slidePlane.slideObjArr.Select(o => o.GetComponent<HireMechPLane>().friendInfoSave.momoUserInfo.id).OrderBy(id => id));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	[Fact]
 	public void J25_AcceptedFriendsAndTheSdksFriendShowInTheFriendListsWithTheirCards()
 	{
@@ -434,8 +469,8 @@ public class SocialTests : GameTest
 		server.State["Players"]["G:00000004"] = JsonNode.Parse("{\"1\": [1030, 0], \"2\": [0, 0, 250, 0, 0, 0, 0, 0]}");
 		FriendRequestsListPopulator requests;
 		FriendRequestsShown(out requests, "{\"Id\":\"G:00000003\",\"Name\":\"Three\"};{\"Id\":\"G:00000004\",\"Name\":\"Four\"}");
-		// the SDK's list of the player's Momo friends, G:00000003 (the game's code never asks for it: Data.AddMomoInfo keeps it)
-		MomoMsgManager.MomoGetFriendList(MomoMsgManager.MDKAuthType.MDKAuthTypeAuthorized, msg => Data.AddMomoInfo(msg, FriendType.MomoFriend));
+		// the SDK's log-in names the user, and the game asks it for the user's Momo friends: it answers G:00000003
+		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
 		momo.SendMessage("MomoSuccessFunction", "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}");
 
 		// both accepted; the SDK answers with the profile of the new friend the game asks it for
@@ -445,12 +480,6 @@ public class SocialTests : GameTest
 		Run(() => Data.FriendRequestMsgNum == 0);
 		momo.SendMessage("_MomoGetUserInfoSuccessCallback", "{\"Id\":\"G:00000004\",\"Name\":\"Four\"}");
 
-		FriendListItem[] Shown<T>() where T : InfiniteListPopulator
-		{
-			T list = List<T>(FriendRow().gameObject);
-			EngineLoop.Step();
-			return Rows<FriendListItem>(list);
-		}
 		FriendListItem[] game = Shown<GameFriendInfiniteListPopulator>();
 		Assert.Equal(new[] { "Three", "Four" }, game.Select(r => r.lb_Name.text));
 		Assert.Equal(new[] { "1020", "1030_1031_1032" }, game.Select(r => r.tex_Hero.spriteName));
