@@ -229,6 +229,17 @@ namespace UnityEngine
 			}
 		}
 		public void AddClip(AnimationClip clip, string newName) { this[newName].length = clip.length; }
+		// a clone's states: its original's clips, none of them playing
+		internal void CopyStates(Animation original)
+		{
+			foreach (AnimationState s in original.states.Values)
+			{
+				AnimationState copy = this[s.name];
+				copy.length = s.length;
+				copy.wrapMode = s.wrapMode;
+				copy.speed = s.speed;
+			}
+		}
 		public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.isPlaying) return true; return false; } }
 		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.isPlaying; }
 		public bool Play() { return Play(states.Count > 0 ? new List<string>(states.Keys)[0] : (gameObject.name)); }

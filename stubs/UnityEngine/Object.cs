@@ -75,6 +75,8 @@ namespace UnityEngine
 			GameObject root = CloneTree(src, null, map);
 			foreach (var pair in new List<KeyValuePair<object, object>>(map))
 				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
+			foreach (var pair in map)
+				if (pair.Key is Animation) ((Animation)pair.Value).CopyStates((Animation)pair.Key);
 			root.name = src.name + "(Clone)";
 			if (place)
 			{

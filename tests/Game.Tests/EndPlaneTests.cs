@@ -92,6 +92,7 @@ public class EndPlaneTests : GameTest
 		plane.openInfoObj = Panel(victory, "openInfo");
 		// a feature's unlock: its icon, the icon's effect, its words and where the icon flies to
 		plane.openIconPs = Animated(plane.openInfoObj, "openIcon");
+		plane.openIconPs.animation.AddClip(new AnimationClip { length = 1f }, "openIcon");
 		plane.openIconEffectPar = Scenes.Child<ParticleSystem>(plane.openInfoObj, "openIconEffect");
 		plane.openTitleTm = Scenes.Child<TextMesh>(plane.openInfoObj, "openTitle");
 		plane.openExplainTm = Scenes.Child<TextMesh>(plane.openInfoObj, "openExplain");
@@ -232,7 +233,10 @@ public class EndPlaneTests : GameTest
 		Assert.Equal(GlobalTextInfo.GetGlobalText(604), plane.openTitleTm.text);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(605), plane.openExplainTm.text);
 		Assert.Equal(1, PlayerPrefs.GetInt("Open2"));
-		// then the icon flies to its place on the screen
+		// the clone's icon runs the prefab's 1 s clip, then the icon flies to its place on the screen
+		Assert.True(plane.openIconPs.animation.isPlaying);
+		Run(() => !plane.openIconPs.animation.isPlaying);
+		Assert.NotEqual(plane.openIconPosTra.position, plane.openIconPs.transform.position);
 		Run(() => plane.openIconPs.transform.position == plane.openIconPosTra.position);
 		Assert.False(plane.openIconEffectPar.gameObject.activeSelf);
 		// then the level's first three stars
