@@ -498,7 +498,7 @@ public class MonsterOne : Monster
         int storeLevel = ChallengePlane.GetStoreLevel(ChallengePropName.SOUL_STONE);
         if (storeLevel > 0)
         {
-            value = ChallengeInfo.info.prop3[storeLevel - 1].propertyValue;
+            value = ChallengeInfo.info.prop4[storeLevel - 1].propertyValue;
             value /= 100f;
         }
         return value;

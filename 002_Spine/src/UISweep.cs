@@ -132,13 +132,15 @@ public class UISweep : MonoBehaviour
     }
 
     /// <summary>
-    /// Reply of the sweep: the player's power, gems, gold and exp after it.
+    /// Reply of the sweep: the player's power, gems, gold and exp after it, and for a level with a
+    /// daily limit its runs left. A refused sweep (too little power, too few runs) only opens its box.
     /// </summary>
     public static void SweepLevel_CallBack(string ret)
     {
         NetworkRoutine.CompleteOneTask();
         MiniJSON2.JSON js = StaticFunctions.GetJsonInfo(ret);
-        if (!BoxPlane.HasErrorPlane((ResultInfo)js.ToInt("Result")))
+        ResultInfo result = (ResultInfo)js.ToInt("Result");
+        if (!BoxPlane.HasErrorPlane(result) && result == ResultInfo.SUCCEED)
         {
             PhysicalPowerNet.PhysicalPower = js.ToInt("Phy_power");
             Data.gem = js.ToInt("Crystal");
@@ -146,6 +148,11 @@ public class UISweep : MonoBehaviour
             Data.playerTotalExp = js.ToInt("Exp");
             Data.SetPlayerLevel(Data.playerTotalExp);
             RolePlane.UpdateBaseInfo();
+            if (js.fields.ContainsKey("Level_num"))
+            {
+                SweepInfo.SweepLevel.dayTimesLimit = js.ToInt("Level_num");
+                Data.levelTimeLimitInfo[SweepInfo.SweepLevel.id] = SweepInfo.SweepLevel.dayTimesLimit;
+            }
         }
     }
 

@@ -350,6 +350,8 @@ public class GameServer
 			Add("Exp", gain[0] * n);
 			Add("Gold", gain[1] * n);
 			Copy(r, "Phy_power", "Crystal", "Gold", "Exp");
+			// a limited level's runs left, as a won end_pve answers them
+			if (RunsLeft(S(q["Level"])) >= 0) r["Level_num"] = RunsLeft(S(q["Level"]));
 			return 0;
 		});
 		On(2, 9, (q, r) =>
@@ -784,7 +786,7 @@ public class GameServer
 		});
 		On(8, 2, (q, r) =>
 		{
-			int err = Spend("Phy_power", 10, PHYSICALPOWER_NOT_ENOUGH);
+			int err = Spend("Phy_power", 20, PHYSICALPOWER_NOT_ENOUGH);
 			if (err != 0) return err;
 			int at = ChallengeIndex(N(q["Chl_id"]));
 			int[] waves = ChallengeWaves();

@@ -46,7 +46,7 @@ public class LevelEntryTests : GameTest
 	/// the side); the list's drag collider, on the list itself as the guides move it, fills the main camera's view behind
 	/// the buttons.
 	/// </summary>
-	static SlidePlane List(GameObject parent, GameObject camParent)
+	internal static SlidePlane List(GameObject parent, GameObject camParent)
 	{
 		SlidePlane slide = Scenes.Slide(parent);
 		slide.unloadArrMat = new Material[0];
@@ -492,6 +492,8 @@ public class LevelEntryTests : GameTest
 	{
 		// unranked in the world, so no reward window opens over the rank screen
 		server.State["WorldRank"] = 0;
+		// the fourth normal challenge's best wave 30: the soul stone's third level, and no other stone
+		server.State["Chl_wave"][6] = 30;
 		LogIn();
 		FriendNet.friendInfoDic.Clear();
 		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
@@ -525,7 +527,22 @@ public class LevelEntryTests : GameTest
 		Assert.True(Data.isChallengeMode);
 		Assert.Equal(50, PhysicalPowerNet.PhysicalPower);
 		Assert.False(ChallengeNet.isSkip);
-		PlayChallengeTo(4, 3011);
+		// the soul stone's third level, here apart from the frost stone's (both 6 in the shipped file)
+		ChallengePropProperty soul = ChallengeInfo.info.prop4[2];
+		float shipped = soul.propertyValue;
+		soul.propertyValue = 30f;
+		try
+		{
+			PlayChallengeTo(4, 3011);
+		}
+		finally
+		{
+			soul.propertyValue = shipped;
+		}
+		// cuts a monster's magic defense by its value; its defense is the table's
+		MonsterOne monster = (MonsterOne)Object.FindObjectsOfType(typeof(MonsterOne))[0];
+		Assert.Equal(monster.md.magicDefense * 0.7f, monster.magicDefense, 4);
+		Assert.Equal(monster.md.defense, monster.defense);
 	}
 
 	/// <summary>The challenge's battle: each wave started by its button as it shows, until wave last has begun; the client
@@ -558,9 +575,19 @@ public class LevelEntryTests : GameTest
 		ChallengeNet.challengeKind = ChallengeKind.HELL;
 		ChallengeNet.employFriendInfo = null;
 		ChallengePlane.nowSelectLevel = 6;
+		BoxPlane box = BuildBoxPlane();
 
+		// a sweep takes 20 power (ChallengeNet counts it so): 19 is refused with the offer to buy
+		server.State["Phy_power"] = 19;
+		ChallengeNet.SkipChallenge(ChallengePlane.nowSelectLevel);
+		Run(() => box.gameObject.activeSelf && PlaneManager.isCanTouch);
+		Assert.True(box.selectPlaneObj.activeSelf);
+		Assert.Equal(19, (int)server.State["Phy_power"]);
+
+		server.State["Phy_power"] = 20;
 		ChallengeNet.SkipChallenge(ChallengePlane.nowSelectLevel);
 		Run(() => Application.loadedLevelName == "Level");
+		Assert.Equal(0, PhysicalPowerNet.PhysicalPower);
 
 		Assert.Equal(-7011, (int)Scenes.LastSent(server, 8, 2)["Chl_id"]);
 		Assert.Equal(7011, SelectLevel.li.id);
@@ -934,6 +961,40 @@ public class LevelEntryTests : GameTest
 		Assert.True(box.infoPlaneObj.activeSelf);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(109), box.infoWordTm.text);
 		Assert.DoesNotContain(server.Requests, r => r.mid == 2 && r.aid == 40);
+	}
+
+	[Fact]
+	public void J17_ASweepLowersTheRunsShownAndASweepOfMoreRunsThanAreLeftChangesNothing()
+	{
+		// level 1003 with 2 runs left today, opened from its flag
+		server.State["Level_limit"] = new JsonObject { ["1003"] = 2 };
+		LevelPlane plane = ShowTheMap();
+		Scenes.TapControl(plane.levelButtons[2].control);
+		Run(() => LevelDetailPlane.self != null && PlaneManager.isCanTouch);
+		LevelDetailPlane detail = LevelDetailPlane.self;
+		Assert.Equal("2", EndPlaneTests.Shown(detail.levelDetailInfo.numDayTimesNt));
+		detail.sweepPlanePrefabObj = SweepDialogPrefab();
+
+		// one sweep; its detail screen then shows 1 run
+		Scenes.TapControl(OpenSweep(Scenes.Button(detail.levelDetailInfo.gameObject, "btn_Sweep", -2, -5, 0)).btnSweep);
+		Run(() => Data.gem == 499);
+		detail = OpenLevelDetail(1003);
+		Assert.Equal("1", EndPlaneTests.Shown(detail.levelDetailInfo.numDayTimesNt));
+
+		// a sweep of 2 is refused with box 9 and leaves the power, gems and gold as they were
+		int power = PhysicalPowerNet.PhysicalPower, gold = Data.gold;
+		detail.sweepPlanePrefabObj = SweepDialogPrefab();
+		UISweep sweep = OpenSweep(Scenes.Button(detail.levelDetailInfo.gameObject, "btn_Sweep", -2, -5, 0));
+		sweep.list.ScrollToItem(1, 0);
+		Scenes.TapControl(sweep.btnSweep);
+		BoxPlane box = RolePlane.self.boxPlaneScript;
+		Run(() => box.gameObject.activeSelf);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(109), box.infoWordTm.text);
+		Assert.Equal(2, Scenes.Sent(server, 2, 6));
+		Assert.Equal(power, PhysicalPowerNet.PhysicalPower);
+		Assert.Equal(499, Data.gem);
+		Assert.Equal(gold, Data.gold);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
