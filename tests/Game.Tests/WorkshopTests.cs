@@ -290,17 +290,29 @@ public class WorkshopTests : GameTest
 
 	/// <summary>The workshop (MachinePlane) opened as the hub's mech icon opens it, on its mech screen: the parts of its prefab
 	/// that screen reads (the mech's skeleton with one blank data asset per kind and star, icon, name, stars, properties, two
-	/// skill slots and the equipment slots), after its first frame.</summary>
+	/// skill slots and the equipment slots), the tabs of the mech and evolve screens, the evolve screen and the list with
+	/// its OK, after its first frame.</summary>
 	static MachinePlane OpenWorkshop()
 	{
+		MachinePlane.showPlane = MachinePlane.ShowPlane.MACHINE_PLANE;
+		MachinePlane.planeDetail = MachinePlane.PlaneDetail.NIL;
 		NumControlText.InitSceneObj();
 		GameObject go = new GameObject("MachinePlane");
 		go.SetActive(false);
 		MachinePlane plane = go.AddComponent<MachinePlane>();
 		plane.unloadArrMat = new Material[0];
-		plane.planeObjArr = new[] { Scenes.Child(go, "man_MachinePlane") };
+		plane.planeObjArr = new[] { "man_MachinePlane", "man_StrengPlane", "man_EvolvePlane", "man_ScrollPlane" }.Select(n => Scenes.Child(go, n)).ToArray();
 		plane.selectBarPsArr = plane.triggerMachinePsArr = new PackedSprite[0];
-		plane.slidePlane = Scenes.Slide(go);
+		Scenes.Button(go, "btn_MachinePlane", -2.5f, 4f, 0f);
+		Scenes.Button(go, "btn_EvolvePlane", 2.5f, 4f, 0f);
+		plane.slidePlane = LevelEntryTests.List(go, go);
+		plane.slidePlane.slidePrefabObj = MechRow(plane.slidePlane.gameObject);
+		plane.slideBottomLocate = Scenes.Child<PlaneLocateManager>(go, "slideBottom");
+		plane.slideOkObj = Scenes.Button(go, "btn_SlideOk", 2.5f, -4f, 0f);
+		plane.strengBoxObj = Scenes.Child(go, "strengBox");
+		plane.triggerBtnPsArr = Enumerable.Range(0, 4).Select(i => Scenes.Child<PackedSprite>(go, "trigger" + i)).ToArray();
+		plane.triggerNumTm = Scenes.Child<TextMesh>(go, "triggerNum");
+		EvolveScreen(plane, plane.planeObjArr[2]);
 		plane.sellBtnObj = Scenes.Child(go, "btn_Sell");
 		plane.machine2ExplainObj = Scenes.Child(go, "machine2Explain");
 		plane.planeBoxPs = Scenes.Child<PlaneLocateManager>(go, "PlaneBox").gameObject.AddComponent<PackedSprite>();
@@ -345,29 +357,117 @@ public class WorkshopTests : GameTest
 		return icon;
 	}
 
-	[Fact]
-	public void J24_EvolveWornMech()
+	/// <summary>Five stars in their holder.</summary>
+	static GameObject[] Stars(GameObject parent, string name)
 	{
-		// the worn mech at three stars and its top level (30, MechInfo's Exp[29])
+		GameObject holder = Scenes.Child(parent, name);
+		return Enumerable.Range(0, 5).Select(i => Scenes.Child(holder, "Star" + i)).ToArray();
+	}
+
+	/// <summary>Texts in their holder, the first with its renderer.</summary>
+	static TextMesh[] Texts(GameObject parent, string name, int count)
+	{
+		GameObject holder = Scenes.Child(parent, name);
+		TextMesh[] texts = Enumerable.Range(0, count).Select(i => Scenes.Child<TextMesh>(holder, name + i)).ToArray();
+		texts[0].gameObject.AddComponent<MeshRenderer>();
+		return texts;
+	}
+
+	/// <summary>A row of the workshop's list (MachineBox), tapped in the list's camera: icon, tick, name, stars, properties,
+	/// tip and exp.</summary>
+	static GameObject MechRow(GameObject parent)
+	{
+		GameObject row = Scenes.Button(parent, "btn_ScrollObjBg", 1000, 0.43f, 14);
+		MachineBox box = row.AddComponent<MachineBox>();
+		box.objIconPs = Icon(row, "objIcon");
+		box.triggerPs = Scenes.Child<PackedSprite>(row, "trigger");
+		box.nameTm = Scenes.Child<TextMesh>(row, "name");
+		box.starObjArr = Stars(row, "stars");
+		box.propertyTmArr = Texts(row, "property", 5);
+		box.infoTipTm = Texts(row, "infoTip", 1)[0];
+		box.expTm = Texts(row, "exp", 1)[0];
+		return row;
+	}
+
+	/// <summary>The evolve screen: the target's icon, name, stars and properties, the two material slots (the buttons that open
+	/// their list) with their stars, the evolved mech's preview, the gold, the evolve button and the effects.</summary>
+	static void EvolveScreen(MachinePlane plane, GameObject screen)
+	{
+		plane.evolveObjPs = Icon(screen, "EvolveObj");
+		plane.evolveAfterObjPs = Icon(screen, "EvolveAfterObj");
+		plane.evolveNamePs = Scenes.Child<PackedSprite>(screen, "EvolveName");
+		plane.evolveAfterNamePs = Scenes.Child<PackedSprite>(screen, "EvolveAfterName");
+		plane.evolveStarObjArr = Stars(screen, "EvolveStars");
+		plane.evolveAfterStarObjArr = Stars(screen, "EvolveAfterStars");
+		plane.material1StarObjArr = Stars(screen, "Material1Stars");
+		plane.material2StarObjArr = Stars(screen, "Material2Stars");
+		plane.evolvePropertyTmArr = Texts(screen, "EvolveProperty", 5);
+		plane.evolvePropertyAfterTmArr = Texts(screen, "EvolveAfterProperty", 5);
+		plane.evolveGoldTm = Scenes.Child<TextMesh>(screen, "EvolveGold");
+		plane.evolveBoxPsArr = new PackedSprite[2];
+		for (int i = 0; i < 2; i++)
+		{
+			plane.evolveBoxPsArr[i] = Icon(Scenes.Button(screen, "btn_EvolveBox" + i, 3f * i - 1.5f, -2f, 0f), "EvolveBox");
+		}
+		Scenes.Button(screen, "btn_Evolve", 0f, -4f, 0f);
+		plane.evolveEffectPosTra = Scenes.Child(screen, "evolveEffectPos").transform;
+		plane.evolutionEffectObj = Scenes.Child(screen, "evolutionEffect");
+		plane.equipDestroyEffectObj = Scenes.Child(screen, "equipDestroyEffect");
+		plane.evolutionEffectObj.SetActive(false);
+		plane.equipDestroyEffectObj.SetActive(false);
+	}
+
+	[Fact]
+	public void J24_EvolveTheWornMechOnTheWorkshopsEvolveScreen()
+	{
+		// the worn mech and two more in the bag at three stars and their top level (30, MechInfo's Exp[29]); evolving opens
+		// with level 1008's stars
 		server.State["Mech"] = new JsonArray(1012, 2900);
+		server.State["Mech_bag"] = new JsonArray(1012, 2900, 1012, 2900);
+		server.State["Level_star"]["1008"] = 1;
 		LogIn();
 		BuildRolePlane();
-		MechNet.currentStrengObjInfo = MechNet.currentMechInfo;
-		MechNet.evolutionInfoArr[0] = BagMech(3001);
+		MachinePlane workshop = OpenWorkshop();
+		SlidePlane list = workshop.slidePlane;
 
-		MechNet.EvolutionObj();
+		// the evolve tab opens the list of what can evolve; the worn mech taken, the screen shows MechInfo's gold for it
+		Scenes.Tap(GameObject.Find("btn_EvolvePlane"));
+		Scenes.Tap(list.slideObjArr.Single(r => r.GetComponent<MachineBox>().myObjInfo == MechNet.currentMechInfo), list.slideCam);
+		Assert.Same(MechNet.currentMechInfo, MechNet.currentStrengObjInfo);
+		Assert.Equal(MechInfo.self.evolveGold[2].ToString(), workshop.evolveGoldTm.text);
+
+		// with its material slots empty, evolve shows box 2 and sends nothing
+		Scenes.Tap(GameObject.Find("btn_Evolve"));
+		Assert.Equal(GlobalTextInfo.GetGlobalText(102), boxPlane.infoWordTm.text);
+		Assert.True(PlaneManager.isCanTouch);
+
+		// the first slot's list holds the two in the bag; both taken, then OK and evolve
+		Scenes.Tap(GameObject.Find("btn_EvolveBox0"));
+		Assert.Equal(2, list.slideObjArr.Length);
+		foreach (GameObject row in list.slideObjArr)
+		{
+			Scenes.Tap(row, list.slideCam);
+		}
+		Scenes.Tap(GameObject.Find("btn_SlideOk"));
+		Assert.All(MechNet.evolutionInfoArr, m => Assert.Equal(1012, m.id));
+		Scenes.Tap(GameObject.Find("btn_Evolve"));
 
 		Run(() => MechNet.currentMechInfo.id == 1013);
-		Assert.Equal(1, (int)Scenes.LastSent(server, 4, 1)["Type"]);
+		JsonObject sent = Scenes.LastSent(server, 4, 1);
+		Assert.Equal(1, Scenes.Sent(server, 4, 1));
+		Assert.Equal(new[] { 1012, 2900 }, Scenes.Ints(sent["Id"]));
+		Assert.Equal(new[] { 1012, 2900, 1012, 2900 }, Scenes.Ints(sent["Mat"]));
+		Assert.Equal(1, (int)sent["Type"]);
 		Assert.Same(MechNet.currentMechInfo, MechNet.evoltuionAfterObj);
-		Assert.Null(MechNet.currentStrengObjInfo);
-		Assert.DoesNotContain(MechNet.objInfoList, o => o.id == 3001);
+		Assert.DoesNotContain(MechNet.objInfoList, o => o.id == 1012);
 		Assert.Equal(20000 - 500, Data.gold);
-		Assert.True(PlaneManager.isCanTouch);
 		Assert.Equal(4, MechNet.currentMechInfo.star);
+		// the effect ends with the evolved mech on the screen and the evolve tip
+		Run(() => rolePlane.tipsTm.text == GlobalTextInfo.GetGlobalText(5));
+		Assert.Equal("LV: 1 / 40", workshop.evolvePropertyAfterTmArr[0].text);
 
-		// the workshop shows the four-star mech (appearance 1013) with its two skills, the turbo one shown from star level 3
-		MachinePlane workshop = OpenWorkshop();
+		// the mech tab shows the four-star mech (appearance 1013) with its two skills, the turbo one shown from star level 3
+		Scenes.Tap(GameObject.Find("btn_MachinePlane"));
 		Assert.Equal("LV: 1 / 40", workshop.machinePropertyTmArr[0].text);
 		Assert.Equal(new[] { "Blade walker IV skill 1", "Blade walker IV skill 2" }, workshop.machineSkillNameTmArr.Select(tm => tm.text));
 		Assert.Equal("Skill 2 of the blade walker IV", workshop.machineSkillExplainTmArr[1].text);
