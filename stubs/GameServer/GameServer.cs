@@ -548,14 +548,15 @@ public class GameServer
 			}
 			else
 			{
-				foreach (string key in new[] { "GunnerEquip", "Gunner" })
+				// Type 0 is a piece in the bag, 1-3 one worn by that gunner: its 5 (id, level) pairs in Gunner
+				string key = type == 0 ? "GunnerEquip" : "Gunner";
+				List<int> list = Arr(State[key]).ToList();
+				int from = type == 0 ? 0 : (type - 1) * 10;
+				int at = IndexOfPair(list.GetRange(from, type == 0 ? list.Count : 10), id[0], id[1]);
+				if (at >= 0)
 				{
-					List<int> list = Arr(State[key]).ToList();
-					int at = IndexOfPair(list, id[0], id[1]);
-					if (at < 0) continue;
-					list[at + 1] = level + 1;
+					list[from + at + 1] = level + 1;
 					State[key] = J(list);
-					break;
 				}
 			}
 			// StrengNet counts a skill (type 4) and other equipment apart

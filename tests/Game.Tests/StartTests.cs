@@ -60,7 +60,7 @@ public class StartTests : GameTest
 
 	/// <summary>The hub of "Main": the camera, the announcement (closed), the map's LevelPlane (idle),
 	/// StepPlane's ring and RolePlane's top and bottom bars.</summary>
-	RolePlane MainHub()
+	internal static RolePlane MainHub()
 	{
 		Scenes.MainCamera();
 		Announcement announcement = Scenes.Announcement();

@@ -1,6 +1,7 @@
 // Main-menu jobs that talk to the server: J22 skills and the worker queue, J23 gunners and their
-// equipment, J24 the mech workshop, J38 the gift code, J41 feature unlocks and tips (the "Level" scene from
-// BattleTests' LevelScene, the unlock notice's prefab from Scenes).
+// equipment (from the start, on the strengthen screen the hub's icons open, StartTests' hub), J24 the mech workshop,
+// J38 the gift code, J41 feature unlocks and tips (the "Level" scene from BattleTests' LevelScene, the unlock notice's
+// prefab from Scenes).
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -20,24 +21,216 @@ public class WorkshopTests : GameTest
 		TapEffect.self.gameObject.tag = "MainCamera";
 	}
 
+	// ---- the strengthen screen (StrengPlane) the hub's skill and tower icons open ----
+
+	GameObject skillIcon, towerIcon;
+
+	/// <summary>The start, past the guides, levels 1-1 to 2-1 won (the skills open after 2-1) and signed in today, with the
+	/// day's announcement seen: the hub of "Main" (StartTests.MainHub) with its message box and the bottom bar's skill and
+	/// tower icons, which open StrengPlane's prefab.</summary>
+	void StartAtHub()
+	{
+		server.State["Guide_state"] = 0x1fff;
+		JsonObject stars = new JsonObject { ["2001"] = 3 };
+		for (int level = 1001; level <= 1010; level++)
+			stars[level.ToString()] = 3;
+		server.State["Level_star"] = stars;
+		server.State["Is_signed"] = 1;
+		RolePlane.hasShowAnn = true;
+		// as a fresh program: no bar offset yet, and the gunner screen opens on its gunner view
+		PlaneLocateManager.planeLocateOffsetY = 0f;
+		StrengPlane.detailPlane = StrengPlane.GunnerDetailPlane.GUNNER;
+		EngineLoop.OnSceneLoad = name =>
+		{
+			if (name != "Main") return;
+			rolePlane = StartTests.MainHub();
+			boxPlane = rolePlane.boxPlaneScript = Scenes.MessageBox();
+			// the top bar at the screen's top edge, as Main lays it out (RolePlane.PlaneLocate then finds no offset)
+			rolePlane.topPlaneTra.position = new Vector3(0f, 5f, 0f);
+			rolePlane.strengPlanePrefabObj = StrengPrefab();
+			skillIcon = Scenes.Button(rolePlane.bottomPlaneTra.gameObject, "btn_SkillIcon", -1f, 0.5f, 0f);
+			towerIcon = Scenes.Button(rolePlane.bottomPlaneTra.gameObject, "btn_TowerIcon", 1f, 0.5f, 0f);
+		};
+		StartGame();
+		// the ring shown, the guides' touch shield gone from the camera
+		Run(() => PlaneManager.isCanTouch && Camera.main.cullingMask != 0 && Camera.main.collider == null);
+	}
+
+	/// <summary>The hub's icon tapped, until the strengthen screen it opens has slid in.</summary>
+	static StrengPlane Open(GameObject icon)
+	{
+		Scenes.Tap(icon);
+		Run(() => StrengPlane.self != null && Mathf.Abs(StrengPlane.self.transform.position.x) < 0.01f);
+		return StrengPlane.self;
+	}
+
+	/// <summary>A tap on the named button of the list's row.</summary>
+	static void TapRow(SlidePlane list, int row, string button)
+	{
+		Scenes.Tap(list.slideObjArr[row].transform.Find(button), list.slideCam);
+	}
+
+	/// <summary>StrengPlane's prefab: its three boxes (the skills worn, or the gunners) over the skill view (its list of
+	/// StrengBox rows) and the gunner view: its bars (gunner, strengthen, exchange), the gunner's equipment slots with their stars and levels,
+	/// its properties, suit and fragments, and the list of GunnerBox rows the bars open. Buttons face the main camera; a
+	/// list's rows lie at x = 1000 before the list's own camera.</summary>
+	static GameObject StrengPrefab()
+	{
+		GameObject go = new GameObject("StrengPlane");
+		go.SetActive(false);
+		StrengPlane plane = go.AddComponent<StrengPlane>();
+		plane.unloadArrMat = new Material[0];
+		plane.strengSuccessClip = plane.sellClip = new AudioClip();
+		plane.infoPs = Scenes.Child<PackedSprite>(go, "info");
+		plane.arrowObjArr = new[] { Scenes.Child(go, "arrowSkill"), Scenes.Child(go, "arrowTower") };
+		plane.selectBoxPsArr = new PackedSprite[3];
+		plane.selectRemoveObjArr = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			plane.selectBoxPsArr[i] = Scenes.Button(go, "btn_SelectBox" + i, i * 2f - 2f, 3f, 0f).AddComponent<PackedSprite>();
+			plane.selectRemoveObjArr[i] = Scenes.Child(plane.selectBoxPsArr[i].gameObject, "remove");
+		}
+		plane.gnomePlaneObj = Scenes.Child(go, "gnomePlane");
+		plane.gnomeBoxArr = new GnomeBox[0];
+		plane.skillPlaneObj = Scenes.Child(go, "skillPlane");
+		plane.slidePlane = List(plane.skillPlaneObj, SkillRow());
+
+		GameObject gunner = plane.gunnerPlaneObj = Scenes.Child(go, "gunnerPlane");
+		plane.gunnerSelectBoxPsArr = new[] { "btn_GunnerBar", "btn_StrengBar", "btn_ExchangBar" }
+			.Select((name, i) => Scenes.Button(gunner, name, i * 2f - 2f, 4f, 0f).AddComponent<PackedSprite>()).ToArray();
+		plane.gunnerPlaneBoxPs = Scenes.Child<PlaneLocateManager>(gunner, "gunnerPlaneBox").gameObject.AddComponent<PackedSprite>();
+		plane.gunnerPs = Scenes.Child<PackedSprite>(gunner, "gunner");
+		GameObject slots = plane.gunnerEquipPlaneObj = Scenes.Child(gunner, "gunnerEquipPlane");
+		plane.equipIconPsArr = new PackedSprite[3];
+		plane.equipLvTmArr = new TextMesh[3];
+		GameObject[][] stars = new GameObject[3][];
+		for (int i = 0; i < 3; i++)
+		{
+			plane.equipIconPsArr[i] = Scenes.Child<PackedSprite>(slots, "btn_EquipObj" + i);
+			plane.equipLvTmArr[i] = Scenes.Child<TextMesh>(slots, "equipLv" + i);
+			stars[i] = Stars(plane.equipIconPsArr[i].gameObject);
+		}
+		plane.equipStar1ObjArr = stars[0];
+		plane.equipStar2ObjArr = stars[1];
+		plane.equipStar3ObjArr = stars[2];
+		plane.gunnerPropertyTmArr = Enumerable.Range(0, 3).Select(i => Scenes.Child<TextMesh>(slots, "property" + i)).ToArray();
+		plane.gunnerSuitPropertyTmArr = Enumerable.Range(0, 3).Select(i => Shown(slots, "suitProperty" + i)).ToArray();
+		plane.suitPs = Scenes.Child<PackedSprite>(slots, "suit");
+		plane.towerLockTmArr = new[] { Shown(slots, "towerLock0"), Shown(slots, "towerLock1") };
+		plane.fragNumTmArr = Enumerable.Range(0, 4).Select(i => Scenes.Child<TextMesh>(gunner, "fragNum" + i)).ToArray();
+		plane.gunnerFragNumTmArr = Enumerable.Range(0, 4).Select(i => Scenes.Child<TextMesh>(slots, "gunnerFragNum" + i)).ToArray();
+		plane.strengTriggerObj = Scenes.Child(gunner, "strengTrigger");
+		plane.triggerSelectPsArr = new[] { Scenes.Child<PackedSprite>(plane.strengTriggerObj, "btn_TriggerSelect0"), Scenes.Child<PackedSprite>(plane.strengTriggerObj, "btn_TriggerSelect1") };
+		plane.partManObj = Scenes.Child(gunner, "partMan");
+		plane.bagObj = Scenes.Child(gunner, "bag");
+		plane.sellBtnObj = Scenes.Child(gunner, "btn_Sell");
+		plane.sellGoldTm = Shown(gunner, "sellGold");
+		plane.gunnerSlidePlane = List(gunner, GunnerRow());
+		plane.gunnerSlidePlane.bottomRightTra.gameObject.AddComponent<PlaneLocateManager>();
+		EngineLoop.AddAsset("StrengPlane", go);
+		return go;
+	}
+
+	/// <summary>A list under parent: its rows (clones of row) at x = 1000 before its own camera, and its drag box over
+	/// the screen behind the screen's buttons.</summary>
+	static SlidePlane List(GameObject parent, GameObject row)
+	{
+		SlidePlane list = Scenes.Slide(parent);
+		list.topLeftTra.localPosition = new Vector3(-3f, 2f, 0f);
+		list.bottomRightTra.localPosition = new Vector3(3f, -3f, 0f);
+		list.slideCam = Scenes.Child<Camera>(list.transform, "SlideCamera");
+		list.slideCam.transform.localPosition = new Vector3(1000f, 0f, -10f);
+		list.dragCol = Scenes.Child<BoxCollider>(list.transform, "DragBox");
+		list.dragCol.transform.localPosition = new Vector3(0f, 0f, 0.5f);
+		list.dragCol.size = new Vector3(20f, 20f, 0.1f);
+		row.SetActive(false);
+		row.transform.parent = list.transform;
+		row.transform.localPosition = new Vector3(1000f, 1.9f, 0f);
+		list.slidePrefabObj = row;
+		return list;
+	}
+
+	/// <summary>A skill row: icon, name, text, price, lock, the property's numbers and its strengthen button.</summary>
+	static GameObject SkillRow()
+	{
+		GameObject row = new GameObject("StrengBox");
+		StrengBox box = row.AddComponent<StrengBox>();
+		box.iconPs = Scenes.Child<PackedSprite>(row, "icon");
+		box.skillAddObj = Scenes.Child(row, "skillAdd");
+		box.nameTm = Scenes.Child<TextMesh>(row, "name");
+		box.explainTm = Scenes.Child<TextMesh>(row, "explain");
+		box.goldTm = Scenes.Child<TextMesh>(row, "gold");
+		box.lockTm = Shown(row, "lock");
+		box.propertySumNt = Scenes.Number(row, "propertySum");
+		box.propertyAddNt = Scenes.Number(row, "propertyAdd");
+		Scenes.Button(row, "btn_Streng", 0f, 0f, -0.1f);
+		return row;
+	}
+
+	/// <summary>An equipment row: icon, tick, name bar, button word, price icon, texts, stars and its strengthen or exchange
+	/// button.</summary>
+	static GameObject GunnerRow()
+	{
+		GameObject row = new GameObject("GunnerBox");
+		GunnerBox box = row.AddComponent<GunnerBox>();
+		box.iconPs = Scenes.Child<PackedSprite>(row, "icon");
+		box.triggerPs = Scenes.Child<PackedSprite>(row, "trigger");
+		box.nameBarPs = Scenes.Child<PackedSprite>(row, "nameBar");
+		box.btnWordPs = Scenes.Child<PackedSprite>(row, "btnWord");
+		box.moneyPs = Scenes.Child<PackedSprite>(row, "money");
+		box.nameTm = Scenes.Child<TextMesh>(row, "name");
+		box.propertyTm = Scenes.Child<TextMesh>(row, "property");
+		box.propertyValueTm = Scenes.Child<TextMesh>(row, "propertyValue");
+		box.lvTm = Scenes.Child<TextMesh>(row, "lv");
+		box.suitValueTm = Shown(row, "suitValue");
+		box.strengGoldTm = Shown(row, "strengGold");
+		box.hasEquipNumTm = Shown(row, "hasEquipNum");
+		box.lockTm = Shown(row, "lock");
+		box.hasEquipObj = Scenes.Child(row, "hasEquip");
+		box.starObjArr = Stars(row);
+		Scenes.Button(row, "btn_SlideBtn", 0f, 0f, -0.1f);
+		return row;
+	}
+
+	/// <summary>A text under its own holder, which the screen shows and hides.</summary>
+	static TextMesh Shown(GameObject parent, string name)
+	{
+		return Scenes.Child<TextMesh>(Scenes.Child(parent, name + "Box"), name);
+	}
+
+	/// <summary>Five stars under one holder.</summary>
+	static GameObject[] Stars(GameObject parent)
+	{
+		GameObject stars = Scenes.Child(parent, "Stars");
+		return Enumerable.Range(0, 5).Select(i => Scenes.Child(stars, "Star" + i)).ToArray();
+	}
+
 	// ---- J22 skills, loadout, worker queue ----
 
 	[Fact]
 	public void J22_StrengthenSkill()
 	{
-		LogIn();
-		BuildRolePlane();
-		StrengPlane.showPlane = StrengPlane.ShowPlane.SKILL_PLANE;
+		server.State["Skill_level"] = new JsonArray(5, 1, 1, 1, 1);
+		StartAtHub();
+		StrengPlane plane = Open(skillIcon);
+		StrengBox fireBall = plane.slidePlane.slideObjArr[0].GetComponent<StrengBox>();
+		Assert.EndsWith(" LV5", fireBall.nameTm.text);
+		Assert.Equal("500", fireBall.goldTm.text);
 
-		StrengNet.StrengSkill(0);
+		TapRow(plane.slidePlane, 0, "btn_Streng");
 
-		Run(() => Data.strengLevelInfo[0][0] == 2);
+		Run(() => Data.strengLevelInfo[0][0] == 6);
 		JsonObject sent = Scenes.LastSent(server, 3, 0);
 		Assert.Equal(4, (int)sent["Type"]);
 		Assert.Equal(new[] { 4000, 0 }, Scenes.Ints(sent["Id"]));
-		Assert.Equal(20000 - 200, Data.gold);
-		Assert.Equal(120, StrengNet.gnomeTimeArr[0]);
+		Assert.Equal(20000 - 600, Data.gold);
+		Assert.Equal(360, StrengNet.gnomeTimeArr[0]);
 		Assert.True(PlaneManager.isCanTouch);
+		// the skill screen drawn again: the skill at level 6 and its next price (StrengInfo1's level 6)
+		Assert.EndsWith(" LV6", fireBall.nameTm.text);
+		Assert.Equal("600", fireBall.goldTm.text);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(0), rolePlane.tipsTm.text);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -175,25 +368,99 @@ public class WorkshopTests : GameTest
 		Assert.Equal(120, StrengNet.gnomeTimeArr[0]);
 	}
 
+	/// <summary>The server's Gunner: the first gunner wearing the (id, level) pairs given, every other slot empty.</summary>
+	static JsonArray FirstGunnerWears(params int[] pairs)
+	{
+		return new JsonArray(Enumerable.Range(0, 30).Select(i => (JsonNode)(i < pairs.Length ? pairs[i] : i % 2 == 0 ? -1 : 0)).ToArray());
+	}
+
+	[Fact]
+	public void J23_StrengthenWornEquipmentPastLevel5()
+	{
+		// the first gunner wears a 6001 at level 5, and the bag holds another
+		server.State["Gunner"] = FirstGunnerWears(6001, 5);
+		server.State["GunnerEquip"] = new JsonArray(6001, 5);
+		StartAtHub();
+		StrengPlane plane = Open(towerIcon);
+		Assert.Equal("LV5/70", plane.equipLvTmArr[0].text);
+
+		// the strengthen bar lists the gunner's own pieces, each with its price (StrengInfo2: a 2-star piece)
+		Scenes.Tap(plane.gunnerSelectBoxPsArr[1].gameObject);
+		GunnerBox row = plane.gunnerSlidePlane.slideObjArr[0].GetComponent<GunnerBox>();
+		Assert.Same(GunnerNet.gunnerInfoArr[0].equipInfoArr[0], row.equipInfo);
+		Assert.Equal("1000", row.strengGoldTm.text);
+
+		TapRow(plane.gunnerSlidePlane, 0, "btn_SlideBtn");
+
+		Run(() => row.equipInfo.lv == 6);
+		JsonObject sent = Scenes.LastSent(server, 3, 0);
+		Assert.Equal(1, (int)sent["Type"]);
+		Assert.Equal(new[] { 6001, 5 }, Scenes.Ints(sent["Id"]));
+		// the server raised the worn copy, not the bag's
+		Assert.Equal(new[] { 6001, 6 }, Scenes.Ints(server.State["Gunner"]).Take(2));
+		Assert.Equal(new[] { 6001, 5 }, Scenes.Ints(server.State["GunnerEquip"]));
+		Assert.Equal(20000 - 600, Data.gold);
+		// the row at level 6 with its next price
+		Assert.Equal("LV6/70", row.lvTm.text);
+		Assert.Equal("1200", row.strengGoldTm.text);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(0), rolePlane.tipsTm.text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void J23_FullSuitAtLevel60ShowsItsBonus()
+	{
+		// the first gunner logs in wearing the 4-star attack suit at level 60 (of 90)
+		server.State["Gunner"] = FirstGunnerWears(6003, 60, 6013, 60, 6023, 60);
+		StartAtHub();
+		// its sale price, a tenth of StrengInfo4's level 60
+		Assert.Equal(2400, GunnerNet.gunnerInfoArr[0].equipInfoArr[0].sellGold);
+
+		StrengPlane plane = Open(towerIcon);
+
+		Assert.Equal(new[] { "LV60/90", "LV60/90", "LV60/90" }, plane.equipLvTmArr.Select(tm => tm.text));
+		Assert.Equal(1, plane.suitPs.CurAnimIndex);
+		Assert.All(plane.gunnerSuitPropertyTmArr, tm => Assert.Equal("+10%", tm.text));
+		Assert.All(plane.gunnerSuitPropertyTmArr, tm => Assert.True(tm.transform.parent.gameObject.activeSelf));
+		// each kind's property: its piece's 5 + 0.5 a level past 1, and the suit's 10
+		Assert.Equal(new[] { "+44.5%", "+44.5%", "+44.5%" }, plane.gunnerPropertyTmArr.Select(tm => tm.text));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	[Fact]
 	public void J23_ExchangeFragmentsForEquipment()
 	{
-		LogIn();
-		BuildRolePlane();
+		server.State["GunnerFrag"] = new JsonArray(6911, 15, 6912, 15);
+		StartAtHub();
+		StrengPlane plane = Open(towerIcon);
 		int count = GunnerNet.equipInfoList.Count;
 
-		GunnerNet.ExchangeEquip(new GunnerEquipInfo(6001, 1));
+		// the exchange bar lists what the first gunner may wear; the fourth is 6002, a 3-star attack piece: 10 (ExchangePart
+		// of its kind) of the 3-star fragments (frame 2)
+		Scenes.Tap(plane.gunnerSelectBoxPsArr[2].gameObject);
+		GunnerBox row = plane.gunnerSlidePlane.slideObjArr[3].GetComponent<GunnerBox>();
+		Assert.Equal(6002, row.equipInfo.id);
+		Assert.Equal("10", row.strengGoldTm.text);
+		Assert.Equal(2, row.moneyPs.CurAnimIndex);
+
+		TapRow(plane.gunnerSlidePlane, 3, "btn_SlideBtn");
 
 		Run(() => GunnerNet.equipInfoList.Count == count + 1);
-		Assert.Equal(6001, (int)Scenes.LastSent(server, 5, 4)["Id"]);
-		Assert.Equal(10, GunnerNet.equipFragDic[6910].num);
+		Assert.Equal(6002, (int)Scenes.LastSent(server, 5, 4)["Id"]);
+		Assert.Equal(6002, GunnerNet.equipInfoList.Last().id);
+		Assert.Equal(5, GunnerNet.equipFragDic[6912].num);
+		Assert.Equal(15, GunnerNet.equipFragDic[6911].num);
+		// the screen's fragment counts (6911-6914) and the row's count of that piece
+		Assert.Equal("5", plane.fragNumTmArr[1].text);
+		Assert.Equal(GlobalTextInfo.GetGlobalText(519) + 1, row.hasEquipNumTm.text);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(16), rolePlane.tipsTm.text);
 	}
 
 	[Fact]
 	public void J23_ExchangeWithTooFewFragmentsSaysSo()
 	{
-		server.State["GunnerFrag"] = new JsonArray(6910, 5);
+		// 6001 takes 10 of the 2-star fragments
+		server.State["GunnerFrag"] = new JsonArray(6911, 5);
 		LogIn();
 		BuildRolePlane();
 		int count = GunnerNet.equipInfoList.Count;
@@ -203,7 +470,7 @@ public class WorkshopTests : GameTest
 		Run(() => boxPlane.gameObject.activeSelf);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(131), boxPlane.infoWordTm.text);
 		Assert.Equal(count, GunnerNet.equipInfoList.Count);
-		Assert.Equal(5, GunnerNet.equipFragDic[6910].num);
+		Assert.Equal(5, GunnerNet.equipFragDic[6911].num);
 	}
 
 	[Fact]
