@@ -229,8 +229,8 @@ public class EndPlaneTests : GameTest
 		Run(() => EndPlane.self != null && EndPlane.self.openInfoObj.activeSelf);
 		EndPlane plane = EndPlane.self;
 		Assert.Equal(2, plane.openIconPs.CurAnimIndex);
-		Assert.Equal(GlobalTextInfo.GetGlobalText(604), plane.openTitleTm.text);
-		Assert.Equal(GlobalTextInfo.GetGlobalText(605), plane.openExplainTm.text);
+		Assert.Equal("Speed-up unlocked", plane.openTitleTm.text);
+		Assert.Equal("You can now use speed-up", plane.openExplainTm.text);
 		Assert.Equal(1, PlayerPrefs.GetInt("Open2"));
 		// then the icon flies to its place on the screen
 		Run(() => plane.openIconPs.transform.position == plane.openIconPosTra.position);

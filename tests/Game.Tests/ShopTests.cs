@@ -283,9 +283,9 @@ public class ShopTests : GameTest
 	{
 		ShopNet.shopObjArr = null;
 		LogIn();
-		server.State["Lucky_list"] = new JsonArray(Enumerable.Range(0, 12).SelectMany(i => new JsonNode[] { 3001, 1 }).ToArray());
+		server.State["Lucky_list"] = new JsonArray(Enumerable.Range(0, 12).SelectMany(i => new JsonNode[] { 1040, 1 }).ToArray());
 		GetPlane plane = OpenGetPlane(GetPlane.PlaneKind.DRAW_PLANE);
-		int energy = MechNet.objInfoList.Count(o => o.id == 3001);
+		int owned = MechNet.objInfoList.Count(o => o.id == 1040);
 
 		TapOn(plane.planeObj[0], "btn_GoLuckShop");
 		Run(() => GetPlane.currentPlaneKind == GetPlane.PlaneKind.SHOP_PLANE);
@@ -300,8 +300,9 @@ public class ShopTests : GameTest
 		Run(() => plane.getPlaneObj.activeSelf);
 		Assert.Equal(1, Scenes.Sent(server, 2, 9));
 		Assert.Equal(470, Data.gem);
-		Assert.Equal(energy + 1, MechNet.objInfoList.Count(o => o.id == 3001));
-		Assert.Equal("Energy core", plane.getObjNameTm.text);
+		Assert.Equal(owned + 1, MechNet.objInfoList.Count(o => o.id == 1040));
+		// the drawn mech's name (GetPlane.cs:526)
+		Assert.Equal("Egg bomber", plane.getObjNameTm.text);
 
 		Scenes.TapScreen(Vector3.zero);
 		Run(() => PlaneManager.isCanTouch);

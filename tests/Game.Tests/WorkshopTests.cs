@@ -139,6 +139,67 @@ public class WorkshopTests : GameTest
 		return GunnerNet.equipInfoList.First(e => e.id == id && !GunnerNet.IsEquip(e));
 	}
 
+	/// <summary>In "Main" with the hub, the gunner screen (StrengPlane) opened on the first gunner as the hub's tower icon
+	/// opens it, on the view a closed screen leaves (GUNNER): the parts of its prefab that view and the exchange list read,
+	/// the list's row (a GunnerBox) and the exchange bar's button, after its first frame.</summary>
+	StrengPlane OpenGunnerScreen()
+	{
+		Application.LoadLevel("Main");
+		Run(() => Application.loadedLevelName == "Main");
+		BuildRolePlane();
+		GameObject go = new GameObject("StrengPlane");
+		go.SetActive(false);
+		StrengPlane plane = go.AddComponent<StrengPlane>();
+		plane.unloadArrMat = new Material[0];
+		plane.skillPlaneObj = Scenes.Child(go, "skillPlane");
+		plane.gunnerPlaneObj = Scenes.Child(go, "gunnerPlane");
+		plane.gnomePlaneObj = Scenes.Child(go, "gnomePlane");
+		plane.gunnerEquipPlaneObj = Scenes.Child(go, "gunnerEquipPlane");
+		plane.strengTriggerObj = Scenes.Child(go, "strengTrigger");
+		plane.partManObj = Scenes.Child(go, "partMan");
+		plane.sellBtnObj = Scenes.Child(go, "sell");
+		plane.sellGoldTm = Scenes.Child<TextMesh>(Scenes.Child(go, "sellGold"), "word_SellGold");
+		plane.arrowObjArr = new[] { Scenes.Child(go, "arrow0"), Scenes.Child(go, "arrow1") };
+		plane.selectBoxPsArr = plane.gunnerSelectBoxPsArr = plane.triggerSelectPsArr = new PackedSprite[0];
+		plane.gunnerPropertyTmArr = plane.equipLvTmArr = plane.towerLockTmArr = new TextMesh[0];
+		plane.fragNumTmArr = plane.gunnerFragNumTmArr = Enumerable.Range(0, 4).Select(i => Scenes.Child<TextMesh>(go, "word_Frag" + i)).ToArray();
+		plane.gunnerSuitPropertyTmArr = Enumerable.Range(0, 3).Select(i => Scenes.Child<TextMesh>(Scenes.Child(go, "suit" + i), "word_Suit")).ToArray();
+		plane.infoPs = Scenes.Child<PackedSprite>(go, "info");
+		plane.suitPs = Scenes.Child<PackedSprite>(go, "suitIcon");
+		plane.gunnerPs = Scenes.Child<PackedSprite>(go, "gunner");
+		plane.gunnerPlaneBoxPs = Scenes.Child<PlaneLocateManager>(go, "PlaneBox").gameObject.AddComponent<PackedSprite>();
+		plane.slidePlane = Scenes.Slide(go);
+		SlidePlane list = plane.gunnerSlidePlane = Scenes.Slide(Scenes.Child(go, "gunnerList"));
+		list.bottomRightTra.gameObject.AddComponent<PlaneLocateManager>();
+		list.slideCam = Scenes.Child<Camera>(list.transform, "SlideCamera");
+		list.dragCol = Scenes.Child<BoxCollider>(list.transform, "dragCol");
+		GunnerBox row = Scenes.Child<GunnerBox>(list.dragPointTra, "GunnerBox");
+		Transform t = row.transform;
+		row.iconPs = Scenes.Child<PackedSprite>(t, "icon");
+		row.triggerPs = Scenes.Child<PackedSprite>(t, "trigger");
+		row.nameBarPs = Scenes.Child<PackedSprite>(t, "nameBar");
+		row.btnWordPs = Scenes.Child<PackedSprite>(t, "btnWord");
+		row.moneyPs = Scenes.Child<PackedSprite>(t, "money");
+		row.nameTm = Scenes.Child<TextMesh>(t, "word_Name");
+		row.propertyTm = Scenes.Child<TextMesh>(t, "word_Property");
+		row.propertyValueTm = Scenes.Child<TextMesh>(t, "word_PropertyValue");
+		row.lvTm = Scenes.Child<TextMesh>(t, "word_Lv");
+		row.suitValueTm = Scenes.Child<TextMesh>(Scenes.Child(t, "suit"), "word_SuitValue");
+		row.strengGoldTm = Scenes.Child<TextMesh>(Scenes.Child(t, "price"), "word_StrengGold");
+		row.hasEquipNumTm = Scenes.Child<TextMesh>(Scenes.Child(t, "owned"), "word_HasEquipNum");
+		row.lockTm = Scenes.Child<TextMesh>(Scenes.Child(t, "lock"), "word_Lock");
+		row.hasEquipObj = Scenes.Child(t, "hasEquip");
+		row.starObjArr = new[] { Scenes.Child(Scenes.Child(t, "stars"), "star0") };
+		list.slidePrefabObj = row.gameObject;
+		Scenes.Button(go, "btn_ExchangBar", 0f, 3f, 0f);
+		StrengPlane.showPlane = StrengPlane.ShowPlane.TOWER1_PLANE;
+		StrengPlane.detailPlane = StrengPlane.GunnerDetailPlane.GUNNER;
+		EngineLoop.AddAsset("StrengPlane", go);
+		PlaneHandle.InstantiatePlane(go, false, null);
+		EngineLoop.Step();
+		return StrengPlane.self;
+	}
+
 	[Fact]
 	public void J23_PutEquipmentOnGunner()
 	{
@@ -179,8 +240,13 @@ public class WorkshopTests : GameTest
 	public void J23_ExchangeFragmentsForEquipment()
 	{
 		LogIn();
-		BuildRolePlane();
 		int count = GunnerNet.equipInfoList.Count;
+		// the exchange bar lists the pieces gunner 1 can take (StrengNet.cs:9-34), each row with its piece's name
+		StrengPlane gunners = OpenGunnerScreen();
+		Scenes.Tap(gunners.transform.FindChild("btn_ExchangBar"));
+		GunnerBox row = gunners.gunnerSlidePlane.slideObjArr[1].GetComponent<GunnerBox>();
+		Assert.Equal(6011, row.equipInfo.id);
+		Assert.Equal("Gunner gloves", row.nameTm.text);
 
 		GunnerNet.ExchangeEquip(new GunnerEquipInfo(6001, 1));
 
@@ -188,6 +254,7 @@ public class WorkshopTests : GameTest
 		Assert.Equal(6001, (int)Scenes.LastSent(server, 5, 4)["Id"]);
 		Assert.Equal(10, GunnerNet.equipFragDic[6910].num);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(16), rolePlane.tipsTm.text);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
