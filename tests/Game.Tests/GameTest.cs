@@ -22,6 +22,7 @@ public abstract class GameTest : IDisposable
 		NetworkRoutine.isInited = false;
 		NetworkRoutine.hasCompleteConnect = false;
 		Data.whichStep = default(SCENE);
+		Data.slStep = 0;
 		PlaneManager.isCanTouch = true;
 		RolePlane.hasShowAnn = false;
 		FriendNet.friendInfoDic.Clear();

@@ -440,6 +440,7 @@ public class WorkshopTests : GameTest
 		Scenes.Tap(plane.gunnerSelectBoxPsArr[2].gameObject);
 		GunnerBox row = plane.gunnerSlidePlane.slideObjArr[3].GetComponent<GunnerBox>();
 		Assert.Equal(6002, row.equipInfo.id);
+		Assert.Equal("Fine gunner sword", row.nameTm.text);
 		Assert.Equal("10", row.strengGoldTm.text);
 		Assert.Equal(2, row.moneyPs.CurAnimIndex);
 
