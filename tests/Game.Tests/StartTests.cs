@@ -116,7 +116,6 @@ public class StartTests : GameTest
 		for (int level = 1001; level <= 1010; level++)
 			stars[level.ToString()] = 3;
 		server.State["Level_star"] = stars;
-		Data.slStep = 0;
 		Scenes.GuidePrefabs();
 		GameObject goblin = null;
 		EngineLoop.OnSceneLoad = name =>
@@ -418,7 +417,6 @@ public class StartTests : GameTest
 		server.State["Crystal"] = 321;
 		RolePlane role = null;
 		EngineLoop.OnSceneLoad = name => { if (name == "Main") role = MainHub(); };
-		Data.slStep = 0;
 		// the day's announcement page, which the hub may open over itself on the first visit
 		using System.Net.HttpListener page = Scenes.ServeAnnouncement(200, new List<string>());
 
