@@ -214,6 +214,10 @@ public class GameServer
 	/// <summary>Seconds left of a hired friend's cool-down (Employ_end: when it ends, Unix seconds; Employ_wait long).</summary>
 	int EmployWait(string id) { return Math.Max(0, N(Obj("Employ_end")[id]) - Now()); }
 
+	/// <summary>Seconds left of each strengthen worker (Streng_time: when each one's time ends, Unix seconds; 0 free).</summary>
+	int[] StrengLeft() { return Arr(State["Streng_time"]).Select(t => Math.Max(0, t - Now())).ToArray(); }
+	void SetStrengLeft(IEnumerable<int> left) { State["Streng_time"] = J(left.Select(t => Now() + t)); }
+
 	/// <summary>Takes cost from a counter; the error code when there is not enough.</summary>
 	int Spend(string key, int cost, int error)
 	{
@@ -309,6 +313,7 @@ public class GameServer
 			if (q["User_id"] != null && S(q["User_id"]) != string.Empty) State["User_id"] = S(q["User_id"]);
 			foreach (KeyValuePair<string, JsonNode> p in State) r[p.Key] = p.Value?.DeepClone();
 			r["Sysmsg"] = Obj("Sys_messages").Count;
+			r["Streng_time"] = J(StrengLeft());
 			// every level of the 8 maps (id = map * 1000 + 1..10), 0 stars where none were won
 			foreach (string key in new[] { "Level_star", "Hell_level_star" })
 			{
@@ -536,13 +541,13 @@ public class GameServer
 			if (id.Length < 2) return BAD_PARAM;
 			int[] skills = Arr(State["Skill_level"]);
 			int level = type == 4 ? skills[id[0] % 10] : id[1];
-			int[] queue = Arr(State["Streng_time"]);
+			int[] queue = StrengLeft();
 			int free = Array.IndexOf(queue, 0);
 			if (free < 0) return STRENG_QUEUE_COLDING;
 			int err = Spend("Gold", 100 * (level + 1), GOLD_NOT_ENOUGH);
 			if (err != 0) return err;
 			queue[free] = 60 * (level + 1);
-			State["Streng_time"] = J(queue);
+			SetStrengLeft(queue);
 			if (type == 4)
 			{
 				skills[id[0] % 10] = level + 1;
@@ -570,7 +575,7 @@ public class GameServer
 		});
 		On(3, 1, (q, r) =>
 		{
-			int[] queue = Arr(State["Streng_time"]);
+			int[] queue = StrengLeft();
 			// the client numbers workers from 1 (GnomeBox.AccelerateStart)
 			int at = N(q["Queue_id"]) - 1;
 			if (at < 0 || at >= queue.Length) return BAD_PARAM;
@@ -578,7 +583,7 @@ public class GameServer
 			int err = Spend("Crystal", 5 * ((queue[at] + 9) / 10), GEM_NOT_ENOUGH);
 			if (err != 0) return err;
 			queue[at] = 0;
-			State["Streng_time"] = J(queue);
+			SetStrengLeft(queue);
 			r["ColdTime"] = J(queue);
 			Copy(r, "Crystal", "MsgCnt");
 			return 0;
@@ -590,14 +595,15 @@ public class GameServer
 			if (err != 0) return err;
 			Add("Queue_buynum", 1);
 			AddPairs("Streng_time", new[] { 0 });
-			r["ColdTime"] = State["Streng_time"].DeepClone();
+			r["ColdTime"] = J(StrengLeft());
 			Copy(r, "Crystal", "MsgCnt");
 			return 0;
 		});
 		On(3, 3, (q, r) =>
 		{
-			State["Streng_time"] = J(Arr(State["Streng_time"]).Select(t => Math.Max(0, t - 60)));
-			r["ColdTime"] = State["Streng_time"].DeepClone();
+			int[] queue = StrengLeft().Select(t => Math.Max(0, t - 60)).ToArray();
+			SetStrengLeft(queue);
+			r["ColdTime"] = J(queue);
 			return 0;
 		});
 
@@ -798,8 +804,10 @@ public class GameServer
 			r["Props"] = new JsonArray();
 			r["Employ_time"] = 0;
 			r["Chl_score"] = waves[at + 1];
-			r["Chl_wave"] = waves[at];
-			r["Gear"] = 0;
+			// the run starts at the wave the bar shows (ChallengeBox: the best rounded down to 20s), with the level's own
+			// gear and the fire stone's (Gear -1, as begin_challenge's run: Player.Start)
+			r["Chl_wave"] = waves[at] / 20 * 20;
+			r["Gear"] = -1;
 			Copy(r, "Gold", "Phy_power", "Phy_lefttime", "Task", "Activities");
 			return 0;
 		});

@@ -543,10 +543,10 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
-	public void J12_AChallengeSweptToWave24SpawnsTheMonstersOfItsFourthWave()
+	public void J12_AChallengeSweptToWave40SpawnsTheMonstersOfItsTwentiethWave()
 	{
-		// the first normal challenge's best wave
-		server.State["Chl_wave"][0] = 24;
+		// the first normal challenge's best wave: its sweep starts at 40 (the best rounded down to 20s)
+		server.State["Chl_wave"][0] = 44;
 		EnterLevel(() =>
 		{
 			// the digits' pool, the challenge screen's main camera, then its sweep of the first normal challenge
@@ -559,12 +559,12 @@ public class BattleTests : GameTest
 			ChallengePlane.nowSelectLevel = 0;
 			ChallengeNet.SkipChallenge(ChallengePlane.nowSelectLevel);
 		});
-		Assert.Equal("24", UIButtonManager.ubm.txtWave.text);
+		Assert.Equal("40", UIButtonManager.ubm.txtWave.text);
 		Run(() => Director.instance.isShowPreButton);
 		Director.instance.preButtons[0].GetComponent<PreButton>().ButtonPress();
-		// the 20 waves of wave_1_11 repeat: wave 24 is its wave 4, seven TuFu
-		Run(() => Global.monsterNumOnGrand == 7);
-		Assert.Equal("TuFu", Object.FindObjectsOfType(typeof(MonsterOne))[0].name);
+		// the 20 waves of wave_1_11 repeat: wave 40 is its wave 20, twelve LieHu
+		Run(() => Global.monsterNumOnGrand == 12);
+		Assert.Equal("LieHu", Object.FindObjectsOfType(typeof(MonsterOne))[0].name);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

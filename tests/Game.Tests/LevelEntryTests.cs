@@ -568,6 +568,8 @@ public class LevelEntryTests : GameTest
 		JsonArray waves = server.State["Chl_wave"].AsArray();
 		waves[28] = 25;
 		waves[29] = 900;
+		// the sixth normal challenge's best wave 20: the fire stone's second level
+		waves[10] = 20;
 		LogIn();
 		NumControlText.InitSceneObj();
 		Scenes.BattleBootObjects();
@@ -593,9 +595,13 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(7011, SelectLevel.li.id);
 		Assert.NotNull(SelectLevel.li.hellInfo);
 		Assert.True(ChallengeNet.isSkip);
-		Assert.Equal(25, Director.curWaveNum);
+		// the sweep starts where the bar says (ChallengeBox: the best wave rounded down to 20s), with the level's gear
+		// and the fire stone's bonus (Player.Start, the level's first frame)
+		Assert.Equal(20, Director.curWaveNum);
 		Assert.Equal(900, ChallengeNet.monsterPoint);
-		PlayChallengeTo(28, -7011);
+		EngineLoop.Step();
+		Assert.Equal(SelectLevel.li.initGold_Normal + (int)ChallengeInfo.info.prop6[1].propertyValue, Data.gear);
+		PlayChallengeTo(26, -7011);
 	}
 
 	[Fact]

@@ -19,7 +19,8 @@ public class NetworkTests : GameTest
 		server.State["Mech2"] = Ints(1020, 0);
 		server.State["Gunner"] = Ints(Enumerable.Range(0, 30).Select(i => i == 0 ? 6002 : i == 1 ? 2 : i % 2 == 0 ? -1 : 0).ToArray());
 		server.State["Queue_buynum"] = 1;
-		server.State["Streng_time"] = Ints(0, 30);
+		// the second worker's time ends in 30 s (Streng_time: Unix seconds)
+		server.State["Streng_time"] = Ints(0, (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 30);
 		server.State["Skill_equiped"] = "120";
 		server.State["Skill_level"] = Ints(2, 1, 1, 1, 1);
 		server.State["Chl_wave"] = Ints(Enumerable.Range(0, 32).Select(i => i == 0 ? 12 : i == 1 ? 340 : 0).ToArray());
@@ -40,7 +41,8 @@ public class NetworkTests : GameTest
 		Assert.Equal(2, GunnerNet.gunnerInfoArr[0].equipInfoArr[0].lv);
 		Assert.Equal(2, GunnerNet.equipInfoList.Count);
 		Assert.Equal(1, StrengNet.buyGnomeNum);
-		Assert.Equal(new[] { 0, 30 }, StrengNet.gnomeTimeArr);
+		Assert.Equal(0, StrengNet.gnomeTimeArr[0]);
+		Assert.InRange(StrengNet.gnomeTimeArr[1], 29, 30);
 		Assert.Equal(new[] { 1, 2, 0 }, Data.skillEquipInfo);
 		Assert.Equal(new[] { 2, 1, 1, 1, 1 }, Data.strengLevelInfo[0]);
 		Assert.Equal(12, ChallengeNet.highWave[0]);

@@ -211,6 +211,9 @@ public class WorkshopTests : GameTest
 	public void J22_StrengthenSkill()
 	{
 		server.State["Skill_level"] = new JsonArray(5, 1, 1, 1, 1);
+		// both workers' times ended a minute ago (Streng_time: when each ends, Unix seconds)
+		int ended = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60;
+		server.State["Streng_time"] = new JsonArray(ended, ended);
 		StartAtHub();
 		StrengPlane plane = Open(skillIcon);
 		StrengBox fireBall = plane.slidePlane.slideObjArr[0].GetComponent<StrengBox>();
@@ -252,7 +255,8 @@ public class WorkshopTests : GameTest
 	[Fact]
 	public void J22_StrengthenWithEveryWorkerBusyTellsToWait()
 	{
-		server.State["Streng_time"] = new JsonArray(30, 40);
+		int now = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		server.State["Streng_time"] = new JsonArray(now + 30, now + 40);
 		LogIn();
 		BuildRolePlane();
 		StrengPlane.showPlane = StrengPlane.ShowPlane.SKILL_PLANE;
@@ -292,7 +296,7 @@ public class WorkshopTests : GameTest
 	[Fact]
 	public void J22_AccelerateBusyWorkerWithGems()
 	{
-		server.State["Streng_time"] = new JsonArray(90, 0);
+		server.State["Streng_time"] = new JsonArray((int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 90, 0);
 		LogIn();
 		BuildRolePlane();
 		GnomeBox gnome = new GameObject("btn_Gnome0").AddComponent<GnomeBox>();
