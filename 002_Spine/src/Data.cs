@@ -221,7 +221,8 @@ public static class Data
 
 	/// <summary>
 	/// msg is one or more ';'-separated native user JSONs. A user not in FriendNet.friendInfoDic is
-	/// added with the given type; a known one keeps its type and gets the new info.
+	/// added with the given type; a known one gets the new info and keeps its type, but a GameFriend
+	/// named as a MomoFriend becomes MomoGameFriend.
 	/// </summary>
 	public static void AddMomoInfo(string msg, FriendType type)
 	{
@@ -232,6 +233,7 @@ public static class Data
 			if (FriendNet.friendInfoDic.ContainsKey(info.id))
 			{
 				FriendNet.friendInfoDic[info.id].momoUserInfo = info;
+				if (type == FriendType.MomoFriend && FriendNet.friendInfoDic[info.id].friendType == FriendType.GameFriend) FriendNet.friendInfoDic[info.id].friendType = FriendType.MomoGameFriend;
 			}
 			else
 			{

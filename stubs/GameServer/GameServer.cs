@@ -716,7 +716,19 @@ public class GameServer
 		});
 
 		// friend (mid 6)
-		On(6, 10, (q, r) => { r["Info"] = Obj("Friends").DeepClone(); return 0; });
+		On(6, 10, (q, r) =>
+		{
+			JsonObject info = Obj("Friends").DeepClone().AsObject();
+			// each card's energy sent (Pp_sent) and hire wait (GameUserInfo: "2" index 0 and 1)
+			foreach (KeyValuePair<string, JsonNode> friend in info)
+				if (friend.Value["2"] is JsonArray user && user.Count > 1)
+				{
+					user[0] = Obj("Pp_sent").ContainsKey(friend.Key) ? 1 : 0;
+					user[1] = EmployWait(friend.Key);
+				}
+			r["Info"] = info;
+			return 0;
+		});
 		On(6, 11, (q, r) => { r["Info"] = Obj("Friend_requests").DeepClone(); return 0; });
 		On(6, 12, (q, r) =>
 		{

@@ -854,6 +854,14 @@ public class LevelEntryTests : GameTest
 		Assert.Equal("01:00", row.waitTimeTm.text);
 		Scenes.Tap(row.transform, LevelDetailPlane.self.slidePlane.slideCam);
 		Assert.Equal(HireObjType.HireCoolDown, row.currentObjType);
+
+		// logged in again, the friend list's card of the friend shows it resting on the map
+		Data.UpdateGameData();
+		Run(() => NetworkRoutine.HasCompleteConnect() && PlaneManager.isCanTouch);
+		Application.LoadLevel("Main");
+		EngineLoop.Step();
+		MainMap();
+		Assert.Equal(HireObjType.HireCoolDown, FriendRow(1005).currentObjType);
 	}
 
 	[Fact]

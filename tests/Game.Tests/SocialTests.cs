@@ -171,6 +171,8 @@ public class SocialTests : GameTest
 	[Fact]
 	public void J28_SendEnergyToFriend()
 	{
+		// the server's card of the friend marks no energy sent
+		server.State["Friends"]["G:00000002"]["2"][0] = 0;
 		OpenMain();
 		GameFriend("G:00000002");
 		FriendListItem row = FriendRow();
@@ -182,6 +184,11 @@ public class SocialTests : GameTest
 		Assert.Contains(server.Requests, r => r.mid == 9 && r.aid == 0 && r.json.Contains("\"ReceiverId\":\"G:00000002\""));
 		Assert.True(FriendNet.friendInfoDic["G:00000002"].gameUserInfo.isSendPhy);
 		Assert.Equal(Localization.instance.Get("SendSuccessFully"), GameObject.Find("float_message(Clone)").GetComponent<UILabel>().text);
+
+		// logged in again, the friend list's card of the friend shows its energy button off
+		Data.UpdateGameData();
+		Run(() => NetworkRoutine.HasCompleteConnect() && PlaneManager.isCanTouch);
+		Assert.False(Shown<GameFriendInfiniteListPopulator>().Single().btn_sendEnergy.isEnabled);
 	}
 
 	/// <summary>A row of the friend lists: the name bar, the mech, the challenge score and the send-energy button.</summary>
@@ -450,6 +457,11 @@ public class SocialTests : GameTest
 		Assert.Equal(new[] { "Two", "Three" }, game.Select(r => r.lb_Name.text));
 		Assert.Equal(new[] { "1010", "1030_1031_1032" }, game.Select(r => r.tex_Hero.spriteName));
 		Assert.Equal(new[] { "90", "250" }, game.Select(r => r.lb_sumChallengeScore.text));
+		// the SDK's log-in names the user, and its authorized Momo friends, answered after the friend list, hold G:00000003
+		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
+		momo.SendMessage("MomoSuccessFunction", "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}");
+		Assert.Equal("Three", Shown<MomoFriendListPopulator>().Single().lb_Name.text);
+		Assert.Equal(FriendType.MomoGameFriend, FriendNet.friendInfoDic["G:00000003"].friendType);
 
 		// level 1-5's "Go on" opens the hire list with both
 		LevelPlane.isHellMode = false;
