@@ -41,9 +41,11 @@ public class StrengNet
 
     public static string lastSkillEquipInfoStr;
 
+    private static int strengTimeRecordId;
+
     /// <summary>
     /// Reads the upgrade state from a login style reply and starts the cooldown countdown only when
-    /// PlaneHandle exists.
+    /// PlaneHandle exists; a countdown started by an earlier reply stops.
     /// </summary>
     public static void ResolveStrengInfo(JSON js)
     {
@@ -51,7 +53,7 @@ public class StrengNet
         gnomeTimeArr = js.ToArray<int>("Streng_time");
         if (PlaneHandle.self != null)
         {
-            PlaneHandle.self.StartCoroutine(StrengTimeRecord());
+            PlaneHandle.self.StartCoroutine(StrengTimeRecord(++strengTimeRecordId));
         }
 
         ResolveSkillInfo(js);
@@ -314,14 +316,15 @@ public class StrengNet
     }
 
     /// <summary>
-    /// Counts each cooldown down by one every 60 real seconds and stops each one at zero.
+    /// Counts each cooldown down by one every real second and stops each one at zero, until a later
+    /// ResolveStrengInfo starts another countdown.
     /// </summary>
-    private static IEnumerator StrengTimeRecord()
+    private static IEnumerator StrengTimeRecord(int id)
     {
         float strengTime = Time.realtimeSinceStartup;
-        while (true)
+        while (id == strengTimeRecordId)
         {
-            if (Time.realtimeSinceStartup - strengTime >= 60)
+            if (Time.realtimeSinceStartup - strengTime >= 1)
             {
                 for (int i = 0; i < gnomeTimeArr.Length; i++)
                 {
@@ -336,12 +339,10 @@ public class StrengNet
                         StrengPlane.self.InitGnome();
                     }
                 }
-                // The timer restarts from now, so time past 60 seconds is not carried over.
-                strengTime = Time.realtimeSinceStartup;
+                strengTime += 1;
             }
 
-            // Waits one frame per check; this loop never stops, so every call to ResolveStrengInfo
-            // adds another countdown.
+            // Waits one frame per check.
             yield return null;
         }
     }

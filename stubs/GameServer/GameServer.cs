@@ -214,6 +214,13 @@ public class GameServer
 	/// <summary>Seconds left of a hired friend's cool-down (Employ_end: when it ends, Unix seconds; Employ_wait long).</summary>
 	int EmployWait(string id) { return Math.Max(0, N(Obj("Employ_end")[id]) - Now()); }
 
+	/// <summary>A hired friend (none when the id is empty) rests for Employ_wait from now; Employ_time answers his wait.</summary>
+	void Hire(string friend, JsonObject r)
+	{
+		if (friend != "") Obj("Employ_end")[friend] = Now() + Get("Employ_wait");
+		r["Employ_time"] = EmployWait(friend);
+	}
+
 	/// <summary>Seconds left of each strengthen worker (Streng_time: when each one's time ends, Unix seconds; 0 free).</summary>
 	int[] StrengLeft() { return Arr(State["Streng_time"]).Select(t => Math.Max(0, t - Now())).ToArray(); }
 	void SetStrengLeft(IEnumerable<int> left) { State["Streng_time"] = J(left.Select(t => Now() + t)); }
@@ -460,14 +467,13 @@ public class GameServer
 			if (EmployWait(friend) > 0) return EMPLOY_IN_WATITIME;
 			int err = Spend("Phy_power", N(cost), PHYSICALPOWER_NOT_ENOUGH);
 			if (err != 0) return err;
-			if (friend != "") Obj("Employ_end")[friend] = Now() + Get("Employ_wait");
+			Hire(friend, r);
 			// PveNet counts the power (10, 20 with a boss: the cost LevelDetailInfo shows), a hired friend
 			// (EmployClass GameFriend or MomoFriend) and the start; LevelButton a level with a boss
 			Count(16, N(cost));
 			if (N(q["EmployClass"]) == 2 || N(q["EmployClass"]) == 3) Count(13, 1);
 			Count(14, 1);
 			if (N(cost) == 20) Count(24, 1);
-			r["Employ_time"] = EmployWait(friend);
 			Copy(r, "Phy_lefttime", "Phy_power", "Task", "Activities");
 			return 0;
 		});
@@ -775,14 +781,15 @@ public class GameServer
 		// challenge (mid 8)
 		On(8, 0, (q, r) =>
 		{
+			if (EmployWait(S(q["Employ_id"])) > 0) return EMPLOY_IN_WATITIME;
 			int err = Spend("Phy_power", 10, PHYSICALPOWER_NOT_ENOUGH);
 			if (err != 0) return err;
+			Hire(S(q["Employ_id"]), r);
 			// ChallengeNet counts the power, the start and a hired friend (Employ_type 3 a platform friend, 2 a
 			// game friend or another player)
 			Count(16, 10);
 			Count(14, 1);
 			if (N(q["Employ_type"]) == 3 || N(q["Employ_type"]) == 2 && Obj("Friends").ContainsKey(S(q["Employ_id"]))) Count(13, 1);
-			r["Employ_time"] = 0;
 			Copy(r, "Phy_power", "Phy_lefttime", "Task", "Activities");
 			return 0;
 		});
@@ -805,8 +812,10 @@ public class GameServer
 		});
 		On(8, 2, (q, r) =>
 		{
+			if (EmployWait(S(q["Employ_id"])) > 0) return EMPLOY_IN_WATITIME;
 			int err = Spend("Phy_power", 20, PHYSICALPOWER_NOT_ENOUGH);
 			if (err != 0) return err;
+			Hire(S(q["Employ_id"]), r);
 			int at = ChallengeIndex(N(q["Chl_id"]));
 			int[] waves = ChallengeWaves();
 			// ChallengeNet counts a sweep's start and 20 power
@@ -814,7 +823,6 @@ public class GameServer
 			Count(16, 20);
 			r["Friend_point"] = Get("Friendpoint");
 			r["Props"] = new JsonArray();
-			r["Employ_time"] = 0;
 			r["Chl_score"] = waves[at + 1];
 			// the run starts at the wave the bar shows (ChallengeBox: the best rounded down to 20s), with the level's own
 			// gear and the fire stone's (Gear -1, as begin_challenge's run: Player.Start)

@@ -29,6 +29,12 @@ namespace UnityEngine
 		/// <summary>Called with the level name when a level loads, after the old objects are gone and before OnLevelWasLoaded: the place to build that scene's objects.</summary>
 		public static Action<string> OnSceneLoad;
 
+		// An exception thrown on another thread (a socket's callback) is logged as a script's, and the program goes on.
+		static EngineLoop()
+		{
+			System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Report(e); return true; });
+		}
+
 		/// <summary>
 		/// The editor's part: makes an object the host built (inactive, so nothing of it has run) into the prefab
 		/// asset that Resources.Load(path) hands out, out of the scene and active, as a prefab is.
@@ -122,7 +128,7 @@ namespace UnityEngine
 
 		internal static void Report(Exception e)
 		{
-			Exceptions.Add(e);
+			lock (Exceptions) Exceptions.Add(e);
 			Debug.LogError(e.ToString());
 		}
 

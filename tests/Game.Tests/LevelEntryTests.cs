@@ -494,36 +494,21 @@ public class LevelEntryTests : GameTest
 		server.State["WorldRank"] = 0;
 		// the fourth normal challenge's best wave 30: the soul stone's third level, and no other stone
 		server.State["Chl_wave"][6] = 30;
+		// past the guides, so that "Main" loaded again stays
+		server.State["Guide_state"] = 0x1fff;
 		LogIn();
-		FriendNet.friendInfoDic.Clear();
 		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
-		Scenes.BattleBootObjects();
-		Scenes.MainCamera();
-		PlaneHandle.InstantiatePlane(ChallengePrefab(), false, null);
-		Run(() => RankPlane.self != null && ChallengePlane.self != null);
-
-		Scenes.Tap(RankPlane.self.transform.FindChild("btn_NormalChallenge").gameObject);
-		ChallengePlane plane = ChallengePlane.self;
-		Run(() => plane.challengePlaneObj.activeSelf);
-		Assert.Equal(ChallengeKind.NORMAL, ChallengeNet.challengeKind);
-		Assert.False(RankPlane.self.gameObject.activeSelf);
-
-		// the third bar, then the start button it shows
-		GameObject bar = plane.slidePlane.slideObjArr[2];
-		Scenes.Tap(bar, plane.slidePlane.slideCam);
-		Assert.Equal(2, ChallengePlane.nowSelectLevel);
-		Assert.True(plane.startChallengeBtnObj.activeSelf);
-		Assert.False(plane.sweepBtnObj.activeSelf);
-
-		Scenes.Tap(plane.startChallengeBtnObj);
-		// the hire screen opens for the bar's level; with no friend to hire it starts the challenge at once
-		Assert.Equal(3011, SelectLevel.li.id);
-		Assert.NotNull(LevelDetailPlane.self);
+		AddAFriend();
+		HireMechPLane row = ChallengeHireRow();
+		Assert.Equal(HireObjType.NoHire, row.currentObjType);
+		Scenes.Tap(row.transform, LevelDetailPlane.self.slidePlane.slideCam);
+		BeginBattle();
 		Run(() => Application.loadedLevelName == "Level");
 
 		JsonObject sent = Scenes.LastSent(server, 8, 0);
 		Assert.Equal(3011, (int)sent["Chl_id"]);
-		Assert.False(sent.ContainsKey("Employ_id"));
+		Assert.Equal("G:00000002", (string)sent["Employ_id"]);
+		Assert.True(server.State["Employ_end"].AsObject().ContainsKey("G:00000002"));
 		Assert.True(Data.isChallengeMode);
 		Assert.Equal(50, PhysicalPowerNet.PhysicalPower);
 		Assert.False(ChallengeNet.isSkip);
@@ -543,6 +528,34 @@ public class LevelEntryTests : GameTest
 		MonsterOne monster = (MonsterOne)Object.FindObjectsOfType(typeof(MonsterOne))[0];
 		Assert.Equal(monster.md.magicDefense * 0.7f, monster.magicDefense, 4);
 		Assert.Equal(monster.md.defense, monster.defense);
+
+		// back in "Main" the hired friend rests in the challenge's hire list
+		Application.LoadLevel("Main");
+		EngineLoop.Step();
+		Assert.Equal(HireObjType.HireCoolDown, ChallengeHireRow().currentObjType);
+	}
+
+	/// <summary>The rank screen's normal challenge button, the third bar, its start button: the hire screen opens for the
+	/// bar's level with the friend's row.</summary>
+	HireMechPLane ChallengeHireRow()
+	{
+		Scenes.BattleBootObjects();
+		Scenes.MainCamera();
+		PlaneHandle.InstantiatePlane(ChallengePrefab(), false, null);
+		Run(() => RankPlane.self != null && ChallengePlane.self != null);
+		Scenes.Tap(RankPlane.self.transform.FindChild("btn_NormalChallenge").gameObject);
+		ChallengePlane plane = ChallengePlane.self;
+		Run(() => plane.challengePlaneObj.activeSelf);
+		Assert.Equal(ChallengeKind.NORMAL, ChallengeNet.challengeKind);
+		Assert.False(RankPlane.self.gameObject.activeSelf);
+
+		Scenes.Tap(plane.slidePlane.slideObjArr[2], plane.slidePlane.slideCam);
+		Assert.Equal(2, ChallengePlane.nowSelectLevel);
+		Assert.True(plane.startChallengeBtnObj.activeSelf);
+		Assert.False(plane.sweepBtnObj.activeSelf);
+		Scenes.Tap(plane.startChallengeBtnObj);
+		Assert.Equal(3011, SelectLevel.li.id);
+		return LevelDetailPlane.self.slidePlane.slideObjArr.Single().GetComponent<HireMechPLane>();
 	}
 
 	/// <summary>The challenge's battle: each wave started by its button as it shows, until wave last has begun; the client
@@ -801,12 +814,19 @@ public class LevelEntryTests : GameTest
 		// past the guides
 		server.State["Guide_state"] = 0x1fff;
 		LogIn();
+		AddAFriend();
+		LevelPlane.isHellMode = false;
+		MainMap();
+	}
+
+	/// <summary>Friend G:00000002 alone in the friend list: the SDK's friend list, then the game's card of that friend from
+	/// the server.</summary>
+	static void AddAFriend()
+	{
 		FriendNet.friendInfoDic.Clear();
 		Data.AddMomoInfo("{\"Id\":\"G:00000002\",\"Name\":\"Two\"}", FriendType.MomoFriend);
 		FriendNet.GetPlayerInfo(new[] { "G:00000002" }, infos => FriendNet.friendInfoDic["G:00000002"].gameUserInfo = infos["G:00000002"]);
 		Run(() => FriendNet.friendInfoDic["G:00000002"].gameUserInfo != null);
-		LevelPlane.isHellMode = false;
-		MainMap();
 	}
 
 	/// <summary>"Main"'s camera, guides, sounds and level-select screen.</summary>

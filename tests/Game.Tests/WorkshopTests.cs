@@ -227,13 +227,28 @@ public class WorkshopTests : GameTest
 		Assert.Equal(4, (int)sent["Type"]);
 		Assert.Equal(new[] { 4000, 0 }, Scenes.Ints(sent["Id"]));
 		Assert.Equal(20000 - 600, Data.gold);
-		Assert.Equal(360, StrengNet.gnomeTimeArr[0]);
+		// (a second may tick in the reply's frame)
+		Assert.InRange(StrengNet.gnomeTimeArr[0], 359, 360);
 		Assert.True(PlaneManager.isCanTouch);
 		// the skill screen drawn again: the skill at level 6 and its next price (StrengInfo1's level 6)
 		Assert.EndsWith(" LV6", fireBall.nameTm.text);
 		Assert.Equal("600", fireBall.goldTm.text);
 		Assert.Equal(GlobalTextInfo.GetGlobalText(0), rolePlane.tipsTm.text);
 		Assert.Empty(EngineLoop.Exceptions);
+
+		// the worker's time counts down a second a second, and a log-in again starts no second countdown
+		CountsDownAMinute();
+		Data.UpdateGameData();
+		Run(() => NetworkRoutine.HasCompleteConnect() && PlaneManager.isCanTouch);
+		CountsDownAMinute();
+	}
+
+	/// <summary>A minute on, the first worker's time is a minute less (give or take the second a tick may fall on).</summary>
+	static void CountsDownAMinute()
+	{
+		int left = StrengNet.gnomeTimeArr[0];
+		EngineLoop.RunUntil(() => false, 60f);
+		Assert.InRange(StrengNet.gnomeTimeArr[0], left - 61, left - 59);
 	}
 
 	[Fact]
@@ -369,7 +384,7 @@ public class WorkshopTests : GameTest
 		Assert.Equal(0, (int)sent["Type"]);
 		Assert.Equal(new[] { 6001, 1 }, Scenes.Ints(sent["Id"]));
 		Assert.Equal(20000 - 200, Data.gold);
-		Assert.Equal(120, StrengNet.gnomeTimeArr[0]);
+		Assert.InRange(StrengNet.gnomeTimeArr[0], 119, 120);
 	}
 
 	/// <summary>The server's Gunner: the first gunner wearing the (id, level) pairs given, every other slot empty.</summary>
