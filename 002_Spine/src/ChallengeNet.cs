@@ -201,7 +201,7 @@ public class ChallengeNet
         Debug.Log("BeginChallenge:" + ret);
         JSON js = StaticFunctions.GetJsonInfo(ret);
         ResultInfo result = (ResultInfo)js.ToInt("Result");
-        if (BoxPlane.HasErrorPlane(result)) return;
+        if (BoxPlane.HasErrorPlane(result)) { PlaneManager.isCanTouch = true; return; }
         //关卡全局状态
         switch (result)
         {
@@ -336,7 +336,7 @@ public class ChallengeNet
         Debug.Log("SkipChallenge_CallBack:" + ret);
         JSON js = StaticFunctions.GetJsonInfo(ret);
         ResultInfo result = (ResultInfo)js.ToInt("Result");
-        if (BoxPlane.HasErrorPlane(result)) return;
+        if (BoxPlane.HasErrorPlane(result)) { PlaneManager.SetTouch("ChallengeNet", true); return; }
         //关卡全局状态
         switch (result)
         {

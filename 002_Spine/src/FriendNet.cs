@@ -451,9 +451,9 @@ public class FriendNet {
 	}
 	/// <summary>
 	/// Info maps user id to game info. For a known id, MomoFriend becomes MomoGameFriend,
-	/// any other type becomes GameFriend, and the game info is replaced. A new id goes into
-	/// both dictionaries as the same object, and the rest of its info is fetched
-	/// asynchronously.
+	/// MomoGameFriend stays one, any other type becomes GameFriend, and the game info is
+	/// replaced. A new id goes into both dictionaries as the same object, and the rest of its
+	/// info is fetched asynchronously.
 	/// </summary>
 	static void AddGameFriends(MiniJSON2.JSON user_info)
 	{
@@ -462,7 +462,7 @@ public class FriendNet {
 			newacceptInfo.gameUserInfo = new GameUserInfo(k.Value as MiniJSON2.JSON);
 			newacceptInfo.friendType = FriendType.GameFriend;
 			if(FriendNet.friendInfoDic.ContainsKey(k.Key)){
-				if(FriendNet.friendInfoDic[k.Key].friendType == FriendType.MomoFriend){
+				if(FriendNet.friendInfoDic[k.Key].friendType == FriendType.MomoFriend || FriendNet.friendInfoDic[k.Key].friendType == FriendType.MomoGameFriend){
 					FriendNet.friendInfoDic[k.Key].friendType = FriendType.MomoGameFriend;
 				}else{
 					FriendNet.friendInfoDic[k.Key].friendType = FriendType.GameFriend;

@@ -535,9 +535,43 @@ public class LevelEntryTests : GameTest
 		Assert.Equal(HireObjType.HireCoolDown, ChallengeHireRow().currentObjType);
 	}
 
-	/// <summary>The rank screen's normal challenge button, the third bar, its start button: the hire screen opens for the
-	/// bar's level with the friend's row.</summary>
-	HireMechPLane ChallengeHireRow()
+	[Fact]
+	public void J34_AFriendStillRestingIsRefusedWithTheRestingBoxAndTheBoxCloses()
+	{
+		// the third normal challenge's best wave 20: its sweep button shows
+		server.State["Chl_wave"][4] = 20;
+		server.State["Guide_state"] = 0x1fff;
+		LogIn();
+		Data.InitMyUserInfo("{\"Id\":\"G:00000001\",\"Name\":\"Me\"}");
+		AddAFriend();
+		BoxPlane box = Scenes.Hub(new Vector3(0f, 0f, -10f)).boxPlaneScript;
+		Transform ok = Scenes.Child<BoxCollider>(box.infoPlaneObj, "btn_InfoOk").transform;
+		// hired on another device since the client read its card
+		server.State["Employ_end"] = new JsonObject { ["G:00000002"] = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600 };
+
+		foreach (bool sweep in new[] { false, true })
+		{
+			// the box and the tap effect, once started, outlive the load
+			if (sweep)
+			{
+				Application.LoadLevel("Main");
+				EngineLoop.Step();
+			}
+			Scenes.Tap(ChallengeHireRow(sweep).transform, LevelDetailPlane.self.slidePlane.slideCam);
+			BeginBattle();
+			Run(() => box.gameObject.activeSelf && PlaneManager.isCanTouch);
+			Assert.Equal(sweep ? 1 : 0, Scenes.Sent(server, 8, 2));
+			Assert.Equal(GlobalTextInfo.GetGlobalText(123), box.infoWordTm.text);
+			Assert.Equal(60, (int)server.State["Phy_power"]);
+			Scenes.Tap(ok, TapEffect.self.cam);
+			Assert.False(box.gameObject.activeSelf);
+		}
+		Assert.NotEqual("Level", Application.loadedLevelName);
+	}
+
+	/// <summary>The rank screen's normal challenge button, the third bar, its start (or sweep) button: the hire screen opens
+	/// for the bar's level with the friend's row.</summary>
+	HireMechPLane ChallengeHireRow(bool sweep = false)
 	{
 		Scenes.BattleBootObjects();
 		Scenes.MainCamera();
@@ -552,8 +586,8 @@ public class LevelEntryTests : GameTest
 		Scenes.Tap(plane.slidePlane.slideObjArr[2], plane.slidePlane.slideCam);
 		Assert.Equal(2, ChallengePlane.nowSelectLevel);
 		Assert.True(plane.startChallengeBtnObj.activeSelf);
-		Assert.False(plane.sweepBtnObj.activeSelf);
-		Scenes.Tap(plane.startChallengeBtnObj);
+		Assert.Equal(ChallengeNet.highWaveArr[2] >= 20, plane.sweepBtnObj.activeSelf);
+		Scenes.Tap(sweep ? plane.sweepBtnObj : plane.startChallengeBtnObj);
 		Assert.Equal(3011, SelectLevel.li.id);
 		return LevelDetailPlane.self.slidePlane.slideObjArr.Single().GetComponent<HireMechPLane>();
 	}

@@ -460,6 +460,11 @@ public class SocialTests : GameTest
 		momo.SendMessage("MomoSuccessFunction", "{\"Id\":\"G:00000003\",\"Name\":\"Three\"}");
 		Assert.Equal("Three", Shown<MomoFriendListPopulator>().Single().lb_Name.text);
 		Assert.Equal(FriendType.MomoGameFriend, FriendNet.friendInfoDic["G:00000003"].friendType);
+		// logged in again, the friend list loaded again leaves him a Momo game friend
+		Data.UpdateGameData();
+		Run(() => Scenes.Sent(server, 6, 10) == 2 && NetworkRoutine.HasCompleteConnect() && PlaneManager.isCanTouch);
+		Assert.Equal(FriendType.MomoGameFriend, FriendNet.friendInfoDic["G:00000003"].friendType);
+		Assert.Equal("Three", Shown<MomoFriendListPopulator>().Single().lb_Name.text);
 
 		// level 1-5's "Go on" opens the hire list with both
 		LevelPlane.isHellMode = false;
