@@ -459,6 +459,7 @@ public class ActionEffect : MonoBehaviour {
 		// Runs on every despawn, whether it came from a timer, a tween or the animation ending.
 		if (spriteEndAction != null) {
 			spriteEndAction ();
+			spriteEndAction = null;
 		}
 		sprite.SetAnimCompleteDelegate (null);
         StopAllCoroutines();
