@@ -138,7 +138,7 @@ public class ArrowTower : TowerManager2
 		{
 		case 15:
 		case 17:
-			slowPer = ti.slowPer+(1 + towerSumProperty.skill2Value);
+			slowPer = ti.slowPer*(1 + towerSumProperty.skill2Value);
 			break;
 		case 35:
 		case 37:
@@ -194,6 +194,7 @@ public class ArrowTower : TowerManager2
 			attackRangeSprite.width = size*2.1f;attackRangeSprite.height = size*2.1f;
 			attackRange = size;
 		}
+		objTowerBottom = null;
 		if(gameObject.layer == 21)
 		{
 			GameObject obj	= PI.PoolManager.Spawn("ActionEffect",_transform.position + new Vector3(0,0,-0.1f));
@@ -202,7 +203,6 @@ public class ArrowTower : TowerManager2
 			obj.transform.parent = _transform;
 			obj.GetComponent<ActionEffect>().TowerBottom();
 		}
-		objTowerBottom = null;
 
 		objSkillLogo = null;
 		objAttackBuff = null;
