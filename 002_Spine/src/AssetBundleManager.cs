@@ -376,8 +376,9 @@ public class AssetBundleManager : MonoBehaviour
                 yield return www;
                 if (www.error != null)
                 {
-                    // An error throws without removing the key from listLoading, so every later
-                    // call for the config waits in the loop above.
+                    // An error removes the key from listLoading before throwing, so a later call
+                    // for the config can retry.
+                    listLoading.Remove(keyName);
                     throw new Exception(www.url + " error:" + www.error);
                 }
 
