@@ -222,6 +222,7 @@ public class ChallengeNet
                 PhysicalPowerNet.phySecond = js.ToInt("Phy_lefttime");
                 //获得物体信息
                 objInfoList = new List<ObjInfo>();
+                equipInfoList = new List<GunnerEquipInfo>();
                 equipFragList = new List<EquipFrag>();
                 // The level load starts before mission counters and hire time are updated, but all
                 // of that runs synchronously in this same call.
