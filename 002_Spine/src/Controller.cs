@@ -17,13 +17,16 @@ public class Controller : MonoBehaviour {
 	IEnumerator AppearVolution() {
 		yield return new WaitForSeconds(rateOfFly);
 		
-		// This throws if freeSpace is empty, since Range(0, 0) returns 0.
-		int randomNum = Random.Range(0, PlaneGrid.freeSpace.Count); // >= min && < max 
-		int index = PlaneGrid.freeSpace[randomNum];
-		GameObject go = null;
-		if(Global.placedTower.TryGetValue( index, out go))
+		// Skip this pass if freeSpace is empty, since Range(0, 0) returns 0.
+		if(PlaneGrid.freeSpace.Count > 0)
 		{
-			go.SendMessage("DisappearWithVolution", SendMessageOptions.DontRequireReceiver);
+			int randomNum = Random.Range(0, PlaneGrid.freeSpace.Count); // >= min && < max 
+			int index = PlaneGrid.freeSpace[randomNum];
+			GameObject go = null;
+			if(Global.placedTower.TryGetValue( index, out go))
+			{
+				go.SendMessage("DisappearWithVolution", SendMessageOptions.DontRequireReceiver);
+			}
 		}
 		rateOfFly	= Random.Range(rangeStart, rangeEnd);
 		// Each pass starts a new coroutine, so the loop runs for the life of the object.
