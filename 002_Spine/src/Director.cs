@@ -9,6 +9,7 @@ public class Director : MonoBehaviour {
 	private bool _canAppear;
 	public List<GameObject> preButtons;
 	private bool updateOnce;
+	private bool gameStarted;
 	public static Director instance;
     private bool isChallenge;
     public static System.Action preButtonAppearAction;
@@ -169,8 +170,9 @@ public class Director : MonoBehaviour {
         if (canAppear == true)
         {
             canAppear = false;
-            if (curWaveNum == 1)
+            if (!gameStarted)
             {
+                gameStarted = true;
                 Global.isStart = true;
                 StartGame();
             }

@@ -649,6 +649,8 @@ public class LevelEntryTests : GameTest
 		EngineLoop.Step();
 		Assert.Equal(SelectLevel.li.initGold_Normal + (int)ChallengeInfo.info.prop6[1].propertyValue, Data.gear);
 		PlayChallengeTo(26, -7011);
+		// its first wave released started the level (the gear income, an early call cutting the cooldowns)
+		Assert.True(Global.isStart);
 	}
 
 	[Fact]
