@@ -46,9 +46,9 @@ public class DrawEffect : MonoBehaviour
             {
                 if (getObjPs != null)
                 {
-                    // Each clone was reparented under a generated rotate object, so destroying the
-                    // parent removes both the clone and that object.
-                    Destroy(getObjPs.transform.parent.gameObject);
+                    // A clone reparented under a generated rotate object is removed with that object;
+                    // a clone that was never reparented is destroyed on its own.
+                    Destroy(getObjPs.transform.parent != null ? getObjPs.transform.parent.gameObject : getObjPs.gameObject);
                 }
             }
         }
