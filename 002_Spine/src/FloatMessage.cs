@@ -9,8 +9,8 @@ public class FloatMessage
 	private GameObject obj;
 
 	/// <summary>
-	/// Loads the prefab and finds "UI Root" once, on first use of Instance; that object must exist
-	/// by then or the constructor throws.
+	/// Loads the prefab and finds "UI Root" on first use of Instance, and again whenever it has been
+	/// destroyed; that object must exist by then or the constructor throws.
 	/// </summary>
 	FloatMessage()
 	{
@@ -30,6 +30,8 @@ public class FloatMessage
 
 	public void PlayFloatMessage(string msg)
 	{
+		if (UIRoot == null)
+			UIRoot = GameObject.Find("UI Root").transform;
 		PlayFloatMessage(msg, UIRoot);
 	}
 
