@@ -123,7 +123,8 @@ public class FriendListItem : InfiniteItemBehavior
                     if (FriendNet.friendInfoDic[userid].gameUserInfo != null)
                     {
                         lb_sumChallengeScore.text = FriendNet.friendInfoDic[userid].gameUserInfo.sumChallengeScore.ToString();
-                        tex_Hero.spriteName = GetMechSpriteName(FriendNet.friendInfoDic[userid].gameUserInfo.mechInfo.animIndex.ToString());
+                        if (FriendNet.friendInfoDic[userid].gameUserInfo.mechInfo != null)
+                            tex_Hero.spriteName = GetMechSpriteName(FriendNet.friendInfoDic[userid].gameUserInfo.mechInfo.animIndex.ToString());
                         tex_Hero.MakePixelPerfect();
                     }
 
@@ -226,13 +227,14 @@ public class FriendListItem : InfiniteItemBehavior
 	void CanSendPhysicalPower()
 	{
 		// isSendPhy set means energy was already sent, so the button is disabled; otherwise it is
-		// left as it is.
+		// enabled when gameUserInfo exists.
 		if(FriendNet.friendInfoDic[userid].gameUserInfo != null && FriendNet.friendInfoDic[userid].gameUserInfo.isSendPhy)
 		{
 			btn_sendEnergy.isEnabled = false;
 		}
 		else if (FriendNet.friendInfoDic[userid].gameUserInfo != null)
 		{
+			btn_sendEnergy.isEnabled = true;
 			Debug.Log(string.Format("userid:{0} isSendPhy:{1}", userid, FriendNet.friendInfoDic[userid].gameUserInfo.isSendPhy));
 		}
 		else
