@@ -259,8 +259,8 @@ public class FriendNet {
 
 	}
 	/// <summary>
-	/// Does not re-enable input itself. On success, SetUnauthorizedFriendList does that once the
-	/// friend list arrives.
+	/// Re-enables input itself only on a non-success result. On success, SetUnauthorizedFriendList
+	/// does that once the friend list arrives.
 	/// </summary>
 	public static void sc_get_invited_info(string ret)
 	{
@@ -290,6 +290,7 @@ public class FriendNet {
 			}
 			break;
 		default:
+			Global.EnableAll ();
 			break;
 		}
 		
@@ -672,9 +673,9 @@ public class FriendNet {
 				}
 				break;
 			}
-			// Touch is restored only when no error plane is shown.
-			PlaneManager.isCanTouch = true;
 		}
+		// Touch is restored whether or not an error plane is shown.
+		PlaneManager.isCanTouch = true;
 	}
 	#endregion
 	public static FriendType GetFriendType(string userId)
