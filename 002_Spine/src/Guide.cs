@@ -339,6 +339,7 @@ public class Guide : MonoBehaviour {
     //1, IngameTutorial
     public GameObject objFinger;
     public Vector3 vecFingerStart;
+    private int fingerDragId = 0;
 
     /// <summary>
     /// Maps 11, 21 and 31 to bottom buttons 0, 1 and 2. Any other value uses button 0.
@@ -398,10 +399,12 @@ public class Guide : MonoBehaviour {
     public IEnumerator FingerDrag(Vector3 startPoint, Vector3 endPoint) {
         Global.isMonsterPause = true;
         Global.isTowerCanAttack = false;
+        int id = ++fingerDragId;
 
 
-        while (true) {
+        while (id == fingerDragId) {
             yield return new WaitForSeconds(0.5f);
+            if (id != fingerDragId) yield break;
             objFinger.transform.localPosition = startPoint + new Vector3(0.2f, 0, 0);
 
             iTween.ScaleTo(objFinger, iTween.Hash("x", 0.8f, "y", 0.8f, "time", 0.2f, "easetype", "linear"));
@@ -412,6 +415,7 @@ public class Guide : MonoBehaviour {
             iTween.ScaleTo(objFinger, iTween.Hash("x", 1, "y", 1, "time", 0.2f, "delay", 2.7f, "easetype", "linear"));
 
             yield return new WaitForSeconds(3f);
+            if (id != fingerDragId) yield break;
             iTween.Stop(objFinger);
         }
 
@@ -424,6 +428,7 @@ public class Guide : MonoBehaviour {
         objFinger.transform.localPosition = new Vector3(0, 10, 2);
         // Stopping by name only affects coroutines started with the string form of StartCoroutine.
         StopCoroutine("FingerDrag");
+        fingerDragId++;
         ShowFrame(0, false);
         Global.isMonsterPause = false;
         Global.isTowerCanAttack = true;
