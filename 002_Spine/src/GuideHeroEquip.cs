@@ -38,6 +38,10 @@ public class GuideHeroEquip : Guide {
 		{
 			yield return null;
 		}
+		while(AssetBundleManager.GetAssetBundle(url) == null)
+		{
+			yield return null;
+		}
 		
 		MsgParameter mp = new MsgParameter();
 		mp.delay = 0.5f;
