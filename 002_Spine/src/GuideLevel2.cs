@@ -10,6 +10,7 @@ public class GuideLevel2 : Guide
 {
 	GameObject dragHero1;
 	GameObject dragHero2;
+	bool heroMoveDone;
 	Vector3 textMessagePosition = new Vector3(0.14f, StaticFunctions.rightBottom.y + 1.6f, 0);
 
 	// 这些引导资源在不再使用以后开始Unload的
@@ -99,8 +100,8 @@ public class GuideLevel2 : Guide
 	}
 
 	/// <summary>
-	/// Polls every 0.2 s in case dragAction does not fire; both paths call HeroMoveComplete, so a
-	/// second call can run after the first has already advanced the step.
+	/// Polls every 0.2 s in case dragAction does not fire; both paths call HeroMoveComplete, which
+	/// only advances the step on its first call.
 	/// </summary>
 	IEnumerator CheckHeroMoveComplete()
 	{
@@ -146,6 +147,9 @@ public class GuideLevel2 : Guide
 
 	void HeroMoveComplete()
 	{
+		if (heroMoveDone)
+			return;
+		heroMoveDone = true;
 		Destroy(dragHero1);
 
 		dragHero2 = BaseAsset.Instantiate_mainAsset("Effects/DragHero2") as GameObject;
