@@ -8,6 +8,7 @@ using System.Collections;
 public class GuideLevel4 : Guide
 {
 	Vector3 textMessagePosition = new Vector3(0.14f, StaticFunctions.rightBottom.y + 1.6f, 0);
+	bool levelEnded = false;
 
 	protected override IEnumerator Start()
 	{
@@ -56,11 +57,14 @@ public class GuideLevel4 : Guide
 
 		UnloadTextMessage();
 		GuideManager.self.SaveGuideState("level4");
+		levelEnded = true;
 		GuideManager.self.EndLevel4();
 	}
 
 	void OnDisable()
 	{
+		if (levelEnded)
+			return;
 		GuideManager.self.EndLevel4();
 	}
 }
