@@ -23,7 +23,7 @@ public class GunnerInfo
     public GunnerInfo(int _id,GunnerEquipInfo[] _equipInfoArr,GunnerKind _kind) {
         id = _id;
         equipInfoArr = _equipInfoArr;
-        lastEquipInfoArr = new GunnerEquipInfo[EQUIP_NUM];
+        lastEquipInfoArr = new GunnerEquipInfo[_equipInfoArr.Length];
         SaveChangeEquip();
         kind = _kind;
     }
@@ -63,7 +63,7 @@ public class GunnerInfo
 
     public bool IsChangeEquip() {
         bool isChange = false;
-        for (int i = 0; i < EQUIP_NUM; i++) {
+        for (int i = 0; i < equipInfoArr.Length; i++) {
             // Compares references, so swapping in an equal but separate object still counts as a
             // change.
             if (equipInfoArr[i] != lastEquipInfoArr[i]) {
