@@ -857,7 +857,7 @@ public class Hero : MonoBehaviour {
 	}
 	
 	private void ChangeTimeScale(float timeScale) {
-		if (lastTimeScale != timeScale) {
+		if (skeletonAnimation.state.TimeScale != timeScale) {
 			lastTimeScale = skeletonAnimation.state.TimeScale;
 			skeletonAnimation.state.TimeScale = timeScale;
 		}
