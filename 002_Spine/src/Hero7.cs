@@ -27,6 +27,9 @@ public class Hero7 : Hero
 
     private Transform trFireBall;
 
+    private float baseAttackRange;
+    private float baseMaxAttackDistanceSquared;
+
     protected override void Start()
     {
         base.Start();
@@ -38,6 +41,9 @@ public class Hero7 : Hero
 
         // Squared distance, so 0.5 corresponds to a reach of about 0.71 units.
         maxAttackDistanceSquared = 0.5f;
+
+        baseAttackRange = attackRange;
+        baseMaxAttackDistanceSquared = maxAttackDistanceSquared;
     }
 
     protected override void Attack()
@@ -49,6 +55,8 @@ public class Hero7 : Hero
 
         firePoint = _transform.position;        //技能释放点
         attackOffset = 0.6f;    //释放半径
+        attackRange = baseAttackRange;
+        maxAttackDistanceSquared = baseMaxAttackDistanceSquared;
         if (skillID == 1)
         {
             nextPositionPer = 0f;
