@@ -674,13 +674,16 @@ public class LevelPlane : MonoBehaviour {
 			
 			
 			// The choice is saved, then the flags for the current page are rebuilt right away in
-			// the new mode without changing the map.
+			// the new mode without changing the map. While a page change or the first appearance
+			// is still under way, the flags are built when it completes.
 			PlayerPrefs.SetInt(NetworkRoutine.info.User_id + "mode", isHellMode ? 1 : 0);
-			foreach (LevelButton lb in levelButtons) {
-				preLevelButtons.Add(lb);
+			if (!isMoving && !isLoadResource && isLevelPlaneShow) {
+				foreach (LevelButton lb in levelButtons) {
+					preLevelButtons.Add(lb);
+				}
+				UnloadButtons(preLevelButtons);
+				CreateLevelFlags(curLevel);
 			}
-			UnloadButtons(preLevelButtons);
-			CreateLevelFlags(curLevel);
 		}
     }
     
