@@ -38,6 +38,7 @@ public class MechEquipMentInfo : MonoBehaviour
 			return;
 		}
 		
+		texMechPs.transform.parent.gameObject.SetActive( true );
 		texMechPs.PlayAnim( info.animIndex.ToString() );
 		SetStar ( starObjs , info.starLevel );
 		levelTm.text = "LV"+info.lv+"/"+info.maxLevel;
@@ -84,6 +85,7 @@ public class MechEquipMentInfo : MonoBehaviour
 		}
 		else
 		{
+			showLevelNt.gameObject.SetActive( true );
 			showLevelNt.SetNum( showLevelStr );
 			showLevelNt.transform.localScale = new Vector3( 0.8f , 0.8f , 0.8f );
 		}
