@@ -376,15 +376,26 @@ public class MechNet
 			}
 		}
 		
-		// This runs on every result, failure included, so the current slots become the new
-		// rollback baseline.
-		currentLastMechInfo = currentMechInfo;
-		currentLastMech2Info = currentMech2Info;
-		for (int i = 0; i < equipInfoArr.Length; i++) {
-			equipLastInfoArr[i] = equipInfoArr[i];
-		}
-		for (int i = 0; i < equipInfo2Arr.Length; i++) {
-			equipLast2InfoArr[i] = equipInfo2Arr[i];
+		// On success the current slots become the new rollback baseline; on any other result the
+		// saved slots are restored.
+		if (resultInfo == ResultInfo.SUCCEED) {
+			currentLastMechInfo = currentMechInfo;
+			currentLastMech2Info = currentMech2Info;
+			for (int i = 0; i < equipInfoArr.Length; i++) {
+				equipLastInfoArr[i] = equipInfoArr[i];
+			}
+			for (int i = 0; i < equipInfo2Arr.Length; i++) {
+				equipLast2InfoArr[i] = equipInfo2Arr[i];
+			}
+		} else {
+			currentMechInfo = currentLastMechInfo;
+			currentMech2Info = currentLastMech2Info;
+			for (int i = 0; i < equipInfoArr.Length; i++) {
+				equipInfoArr[i] = equipLastInfoArr[i];
+			}
+			for (int i = 0; i < equipInfo2Arr.Length; i++) {
+				equipInfo2Arr[i] = equipLast2InfoArr[i];
+			}
 		}
 		
 		PlaneManager.SetTouch("ChangeObj",true);
