@@ -62,10 +62,11 @@ public class MessageBox : MonoBehaviour
 		m_onCancel = onCancel;
 		m_onClose = onClose;
 		eventParams = eventParam;
-		m_isPause = isPause;
-		Global.isPaused = m_isPause;
+		// A redraw of a showing box keeps a pause it already applied.
+		m_isPause = m_isPause || isPause;
+		Global.isPaused = Global.isPaused || m_isPause;
 
-		if (m_isPause == true)
+		if (isPause == true)
 		{
 			StaticFunctions.ChangeTimeScale(0);
 		}
@@ -142,6 +143,7 @@ public class MessageBox : MonoBehaviour
 		{
             Global.isPaused = false;
 			StaticFunctions.BackTimeScale();
+			m_isPause = false;
 		}
 
 		// The box is hidden rather than destroyed, so AddBox can reuse the cached instance.
