@@ -398,7 +398,7 @@ public class MessageNet
                     break;
                 }
         }
-        MiniJSON2.JSON jsonObj = j.ToJSON("resource");
+        MiniJSON2.JSON jsonObj = j != null ? j.ToJSON("resource") : null;
         if (jsonObj != null)
         {
             if (jsonObj.fields.ContainsKey("GD"))
