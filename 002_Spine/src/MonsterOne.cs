@@ -2183,6 +2183,8 @@ public class MonsterOne : Monster
                 if (isBecomeSheep)
                 {
                     // Turning into a sheep ends the whole skill for good.
+                    nameBeforeSheep = "TanKe";
+                    speedClass.Resume(additionSpeed);
                     yield break;
                 }
                 if (Time.time - startTime >= skillTime)
