@@ -235,11 +235,9 @@ public class MySoundManager : MonoBehaviour {
             return null;
 
         GameObject soundObj = PoolManager.Spawn("Audio", Vector3.zero);
-        // Retries every frame-free loop until the pool returns an object; if the pool can never
-        // spawn, this blocks forever.
-        while (soundObj == null) {
-            soundObj = PoolManager.Spawn("Audio", Vector3.zero);
-        }
+        // Returns null when the pool cannot supply an object.
+        if (soundObj == null)
+            return null;
 
         soundObj.name = "Audio_" + clip.name;
 
@@ -273,9 +271,8 @@ public class MySoundManager : MonoBehaviour {
             return null;
 
         GameObject soundObj = PoolManager.Spawn("Audio", Vector3.zero);
-        while (soundObj == null) {
-            soundObj = PoolManager.Spawn("Audio", Vector3.zero);
-        }
+        if (soundObj == null)
+            return null;
 
         soundObj.name = "Audio_" + clip.name;
 
@@ -309,9 +306,8 @@ public class MySoundManager : MonoBehaviour {
             return null;
 
         GameObject soundObj = PoolManager.Spawn("Audio", Vector3.zero);
-        while (soundObj == null) {
-            soundObj = PoolManager.Spawn("Audio", Vector3.zero);
-        }
+        if (soundObj == null)
+            return null;
         soundObj.name = "Audio_" + clip.name;
 
         var audioSource = soundObj.GetComponent<AudioSource>();
@@ -470,6 +466,10 @@ public class NumControlText : MonoBehaviour {
                 SetStaticNum(numTarget.ToString());
                 break;
         }
+    }
+
+    void OnDisable() {
+        isRunningDynamic = false;
     }
 
     void InitNumObj(int objNum = 1) {
@@ -767,6 +767,8 @@ public class NumControlText : MonoBehaviour {
     public void SetNum(string _num, float _timeLimit, int[] numOffsetArr) {
         if (numOffsetArr != null) {
             numOffsetList = new List<int>(numOffsetArr);
+        } else {
+            numOffsetList = null;
         }
         timeLimit = _timeLimit;
         // With zero time the value is shown at once; for Dynamic mode numStart is also set so a
