@@ -252,6 +252,8 @@ public class NetTransport : MonoBehaviour
                         NetworkRoutine.NetPacketFilter(str, mid, aid);
                         packetLength -= dataLength;
                         startAddress += dataLength;
+                        Buffer.BlockCopy(buffer, startAddress, buffer, 0, packetLength);
+                        startAddress = 0;
                         dataLength = BUFFER_LENGTH;
                         lastCallClass.js = string.Empty;
                     }
@@ -297,7 +299,7 @@ public class NetTransport : MonoBehaviour
         {
             if (isShortConnect)
             {
-                ReceiveStart();
+                CloseConnect();
                 return;
             }
             else
