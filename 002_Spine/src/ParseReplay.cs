@@ -170,9 +170,9 @@ public class ParseReplay
 				// trailing cells give length 2 and the last two cells are dropped by the division.
 				int length = (array.Length - i)/3;
 				JSON[] arrayV3 = new JSON[length];
-				// A cell count not divisible by three makes array[j+1] or array[j+2] run past the
-				// end and throw.
-				for(int j = i;j < array.Length;j += 3)
+				// A cell count not divisible by three leaves the extra cells unread, and a single
+				// empty trailing cell yields an empty list.
+				for(int j = i;n < length;j += 3)
 				{
 					v3.x = float.Parse(array[j]);
 					v3.y = float.Parse(array[j+1]);
