@@ -19,6 +19,7 @@ public class PlaneGrid : MonoBehaviour {
     List<int> listEnd = new List<int>();
 	public static List<int> roadblocks = new List<int>();
 	int prePoint = -1;
+	int randomPathSerial = 0;
     public static List<int> freeSpace = new List<int>();
     public static List<int> freeListTest = new List<int>();
     public static Dictionary<string, List<int>> freePathDic = new Dictionary<string, List<int>>();
@@ -306,12 +307,30 @@ public class PlaneGrid : MonoBehaviour {
 
             if (int.Parse(tmpStrInfos[0]) == mapId && tmpStrInfos[1][0]=='A')
             {
-                // Reading the cells back to front gives the route in reverse.
+                // Reading the cells back to front gives the route in reverse; raw pairs keep their x,y order.
+                bool inRaw = false;
+                bool pairOpen = false;
                 for (int j = tmpStrInfos.Length - 1; j >= 2 ; j--)
                 {
                     if (tmpStrInfos[j] != string.Empty)
                     {
-                        tmpSavePointList.Add(int.Parse(tmpStrInfos[j]));
+                        int v = int.Parse(tmpStrInfos[j]);
+                        if (v == -1)
+                        {
+                            inRaw = !inRaw;
+                            pairOpen = false;
+                            tmpSavePointList.Add(v);
+                        }
+                        else if (inRaw && pairOpen)
+                        {
+                            tmpSavePointList.Insert(tmpSavePointList.Count - 1, v);
+                            pairOpen = false;
+                        }
+                        else
+                        {
+                            tmpSavePointList.Add(v);
+                            pairOpen = inRaw;
+                        }
                     }
                 }
                 List<Vector3>[] pathListArray3 = CreateThreePathBaseGridIndexs(tmpSavePointList);
@@ -502,9 +521,9 @@ public class PlaneGrid : MonoBehaviour {
             }
             prePoint = index;
 
-            // The time in milliseconds keeps each random path name distinct from earlier ones in
-            // the same day.
-            string oneRandomPathName = "C"+pNum.ToString()+"_" + DateTime.Now.TimeOfDay.TotalMilliseconds.ToString();
+            // The time in milliseconds plus a running count keeps each random path name distinct
+            // from earlier ones.
+            string oneRandomPathName = "C"+pNum.ToString()+"_" + DateTime.Now.TimeOfDay.TotalMilliseconds.ToString() + "_" + (randomPathSerial++).ToString();
             // The first lane point is replaced by the monster's own position, so it moves on from
             // where it stands; a one-point lane first gets a copy so the target is kept.
             if (pathListArray3[index].Count == 1)
