@@ -82,13 +82,17 @@ public class PlaneHandle : MonoBehaviour
 			// The bundle name comes from the prefab's first unload material; the prefab needs at
 			// least one.
 			string assetName = prefabObj.GetComponent<PlaneManager>().unloadArrMat[0].name;
-			self.StartCoroutine(WaitAsset(assetName, LoadPlaneOver));
-			// This runs before the download ends, so it may pass the bundle left from an earlier
-			// load.
-			instanPlaneObj.GetComponent<PlaneManager>().SetAssetBundle(GetAssetUrl(prefabObj.name), instanAssetBundle);
+			// The bundle is handed to the panel once the download ends.
+			string bundleUrl = GetAssetUrl(prefabObj.name);
+			self.StartCoroutine(WaitAsset(assetName, delegate(object assetObj)
+			{
+				instanPlaneObj.GetComponent<PlaneManager>().SetAssetBundle(bundleUrl, instanAssetBundle);
+				LoadPlaneOver(assetObj);
+			}));
 		}
 		else
 		{
+			DownloadCallBack = _DownloadCallBack;
 			RunCallBack();
 		}
 		return instanPlaneObj;
