@@ -76,7 +76,7 @@ public class PlaneLocateManager : MonoBehaviour
 		case LocateKind.LENGTH:
 		{
 			PackedSprite component = GetComponent<PackedSprite>();
-			float size = GetLocatePlaneLength(this, component.height);
+			float size = GetLocatePlaneLength(this, component.height, locateScale);
 			component.SetSize(component.width, size);
 			break;
 		}
