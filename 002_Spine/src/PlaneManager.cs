@@ -401,6 +401,7 @@ public class PlaneManager : MonoBehaviour
         }
 
         int showAudioPos = -1;
+        audioSourceList.RemoveAll(s => s == null);
         for (int i = 0; i < audioSourceList.Count; i++)
         {
             // Keeps the last idle, active source, so a free source is reused before a new one is
@@ -417,7 +418,7 @@ public class PlaneManager : MonoBehaviour
             GameObject audioObj = new GameObject("AudioSource" + (audioSourceList.Count + 1));
             audioObj.AddComponent("AudioSource");
             // A zero wait keeps the new source under this panel for reuse; otherwise it is
-            // destroyed after the wait but stays in the list.
+            // destroyed after the wait and dropped from the list by a later call.
             if (destroyWaitTime == 0.0f)
             {
                 audioObj.transform.parent = transform;
