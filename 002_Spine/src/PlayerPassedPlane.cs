@@ -525,6 +525,11 @@ public class PlayerHead : MonoBehaviour
             SetPlayerName(info.momoUserInfo.emojiName);
             FriendNet.SetPhotoTexture(headPhotoObj.renderer.material, info.momoUserInfo.iconTex);
         }
+        else
+        {
+            SetPlayerName(string.Empty);
+            headPhotoObj.renderer.material.mainTexture = guestIconTex;
+        }
     }
 
     private void SetPlayerName(string name)
