@@ -219,10 +219,10 @@ public class ScrollPlane : PlaneManager {
 	public GameObject[] SetScrollPrefab(ScrollInfo _scrollInfo) {
 		self = this;
 		scrollInfo = _scrollInfo;
-		RegisterCamera();
 		if (planeCam == null && scrollInfo.planeCam != null) {
 			planeCam = scrollInfo.planeCam;
 		}
+		RegisterCamera();
 		InitScrollViewRect(planeCam, topPointTra.position, bottomPointTra.position, scrollCam);
 		// Keeps the rows at z 1 in front of the scroll camera.
 		scrollInfo.startLocalPos.z = 1;
@@ -306,13 +306,14 @@ public class ScrollPlane : PlaneManager {
 	}
 
 	public void InitScrollCutRect(Camera planeCam, Vector2 topLeftPos, Vector2 bottomRightPos) {
-		// Screen-space rect for taps: its height is the top point's screen y, not the box height.
+		// Screen-space rect for taps, spanning the box between the two points.
 		Vector2 cutTopLeftPoint = planeCam.WorldToScreenPoint(topLeftPos);
 		cutRect = new Rect();
 		cutRect.x = cutTopLeftPoint.x;
 		cutRect.height = cutTopLeftPoint.y;
 		Vector2 cutBottomRightPoint = planeCam.WorldToScreenPoint(bottomRightPos);
 		cutRect.y = cutBottomRightPoint.y;
+		cutRect.height -= cutRect.y;
 		float width = cutBottomRightPoint.x - cutRect.x;
 		cutRect.width = width;
 
@@ -325,7 +326,7 @@ public class ScrollPlane : PlaneManager {
 	public void SetInstantiateNum(int num) {
 		scrollIndex = 0;
 		scrollInfo.instantiateNum = num;
-		yDragPointMax = dragPointTra.position.y - ((scrollInfo.instantiateNum - scrollInfo.scrollNum + 1) * scrollInfo.yRate) + scrollInfo.dragOffsetY;
+		yDragPointMax = yDragPointMin - ((scrollInfo.instantiateNum - scrollInfo.scrollNum + 1) * scrollInfo.yRate) + scrollInfo.dragOffsetY;
 		ResetScrollPlane();
 	}
 
