@@ -170,10 +170,9 @@ public class ShopNet
 				{
 					int[] arr = info.ToArray<int>("Reward");
 					
-					// The array is sized only once, from the first reply, and later replies fill
-					// that same length. A longer or shorter later list is cut off or runs past the
-					// end.
-					if(shopObjArr == null)
+					// The array is sized from the reply, and is sized again whenever a later reply
+					// carries a different number of pairs.
+					if(shopObjArr == null || shopObjArr.Length != arr.Length / 2)
 						shopObjArr = new ShopObj[arr.Length / 2];
 						
 					for(int i = 0; i < shopObjArr.Length; i++)
