@@ -156,8 +156,8 @@ public class SlidePlane : PlaneManager {
             }
         }
         // A layout offset larger than half a row can expose one more partial row, so one extra
-        // visible slot is counted. Each init call adds it again to the serialized maxShowNum.
-        if (Mathf.Abs(PlaneLocateManager.planeLocateOffsetY) > Mathf.Abs(yRate / 2f)) {
+        // visible slot is counted. It is added to the serialized maxShowNum only on the first init.
+        if (!hasInit && Mathf.Abs(PlaneLocateManager.planeLocateOffsetY) > Mathf.Abs(yRate / 2f)) {
             maxShowNum += 1;
         }
         int instantiateObjNum = instantiateNum;
@@ -287,6 +287,7 @@ public class SlidePlane : PlaneManager {
     }
     //Control
     private IEnumerator TouchFunction() {
+        DragStatus lastStatus = dragStatus;
         dragStatus = DragStatus.STOP;
         Vector3 startPoint = Input.mousePosition;
         while (true) {
@@ -298,9 +299,9 @@ public class SlidePlane : PlaneManager {
             }
             else if (Input.GetButtonUp("Fire1")) {
                 TouchEvent();
-                // A tap during a slide keeps the slide going. The state is STOP only when the tap
-                // began from rest, and CLOSE when the plane is closed.
-                if (dragStatus != DragStatus.CLOSE && dragStatus != DragStatus.STOP && canDrag) {
+                // A tap during a slide keeps the slide going. The state before the touch is STOP
+                // only when the tap began from rest, and CLOSE when the plane is closed.
+                if (lastStatus != DragStatus.CLOSE && lastStatus != DragStatus.STOP && canDrag) {
                     StartCoroutine(SlideFunction());
                 }
                 break;
