@@ -65,7 +65,8 @@ public class Startup : MonoBehaviour
 		lastDay = PlayerPrefs.GetInt("PhotoDay");
 		curDay = DateTime.Now.Day;
 		
-		if (curDay - lastDay >= 7) {
+		// A day of the month below the stored one means a new month has begun.
+		if (curDay - lastDay >= 7 || curDay < lastDay) {
 			if (System.IO.Directory.Exists(StaticFunctions.photoUrl)) {
 				DirectoryInfo dinfo = new DirectoryInfo(StaticFunctions.photoUrl);
 				dinfo.Delete(true);
@@ -208,6 +209,10 @@ public class Startup : MonoBehaviour
 			
 			if (System.IO.Directory.Exists(StaticFunctions.fileUrl)) {
 				DirectoryInfo dinfo = new DirectoryInfo(StaticFunctions.fileUrl);
+				string baseDir = dinfo.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+				foreach (FileInfo f in dinfo.GetFiles("*", SearchOption.AllDirectories)) {
+					PlayerPrefs.DeleteKey(f.FullName.Substring(baseDir.Length).Replace(Path.DirectorySeparatorChar, '/'));
+				}
 				dinfo.Delete(true);
 			}
 		}
