@@ -107,12 +107,13 @@ public class StrengNet
         {
             skillInfo += Data.skillEquipInfo[i];
         }
-        // Sends only when the equipped skills differ from the last value read from the server.
+        // Sends only when the equipped skills differ from the last value read from or sent to the server.
         if (lastSkillEquipInfoStr == skillInfo)
         {
             return;
         }
 		
+		lastSkillEquipInfoStr = skillInfo;
 		Task tempTask = new Task((int)TaskType.GAME_INFO, (int)StrengTaskType.CHANGE_SKILL, new Hashtable{{"Skill_info", skillInfo}}, "v1/game_info/set_skill_info&");
         NetworkRoutine.AddOneTask(tempTask);
     }

@@ -295,6 +295,13 @@ public class WorkshopTests : GameTest
 		Run(() => Scenes.Sent(server, 2, 5) == 1);
 		Assert.Equal("213", (string)Scenes.LastSent(server, 2, 5)["Skill_info"]);
 		Run(() => (string)server.State["Skill_equiped"] == "213");
+
+		// changed back to the layout the log-in read, it is saved again
+		Data.skillEquipInfo[0] = 1;
+		Data.skillEquipInfo[1] = 2;
+		StrengNet.SetSkillInfo();
+
+		Run(() => (string)server.State["Skill_equiped"] == "123");
 	}
 
 	[Fact]
