@@ -292,9 +292,14 @@ public class TowerManager2 : TowerManager1
                 _transform.position += new Vector3(0f, 0.05f, 0f);
             }
 
-            // TakeMoney may despawn this tower when gears are short, yet the placement below still
-            // goes ahead.
+            // TakeMoney despawns this tower when gears are short, and the placement below is then
+            // skipped.
+            bool _canPay = Data.gear >= towerGold + Global.towerGoldAddition;
             TakeMoney();
+            if (!_canPay)
+            {
+                return;
+            }
             Global.placedTower.Add(index, gameObject);
             PlaneGrid.freeSpace.Remove(index);
             PlaneGrid.roadblocks.Add(index);
