@@ -183,7 +183,7 @@ public class TowerSkillButton : MonoBehaviour
 		if (coolTime != 0)
 		{
 			coolEndTime = Time.time + coolTime;
-			StartCoroutine(Cooling(coolTime));
+			StartCoroutine("Cooling", coolTime);
 		}
 		else
 		{
@@ -243,6 +243,7 @@ public class TowerSkillButton : MonoBehaviour
 				go.GetComponent<DamageNum>().ShowNum("-" + reduceValue.ToString(), 0.4f);
 				if (item.showValue <= reduceValue)
 				{
+					item.StopCoroutine("Cooling");
 					item.CoolingOver();
 				}
 				else
@@ -407,6 +408,7 @@ public class TowerSkillButton : MonoBehaviour
 	
 	void Unlock()
 	{
+		isLock = false;
 		sprite.Hide(false);
 		thisUIButton.Hide(false);
 		txtValue.transform.localScale = new Vector3(1, 1, 1);
@@ -417,7 +419,7 @@ public class TowerSkillButton : MonoBehaviour
 		spriteCooling.transform.localPosition = new Vector3(0, -0.2f, 0);
 		spriteCooling.PlayAnim("mask");
 		
-		spriteLock.Hide(false);
+		spriteLock.Hide(true);
 	}
 	
 	bool timerFlag;
