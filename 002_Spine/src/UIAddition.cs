@@ -70,7 +70,8 @@ public class UIAddition : MonoBehaviour
         List<MessageBox.Pair> ps = new List<MessageBox.Pair>();
         ps.Add( new MessageBox.Pair("Name", MessageBox.PairType.Text, m_data.name)  );
         ps.Add( new MessageBox.Pair("Info", MessageBox.PairType.Text, m_data.info)  );
-        ps.Add( new MessageBox.Pair("Icon", MessageBox.PairType.Image, bundle.mainAsset as Texture2D)  );
+        if (bundle != null)
+            ps.Add( new MessageBox.Pair("Icon", MessageBox.PairType.Image, bundle.mainAsset as Texture2D)  );
         MessageBox.Box("Message_Tip", ps.ToArray());
     }
 }
