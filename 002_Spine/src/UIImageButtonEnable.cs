@@ -15,7 +15,7 @@ public class UIImageButtonEnable : MonoBehaviour {
 		}
 		set
 		{
-			if (target.enabled != value)
+			if (target.isEnabled != value)
 			{
 				UIImageButton [] arr = GetComponentsInChildren<UIImageButton>();
 				foreach(UIImageButton btn in arr)
