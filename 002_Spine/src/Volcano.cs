@@ -108,6 +108,7 @@ public class Volcano : MonoBehaviour {
 	}
 	void Update () {
 		if(Global.isPaused)	return;
+		if(!Input.GetMouseButtonDown(0)) return;
 
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hit;
