@@ -204,11 +204,11 @@ public class Director : MonoBehaviour {
             {
                 // Challenge mode saves progress before each wave.
                 ChallengeNet.SetChallenge(SelectLevel.li.bigLevel - 1, curWaveNum, ChallengeNet.monsterPoint, null);
-                StartCoroutine(BBBB(Challenge_CurWaveNum()));
+                StartCoroutine(SpawnWave(Challenge_CurWaveNum()));
             }
             else
             {
-                StartCoroutine(BBBB(curWaveNum));
+                StartCoroutine(SpawnWave(curWaveNum));
             }
             // Advanced straight after starting, so during a wave curWaveNum points at the next
             // wave.
@@ -273,14 +273,14 @@ public class Director : MonoBehaviour {
     /// Walks one wave table: each "P" row starts a group running alongside the others, each "PE"
     /// row starts a group after all earlier groups end, and "WE" schedules the next wave.
     /// </summary>
-    IEnumerator BBBB(int bb)
+    IEnumerator SpawnWave(int waveNum)
     {
         // ps is a group's start delay from wave start, pe its end, maxpe the latest end so far;
         // e.g. P at 2s with 5 monsters every 1s gives ps=2, pe=7.
         float ps = 0f, pe = 0f, maxpe = 0f, t1=0f;
         int i = 0;
         List<Wave> list1 = new List<Wave>();
-        if (!dicWave.TryGetValue(bb, out list1))
+        if (!dicWave.TryGetValue(waveNum, out list1))
         {
             Debug.Log("something wrong !!");
             yield break;

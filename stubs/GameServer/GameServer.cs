@@ -311,7 +311,7 @@ public class GameServer
 
 	void On(int mid, int aid, Func<JsonObject, JsonObject, int> handler) { handlers[mid << 8 | aid] = handler; }
 
-	// ---- requests (map/protocol.md section 6) ----
+	// ---- requests ----
 	void RegisterHandlers()
 	{
 		// account: login with the account JSON; the reply is the player's state
