@@ -8,7 +8,7 @@
 //   until the client closes it.
 // One player's state (a JSON file, keys = the login reply keys) answers the login (0,0) and every request
 // with Result 0 and the keys the client's handler reads, changed the plain way the request's name says.
-// Its rules are only those the client shows or counts (costs, runs, missions). Ids are those of 002_Spine/src (ProtocolType.cs, FriendType.cs...).
+// Its rules are only those the client shows or counts (costs, runs, missions). Ids are those of src (ProtocolType.cs, FriendType.cs...).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -77,7 +77,7 @@ public class ConfigTests : GameTest
 		// the names the scripts write out in full, each monster of MonsterInfo (MonsterOne.LoadAssetBundle) and its tip
 		// (Tip.LoadMonsterImages), the witch's particles (LoadMonsterParticle), the tips of FunctionOpen's unlocks (combine
 		// tips, LevelTip's flag and its box, InfoBoxPlane.AdvancedTower), ShowMessage_Routine's words and each level's map
-		string src = Path.Combine(AppContext.BaseDirectory, "../../../../../002_Spine/src");
+		string src = Path.Combine(AppContext.BaseDirectory, "../../../../../src");
 		List<string> names = Directory.GetFiles(src, "*.cs").SelectMany(f => Regex.Matches(File.ReadAllText(f),
 			@"(?<!Resources\.Load\()""((?:Effects|Guide|Particle|Tips)/[\w.]+)""(?!\s*\+)").Select(m => m.Groups[1].Value)).ToList();
 		foreach (string row in StaticFunctions.ReadText("MonsterInfo").Split('\n').Skip(1).Where(r => r.Contains(";")))
