@@ -132,14 +132,25 @@ public class AssetBundleManager : MonoBehaviour
             url = newURL;
             DebugText.Log("from android:" + url);
 
-            // A waiter returns once the key leaves the list and does not run its callback or
-            // instantiate. Callers that need the bundle must check the cache afterwards.
+            // A waiter returns once the key leaves the list; where the other download cached the
+            // bundle, it runs its callback and instantiates as that download does.
             if (listLoading.Contains(keyName))
             {
                 yield return new WaitForSeconds(0.05f);
                 while (listLoading.Contains(keyName))
                 {
                     yield return new WaitForSeconds(0.05f);
+                }
+                if (dictAssetBundleRefs.ContainsKey(keyName))
+                {
+                    if (callback != null)
+                    {
+                        callback(keyName);
+                    }
+                    if (autoInstantiate)
+                    {
+                        BaseAsset.Instantiate_mainAsset(assetName, true);
+                    }
                 }
                 yield break;
             }
@@ -230,6 +241,10 @@ public class AssetBundleManager : MonoBehaviour
                 while (listLoading.Contains(keyName))
                 {
                     yield return new WaitForSeconds(0.05f);
+                }
+                if (callback != null && dictAssetBundleRefs.ContainsKey(keyName))
+                {
+                    callback(keyName);
                 }
                 yield break;
             }

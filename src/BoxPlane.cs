@@ -72,24 +72,27 @@ public class BoxPlane : PlaneManager
             switch (hit.transform.name)
             {
                 case "btn_SelectOk":
+                    // The box closes before the callback runs, so the callback may open a new box.
+                    CloseBoxPlane();
                     if(SelectTrueAction != null)
                     {
-                        SelectTrueAction();
                         // Confirming drops the cancel callback so a later cancel press cannot run
-                        // it.
+                        // it; it is dropped first so a box the callback opens keeps its own.
                         SelectFalseAction = null;
+                        SelectTrueAction();
                     }
-                    CloseBoxPlane();
 
                     break;
 
                 case "btn_Cancel":
-                    // The box closes before the callback runs, so the callback may open a new box.
+                    // The box closes and drops the callback before it runs, so the callback may
+                    // open a new box.
                     CloseBoxPlane();
                     if (SelectFalseAction != null)
                     {
-                        SelectFalseAction();
+                        Action falseAction = SelectFalseAction;
                         SelectFalseAction = null;
+                        falseAction();
                     }
                     break;
 
@@ -97,8 +100,9 @@ public class BoxPlane : PlaneManager
                     CloseBoxPlane();
                     if (InfoOkAction != null)
                     {
-                        InfoOkAction();
+                        Action okAction = InfoOkAction;
                         InfoOkAction = null;
+                        okAction();
                     }
                     break;
             }

@@ -73,11 +73,14 @@ public class GuideSelectHero : MonoBehaviour
 
 	/// <summary>
 	/// Static server callback that reaches the instance through self, so only one picker can exist
-	/// at a time.
+	/// at a time. An error result leaves the mech and the picker as they are.
 	/// </summary>
 	public static void SetInitMech_CallBack(string ret)
 	{
-		self.SetInitMech();
+		if (!BoxPlane.HasErrorPlane((ResultInfo)StaticFunctions.GetJsonInfo(ret).ToInt("Result")))
+		{
+			self.SetInitMech();
+		}
 	}
 
 	public void SetInitMech()

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Runtime.InteropServices;
 using System;
+using System.Collections.Generic;
 using MiniJSON2;
 
 /// <summary>
@@ -12,11 +13,12 @@ public class MomoMsgManager : MonoBehaviour {
     private static bool isWait;
     /// <summary>
     /// Callbacks are held in single static slots, so a new request overwrites the callbacks of any
-    /// request still pending, and a reply runs whichever callbacks were set last.
+    /// request still pending, and a reply runs whichever callbacks were set last. Only the success
+    /// callbacks of MomoGetUserInfo are kept by the user id asked for, as a list's rows each ask.
     /// </summary>
     private static Action<string> MomoSuccessCallBack;
     private static Action<string> MomoFailCallBack;
-    private static Action<string> MomoGetUserInfoSuccessCallback;
+    private static Dictionary<string, Action<string>> MomoGetUserInfoSuccessCallbackDic = new Dictionary<string, Action<string>>();
     private static Action<string> MomoGetUserListSuccessCallback;
 
     private static float nowTiming;
@@ -215,19 +217,26 @@ public class MomoMsgManager : MonoBehaviour {
     /// </summary>
     public static void MomoGetUserInfo(string userId, Action<string> SuccessCallBack = null, Action<string> FailCallBack = null) {
         //訂閱
-        MomoGetUserInfoSuccessCallback = SuccessCallBack;
+        Action<string> pending;
+        MomoGetUserInfoSuccessCallbackDic.TryGetValue(userId, out pending);
+        MomoGetUserInfoSuccessCallbackDic[userId] = pending + SuccessCallBack;
         MomoFailCallBack = FailCallBack;
         if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
             _MomoGetUserInfo(userId);
         }
     }
     /// <summary>
-    /// Reply target for a single user; it also clears the wait state even though this request never
-    /// sets it.
+    /// Reply target for a single user: it runs the callbacks of the requests for the user it
+    /// names. It also clears the wait state even though this request never sets it.
     /// </summary>
     void _MomoGetUserInfoSuccessCallback(string msg) {
-        if (MomoGetUserInfoSuccessCallback != null) {
-            MomoGetUserInfoSuccessCallback(msg);
+        string userId = new MomoUserInfo(msg).id;
+        Action<string> callback;
+        if (MomoGetUserInfoSuccessCallbackDic.TryGetValue(userId, out callback)) {
+            MomoGetUserInfoSuccessCallbackDic.Remove(userId);
+            if (callback != null) {
+                callback(msg);
+            }
         }
         LogAndWaitRun(msg);
     }

@@ -758,10 +758,19 @@ public class LevelEntryTests : GameTest
 
 		// OK does nothing before a mech is picked
 		Scenes.Tap(picker.Find("btn_OK"));
+		// the server, offering the first mech alone, refuses the third: the mech and the picker stay
+		server.State["Init_mech"] = JsonNode.Parse("[1000]");
+		ObjInfo before = MechNet.currentMechInfo;
+		Scenes.Tap(picker.Find("btn_Hero3"));
+		Scenes.Tap(picker.Find("btn_OK"));
+		Run(() => Scenes.Sent(server, 4, 5) == 1 && !NetTransport.IsTiming());
+		EngineLoop.Step();
+		Assert.Same(before, MechNet.currentMechInfo);
+		Assert.True(picker != null);
 		Scenes.Tap(picker.Find("btn_Hero1"));
 		Scenes.Tap(picker.Find("btn_OK"));
 		Run(() => guide.hasMessageBoard);
-		Assert.Equal(1, Scenes.Sent(server, 4, 5));
+		Assert.Equal(2, Scenes.Sent(server, 4, 5));
 		Assert.Equal(1, (int)Scenes.LastSent(server, 4, 5)["Id"]);
 		Assert.Equal(1000, MechNet.currentMechInfo.id);
 		Assert.Contains(MechNet.currentMechInfo, MechNet.objInfoList);

@@ -212,8 +212,8 @@ public class SocialTests : GameTest
 		return item;
 	}
 
-	/// <summary>The energy-gift list loaded from the server, one gift from a friend.</summary>
-	PhysicalPowerInfiniteListPopulator EnergyGiftsShown()
+	/// <summary>The energy-gift list loaded from the server, one gift from a friend (or the gifts the server holds).</summary>
+	PhysicalPowerInfiniteListPopulator EnergyGiftsShown(int gifts = 1)
 	{
 		OpenMain();
 		GameFriend("G:00000002");
@@ -223,8 +223,21 @@ public class SocialTests : GameTest
 		rowPrefab.tex_FriendType = Scenes.Child<UISprite>(rowPrefab.gameObject, "tex_FriendType");
 		PhysicalPowerInfiniteListPopulator list = List<PhysicalPowerInfiniteListPopulator>(rowPrefab.gameObject);
 		list.TopTips = Scenes.Child<UILabel>(list.gameObject, "TopTips");
-		Run(() => Data.PpMsgNum == 1 && Scenes.Sent(server, 6, 11) > 0 && PlaneManager.isCanTouch);
+		Run(() => Data.PpMsgNum == gifts && Scenes.Sent(server, 6, 11) > 0 && PlaneManager.isCanTouch);
 		return list;
+	}
+
+	[Fact]
+	public void J28_GiftsFromSendersNotYetKnownShowTheNamesTheSdkAnswers()
+	{
+		// two gifts from players the game has no profile of: each row asks the SDK for its sender
+		server.State["Pp_messages"] = JsonNode.Parse("{\"G:00000005\": [5, 1700000000], \"G:00000006\": [5, 1700000001]}");
+		PhysicalPowerInfiniteListPopulator list = EnergyGiftsShown(2);
+		momo.SendMessage("_MomoGetUserInfoSuccessCallback", "{\"Id\":\"G:00000005\",\"Name\":\"Five\"}");
+		momo.SendMessage("_MomoGetUserInfoSuccessCallback", "{\"Id\":\"G:00000006\",\"Name\":\"Six\"}");
+		Assert.Equal(new[] { "Five", "Six" }, Rows<PhysicalPowerListItem>(list).Select(r => r.label.text).OrderBy(n => n));
+		Assert.Equal("Six", FriendNet.friendInfoDic["G:00000006"].momoUserInfo.name);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
